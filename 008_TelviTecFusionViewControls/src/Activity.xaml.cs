@@ -1,0 +1,131 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using TelviTec.FusionView.UILogic;
+using TelviTec.FusionView.Utilities;
+using TelviTec.FusionView.Resources;
+using TelviTec.WebServiceProxy;
+
+namespace TelviTec.FusionView.Controls
+{
+    public partial class Activity : UserControl
+    {
+        #region Constructors
+
+        /// <summary>
+        /// The list is filled before subscribing, so setting SelectedIndex inside fillActivity
+        /// cannot react to criterion events.
+        /// </summary>
+        public Activity()
+        {
+            InitializeComponent();
+            
+            fillActivity();
+            
+            _searchMgr.EventCriterionRemoved += SearchMgr_EventCriterionRemoved;
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        private void fillActivity()
+        {
+            ActivityComboBox.Items.Clear();
+            
+            // "any" activity case
+            ComboBoxItem anyItem = new ComboBoxItem();
+            anyItem.Content = UIText.Get("Any");
+            // Tag 0 marks "any" and means no activity filter; the selection handler relies on this
+            // value.
+            anyItem.Tag = 0;
+            ActivityComboBox.Items.Add(anyItem);
+            
+            for (int type = 1; type <= 19;
+                 type++)
+            {
+                // Type 8 is left out of the list because it is not searched by activity.
+                if (type != 8)   // Not searched by activity
+                {
+                    addActivity(type);
+                }
+            }
+            
+            // Two extra types outside the 1 to 19 range are appended in this order.
+            addActivity(103);
+            addActivity(101);
+          
+            ActivityComboBox.SelectedIndex = 0;
+        }
+        
+        private void addActivity(int activityType)
+        {
+            ComboBoxItem newItem = new ComboBoxItem();
+            
+            string activityString = ConstantToStringConverter.GetActivityString(activityType);
+            
+            // Types with no display string are skipped, so list positions do not map directly to
+            // type numbers.
+            if (activityString != null && activityString != "")
+            {
+                newItem.Content = activityString;
+                newItem.Tag     = activityType;
+                ActivityComboBox.Items.Add(newItem);
+            }
+        }
+        
+        private void SearchMgr_EventCriterionRemoved(SearchCriteria criterion)
+        {
+            // Resets the combo to "any" when the activity criterion is removed elsewhere. Removals
+            // started by this control are ignored so that it does not react to its own change.
+            if (criterion == SearchCriteria.Activity
+                && !_selfInflicting)
+            {
+                ActivityComboBox.SelectedIndex = 0;  // "any" activity case
+            }
+        }
+
+        #endregion
+
+        #region Event Handlers
+
+        private void on_ActivityCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ComboBoxItem item = ActivityComboBox.SelectedItem as ComboBoxItem;
+            if (item != null && item.Tag != null)
+            {
+                int activityType = (int)item.Tag;
+                
+                // Choosing "any" removes the current activity type, and only when one is set.
+                if (activityType == 0)   // "any" activity case
+                {
+                    int existingType = _searchMgr.CurrentSearchCriteria.ActivityType;
+                    
+                    if (existingType != 0)
+                    {
+                        // The flag is raised around the removal so that
+                        // SearchMgr_EventCriterionRemoved skips its reset while this control
+                        // causes the event.
+                        _selfInflicting = true;
+                        _searchMgr.RemoveActivityType(existingType);
+                        _selfInflicting = false;
+                    }
+                }
+                else
+                {
+                    _searchMgr.AddActivityType(activityType);
+                }
+            }
+        }
+
+        #endregion
+
+        #region Private Data
+
+        private bool _selfInflicting;
+
+        private SearchManager _searchMgr = SearchManager.GetInstance();
+
+        #endregion
+    }
+}
