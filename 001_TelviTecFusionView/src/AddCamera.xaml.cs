@@ -543,8 +543,8 @@ namespace TelviTec.FusionView
                                         string cidText = "null";
                                         cidText += ';';
                                         cidText += strId;
-                                        ServerCyvitixID cid = ServerCyvitixID.CreateFromString(cidText);
-                                        if (ServerCyvitixID.IsValid(cid))
+                                        ServerViqID cid = ServerViqID.CreateFromString(cidText);
+                                        if (ServerViqID.IsValid(cid))
                                         {
                                             returnedCamera = _dm.GetCamera(cid, false);
                                         }

@@ -39,8 +39,8 @@ namespace TelviTec.FusionView
             _scheduleDataGrid.Margin = new Thickness(-1, 25, 0, 15);
             xSlidingPanel.AddControl(_scheduleDataGrid);
 
-            _sm.EventUserLoggedOnToCamera += new GenericEventHandler<ServerCyvitixID>(on_EventUserLoggedOnToCamera);
-            _sm.EventUserLoggedOffCamera += new GenericEventHandler<ServerCyvitixID>(on_EventUserLoggedOffCamera);
+            _sm.EventUserLoggedOnToCamera += new GenericEventHandler<ServerViqID>(on_EventUserLoggedOnToCamera);
+            _sm.EventUserLoggedOffCamera += new GenericEventHandler<ServerViqID>(on_EventUserLoggedOffCamera);
             _sm.EventRequestCleanup += new GenericEventHandler(on_EventRequestCleanup);
 
             this.IsVisibleChanged += new DependencyPropertyChangedEventHandler(on_IsVisibleChanged);
@@ -144,7 +144,7 @@ namespace TelviTec.FusionView
 
         #endregion
 
-        void on_GetCamera(UICamera camera, ServerCyvitixID id, AsynchTransactionData token, CyvitixError err)
+        void on_GetCamera(UICamera camera, ServerViqID id, AsynchTransactionData token, CyvitixError err)
         {
             if (err != null)
             {
@@ -177,7 +177,7 @@ namespace TelviTec.FusionView
             xReport.Cameras = _selectedCameras;
         }
 
-        private void on_EventUserLoggedOnToCamera(ServerCyvitixID t)
+        private void on_EventUserLoggedOnToCamera(ServerViqID t)
         {
             // A refresh runs only when preferences is disabled, so the schedule button is not
             // re-evaluated otherwise.
@@ -187,7 +187,7 @@ namespace TelviTec.FusionView
             }
         }
 
-        private void on_EventUserLoggedOffCamera(ServerCyvitixID t)
+        private void on_EventUserLoggedOffCamera(ServerViqID t)
         {
             // The refresh runs only while preferences is enabled.
             if (xArchivePreferences.IsEnabled == true)
@@ -205,7 +205,7 @@ namespace TelviTec.FusionView
 
         #region private data
 
-        private List<ServerCyvitixID> _unknownCameraIDs = new List<ServerCyvitixID>();
+        private List<ServerViqID> _unknownCameraIDs = new List<ServerViqID>();
         private DataManager _dm = DataManager.GetInstance();
         private SecurityManager _sm = SecurityManager.GetInstance();
 

@@ -875,7 +875,7 @@ namespace TelviTec.FusionView
         List<MaintenanceBasicNetworkSettings> _sortedSettings = new List<MaintenanceBasicNetworkSettings>();
         List<MaintenanceBasicNetworkSettings> _settingsList;
         StartingInfo _startingInfo;
-        List<ServerCyvitixID> _deviceIDs = new List<ServerCyvitixID>();
+        List<ServerViqID> _deviceIDs = new List<ServerViqID>();
         Logger _log = Logger.GetInstance();
         WebServiceWrapper _wsw = WebServiceWrapper.GetInstance();
 

@@ -41,8 +41,8 @@ namespace TelviTec.FusionView
         // Intermediate state
         // Each asynchronous task we do out sets up some intermediate state to manage
         // Cameras we're copying to and any errors that popped up along the way
-        private List<TelviTec.WebServiceProxy.ServerCyvitixID> _destCameraIDs = new List<TelviTec.WebServiceProxy.ServerCyvitixID>();
-        private Dictionary<CyvitixError, TelviTec.WebServiceProxy.ServerCyvitixID> _errors = new Dictionary<CyvitixError, TelviTec.WebServiceProxy.ServerCyvitixID>();
+        private List<TelviTec.WebServiceProxy.ServerViqID> _destCameraIDs = new List<TelviTec.WebServiceProxy.ServerViqID>();
+        private Dictionary<CyvitixError, TelviTec.WebServiceProxy.ServerViqID> _errors = new Dictionary<CyvitixError, TelviTec.WebServiceProxy.ServerViqID>();
             
         /// <summary>
         /// Constructor for Copy users dialog
@@ -107,8 +107,8 @@ namespace TelviTec.FusionView
             _errors.Clear();
 
             // Make sure we're not listening to anything
-            _sm.EventCopyUsersToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerCyvitixID,TelviTec.WebServiceProxy.ServerCyvitixID,CyvitixError>(on_EventCopyUsersToCameraCompleted);
-            _sm.EventCopyUserRightsToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerCyvitixID,TelviTec.WebServiceProxy.ServerCyvitixID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
+            _sm.EventCopyUsersToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerViqID,TelviTec.WebServiceProxy.ServerViqID,CyvitixError>(on_EventCopyUsersToCameraCompleted);
+            _sm.EventCopyUserRightsToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerViqID,TelviTec.WebServiceProxy.ServerViqID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
 
             // Refresh our cameras list
             xSourceCameras.Refresh();
@@ -129,15 +129,15 @@ namespace TelviTec.FusionView
 
             // Removing before adding keeps a second click from subscribing the handler twice,
             // which would count every reply twice.
-            _sm.EventCopyUsersToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerCyvitixID,TelviTec.WebServiceProxy.ServerCyvitixID,CyvitixError>(on_EventCopyUsersToCameraCompleted);
-            _sm.EventCopyUsersToCameraCompleted += new GenericEventHandler<TelviTec.WebServiceProxy.ServerCyvitixID,TelviTec.WebServiceProxy.ServerCyvitixID,CyvitixError>(on_EventCopyUsersToCameraCompleted);
+            _sm.EventCopyUsersToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerViqID,TelviTec.WebServiceProxy.ServerViqID,CyvitixError>(on_EventCopyUsersToCameraCompleted);
+            _sm.EventCopyUsersToCameraCompleted += new GenericEventHandler<TelviTec.WebServiceProxy.ServerViqID,TelviTec.WebServiceProxy.ServerViqID,CyvitixError>(on_EventCopyUsersToCameraCompleted);
 
             // The rights handler is only needed here for copy-all, where each user copy is
             // followed by a rights copy for the same destination.
             if (_currentOperation == eCopyOperationType.CopyUsersAndRights)
             {
-                _sm.EventCopyUserRightsToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerCyvitixID,TelviTec.WebServiceProxy.ServerCyvitixID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
-                _sm.EventCopyUserRightsToCameraCompleted += new GenericEventHandler<TelviTec.WebServiceProxy.ServerCyvitixID,TelviTec.WebServiceProxy.ServerCyvitixID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
+                _sm.EventCopyUserRightsToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerViqID,TelviTec.WebServiceProxy.ServerViqID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
+                _sm.EventCopyUserRightsToCameraCompleted += new GenericEventHandler<TelviTec.WebServiceProxy.ServerViqID,TelviTec.WebServiceProxy.ServerViqID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
             }
 
             _log.WriteInfo("Copying users from {0} to selected cameras", _srcCamera.Name);
@@ -178,8 +178,8 @@ namespace TelviTec.FusionView
                 return;
             }
 
-            _sm.EventCopyUserRightsToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerCyvitixID,TelviTec.WebServiceProxy.ServerCyvitixID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
-            _sm.EventCopyUserRightsToCameraCompleted += new GenericEventHandler<TelviTec.WebServiceProxy.ServerCyvitixID,TelviTec.WebServiceProxy.ServerCyvitixID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
+            _sm.EventCopyUserRightsToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerViqID,TelviTec.WebServiceProxy.ServerViqID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
+            _sm.EventCopyUserRightsToCameraCompleted += new GenericEventHandler<TelviTec.WebServiceProxy.ServerViqID,TelviTec.WebServiceProxy.ServerViqID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
 
             _log.WriteInfo("Copying user rights from {0} to selected cameras", _srcCamera.Name);
 
@@ -246,7 +246,7 @@ namespace TelviTec.FusionView
         /// <param name="srcCameraId">Id of source camera</param>
         /// <param name="dstCameraId">Id of destination camera</param>
         /// <param name="err">Error copying user accounts, null if none</param>
-        private void on_EventCopyUsersToCameraCompleted(TelviTec.WebServiceProxy.ServerCyvitixID srcCameraId, TelviTec.WebServiceProxy.ServerCyvitixID dstCameraId, CyvitixError err)
+        private void on_EventCopyUsersToCameraCompleted(TelviTec.WebServiceProxy.ServerViqID srcCameraId, TelviTec.WebServiceProxy.ServerViqID dstCameraId, CyvitixError err)
         {
             // Ignore anything that doesn't belong to us
             if (_srcCamera == null)
@@ -330,7 +330,7 @@ namespace TelviTec.FusionView
         /// <param name="srcCameraId">Id of source camera</param>
         /// <param name="dstCameraId">Id of destination camera</param>
         /// <param name="err">Error copying user rights, null if none</param>
-        private void on_EventCopyUserRightsToCameraCompleted(TelviTec.WebServiceProxy.ServerCyvitixID srcCameraId, TelviTec.WebServiceProxy.ServerCyvitixID dstCameraId, CyvitixError err)
+        private void on_EventCopyUserRightsToCameraCompleted(TelviTec.WebServiceProxy.ServerViqID srcCameraId, TelviTec.WebServiceProxy.ServerViqID dstCameraId, CyvitixError err)
         {
             // Ignore anything that doesn't belong to us
             if (_srcCamera == null)
@@ -413,8 +413,8 @@ namespace TelviTec.FusionView
         private void Window_Closed(object sender, EventArgs e)
         {
             // Clean up hanging connections
-            _sm.EventCopyUsersToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerCyvitixID,TelviTec.WebServiceProxy.ServerCyvitixID,CyvitixError>(on_EventCopyUsersToCameraCompleted);
-            _sm.EventCopyUserRightsToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerCyvitixID,TelviTec.WebServiceProxy.ServerCyvitixID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
+            _sm.EventCopyUsersToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerViqID,TelviTec.WebServiceProxy.ServerViqID,CyvitixError>(on_EventCopyUsersToCameraCompleted);
+            _sm.EventCopyUserRightsToCameraCompleted -= new GenericEventHandler<TelviTec.WebServiceProxy.ServerViqID,TelviTec.WebServiceProxy.ServerViqID,CyvitixError>(on_EventCopyUserRightsToCameraCompleted);
         }
 
         /// <summary>

@@ -526,7 +526,7 @@ namespace TelviTec.FusionView
             }
         }
 
-        private void on_EventIncidentAcknowledged(ServerCyvitixID id, CyvitixError err)
+        private void on_EventIncidentAcknowledged(ServerViqID id, CyvitixError err)
         {
             // One event arrives per incident, whether it succeeded or failed. Counts are whole
             // numbers, so the bar reaches Maximum exactly.
@@ -617,7 +617,7 @@ namespace TelviTec.FusionView
             if (_selectedCameras.Contains(videoServer))
             {
                 bool updated = false;
-                foreach (ServerCyvitixID id in videoServer.ChannelIDs)
+                foreach (ServerViqID id in videoServer.ChannelIDs)
                 {
                     UICamera channel = DataManager.GetInstance().FindCamera(id);
 

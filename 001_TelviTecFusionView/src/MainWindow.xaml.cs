@@ -261,8 +261,8 @@ namespace TelviTec.FusionView {
                         // The reported ID is prefixed with a literal "null" and a ';' separator
                         // before parsing. For example, an ID of 7 is parsed from "null;7".
                         string strId1 = "null"; strId1 += ';'; strId1 += strId;
-                        ServerCyvitixID serverID = ServerCyvitixID.CreateFromString(strId1);
-                        if ( ServerCyvitixID.IsValid(serverID) ) {
+                        ServerViqID serverID = ServerViqID.CreateFromString(strId1);
+                        if ( ServerViqID.IsValid(serverID) ) {
                             returnedCamera = _dm.GetCamera(serverID, false);
                         }
                     }

@@ -256,7 +256,7 @@ namespace TelviTec.FusionView {
             if (camera.IsVideoServer) {
                 // A video server's channels each have their own row, so every channel row that is
                 // present is refreshed.
-                foreach (ServerCyvitixID id in camera.ChannelIDs) {
+                foreach (ServerViqID id in camera.ChannelIDs) {
                     if (_deviceIdToDataMap.ContainsKey(id)) {
                         MaintenanceConnectionInfo info = (_deviceIdToDataMap[id]) as MaintenanceConnectionInfo;
                         info.NotifyCameraPropertiesChanged();
@@ -266,7 +266,7 @@ namespace TelviTec.FusionView {
         }
 
         //---------------------------------------------------------------------------------------------------------------
-        private void on_EventCameraLoggedIn(ServerCyvitixID cameraId, ServerUser rawUser, ServerUserGroup rawUserGroup) {
+        private void on_EventCameraLoggedIn(ServerViqID cameraId, ServerUser rawUser, ServerUserGroup rawUserGroup) {
             // Nothing is fetched while hidden or for devices without a row, since the rows are
             // rebuilt on the next show anyway.
             if (!IsVisible || !_deviceIdToDataMap.ContainsKey(cameraId)) {
@@ -276,7 +276,7 @@ namespace TelviTec.FusionView {
             UICamera camera = _dm.FindCamera(cameraId);
             if (camera != null && camera.IsVideoServer) {
                 // update all the servers
-                foreach (ServerCyvitixID id in camera.ChannelIDs) {
+                foreach (ServerViqID id in camera.ChannelIDs) {
                     if (_deviceIdToDataMap.ContainsKey(id)) {
                         MaintenanceConnectionInfo info = (_deviceIdToDataMap[id]) as MaintenanceConnectionInfo;
                         if (info != null) {

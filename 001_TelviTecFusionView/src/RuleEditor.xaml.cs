@@ -706,8 +706,8 @@ namespace TelviTec.FusionView
         private RuleEditManager _ruleEditManager;
         private DataManager _dm = DataManager.GetInstance();
         private List<UISensor> _sensors = new List<UISensor>();
-        private Dictionary<ServerCyvitixID, int> _ruleIdToAlarmInputUsageMap = new Dictionary<ServerCyvitixID, int>();
-        private Dictionary<ServerCyvitixID, List<int>> _ruleIdToAlarmInputsMap = new Dictionary<ServerCyvitixID, List<int>>();                
+        private Dictionary<ServerViqID, int> _ruleIdToAlarmInputUsageMap = new Dictionary<ServerViqID, int>();
+        private Dictionary<ServerViqID, List<int>> _ruleIdToAlarmInputsMap = new Dictionary<ServerViqID, List<int>>();                
         private bool _isActivatedFromAnotherProcess = false;
         public bool IsModalDialog = true;
 

@@ -266,7 +266,7 @@ namespace TelviTec.FusionView
                     // checked.
                     if(!IsControllable)
                     {
-                        foreach(ServerCyvitixID cameraId in group.AllCameraIDs)
+                        foreach(ServerViqID cameraId in group.AllCameraIDs)
                         {
                             if(this._sm.IsAllowed(2048L, cameraId))
                             {
@@ -371,7 +371,7 @@ namespace TelviTec.FusionView
         /// </summary>
         /// <param name="cameraId">the id of the camera.</param>
         /// <param name="err">the error, if one occured.</param>
-        private void on_EventCameraUserInfoObtained(ServerCyvitixID cameraId, CyvitixError err)
+        private void on_EventCameraUserInfoObtained(ServerViqID cameraId, CyvitixError err)
         {
             // On error the filter is left as it was.
             if(null != err)

@@ -208,8 +208,8 @@ namespace TelviTec.FusionView
                     if (treeViewItem.Tag is UICameraGroup)
                     {
                         UICameraGroup grp = treeViewItem.Tag as UICameraGroup;
-                        List<ServerCyvitixID> cameraIDList = grp.AllCameraIDs;
-                        foreach (ServerCyvitixID cameraId in cameraIDList)
+                        List<ServerViqID> cameraIDList = grp.AllCameraIDs;
+                        foreach (ServerViqID cameraId in cameraIDList)
                         {
                             UICamera cam = _dm.FindCamera(cameraId);
                             if ((cam != null) && cam.IsEnabled)

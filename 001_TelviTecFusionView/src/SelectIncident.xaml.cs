@@ -35,7 +35,7 @@ namespace TelviTec.FusionView
         /// <summary>
         /// Only one instance is open at a time; a new one closes the previous one first.
         /// </summary>
-        public SelectIncident(System.Collections.Generic.List<WebServiceProxy.ServerCyvitixID> incidentIDs)
+        public SelectIncident(System.Collections.Generic.List<WebServiceProxy.ServerViqID> incidentIDs)
         {
             // close any other instance of this window before opening a new one.
             if (_me != null)

@@ -83,7 +83,7 @@ namespace TelviTec.FusionView {
         }
 
         private void refreshUsers() {
-            List<ServerCyvitixID> cameraIds = new List<ServerCyvitixID>();
+            List<ServerViqID> cameraIds = new List<ServerViqID>();
             foreach (UICamera cam in _cameras) {
                 cameraIds.Add(cam.ID);
             }
@@ -101,7 +101,7 @@ namespace TelviTec.FusionView {
                 // sleep 1 second to allow progressbar to show.  We're mostly sleeping anyway while talking to network.
                 Thread.Sleep(1000);
                 long start = DateTime.Now.Ticks;
-                foreach (ServerCyvitixID id in cameraIds) {
+                foreach (ServerViqID id in cameraIds) {
                     _sm.RefreshCamera(id);
                     // The flag is checked only after RefreshCamera returns, so the camera being
                     // refreshed always finishes. Breaking before the increment means progress is

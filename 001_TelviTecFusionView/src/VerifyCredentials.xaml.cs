@@ -25,7 +25,7 @@ namespace TelviTec.FusionView
 
 		#region Constructor
 
-		public VerifyCredentials( ThreadSafeDictionary<ServerCyvitixID, UserCredentials> cameraUserCredentials )
+		public VerifyCredentials( ThreadSafeDictionary<ServerViqID, UserCredentials> cameraUserCredentials )
 		{
 			Owner = MiscUtils.ApplicationWindow;	// Even on this window for .ShowDialog()
 

@@ -103,7 +103,7 @@ namespace TelviTec.FusionView
         private bool windowHasBeenRestored;
         private int _numQuasiModalDialogsVisible;
         private AutoResetEvent _allExtensionsClosedEvent = new AutoResetEvent(false);
-        private List<ServerCyvitixID> _camerasInLogoff = new List<ServerCyvitixID> (); // logoff of which cameras are in progress. I.E. onCameraLoggedOnEvent was not yet called for these cameras
+        private List<ServerViqID> _camerasInLogoff = new List<ServerViqID> (); // logoff of which cameras are in progress. I.E. onCameraLoggedOnEvent was not yet called for these cameras
 
         private PersistentWindowPosition _persistentPosition;
         private SoftZoomContextWindow _softZoomContextWindow;
@@ -1127,7 +1127,7 @@ namespace TelviTec.FusionView
         /// Handles both camera login and logoff. Each of the four feature toggles below depends on
         /// its own permission bit.
         /// </summary>
-        private void on_CameraLoginStatusChanged(ServerCyvitixID cameraId)
+        private void on_CameraLoginStatusChanged(ServerViqID cameraId)
         {
             xChangePassword.IsEnabled = true;
             xUserManagement.IsEnabled = !_sm.IsForbidden(4096);
@@ -1968,7 +1968,7 @@ namespace TelviTec.FusionView
             stopSound();
         }
 
-        private void on_EventCameraIncidentsAckCompleted(ServerCyvitixID[] t, CyvitixError u)
+        private void on_EventCameraIncidentsAckCompleted(ServerViqID[] t, CyvitixError u)
         {
             stopSound();
         }
@@ -2048,11 +2048,11 @@ namespace TelviTec.FusionView
         /// <param name="ruleId"></param>
         /// <param name="cameraId"></param>
         /// <param name="notificationType"></param>
-        private void on_EventNotificationRuleChanged(ServerCyvitixID ruleId, ServerCyvitixID cameraId, int notificationType)
+        private void on_EventNotificationRuleChanged(ServerViqID ruleId, ServerViqID cameraId, int notificationType)
         {
             // A missing camera ID is derived from the rule's containerId.
             if (cameraId == null)
-                cameraId = ServerCyvitixID.CreateFromShortCameraIdString(ruleId.containerId);
+                cameraId = ServerViqID.CreateFromShortCameraIdString(ruleId.containerId);
 
             UICamera c = _dm.FindCamera(cameraId);
             // Rules of unknown cameras, or of cameras not logged in, are ignored.

@@ -124,10 +124,10 @@ namespace TelviTec.FusionView.Controls
             ProcessSeveralCameras(cameras, owner, isActivatedFromAnotherProcess);
         }
 
-        public static void ProcessSeveralCameras(List<ServerCyvitixID> cameraIDs, Window owner, bool isActivatedFromAnotherProcess)
+        public static void ProcessSeveralCameras(List<ServerViqID> cameraIDs, Window owner, bool isActivatedFromAnotherProcess)
         {
             List<UICamera> cameras = new List<UICamera>();
-            foreach (ServerCyvitixID cameraID in cameraIDs)
+            foreach (ServerViqID cameraID in cameraIDs)
             {
                 UICamera camera = DataManager.GetInstance().FindCamera(cameraID);
                 if (camera != null)

@@ -49,7 +49,7 @@ namespace TelviTec.FusionView.Controls
             this.InitializeComponent();
 
             _camera = camera;
-            ServerCyvitixID parentId = _camera.ParentID;
+            ServerViqID parentId = _camera.ParentID;
             _videoServer = DataManager.GetInstance().FindCamera(parentId);
 
             xStreamOverUDP.ToolTip = UIText.Get("ToolTipStreamOverUDP");

@@ -176,7 +176,7 @@ namespace TelviTec.FusionView.Controls
 
         private void fillFamily()
         {
-            System.Collections.Generic.List<WebServiceProxy.ServerCyvitixID> ids = _currentCamera.ChannelIDs;
+            System.Collections.Generic.List<WebServiceProxy.ServerViqID> ids = _currentCamera.ChannelIDs;
             if (ids != null)
             {
                 // Items are added only while the combo is empty, so this runs once per control

@@ -577,7 +577,7 @@ namespace TelviTec.FusionView.Controls
 				// Widens the window by the cameras column, so 820 becomes 1040.
 				Width += xCamerasColumn.Width.Value;
 
-				ServerCyvitixID rialtoID = UICamera.GetTopDeviceID(camera.ID);
+				ServerViqID rialtoID = UICamera.GetTopDeviceID(camera.ID);
 				UICamera rialtoFoundation = _dm.FindCamera(rialtoID);
 
 				if (rialtoFoundation != null)
@@ -606,7 +606,7 @@ namespace TelviTec.FusionView.Controls
 
 					for (int i = 0; i < rialtoFoundation.ChannelIDs.Count; i++)
 					{
-						ServerCyvitixID channelID = rialtoFoundation.ChannelIDs[i];
+						ServerViqID channelID = rialtoFoundation.ChannelIDs[i];
 						UICamera subcamera = _dm.FindCamera(channelID);
 
 						if (subcamera != null)
@@ -1051,7 +1051,7 @@ namespace TelviTec.FusionView.Controls
 			else
 			{
                 DataManager dm = DataManager.GetInstance();
-                ServerCyvitixID camID = camera.ID;
+                ServerViqID camID = camera.ID;
                 bool setCameraAsDisabled = true;
                 dm.RemoveCameraNode(camID, setCameraAsDisabled);
 			}

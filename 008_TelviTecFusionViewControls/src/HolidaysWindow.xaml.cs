@@ -42,7 +42,7 @@ namespace TelviTec.FusionView.Controls
 
         ObservableCollection<UIHoliday> _holidays = new ObservableCollection<UIHoliday>();
         UIHoliday _templateHoliday;
-        ServerCyvitixID _holidayScheduleID;
+        ServerViqID _holidayScheduleID;
         ServerSchedule _holidaySchedule;
         bool _okClicked = false;
         bool _copyCancelled = false;

@@ -503,7 +503,7 @@ namespace TelviTec.FusionView.Controls
 
 		//-- 4 cross reference to VPXView
 
-		public static event GenericEventHandler<ServerCyvitixID> EventLivePopupOpenSingleAlarm;
+		public static event GenericEventHandler<ServerViqID> EventLivePopupOpenSingleAlarm;
 
 		public static event GenericEventHandler<UICamera> EventLivePopupOpenAlarmList;
 

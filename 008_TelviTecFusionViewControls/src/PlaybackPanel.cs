@@ -160,7 +160,7 @@ namespace TelviTec.FusionView.Controls
 			set
 			{
 				//set the camera to which archive panel will send the
-				ServerCyvitixID cameraId = null;
+				ServerViqID cameraId = null;
 				// Click-and-track uses the movie's camera first and the incident's camera second.
 				// With neither, it gets null.
 				if (_movie != null)
@@ -427,7 +427,7 @@ namespace TelviTec.FusionView.Controls
 		{
 			if (incident == null)
 				return;
-			ServerCyvitixID incidentCameraId = ServerCyvitixID.CreateFromShortCameraIdString(incident.CameraID);
+			ServerViqID incidentCameraId = ServerViqID.CreateFromShortCameraIdString(incident.CameraID);
 			UICamera incidentCamera = DataManager.GetInstance().FindCamera(incidentCameraId);
 			if (incidentCamera == null)
 				return;
@@ -573,7 +573,7 @@ namespace TelviTec.FusionView.Controls
 			if (_incident == null)
 				return;
 			// Privileges below are checked against the incident's first camera.
-			ServerCyvitixID cameraId = _incident.CameraIDs[0];
+			ServerViqID cameraId = _incident.CameraIDs[0];
 			if (cameraId== null )
 			{
 				_log.WriteError("PlaybackPanel:UpdateControls:cameraId is null");
@@ -1264,7 +1264,7 @@ namespace TelviTec.FusionView.Controls
 			}
 			else if (_trainIncident != null)
 			{
-				ServerCyvitixID incidentId = _trainIncident.AlarmID;
+				ServerViqID incidentId = _trainIncident.AlarmID;
 				// Training incidents update IsTP and broadcast before the server call. IsTP is
 				// true for an acknowledgement and false for a false alarm. An already-false one is
 				// sent as an acknowledgement.
@@ -1554,7 +1554,7 @@ namespace TelviTec.FusionView.Controls
 			}
 		}
 		
-		void on_EventIncidentCompleted(ServerCyvitixID incidentID)
+		void on_EventIncidentCompleted(ServerViqID incidentID)
 		{
 			if (_incident != null && incidentID != null)
 			{
@@ -1574,7 +1574,7 @@ namespace TelviTec.FusionView.Controls
 			UIRule rule = _dm.FindOrGetRule(_incident.RuleID);
 			if (rule != null)
 			{
-				ServerCyvitixID soiId = rule.SoiId;
+				ServerViqID soiId = rule.SoiId;
 				if (soiId != null)
 				{
 					bool res = WebServiceWrapper.GetInstance().ResetOOI(soiId);
@@ -1606,7 +1606,7 @@ namespace TelviTec.FusionView.Controls
 		}
 		
 		
-		HashSet<ServerCyvitixID> _acknowledgingIncidents = new HashSet<ServerCyvitixID>();
+		HashSet<ServerViqID> _acknowledgingIncidents = new HashSet<ServerViqID>();
 		void on_xLivecameraHolderSizeChanged(object sender, SizeChangedEventArgs e)
 		{
 			ensureProperColumnWidth();

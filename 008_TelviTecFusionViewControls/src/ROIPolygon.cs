@@ -565,7 +565,7 @@ namespace TelviTec.FusionView.Controls
             return result;
         }
 
-        public UIRoi CreateUIRoi(TelviTec.WebServiceProxy.ServerCyvitixID cameraId)
+        public UIRoi CreateUIRoi(TelviTec.WebServiceProxy.ServerViqID cameraId)
         {
             UIRoi uiroi = new UIRoi();
             uiroi.CameraID = cameraId;

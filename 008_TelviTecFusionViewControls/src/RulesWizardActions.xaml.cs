@@ -19,7 +19,7 @@ namespace TelviTec.FusionView.Controls
         RuleEditManager _ruleEditManager;
 
         private List<ControlLib.CyvitixCheckBox> _alarmOutputs = new List<ControlLib.CyvitixCheckBox>();
-        private ServerCyvitixID _videoServerId;
+        private ServerViqID _videoServerId;
         private string[] _videoServerOutputNames = null;
 
         public RulesWizardActions()
@@ -255,7 +255,7 @@ namespace TelviTec.FusionView.Controls
         void updateAlarmOutputs()
         {
             this.xAlarmOutputPanel.Visibility = Visibility.Collapsed;
-            List<ServerCyvitixID> videoServerIDs = new List<ServerCyvitixID>();
+            List<ServerViqID> videoServerIDs = new List<ServerViqID>();
             foreach (UIRule r in _ruleEditManager.Rules)
             {
                 if (r.Camera != null && r.Camera.IsChannel)
@@ -527,7 +527,7 @@ namespace TelviTec.FusionView.Controls
         public void OnSoiCollectionChanged(List<UISensor> sensors)
         {
             xAlarmOutputPanel.Visibility = Visibility.Collapsed;
-            List<ServerCyvitixID> videoServerIDs = new List<ServerCyvitixID>();
+            List<ServerViqID> videoServerIDs = new List<ServerViqID>();
             foreach (UIRule r in _ruleEditManager.Rules)
             {
                 if (r.Camera != null && r.Camera.IsChannel)

@@ -174,10 +174,10 @@ namespace TelviTec.FusionView.Controls
 
             if (_query.UseCameras)
             {
-                List<ServerCyvitixID> nonCameras = new List<ServerCyvitixID>();
+                List<ServerViqID> nonCameras = new List<ServerViqID>();
 
-                List<ServerCyvitixID> allCameras = _query.CameraIds;
-                foreach (ServerCyvitixID cameraId in allCameras)
+                List<ServerViqID> allCameras = _query.CameraIds;
+                foreach (ServerViqID cameraId in allCameras)
                 {
                     UICamera camera = _dm.FindCamera(cameraId);
                     if (camera != null)
@@ -188,7 +188,7 @@ namespace TelviTec.FusionView.Controls
 
                 // This prunes _query.CameraIds itself, so an unknown camera drops out of the
                 // search criteria, not just out of the display.
-                foreach (ServerCyvitixID nonCameraId in nonCameras)
+                foreach (ServerViqID nonCameraId in nonCameras)
                     allCameras.Remove(nonCameraId);
             }
 
@@ -286,7 +286,7 @@ namespace TelviTec.FusionView.Controls
                     _sm.RemoveActivityType((int)predicate.Value);
                     break;
                 case SearchCriteria.Camera:
-                    _sm.RemoveCamera((ServerCyvitixID)predicate.Value);
+                    _sm.RemoveCamera((ServerViqID)predicate.Value);
                     break;
                 case SearchCriteria.AcknowledgementDelay:
                     _sm.SetAcknowledgement(0, false);
@@ -766,7 +766,7 @@ namespace TelviTec.FusionView.Controls
 
                 if (pred.Criterion == SearchCriteria.Camera)
                 {
-                    var c = pred.Value as ServerCyvitixID;
+                    var c = pred.Value as ServerViqID;
                     if (c != null)
                     {
                         UICamera camera = _dm.FindCamera(c);
@@ -857,7 +857,7 @@ namespace TelviTec.FusionView.Controls
             cleanup();
         }
 
-        private void on_securityMgr_EventUserRightsChanged(ServerCyvitixID cameraId)
+        private void on_securityMgr_EventUserRightsChanged(ServerViqID cameraId)
         {
             updateStartSearchButton();
         }
@@ -1346,7 +1346,7 @@ namespace TelviTec.FusionView.Controls
             updateStartSearchButton();
         }
 
-        private void on_CameraLoginStatusChanged(ServerCyvitixID cameraId)
+        private void on_CameraLoginStatusChanged(ServerViqID cameraId)
         {
             updateStartSearchButton();
         }

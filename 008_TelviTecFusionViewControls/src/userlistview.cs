@@ -156,12 +156,12 @@ namespace TelviTec.FusionView.Controls
             }
         }
 
-        public void AddCamera(ServerCyvitixID cameraId)
+        public void AddCamera(ServerViqID cameraId)
         {
             _filteredUsers.AddCamera(cameraId);
         }
 
-        public void RemoveCamera(ServerCyvitixID cameraId)
+        public void RemoveCamera(ServerViqID cameraId)
         {
             _filteredUsers.RemoveCamera(cameraId);
         }

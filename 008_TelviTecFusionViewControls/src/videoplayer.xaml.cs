@@ -1447,7 +1447,7 @@ namespace TelviTec.FusionView.Controls
             return !string.IsNullOrEmpty(Url);
         }
         // --------------------------------------------------------------------------------------
-        public void EnableAppearanceHunt(ServerCyvitixID cameraID)
+        public void EnableAppearanceHunt(ServerViqID cameraID)
         {
             // The hunter is made once. A later call with another camera ID keeps the first camera.
             if (_boxHunter == null)
@@ -1461,7 +1461,7 @@ namespace TelviTec.FusionView.Controls
         /// <summary>
         /// cameraID can be null.
         /// </summary>
-        public void EnableClickAndTrack(bool indeed, ServerCyvitixID cameraID)
+        public void EnableClickAndTrack(bool indeed, ServerViqID cameraID)
         {
             if (indeed == true)
             {

@@ -1829,7 +1829,7 @@ namespace TelviTec.FusionView.UILogic {
         //
         // Internal implementations
         //
-        private void cameraSettingCompletionHandler(ServerCyvitixID cameraId, AsynchTransactionData token, CyvitixError err) {
+        private void cameraSettingCompletionHandler(ServerViqID cameraId, AsynchTransactionData token, CyvitixError err) {
             bool isCompleted = token.IsCompleted;
             if (err != null) {
                 //camera will be returned if exists
@@ -1857,7 +1857,7 @@ namespace TelviTec.FusionView.UILogic {
             });
         }
 
-        private UIEmailRecipient findEmailRecipient(ServerCyvitixID id) {
+        private UIEmailRecipient findEmailRecipient(ServerViqID id) {
             if (_serverEmailRecipients != null) {
                 foreach (UIEmailRecipient recipient in _serverEmailRecipients) {
                     if (recipient.getID() == id) {
@@ -1868,7 +1868,7 @@ namespace TelviTec.FusionView.UILogic {
             return null;
         }
 
-        private UINotificationServerConfig findNotificationServer(ServerCyvitixID id) {
+        private UINotificationServerConfig findNotificationServer(ServerViqID id) {
             if (_serverNotificationServers != null) {
                 foreach (UINotificationServerConfig server in _serverNotificationServers) {
                     if (server.GetID() == id) {
@@ -1879,10 +1879,10 @@ namespace TelviTec.FusionView.UILogic {
             return null;
         }
 
-        private string cyvitixIdListToString(List<ServerCyvitixID> cyvitixList) {
+        private string cyvitixIdListToString(List<ServerViqID> cyvitixList) {
             string res = "";
             if (cyvitixList != null) {
-                foreach (ServerCyvitixID id in cyvitixList) {
+                foreach (ServerViqID id in cyvitixList) {
                     res += " " + id.ToStringShort();
                 }
             }

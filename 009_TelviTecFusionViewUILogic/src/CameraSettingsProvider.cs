@@ -59,11 +59,11 @@ namespace TelviTec.FusionView.UILogic
             return _wsw.GetCameraEmailRecipients(Camera.ID);
         }
 
-        public ServerCyvitixID AddCameraEmailRecipient(UIEmailRecipient recipient) {
+        public ServerViqID AddCameraEmailRecipient(UIEmailRecipient recipient) {
             return _wsw.AddCameraEmailRecipient(Camera.ID, recipient);
         }
 
-        public ServerCyvitixID UpdateCameraEmailRecipient(UIEmailRecipient recipient) {
+        public ServerViqID UpdateCameraEmailRecipient(UIEmailRecipient recipient) {
             return _wsw.UpdateCameraEmailRecipient(recipient);
         }
 
@@ -75,7 +75,7 @@ namespace TelviTec.FusionView.UILogic
         /// Takes an explicit camera ID instead of using Camera.ID, so it can clear a camera other
         /// than this provider's.
         /// </summary>
-        public void DeleteAllCameraEmailRecipients(ServerCyvitixID cameraID) {
+        public void DeleteAllCameraEmailRecipients(ServerViqID cameraID) {
             _wsw.DeleteAllCameraEmailRecipients(cameraID);
         }
 
@@ -83,11 +83,11 @@ namespace TelviTec.FusionView.UILogic
             return _wsw.GetCameraNotificationServers(Camera.ID);
         }
 
-        public ServerCyvitixID AddCameraNotificationServer(UINotificationServerConfig server) {
+        public ServerViqID AddCameraNotificationServer(UINotificationServerConfig server) {
             return _wsw.AddCameraNotificationServer(Camera.ID, server);
         }
 
-        public ServerCyvitixID UpdateCameraNotificationServer(UINotificationServerConfig server) {
+        public ServerViqID UpdateCameraNotificationServer(UINotificationServerConfig server) {
             return _wsw.UpdateCameraNotificationServer(server);
         }
 
@@ -95,7 +95,7 @@ namespace TelviTec.FusionView.UILogic
             return _wsw.DeleteCameraNotificationServer(server);
         }
 
-        public void DeleteAllCameraNotificationServers(ServerCyvitixID cameraID) {
+        public void DeleteAllCameraNotificationServers(ServerViqID cameraID) {
             _wsw.DeleteAllCameraNotificationServers(cameraID);
         }
     }

@@ -112,7 +112,7 @@ namespace TelviTec.FusionView.UILogic
         /// because the aging thread reads it through isUntouchableCamera while this may run on
         /// another thread.
         /// </summary>
-        public static void ExcludeCamera(ServerCyvitixID cameraId, bool indeed)
+        public static void ExcludeCamera(ServerViqID cameraId, bool indeed)
         {
             string sCameraId = cameraId.ToStringShort();
             lock(_untouchableCameraIds)

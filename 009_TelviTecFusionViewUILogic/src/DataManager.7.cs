@@ -21,7 +21,7 @@ namespace TelviTec.FusionView.UILogic
         /// each channel's PTZ bit, and the server's own bit, in line with the answer. On an
         /// exception or a null result it only logs, and no capability changes.
         /// </summary>
-        void handleModifiedPTZness(ServerCyvitixID videoServerId)
+        void handleModifiedPTZness(ServerViqID videoServerId)
 
         {
             bool[] isPtzArray = null;
@@ -123,7 +123,7 @@ namespace TelviTec.FusionView.UILogic
         {
             // prepare to refresh the data if changed
             _camera.PropertyChanged += new PropertyChangedEventHandler(on_CameraPropertyChanged);
-            _sm.EventUserRightsChanged += new GenericEventHandler<ServerCyvitixID>(on_EventCurrentUserRightsChanged);
+            _sm.EventUserRightsChanged += new GenericEventHandler<ServerViqID>(on_EventCurrentUserRightsChanged);
         }
 
         protected MaintenancePageSettings()
@@ -319,7 +319,7 @@ namespace TelviTec.FusionView.UILogic
             // must pair with the constructor subscriptions, or the page stays referenced by the
             // camera and the security manager.
             _camera.PropertyChanged -= new PropertyChangedEventHandler(on_CameraPropertyChanged);
-            _sm.EventUserRightsChanged -= new GenericEventHandler<ServerCyvitixID>(on_EventCurrentUserRightsChanged);
+            _sm.EventUserRightsChanged -= new GenericEventHandler<ServerViqID>(on_EventCurrentUserRightsChanged);
         }
 
         #endregion
@@ -358,7 +358,7 @@ namespace TelviTec.FusionView.UILogic
                 NotifyPropertyChanged("CanModify");
         }
 
-        void on_EventCurrentUserRightsChanged(ServerCyvitixID cameraId)
+        void on_EventCurrentUserRightsChanged(ServerViqID cameraId)
         {
             // Rights changes for other cameras are ignored.
             if ((_camera == null) || (cameraId != _camera.ID))
@@ -367,7 +367,7 @@ namespace TelviTec.FusionView.UILogic
             NotifyPropertyChanged("CanModify");
         }
 
-        protected void on_EventCameraUserInfoObtained(ServerCyvitixID cameraId, CyvitixError err)
+        protected void on_EventCameraUserInfoObtained(ServerViqID cameraId, CyvitixError err)
         {
             if ((_camera == null) || (cameraId != _camera.ID))
                 return;
@@ -443,7 +443,7 @@ namespace TelviTec.FusionView.UILogic
 
             // Subscribed here in addition to the base subscriptions. The Unsubscribe override
             // removes it again.
-            _sm.EventCameraUserInfoObtained += new GenericEventHandler<ServerCyvitixID, CyvitixError>(on_EventCameraUserInfoObtained);
+            _sm.EventCameraUserInfoObtained += new GenericEventHandler<ServerViqID, CyvitixError>(on_EventCameraUserInfoObtained);
         }
 
         /// <summary>
@@ -1159,7 +1159,7 @@ namespace TelviTec.FusionView.UILogic
         {
             base.Unsubscribe();
 
-            _sm.EventCameraUserInfoObtained -= new GenericEventHandler<ServerCyvitixID, CyvitixError>(on_EventCameraUserInfoObtained);
+            _sm.EventCameraUserInfoObtained -= new GenericEventHandler<ServerViqID, CyvitixError>(on_EventCameraUserInfoObtained);
         }
         #endregion
 

@@ -10,7 +10,7 @@ namespace TelviTec.FusionView.UILogic
         /// <summary>
         /// Camera ID
         /// </summary>
-        public ServerCyvitixID CameraID;
+        public ServerViqID CameraID;
 
         /// <summary>
         /// Camera name

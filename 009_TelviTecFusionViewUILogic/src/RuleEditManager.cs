@@ -28,7 +28,7 @@ namespace TelviTec.FusionView.UILogic
     /// IDs present when editing started. SaveRules removes the IDs still in the edit list, and any
     /// ID left over is deleted on the server.
     /// </summary>
-    private List<ServerCyvitixID> _originalRuleIDs = new List<ServerCyvitixID>();
+    private List<ServerViqID> _originalRuleIDs = new List<ServerViqID>();
     /// <summary>
     /// Stays -1 unless exactly one rule group was loaded. It is passed to the name-uniqueness
     /// check.
@@ -517,7 +517,7 @@ namespace TelviTec.FusionView.UILogic
     /// </summary>
     /// <param name="originalAlarmInputUsage">map of rule IDs to the original Alarm Input Usages</param>
     /// <param name="originalAlarmInputs">map of rule IDs to the original Alarm Inputs</param>
-    public List<CyvitixError> SaveRules(Dictionary<ServerCyvitixID, int> originalAlarmInputUsage, Dictionary<ServerCyvitixID, List<int>> originalAlarmInputs)
+    public List<CyvitixError> SaveRules(Dictionary<ServerViqID, int> originalAlarmInputUsage, Dictionary<ServerViqID, List<int>> originalAlarmInputs)
     {
       _log.WriteVerbose("SaveRules called. Rules count = {0}", Rules.Count);
       List<CyvitixError> errList = new List<CyvitixError>();
@@ -564,7 +564,7 @@ namespace TelviTec.FusionView.UILogic
           _originalRuleIDs.Remove(currRule.ID);
         }
       }
-      foreach (ServerCyvitixID id in _originalRuleIDs)
+      foreach (ServerViqID id in _originalRuleIDs)
       {
         UIRule deletedRule = _dm.FindRule(id);
         if (deletedRule != null)
@@ -774,7 +774,7 @@ namespace TelviTec.FusionView.UILogic
             return false;
           }
           // A fresh empty ID makes the validity check below choose AddRule.
-          rule.ID = new ServerCyvitixID();  // clear the rule ID after deleting existing rule
+          rule.ID = new ServerViqID();  // clear the rule ID after deleting existing rule
         }
       }
 

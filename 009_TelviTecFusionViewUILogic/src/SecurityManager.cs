@@ -26,19 +26,19 @@ namespace TelviTec.FusionView.UILogic {
         /// <summary>
         /// Cameras that currently have a logged-in user. Access is locked on this list itself.
         /// </summary>
-        private List<ServerCyvitixID> _cameraIds = new List<ServerCyvitixID>();
+        private List<ServerViqID> _cameraIds = new List<ServerViqID>();
 
         // data that should be cleared in init()
-        private Dictionary<ServerCyvitixID, UICameraUser> _currentCameraUsers = new Dictionary<ServerCyvitixID, UICameraUser>();
+        private Dictionary<ServerViqID, UICameraUser> _currentCameraUsers = new Dictionary<ServerViqID, UICameraUser>();
         private bool _autoLogin = false;
         private bool _messageShown = false;
         private UserCredentials _mainUserCredentials = new UserCredentials();
         private Window _modelessMessageBox;
-        private ThreadSafeDictionary<ServerCyvitixID, UserCredentials> _cameraUserCredentials = new ThreadSafeDictionary<ServerCyvitixID, UserCredentials> ();
-        private ServerCyvitixID _currentForceLoginCameraId = new ServerCyvitixID();
+        private ThreadSafeDictionary<ServerViqID, UserCredentials> _cameraUserCredentials = new ThreadSafeDictionary<ServerViqID, UserCredentials> ();
+        private ServerViqID _currentForceLoginCameraId = new ServerViqID();
         private UserCredentials _credentialsBeforeForceLogin;
-        private List<ServerCyvitixID> _camerasInLogin;
-        private List<ServerCyvitixID> _camerasDemandedToConnect = new List<ServerCyvitixID>();
+        private List<ServerViqID> _camerasInLogin;
+        private List<ServerViqID> _camerasDemandedToConnect = new List<ServerViqID>();
         private UIUserCollection _userCollection;
         private UIUserGroupCollection _userGroupCollection;
         private DataManager _dm;
@@ -93,7 +93,7 @@ namespace TelviTec.FusionView.UILogic {
             }
         }
 
-        public List<ServerCyvitixID> CameraIds {
+        public List<ServerViqID> CameraIds {
             get { return _cameraIds; }
         }
 
@@ -112,14 +112,14 @@ namespace TelviTec.FusionView.UILogic {
             set { _autoLogin = value; }
         }
 
-        public ThreadSafeDictionary<ServerCyvitixID, UserCredentials> CameraUserCredentials {
+        public ThreadSafeDictionary<ServerViqID, UserCredentials> CameraUserCredentials {
             get { return _cameraUserCredentials; }
         }
         
         #region Events
 
-        public event GenericEventHandler<ServerCyvitixID> EventUserLoggedOnToCamera;
-        public event GenericEventHandler<ServerCyvitixID> EventUserLoggedOffCamera;
+        public event GenericEventHandler<ServerViqID> EventUserLoggedOnToCamera;
+        public event GenericEventHandler<ServerViqID> EventUserLoggedOffCamera;
         /// <summary>
         /// Notifies that the number of logged on cameras reached zero
         /// </summary>
@@ -127,10 +127,10 @@ namespace TelviTec.FusionView.UILogic {
         public event GenericEventHandler<bool> EventUserLoggedOnToServer;
         public event GenericEventHandler EventUserLoggedOnToFirstCamera;
         public event GenericEventHandler EventRequestCleanup;
-        public event GenericEventHandler<ServerCyvitixID> EventUserRightsChanged;
-        public event GenericEventHandler<ServerCyvitixID, ServerCyvitixID, CyvitixError> EventCopyUsersToCameraCompleted;
-        public event GenericEventHandler<ServerCyvitixID, ServerCyvitixID, CyvitixError> EventCopyUserRightsToCameraCompleted;
-        public event GenericEventHandler<ServerCyvitixID, CyvitixError> EventCameraUserInfoObtained;
+        public event GenericEventHandler<ServerViqID> EventUserRightsChanged;
+        public event GenericEventHandler<ServerViqID, ServerViqID, CyvitixError> EventCopyUsersToCameraCompleted;
+        public event GenericEventHandler<ServerViqID, ServerViqID, CyvitixError> EventCopyUserRightsToCameraCompleted;
+        public event GenericEventHandler<ServerViqID, CyvitixError> EventCameraUserInfoObtained;
 
         #endregion
 
@@ -149,16 +149,16 @@ namespace TelviTec.FusionView.UILogic {
          
             _userCollection = UIUserCollection.GetInstance();
             _userGroupCollection = UIUserGroupCollection.GetInstance();
-            _camerasInLogin = new List<ServerCyvitixID>();
+            _camerasInLogin = new List<ServerViqID>();
 
             _wsw.EventUserModified += new GenericEventHandler<ServerUser, ServerUserGroup, int>(handleModifiedUser);
-            _wsw.EventUserDeleted += new GenericEventHandler<ServerCyvitixID, ServerCyvitixID>(handleDeletedUser);
+            _wsw.EventUserDeleted += new GenericEventHandler<ServerViqID, ServerViqID>(handleDeletedUser);
             _wsw.EventUserGroupModified += new GenericEventHandler<ServerUserGroup, int>(handleModifiedUserGroup);
-            _wsw.EventRightsModified += new GenericEventHandler<ServerCyvitixID, long>(handleModifiedRights);
+            _wsw.EventRightsModified += new GenericEventHandler<ServerViqID, long>(handleModifiedRights);
             _wsw.EventReconnectCamera += new GenericEventHandler<UICamera, CyvitixError>(handleCameraReconnect);
 
-            _wsw.EventLoginCameraCompleted += new GenericEventHandler<ServerCyvitixID,CyvitixError>(on_EventLoginCameraCompleted);
-            EventBroadcaster.EventCameraLoggedIn += new GenericEventHandler<ServerCyvitixID, ServerUser, ServerUserGroup>(on_CameraLoggedIn);
+            _wsw.EventLoginCameraCompleted += new GenericEventHandler<ServerViqID,CyvitixError>(on_EventLoginCameraCompleted);
+            EventBroadcaster.EventCameraLoggedIn += new GenericEventHandler<ServerViqID, ServerUser, ServerUserGroup>(on_CameraLoggedIn);
 			
             EventBroadcaster.EventConnectOnDemandChanged += new GenericEventHandler<bool>(on_EventConnectOnDemandChanged);
             initTranslationTable();
@@ -191,12 +191,12 @@ namespace TelviTec.FusionView.UILogic {
             }
 
             _wsw.EventUserModified -= new GenericEventHandler<ServerUser, ServerUserGroup, int>(handleModifiedUser);
-            _wsw.EventUserDeleted -= new GenericEventHandler<ServerCyvitixID, ServerCyvitixID>(handleDeletedUser);
+            _wsw.EventUserDeleted -= new GenericEventHandler<ServerViqID, ServerViqID>(handleDeletedUser);
             _wsw.EventUserGroupModified -= new GenericEventHandler<ServerUserGroup, int>(handleModifiedUserGroup);
-            _wsw.EventRightsModified -= new GenericEventHandler<ServerCyvitixID, long>(handleModifiedRights);
+            _wsw.EventRightsModified -= new GenericEventHandler<ServerViqID, long>(handleModifiedRights);
             _wsw.EventReconnectCamera -= new GenericEventHandler<UICamera, CyvitixError>(handleCameraReconnect);
             
-            EventBroadcaster.EventCameraLoggedIn -= new GenericEventHandler<ServerCyvitixID, ServerUser, ServerUserGroup>(on_CameraLoggedIn);
+            EventBroadcaster.EventCameraLoggedIn -= new GenericEventHandler<ServerViqID, ServerUser, ServerUserGroup>(on_CameraLoggedIn);
 
             if (_dm != null) { 
                 _dm.EventCameraStateChanged -= new GenericEventHandler<UICamera>(handleCameraStateChanged);
@@ -480,7 +480,7 @@ namespace TelviTec.FusionView.UILogic {
                     continue;
                 }
 
-                ServerCyvitixID cameraRawId = camera.ID;
+                ServerViqID cameraRawId = camera.ID;
 
                 if (!IsAdministratorOnCamera(cameraRawId)) {
                     Logger.Fail(string.Format("Cannot add user to camera {0}: not an administrator", cameraRawId));
@@ -507,7 +507,7 @@ namespace TelviTec.FusionView.UILogic {
         /// Does nothing and returns null if a user of that name is already cached for the camera.
         /// </summary>
         public CyvitixError AddUserToCamera(UICameraUser user, bool isAdministrator, UICamera camera) {
-            ServerCyvitixID cameraRawId = camera.ID;
+            ServerViqID cameraRawId = camera.ID;
             CyvitixError error = null;
          
             if (_userCollection.FindCameraUser(user.Name, cameraRawId) == null) {
@@ -550,7 +550,7 @@ namespace TelviTec.FusionView.UILogic {
 
             foreach (UICamera camera in cameras) {
 
-                ServerCyvitixID cameraRawId = camera.ID;
+                ServerViqID cameraRawId = camera.ID;
 
                 // This check shouldn't be necessary since we already filter the list of
                 // camera we are trying to delete a user on in WorkspaceSettings.usersDataGridDeleteButton_Click
@@ -590,7 +590,7 @@ namespace TelviTec.FusionView.UILogic {
             int numCamerasFailedToUpdateUser = 0;
             CyvitixError error = null;
             string errorUserName = "";
-            var cameraIdsAffected = new List<ServerCyvitixID>();
+            var cameraIdsAffected = new List<ServerViqID>();
             UIUserGroup userGroup = null;
             if (isAdministrator != null) {
 
@@ -607,7 +607,7 @@ namespace TelviTec.FusionView.UILogic {
             // Move users into selected group
             foreach (UICameraUser cameraUser in cameraUsers) {
 
-                ServerCyvitixID cameraId = cameraUser.CameraID;
+                ServerViqID cameraId = cameraUser.CameraID;
                 UICameraUser knownCameraUser = _userCollection.FindCameraUser(cameraUser.Name, cameraId);
                 errorUserName = cameraUser.Name;
                 // A user missing from the cache counts as a failure for that camera.
@@ -620,7 +620,7 @@ namespace TelviTec.FusionView.UILogic {
                     continue;
                 }
 
-                ServerCyvitixID rawGroupId = null;
+                ServerViqID rawGroupId = null;
                 // A group move happens only when the requested admin state differs from the cached
                 // one.
                 if ((userGroup != null) && (isAdministrator != knownCameraUser.IsAdministrator)) {
@@ -686,14 +686,14 @@ namespace TelviTec.FusionView.UILogic {
         }
 
         private CyvitixError updateCameraUser(UICameraUser user) {
-            ServerCyvitixID rawGroupId = user.RawUser.groupId;
+            ServerViqID rawGroupId = user.RawUser.groupId;
             return updateRawUser(user.RawUser, user.CameraID, rawGroupId);
         }
 
         /// <summary>
         /// Refused unless the current login on that camera is an administrator.
         /// </summary>
-        private CyvitixError updateRawUser(ServerUser rawUser, ServerCyvitixID cameraId, ServerCyvitixID rawGroupId) {
+        private CyvitixError updateRawUser(ServerUser rawUser, ServerViqID cameraId, ServerViqID rawGroupId) {
 
             if (!IsAdministratorOnCamera(cameraId)) {
 
@@ -717,7 +717,7 @@ namespace TelviTec.FusionView.UILogic {
         /// logged-in user and then refilled from the server list. Any exception is logged and
         /// swallowed.
         /// </summary>
-        public void RefreshCamera(ServerCyvitixID cameraId) {
+        public void RefreshCamera(ServerViqID cameraId) {
 
             try {
                 UICameraUser user = GetCurrentUserOnCamera (cameraId);
@@ -799,7 +799,7 @@ namespace TelviTec.FusionView.UILogic {
         /// After the server accepts the change, the stored credentials and the cache are updated,
         /// then the camera is logged in again with the new password.
         /// </summary>
-        private bool changePasswordOnCamera(string newPassword, string oldPassword, ServerCyvitixID cameraId) {
+        private bool changePasswordOnCamera(string newPassword, string oldPassword, ServerViqID cameraId) {
             if (!IsCameraLoggedIn (cameraId)) {
                 return false;
             }
@@ -836,12 +836,12 @@ namespace TelviTec.FusionView.UILogic {
 
         #region Camera-specific methods
 
-        public List<UICameraUser> GetUsersForCamera(ServerCyvitixID cameraId) {
+        public List<UICameraUser> GetUsersForCamera(ServerViqID cameraId) {
             List<UICameraUser> res = _userCollection.FindAllCameraUsers(cameraId);
             return res;
         }
 
-        public bool StartGoodMorningCamera(ServerCyvitixID cameraId, String userName = null, String password = null, bool reLogin = false) {
+        public bool StartGoodMorningCamera(ServerViqID cameraId, String userName = null, String password = null, bool reLogin = false) {
             // A camera in force login is left alone. Starting a normal login here would race with
             // the credentials the force-login dialog is using.
             lock (_currentForceLoginCameraId) { 
@@ -906,7 +906,7 @@ namespace TelviTec.FusionView.UILogic {
         /// Saves the credentials before the login call, so they are already recorded even if the
         /// call throws. The current user is set only when the name is already cached.
         /// </summary>
-        public bool LoginToCamera(ServerCyvitixID cameraId, String name, String password) {
+        public bool LoginToCamera(ServerViqID cameraId, String name, String password) {
             _cameraUserCredentials[cameraId] = new UserCredentials(name, password);
             _wsw.LoginToCamera(cameraId, name, password);
 
@@ -921,7 +921,7 @@ namespace TelviTec.FusionView.UILogic {
         /// Credentials are reset to empty before logging off, so a later automatic login on this
         /// camera falls back to the main login.
         /// </summary>
-        public bool LogoffFromCamera(ServerCyvitixID cameraID, out CyvitixError err) {
+        public bool LogoffFromCamera(ServerViqID cameraID, out CyvitixError err) {
             try {
                 _cameraUserCredentials[cameraID] = new UserCredentials();
                 err = null;
@@ -933,7 +933,7 @@ namespace TelviTec.FusionView.UILogic {
             }
         }
 
-        public void LogoffFromCameraAsync(ServerCyvitixID cameraId) {
+        public void LogoffFromCameraAsync(ServerViqID cameraId) {
             _log.WriteInfo(string.Format("Logging off {0} asynchronously", cameraId));
             _cameraUserCredentials[cameraId] = new UserCredentials();
             _wsw.LogoffCameraAsync(cameraId);
@@ -1002,7 +1002,7 @@ namespace TelviTec.FusionView.UILogic {
         /// before logging off in the background. After the logoff it logs in again with the main
         /// server credentials.
         /// </summary>
-        public void ProcessForceLoginCancel(ServerCyvitixID cameraId) {
+        public void ProcessForceLoginCancel(ServerViqID cameraId) {
 
             onCameraRemoved(cameraId);
             OnForceLoginEnd(cameraId, false);
@@ -1034,7 +1034,7 @@ namespace TelviTec.FusionView.UILogic {
         /// Uses the same checks as the account copy. When a check fails, the completion event fires
         /// at once with its error, which is null when source and target are the same camera.
         /// </summary>
-        public void CopyUserRightsToCamera(ServerCyvitixID fromCameraId, ServerCyvitixID toCameraId) {
+        public void CopyUserRightsToCamera(ServerViqID fromCameraId, ServerViqID toCameraId) {
             CyvitixError err;
             if (!canCopyUserAccountsAndRights(fromCameraId, toCameraId, out err)) {
                 EventsHelper.Fire(EventCopyUserRightsToCameraCompleted, fromCameraId, toCameraId, err);
@@ -1087,7 +1087,7 @@ namespace TelviTec.FusionView.UILogic {
         /// updates, group moves. An exception in any step stops the steps after it, and the
         /// completion event carries that error.
         /// </summary>
-        public void CopyUserAccountsToCamera(ServerCyvitixID fromCameraId, ServerCyvitixID toCameraId, bool cleanBeforeCopy = false) {
+        public void CopyUserAccountsToCamera(ServerViqID fromCameraId, ServerViqID toCameraId, bool cleanBeforeCopy = false) {
             CyvitixError err;
             if (!canCopyUserAccountsAndRights(fromCameraId, toCameraId, out err)) {
                 EventsHelper.Fire(EventCopyUsersToCameraCompleted, fromCameraId, toCameraId, err);
@@ -1223,7 +1223,7 @@ namespace TelviTec.FusionView.UILogic {
         /// Copying needs an administrator login on the source and a logged-in target. Copying a
         /// camera onto itself returns false with a null error.
         /// </summary>
-        private bool canCopyUserAccountsAndRights(ServerCyvitixID fromCameraId, ServerCyvitixID toCameraId, out CyvitixError err) {
+        private bool canCopyUserAccountsAndRights(ServerViqID fromCameraId, ServerViqID toCameraId, out CyvitixError err) {
             err = null;
             bool can = true;
             if (!IsAdministratorOnCamera (fromCameraId)) {
@@ -1300,7 +1300,7 @@ namespace TelviTec.FusionView.UILogic {
                 return false;
             }
 
-            ServerCyvitixID cameraId = rawUser.cameraId;
+            ServerViqID cameraId = rawUser.cameraId;
             if (!IsAdministratorOnCamera(cameraId)) {
                 return false;
             }
@@ -1325,7 +1325,7 @@ namespace TelviTec.FusionView.UILogic {
         /// Maps a camera error to a user message, then always drops the camera's users and login
         /// state.
         /// </summary>
-        private void processCameraError(ServerCyvitixID cameraId, CyvitixError err) {
+        private void processCameraError(ServerViqID cameraId, CyvitixError err) {
             
             Logger.Assert (err != null);
             string cameraName = getCameraName(cameraId);
@@ -1422,7 +1422,7 @@ namespace TelviTec.FusionView.UILogic {
             _modelessMessageBox = null;
         }
 
-        private string getCameraName(ServerCyvitixID cameraId) {
+        private string getCameraName(ServerViqID cameraId) {
 
             UICamera camera = _dm.GetCamera(cameraId, false);
             string cameraName;
@@ -1444,7 +1444,7 @@ namespace TelviTec.FusionView.UILogic {
         /// <summary>
         /// Falls back to the main server credentials for cameras without their own entry.
         /// </summary>
-        private UserCredentials getUserCredentials(ServerCyvitixID cameraId) {
+        private UserCredentials getUserCredentials(ServerViqID cameraId) {
             UserCredentials res = _mainUserCredentials;
             if (_cameraUserCredentials.ContainsKey (cameraId)) {
                 res = _cameraUserCredentials[cameraId];
@@ -1472,7 +1472,7 @@ namespace TelviTec.FusionView.UILogic {
         /// </summary>
         public bool IsForbidden(long right) {
             lock(_cameraIds) {
-                foreach (ServerCyvitixID id in _cameraIds) {
+                foreach (ServerViqID id in _cameraIds) {
                     if (IsAllowed(right, id)) {
                         return false;
                     }
@@ -1485,9 +1485,9 @@ namespace TelviTec.FusionView.UILogic {
         /// Rights are always judged on the top device, so a channel inherits its parent's login and
         /// user.
         /// </summary>
-        public bool IsAllowed(long right, ServerCyvitixID cameraId) {
+        public bool IsAllowed(long right, ServerViqID cameraId) {
 
-            ServerCyvitixID topDeviceID = UICamera.GetTopDeviceID(cameraId);
+            ServerViqID topDeviceID = UICamera.GetTopDeviceID(cameraId);
             if (topDeviceID == null) {
                 return false;
             }
@@ -1557,7 +1557,7 @@ namespace TelviTec.FusionView.UILogic {
         /// An index that maps to no bit counts as not allowed. IsForbidden treats such an index the
         /// opposite way.
         /// </summary>
-        public bool IsAllowed(OperatorRights rightIndex, ServerCyvitixID cameraId) {
+        public bool IsAllowed(OperatorRights rightIndex, ServerViqID cameraId) {
             long right = GetUserRight (rightIndex);
             if (right == 0) {
                 return false;
@@ -1574,7 +1574,7 @@ namespace TelviTec.FusionView.UILogic {
         /// Saves the camera's credentials before force login so that a cancelled or failed attempt
         /// can put them back. Only one force login is tracked at a time.
         /// </summary>
-        public void OnForceLoginStart(ServerCyvitixID cameraId) {
+        public void OnForceLoginStart(ServerViqID cameraId) {
             Logger.Assert(_credentialsBeforeForceLogin == null, "credentialsBeforeForceLogin mismatch");
             _credentialsBeforeForceLogin = getUserCredentials(cameraId);
             lock (_currentForceLoginCameraId) { 
@@ -1586,13 +1586,13 @@ namespace TelviTec.FusionView.UILogic {
         /// On failure the saved credentials are restored. Either way the tracked force-login camera
         /// is reset to an empty ID.
         /// </summary>
-        public void OnForceLoginEnd (ServerCyvitixID cameraId, bool success) {
+        public void OnForceLoginEnd (ServerViqID cameraId, bool success) {
             if (!success && _credentialsBeforeForceLogin != null) {
                 _cameraUserCredentials[cameraId] = _credentialsBeforeForceLogin;
             }
             _credentialsBeforeForceLogin = null;
             lock (_currentForceLoginCameraId) { 
-                _currentForceLoginCameraId = new ServerCyvitixID ();
+                _currentForceLoginCameraId = new ServerViqID ();
             }
         }
 
@@ -1600,7 +1600,7 @@ namespace TelviTec.FusionView.UILogic {
         /// Like getUserCredentials, but a null stored entry also falls back to the main
         /// credentials.
         /// </summary>
-        public UserCredentials GetUserCredentialsForCamera(ServerCyvitixID cameraId) {
+        public UserCredentials GetUserCredentialsForCamera(ServerViqID cameraId) {
             UserCredentials res = _mainUserCredentials;
             if (_cameraUserCredentials.ContainsKey (cameraId)) {
                 res = _cameraUserCredentials[cameraId];
@@ -1621,12 +1621,12 @@ namespace TelviTec.FusionView.UILogic {
             _dm.EventCameraDeleted += new GenericEventHandler<UICamera>(onCameraDeleted);
         }
 
-        public bool IsAdministratorInAnyOfTheCameras(List<ServerCyvitixID> cameraIDs) {
+        public bool IsAdministratorInAnyOfTheCameras(List<ServerViqID> cameraIDs) {
             if (NumLoggedInCameras == 0) {
                 return false;
             }
 
-            foreach (ServerCyvitixID cameraId in cameraIDs) {
+            foreach (ServerViqID cameraId in cameraIDs) {
                 if (IsAdministratorOnCamera (cameraId)) {
                     return true;
                 }
@@ -1667,7 +1667,7 @@ namespace TelviTec.FusionView.UILogic {
         /// True only when the camera, or its top device, has a cached current user who is an
         /// administrator.
         /// </summary>
-        public bool IsAdministratorOnCamera(ServerCyvitixID cameraId) {
+        public bool IsAdministratorOnCamera(ServerViqID cameraId) {
             UICameraUser user = GetCurrentUserOnCamera(cameraId);
             return (user != null) && user.IsAdministrator;
         }
@@ -1680,8 +1680,8 @@ namespace TelviTec.FusionView.UILogic {
         /// Looks up the user on the top device. For a foundation that has no entry, the user of any
         /// good blade is used instead. Returns null when neither has one.
         /// </summary>
-        public UICameraUser GetCurrentUserOnCamera (ServerCyvitixID cameraId) {
-            ServerCyvitixID rootCameraId = UICamera.GetTopDeviceID (cameraId);
+        public UICameraUser GetCurrentUserOnCamera (ServerViqID cameraId) {
+            ServerViqID rootCameraId = UICamera.GetTopDeviceID (cameraId);
             if (rootCameraId == null) {
                 rootCameraId = cameraId;
             }
@@ -1707,7 +1707,7 @@ namespace TelviTec.FusionView.UILogic {
         /// <summary>
         /// Checks the login state of the top device, so a channel reports its parent's state.
         /// </summary>
-        public bool IsCameraLoggedIn(ServerCyvitixID cameraId) {
+        public bool IsCameraLoggedIn(ServerViqID cameraId) {
             UICamera camera = _dm.FindCamera(UICamera.GetTopDeviceID(cameraId));
             return camera != null && camera.IsLoggedIn;
         }
@@ -1734,7 +1734,7 @@ namespace TelviTec.FusionView.UILogic {
             }
         }
 
-        public bool IsCameraDemandedToConnect (ServerCyvitixID cameraId) {
+        public bool IsCameraDemandedToConnect (ServerViqID cameraId) {
             return cameraId != null && _camerasDemandedToConnect.Contains (cameraId);
         }
         
@@ -1746,7 +1746,7 @@ namespace TelviTec.FusionView.UILogic {
                 return;
             }
             
-            ServerCyvitixID cameraId = rawUser.cameraId;
+            ServerViqID cameraId = rawUser.cameraId;
 
             if (!IsCameraLoggedIn (cameraId)) {
                 Logger.Fail("Camera is not logged in");
@@ -1773,7 +1773,7 @@ namespace TelviTec.FusionView.UILogic {
         /// Deletion of the logged-in user itself is ignored, because the server has already ended
         /// that session.
         /// </summary>
-        private void handleDeletedUser(ServerCyvitixID userId, ServerCyvitixID cameraId) {
+        private void handleDeletedUser(ServerViqID userId, ServerViqID cameraId) {
             List<UICameraUser> cameraUsers = _userCollection.FindAllCameraUsers(cameraId);
             if (cameraUsers.Count == 0) {
                 // Nothing to delete from
@@ -1805,7 +1805,7 @@ namespace TelviTec.FusionView.UILogic {
         /// Updates the cached group. The rights-changed event fires only when the group is the
         /// current user's role, compared without regard to case.
         /// </summary>
-        private void handleModifiedRights(ServerCyvitixID groupId, long newRights) {
+        private void handleModifiedRights(ServerViqID groupId, long newRights) {
 
             ServerUserGroup rawGroup = _userGroupCollection.FindRawGroup(groupId);
 
@@ -1826,7 +1826,7 @@ namespace TelviTec.FusionView.UILogic {
         /// The camera leaves _camerasInLogin whether the login succeeded or failed; the known
         /// credentials are applied only on success.
         /// </summary>
-        private void on_EventLoginCameraCompleted (ServerCyvitixID cameraId, CyvitixError error) {
+        private void on_EventLoginCameraCompleted (ServerViqID cameraId, CyvitixError error) {
             _camerasInLogin.Remove(cameraId);
             if (error != null) {
                 return;
@@ -1834,7 +1834,7 @@ namespace TelviTec.FusionView.UILogic {
             UIHttp.UseKnownCredentialsForCamera(cameraId);
         }
 
-        private void on_CameraLoggedIn (ServerCyvitixID cameraId, ServerUser currentRawUser, ServerUserGroup userGroup) {
+        private void on_CameraLoggedIn (ServerViqID cameraId, ServerUser currentRawUser, ServerUserGroup userGroup) {
             _log.WriteInfo ("Camera {0} logged in", cameraId);
             onCameraAdded(cameraId, currentRawUser, userGroup);
 
@@ -1871,7 +1871,7 @@ namespace TelviTec.FusionView.UILogic {
                 Logger.Fail ("handleCameraStateChanged: camera is null.");
                 return;
             }
-            ServerCyvitixID cameraId = camera.ID;
+            ServerViqID cameraId = camera.ID;
 
             
             switch ((UICamera.DeviceState) camera.State) {
@@ -1933,7 +1933,7 @@ namespace TelviTec.FusionView.UILogic {
         /// therefore counts this camera only after its current user and credentials are in place,
         /// and on_CameraLoggedIn sees exactly 1 after the first camera completes.
         /// </summary>
-        private void onCameraAdded(ServerCyvitixID cameraId, ServerUser rawCurrentUser, ServerUserGroup rawUserGroup) {
+        private void onCameraAdded(ServerViqID cameraId, ServerUser rawCurrentUser, ServerUserGroup rawUserGroup) {
 
             if (rawCurrentUser == null) {
                 _log.WriteError("onCameraAdded {0}: rawCurrentUser is null!!", cameraId.ToStringShort());
@@ -2012,7 +2012,7 @@ namespace TelviTec.FusionView.UILogic {
         /// Does nothing for a camera that is not logged in. Otherwise it drops the cached users,
         /// the current user and the user-info flag, then the login record.
         /// </summary>
-        private void onCameraRemoved(ServerCyvitixID cameraId) {
+        private void onCameraRemoved(ServerViqID cameraId) {
 
             if (!_cameraIds.Contains(cameraId)) {
                 return;
@@ -2038,7 +2038,7 @@ namespace TelviTec.FusionView.UILogic {
             _log.WriteInfo("<--- onCameraRemoved");
         }
 
-        private void handleCameraNotLoggedIn (ServerCyvitixID cameraId) {
+        private void handleCameraNotLoggedIn (ServerViqID cameraId) {
             
             int count = 0;
             
@@ -2067,7 +2067,7 @@ namespace TelviTec.FusionView.UILogic {
         /// A null exception means the work completed, and it is reported as a success. A
         /// ThreadAbortException is logged as a timeout.
         /// </summary>
-        private void handleDoThreadException (string functionName, ServerCyvitixID cameraId, Exception e) {
+        private void handleDoThreadException (string functionName, ServerViqID cameraId, Exception e) {
             if (e == null) {
                 fireEventCameraUserInfoObtained(cameraId, null);
                 return;
@@ -2086,7 +2086,7 @@ namespace TelviTec.FusionView.UILogic {
             fireEventCameraUserInfoObtained(cameraId, new CyvitixError(e.Message));
         }
 
-        private void fireEventCameraUserInfoObtained (ServerCyvitixID cameraId, CyvitixError error) {
+        private void fireEventCameraUserInfoObtained (ServerViqID cameraId, CyvitixError error) {
             EventsHelper.Fire (EventCameraUserInfoObtained, cameraId, error);
         }
         #endregion
@@ -2096,7 +2096,7 @@ namespace TelviTec.FusionView.UILogic {
             sb.Append("\r\n");
             sb.Append("Total number of logged in cameras: " + NumLoggedInCameras);
             sb.Append("\r\n");
-            foreach (ServerCyvitixID id in _cameraIds) {
+            foreach (ServerViqID id in _cameraIds) {
                 sb.Append("\t** " + id.ToStringShort());
                 sb.Append(" Current User:\r\n");
                 UICameraUser user = GetCurrentUserOnCamera(id);

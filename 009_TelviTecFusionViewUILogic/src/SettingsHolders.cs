@@ -115,15 +115,15 @@ namespace TelviTec.FusionView.UILogic
     {
 
         /// <summary>
-        /// Sets the <see cref="TelviTec.WebServiceProxy.ServerCyvitixID"/> of the video server whose settings are being referenced by this object.
+        /// Sets the <see cref="TelviTec.WebServiceProxy.ServerViqID"/> of the video server whose settings are being referenced by this object.
         /// 
         /// <para>
         /// It also sets the camera IDs of the subcameras.
         /// </para>
         /// </summary>
-        /// <param name="vsId"><see cref="TelviTec.WebServiceProxy.ServerCyvitixID"/> of the video server being whose settings are referenced.</param>
+        /// <param name="vsId"><see cref="TelviTec.WebServiceProxy.ServerViqID"/> of the video server being whose settings are referenced.</param>
         /// <returns>Returns true if the method call is successful otherwise false.</returns>
-        public bool SetVideoServerID(ServerCyvitixID vsId)
+        public bool SetVideoServerID(ServerViqID vsId)
         {
             UICamera videoServer = _dm.FindCamera(vsId);
             if (videoServer == null)
@@ -338,12 +338,12 @@ namespace TelviTec.FusionView.UILogic
             Settings = settingsManager.MakeSerializedSettings();
         }
 
-        private ServerCyvitixID _cameraId;
+        private ServerViqID _cameraId;
 
         /// <summary>
         /// The Cyvitix ID of the camera these settings will be pushed to.
         /// </summary>
-        public ServerCyvitixID CameraID
+        public ServerViqID CameraID
         {
             get
             {
@@ -426,7 +426,7 @@ namespace TelviTec.FusionView.UILogic
         /// Construct, taking list of archive configurations as a parameter
         /// </summary>
         /// <param name="idToConfigMap">dictionary mapping camera names to archive configuration structs</param>
-        public ArchiveCameraConfigIntersection(Dictionary<ServerCyvitixID, ArchiverCameraConfiguration> idToConfigMap)
+        public ArchiveCameraConfigIntersection(Dictionary<ServerViqID, ArchiverCameraConfiguration> idToConfigMap)
         {
             // The first configuration becomes the reference and the others are compared with it.
             // With an empty dictionary _config stays null and every flag stays true.

@@ -65,7 +65,7 @@ namespace TelviTec.FusionView.UILogic
       
         public abstract string Name { get; set; }
 
-        public abstract ServerCyvitixID ID { get; }
+        public abstract ServerViqID ID { get; }
 
         public virtual string NodeImageURI
         {
@@ -116,7 +116,7 @@ namespace TelviTec.FusionView.UILogic
         }
 
 
-        public abstract List<ServerCyvitixID> ChildrenIDs
+        public abstract List<ServerViqID> ChildrenIDs
         {
             get;
         }
@@ -155,7 +155,7 @@ namespace TelviTec.FusionView.UILogic
         /// a new one. List.Remove drops the first matching ID only, and does nothing if it is
         /// absent.
         /// </summary>
-        protected virtual void removeChild(ServerCyvitixID childId)
+        protected virtual void removeChild(ServerViqID childId)
         {
             ChildrenIDs.Remove(childId);
         }

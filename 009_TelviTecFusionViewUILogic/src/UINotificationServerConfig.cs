@@ -442,12 +442,12 @@ namespace TelviTec.FusionView.UILogic
             // wrapper.
             return _rawServer;
         }
-        public ServerCyvitixID GetID()
+        public ServerViqID GetID()
         {
             return _rawServer.id;
         }
 
-        public void SetID(ServerCyvitixID id)
+        public void SetID(ServerViqID id)
         {
             _rawServer.id = id;
         }

@@ -20,7 +20,7 @@ namespace TelviTec.FusionView.UILogic {
 		#endregion Private Fields
 
 		#region Public Properties
-		public override ServerCyvitixID ID {
+		public override ServerViqID ID {
 			get {
 				return _rawRoi.id;
 			}
@@ -51,7 +51,7 @@ namespace TelviTec.FusionView.UILogic {
 			}
 		}
 
-		public override ServerCyvitixID CameraID {
+		public override ServerViqID CameraID {
 			get {
 				return _rawRoi.cameraId;
 			}
@@ -359,7 +359,7 @@ namespace TelviTec.FusionView.UILogic {
 
 			if (ID != null) {
 				// The ID is cloned so edits to the copy's ID do not reach the original.
-				newroi._rawRoi.id = (ServerCyvitixID) ID.Clone();
+				newroi._rawRoi.id = (ServerViqID) ID.Clone();
 			}
 
 			return newroi;
@@ -426,7 +426,7 @@ namespace TelviTec.FusionView.UILogic {
 			}
 		}
 
-		public static bool IsCameraFullFieldOfViewID(ServerCyvitixID id) {
+		public static bool IsCameraFullFieldOfViewID(ServerViqID id) {
 			// An objectId of "-1" marks the ROI that covers the camera's full view.
 			return id != null && id.objectId == "-1";
 		}

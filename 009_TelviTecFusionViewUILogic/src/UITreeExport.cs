@@ -48,7 +48,7 @@ namespace TelviTec.FusionView.UILogic
 		// calling ALSO the DataManager.Methods, and so those methods wouldn't be able to launch
 		// the corresponding Event. And if a camera was lingering on this HashSet, then the first
 		// time the user goes to open it, FV3 will complain that the camera is already being imported.
-		public static bool IsCameraBeingImported(ServerCyvitixID cameraID)
+		public static bool IsCameraBeingImported(ServerViqID cameraID)
 		{
 			// Null IDs and IDs with an empty short form are never stored, so they always report
 			// false.
@@ -237,7 +237,7 @@ namespace TelviTec.FusionView.UILogic
 			return _countOfItemsToImport;
 		}
 
-		private UITreeExportGroup prepareExportGroup(ServerCyvitixID groupID)
+		private UITreeExportGroup prepareExportGroup(ServerViqID groupID)
 		{
 			UICameraGroup cg = _dm.FindCameraGroup(groupID);
 			UITreeExportGroup teGroup = new UITreeExportGroup();
@@ -248,7 +248,7 @@ namespace TelviTec.FusionView.UILogic
 			if (cg.SubgroupIds != null && cg.SubgroupIds.Count > 0)
 			{
 				teGroup.Kids = new List<UITreeExportNode>();
-				foreach (ServerCyvitixID subGroupID in cg.SubgroupIds)
+				foreach (ServerViqID subGroupID in cg.SubgroupIds)
 				{
 					teGroup.Kids.Add(prepareExportGroup(subGroupID));
 					EventsHelper.Fire(EventItemProcessed);
@@ -263,7 +263,7 @@ namespace TelviTec.FusionView.UILogic
 				}
 				for (int i = 0; i < cg.CameraIds.Count; i++)
 				{
-					ServerCyvitixID cameraID = cg.CameraIds[i];
+					ServerViqID cameraID = cg.CameraIds[i];
 
 					UITreeExportCamera teCamera = prepareExportCamera(cameraID);
 					if (teCamera != null)
@@ -285,7 +285,7 @@ namespace TelviTec.FusionView.UILogic
 			return teGroup;
 		}
 
-		private UITreeExportCamera prepareExportCamera(ServerCyvitixID cameraID)
+		private UITreeExportCamera prepareExportCamera(ServerViqID cameraID)
 		{
 			UITreeExportCamera teCamera = new UITreeExportCamera();
 			teCamera.Version = CURRENT_VERSION;
@@ -470,15 +470,15 @@ namespace TelviTec.FusionView.UILogic
 			CyvitixError cyvitixError = null;
 
 			_log.WriteVerbose("||| killCameraGroup: {0}, CameraIDs:", group.Name);
-			foreach (ServerCyvitixID cameraID in group.CameraIds)
+			foreach (ServerViqID cameraID in group.CameraIds)
 			{
 				_log.WriteDebugCamera("|||     {0}", cameraID.ToStringShort());
 			}
 			if (group.SubgroupIds != null)
 			{
-				List<ServerCyvitixID> theSubGroupIds = new List<ServerCyvitixID>();
+				List<ServerViqID> theSubGroupIds = new List<ServerViqID>();
 				theSubGroupIds.AddRange(group.SubgroupIds);
-				foreach (ServerCyvitixID subgroupID in theSubGroupIds)
+				foreach (ServerViqID subgroupID in theSubGroupIds)
 				{
 					UICameraGroup subGroup = _dm.FindCameraGroup(subgroupID);
 					if (subGroup != null)
@@ -490,9 +490,9 @@ namespace TelviTec.FusionView.UILogic
 
 			if (group.CameraIds != null)
 			{
-				List<ServerCyvitixID> theCameraIDs = new List<ServerCyvitixID>();
+				List<ServerViqID> theCameraIDs = new List<ServerViqID>();
 				theCameraIDs.AddRange(group.CameraIds);
-				foreach (ServerCyvitixID cameraID in theCameraIDs)
+				foreach (ServerViqID cameraID in theCameraIDs)
 				{
 					_log.WriteVerbose("||| killCameraGroup {0}: deleting camera: {1}", group.Name, cameraID.ToStringShort());
 					_dm.DeleteCameraByID(cameraID);
@@ -544,7 +544,7 @@ namespace TelviTec.FusionView.UILogic
 						}
 						// Camera IDs are placed in the group before the camera itself is imported,
 						// which reserves its slot in the tree.
-						ServerCyvitixID cameraID = ServerCyvitixID.CreateFromShortCameraIdString(kid.ID);
+						ServerViqID cameraID = ServerViqID.CreateFromShortCameraIdString(kid.ID);
 						if (!newGroup.CameraIds.Contains(cameraID))
 						{
 							newGroup.CameraIds.Add(cameraID);
@@ -599,7 +599,7 @@ namespace TelviTec.FusionView.UILogic
 			_ipAddressPortToDesiredGroup[ipAddressAndPort] = dad;
 
 			ImportCameraInfo info = new ImportCameraInfo();
-			info.CameraID = ServerCyvitixID.CreateFromShortCameraIdString(importCamera.ID);
+			info.CameraID = ServerViqID.CreateFromShortCameraIdString(importCamera.ID);
 			info.CameraName = importCamera.Name;
 			info.ConnectionInfo = serverConnection;
 			info.ParentGroup = dad;
@@ -639,7 +639,7 @@ namespace TelviTec.FusionView.UILogic
 						continue;
 					}
 					string cameraID = node.ID;
-					ServerCyvitixID cameraIDString = ServerCyvitixID.CreateFromShortCameraIdString(cameraID);
+					ServerViqID cameraIDString = ServerViqID.CreateFromShortCameraIdString(cameraID);
 					if (cameraIDString != null)
 					{
 						UICamera camera = _dm.FindCamera(cameraIDString);
@@ -705,7 +705,7 @@ namespace TelviTec.FusionView.UILogic
 		/// Add on an existing ID does nothing, so an ID importing twice still needs only one
 		/// removal.
 		/// </summary>
-		private void rememberCameraBeingImported(ServerCyvitixID cameraID)
+		private void rememberCameraBeingImported(ServerViqID cameraID)
 		{
 			if (cameraID != null)
 			{
@@ -720,7 +720,7 @@ namespace TelviTec.FusionView.UILogic
 			}
 		}
 
-		private void forgetCameraBeingImported(ServerCyvitixID cameraID)
+		private void forgetCameraBeingImported(ServerViqID cameraID)
 		{
 			if (cameraID != null)
 			{

@@ -27,7 +27,7 @@ namespace TelviTec.FusionView.UILogic
     /// <summary>
     /// Internal, so only code in this assembly can subscribe.
     /// </summary>
-    internal event GenericEventHandler<ServerCyvitixID, UICamera, AsynchTransactionData, CyvitixError> EventGetCameraFor_GetCameraGroupContent;
+    internal event GenericEventHandler<ServerViqID, UICamera, AsynchTransactionData, CyvitixError> EventGetCameraFor_GetCameraGroupContent;
 
     public event GenericEventHandler<List<UIRule>, AsynchTransactionData, CyvitixError> EventGetCameraRules;
 
@@ -46,7 +46,7 @@ namespace TelviTec.FusionView.UILogic
     /// <summary>
     /// Passes the camera ID alongside the list, so handlers can match results to their request.
     /// </summary>
-    public event GenericEventHandler<ServerCyvitixID, List<UIEmailRecipient>, CyvitixError> EventGetCameraEmailRecipientsCompleted;
+    public event GenericEventHandler<ServerViqID, List<UIEmailRecipient>, CyvitixError> EventGetCameraEmailRecipientsCompleted;
 
     public event GenericEventHandler<UIEmailRecipient, CyvitixError> EventAddCameraEmailRecipientCompleted;
 

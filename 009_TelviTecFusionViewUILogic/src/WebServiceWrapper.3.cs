@@ -22,7 +22,7 @@ namespace TelviTec.FusionView.UILogic
         public event GenericEventHandler<CyvitixError> EventSendTestEmailMessageCompleted;
 
         // Camera Notification servers
-        public event GenericEventHandler<ServerCyvitixID, List<UINotificationServerConfig>, CyvitixError> EventGetCameraNotificationServersCompleted;
+        public event GenericEventHandler<ServerViqID, List<UINotificationServerConfig>, CyvitixError> EventGetCameraNotificationServersCompleted;
         public event GenericEventHandler<UINotificationServerConfig, CyvitixError>                   EventAddCameraNotificationServerCompleted; 
         public event GenericEventHandler<UINotificationServerConfig, CyvitixError>                   EventUpdateCameraNotificationServerCompleted; 
         public event GenericEventHandler<UINotificationServerConfig, CyvitixError>                   EventDeleteCameraNotificationServerCompleted; 
@@ -30,9 +30,9 @@ namespace TelviTec.FusionView.UILogic
 
         public event GenericEventHandler<UICamera, AsynchTransactionData, CyvitixError> EventUpdateCameraConnectionCompleted;
         public event GenericEventHandler<UICamera, ImportCameraInfo,      CyvitixError>  EventImportCameraCompleted;
-        public event GenericEventHandler<ServerCyvitixID, CyvitixError>                      EventLoginCameraCompleted;
-        public event GenericEventHandler<ServerCyvitixID, CyvitixError>                      EventLogoffFromCameraCompleted;
-        public event GenericEventHandler<ServerCyvitixID, ServerPtzPreset[], CyvitixError>   EventPtzGetPresetsCompleted;
+        public event GenericEventHandler<ServerViqID, CyvitixError>                      EventLoginCameraCompleted;
+        public event GenericEventHandler<ServerViqID, CyvitixError>                      EventLogoffFromCameraCompleted;
+        public event GenericEventHandler<ServerViqID, ServerPtzPreset[], CyvitixError>   EventPtzGetPresetsCompleted;
         #endregion
 
 
@@ -89,7 +89,7 @@ namespace TelviTec.FusionView.UILogic
         }
 
 
-        public void LogoffCameraAsync(ServerCyvitixID cameraId)
+        public void LogoffCameraAsync(ServerViqID cameraId)
         {
             _log.WriteInfo("--> LogoffCameraAsync: {0}", cameraId);
             // Captures the session at call time; the completion callback compares it with the

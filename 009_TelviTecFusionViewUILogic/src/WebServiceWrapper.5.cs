@@ -33,14 +33,14 @@ namespace TelviTec.FusionView.UILogic
         
         public event GenericEventHandler<ServerUser, ServerUserGroup, int> EventUserModified;
         public event GenericEventHandler<ServerUserGroup, int> EventUserGroupModified;
-        public event GenericEventHandler<ServerCyvitixID, long> EventRightsModified;
-        public event GenericEventHandler<ServerCyvitixID, ServerCyvitixID> EventUserDeleted;
+        public event GenericEventHandler<ServerViqID, long> EventRightsModified;
+        public event GenericEventHandler<ServerViqID, ServerViqID> EventUserDeleted;
 
         public event GenericEventHandler<bool> EventServerRestartRequest;
         public event GenericEventHandler<int, bool> EventServerConnected;
         public event GenericEventHandler EventArchiverStatusChanged;
-        public event GenericEventHandler<ServerCyvitixID, ServerCyvitixID, int> EventArchiverCameraHistoryChanged;
-        public event GenericEventHandler<ServerCyvitixID> EventCameraDeleted;
+        public event GenericEventHandler<ServerViqID, ServerViqID, int> EventArchiverCameraHistoryChanged;
+        public event GenericEventHandler<ServerViqID> EventCameraDeleted;
         public event GenericEventHandler<ServerNotification> EventPeerToPeerMessage;
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace TelviTec.FusionView.UILogic
             return _webServiceWrapper;
         }
 
-        public static void LogCameraIds(string title, List<ServerCyvitixID> list)
+        public static void LogCameraIds(string title, List<ServerViqID> list)
         {
             // A null list is logged as such instead of throwing, so callers may pass a list that
             // may be null.

@@ -403,8 +403,8 @@ namespace TelviTec.FusionView.UILogic
 				{
 					if (notif.objectType == (int)NotificationObjectType.CAMERA_SESSION)
 					{
-						ServerCyvitixID id = notif.objectId;
-						Logger.Assert(ServerCyvitixID.IsValid(id));
+						ServerViqID id = notif.objectId;
+						Logger.Assert(ServerViqID.IsValid(id));
 
 						// A null objectId skips the lookup and goes to Add, where a non-generic
 						// dictionary would throw on a null key.
@@ -614,7 +614,7 @@ namespace TelviTec.FusionView.UILogic
 			}
 		}
 
-		public bool LoginToCamera(ServerCyvitixID cameraId, string name, string password)
+		public bool LoginToCamera(ServerViqID cameraId, string name, string password)
 		{
 			// These camera calls block on the web service, so calling them from the GUI thread is
 			// rejected.
@@ -647,7 +647,7 @@ namespace TelviTec.FusionView.UILogic
             return rval;
 		} // LoginToCamera
 
-		public void LogoffFromCamera(ServerCyvitixID cameraId)
+		public void LogoffFromCamera(ServerViqID cameraId)
 		{
 			MiscUtils.CheckNotInGuiThread();
 			_log.WriteInfo("Logging off from camera {0}", cameraId.ToStringShort());
@@ -661,7 +661,7 @@ namespace TelviTec.FusionView.UILogic
 			}
 		}
 
-		public bool ForceLoginToCamera(ServerCyvitixID cameraId, string name, string password)
+		public bool ForceLoginToCamera(ServerViqID cameraId, string name, string password)
 		{
 			MiscUtils.CheckNotInGuiThread();
 			try
@@ -681,7 +681,7 @@ namespace TelviTec.FusionView.UILogic
 			return true;
 		}
 
-		public void CloseUserConnection(ServerCyvitixID cameraId, string cameraSessionId)
+		public void CloseUserConnection(ServerViqID cameraId, string cameraSessionId)
 		{
 			MiscUtils.CheckNotInGuiThread();
 			_log.WriteInfo(String.Format("Closing session {0} on camera {1}", cameraSessionId, cameraId.ToStringShort()));
@@ -696,7 +696,7 @@ namespace TelviTec.FusionView.UILogic
 			}
 		}
 
-		public ServerCameraSessionCharacteristics[] GetAllCameraConnections(ServerCyvitixID cameraId, out CyvitixError err)
+		public ServerCameraSessionCharacteristics[] GetAllCameraConnections(ServerViqID cameraId, out CyvitixError err)
 		{
 			MiscUtils.CheckNotInGuiThread();
 			err = null;
@@ -724,7 +724,7 @@ namespace TelviTec.FusionView.UILogic
 			}
 		}
 
-		public bool ResetOOI(ServerCyvitixID ooiID)
+		public bool ResetOOI(ServerViqID ooiID)
 		{
 			try
 			{
@@ -754,7 +754,7 @@ namespace TelviTec.FusionView.UILogic
 			}
 		}
 
-		public String[] GetVideoFiles(ServerCyvitixID cameraId, DateTime start, DateTime end, int quality)
+		public String[] GetVideoFiles(ServerViqID cameraId, DateTime start, DateTime end, int quality)
 		{
             MiscUtils.CheckNotInGuiThread();
 			try
@@ -833,7 +833,7 @@ namespace TelviTec.FusionView.UILogic
 			return null;
 		}
 
-		public UICamera GetCamera(ServerCyvitixID id)
+		public UICamera GetCamera(ServerViqID id)
 		{
             MiscUtils.CheckNotInGuiThread();
 			if (!_isLoggedIn)
@@ -866,7 +866,7 @@ namespace TelviTec.FusionView.UILogic
 			}
 		}
 
-		public UICamera GetVideoServerEssentials(ServerCyvitixID id)
+		public UICamera GetVideoServerEssentials(ServerViqID id)
 		{
 			MiscUtils.CheckNotInGuiThread();
 			if (!_isLoggedIn)
@@ -891,7 +891,7 @@ namespace TelviTec.FusionView.UILogic
 			}
 		}
 
-		public ServerCamera GetRawCamera(ServerCyvitixID id)
+		public ServerCamera GetRawCamera(ServerViqID id)
 		{
 			MiscUtils.CheckNotInGuiThread();
 			if (!_isLoggedIn)
@@ -911,7 +911,7 @@ namespace TelviTec.FusionView.UILogic
 			}
 		}
 
-		public UICamera GetCameraLocal(ServerCyvitixID id)
+		public UICamera GetCameraLocal(ServerViqID id)
 		{
 			MiscUtils.CheckNotInGuiThread();
 			if (!_isLoggedIn)
@@ -967,7 +967,7 @@ namespace TelviTec.FusionView.UILogic
 				// The server bumps the object version on a move, and the local id takes that
 				// version. The assert then expects the ids to match, so equality depends on the
 				// version.
-				ServerCyvitixID newID = _wsProxy.moveCamera(_sessionID, cam.ID, toGroup.ID);
+				ServerViqID newID = _wsProxy.moveCamera(_sessionID, cam.ID, toGroup.ID);
 				// the server returns a new object with an updated version
 				cam.ID.SetVersion(newID.GetVersion());
 				Logger.Assert(cam.ID == newID);
@@ -986,7 +986,7 @@ namespace TelviTec.FusionView.UILogic
 				// Channel ids are collected before deletion, since the camera and its channels
 				// disappear together. Delete events fire only after the server call succeeds:
 				// channels first, then the camera itself.
-				List<ServerCyvitixID> orphanIDs = new List<ServerCyvitixID>();
+				List<ServerViqID> orphanIDs = new List<ServerViqID>();
 				orphanIDs.AddRange(camera.ChannelIDs);
 				orphanIDs.Add(camera.ID);
 
@@ -996,7 +996,7 @@ namespace TelviTec.FusionView.UILogic
 					_wsProxy.deleteCamera(_sessionID, camera.ID);
 					_log.WriteInfo("<-- DeleteCamera {0}, {1}", camera.Name, camera.MacAddress);
 
-					foreach (ServerCyvitixID id in orphanIDs)
+					foreach (ServerViqID id in orphanIDs)
 					{
 						EventsHelper.Fire(EvCameraDeleted, id);
 					}
@@ -1008,7 +1008,7 @@ namespace TelviTec.FusionView.UILogic
 			}
 		}
 
-		public void DeleteCamera(ServerCyvitixID cameraId)
+		public void DeleteCamera(ServerViqID cameraId)
 		{
 			// Null or invalid ids are ignored without any server call or event.
 			if (cameraId != null && cameraId.IsValid())

@@ -31,7 +31,7 @@ namespace TelviTec.FusionView.UILogic
 
         #region CameraNotificationServer
 
-        public ServerCyvitixID AddCameraNotificationServer(ServerCyvitixID cameraId, UINotificationServerConfig server)
+        public ServerViqID AddCameraNotificationServer(ServerViqID cameraId, UINotificationServerConfig server)
         {
             // Every server call here blocks on a SOAP round trip, so callers must run it off the
             // GUI thread.
@@ -43,7 +43,7 @@ namespace TelviTec.FusionView.UILogic
                 ServerNotificationServerConfiguration rawServer = server.ConvertToRaw();
                 // The server assigns the new ID; a null or invalid reply is turned into an
                 // exception so the catch below reports it like any other server fault.
-                ServerCyvitixID rv = _wsProxy.addNotificationServer(_sessionID, cameraId, rawServer.data);
+                ServerViqID rv = _wsProxy.addNotificationServer(_sessionID, cameraId, rawServer.data);
 
                 if (rv == null || !rv.IsValid())
                 {
@@ -66,7 +66,7 @@ namespace TelviTec.FusionView.UILogic
             }
         }
 
-        public ServerCyvitixID UpdateCameraNotificationServer(UINotificationServerConfig server)
+        public ServerViqID UpdateCameraNotificationServer(UINotificationServerConfig server)
         {
             MiscUtils.CheckNotInGuiThread();
 
@@ -74,7 +74,7 @@ namespace TelviTec.FusionView.UILogic
             {
                 _log.WriteSystem("---> UpdateCameraNotificationServer {0}", server.GetID());
                 ServerNotificationServerConfiguration rawServer = server.ConvertToRaw();
-                ServerCyvitixID rv = _wsProxy.updateNotificationServer(_sessionID, server.GetID(), rawServer.data);
+                ServerViqID rv = _wsProxy.updateNotificationServer(_sessionID, server.GetID(), rawServer.data);
 
                 if (rv == null)
                 {
@@ -125,7 +125,7 @@ namespace TelviTec.FusionView.UILogic
         /// Errors are logged and swallowed, so the caller cannot tell whether every server was
         /// removed.
         /// </summary>
-        public void DeleteAllCameraNotificationServers(ServerCyvitixID cameraID)
+        public void DeleteAllCameraNotificationServers(ServerViqID cameraID)
         {
             //Read all notification servers of that camera and delete them one by one.
             try
@@ -174,9 +174,9 @@ namespace TelviTec.FusionView.UILogic
             return schedules;
         }
 
-        public TelviTec.WebServiceProxy.ServerCyvitixID AddSchedule(UICamera camera, List<UIHoliday> holidays)
+        public TelviTec.WebServiceProxy.ServerViqID AddSchedule(UICamera camera, List<UIHoliday> holidays)
         {
-            TelviTec.WebServiceProxy.ServerCyvitixID cyvitix = null;
+            TelviTec.WebServiceProxy.ServerViqID cyvitix = null;
 
             MiscUtils.CheckNotInGuiThread();
 
@@ -198,7 +198,7 @@ namespace TelviTec.FusionView.UILogic
             return cyvitix;
         }
 
-        public void UpdateSchedule(UICamera camera, ServerCyvitixID cyvitix, List<UIHoliday> holidays)
+        public void UpdateSchedule(UICamera camera, ServerViqID cyvitix, List<UIHoliday> holidays)
         {
             MiscUtils.CheckNotInGuiThread();
 
@@ -219,7 +219,7 @@ namespace TelviTec.FusionView.UILogic
             }
         }
 
-        public void DeleteSchedule(UICamera camera, ServerCyvitixID cyvitix)
+        public void DeleteSchedule(UICamera camera, ServerViqID cyvitix)
         {
             MiscUtils.CheckNotInGuiThread();
 
@@ -241,7 +241,7 @@ namespace TelviTec.FusionView.UILogic
         /// Holidays map one to one, in list order, onto schedule entries; an empty list gives an
         /// entry array of length zero.
         /// </summary>
-        public ServerSchedule convertHolidayListToServerSchedule(ServerCyvitixID cyvitix, List<UIHoliday> holidays)
+        public ServerSchedule convertHolidayListToServerSchedule(ServerViqID cyvitix, List<UIHoliday> holidays)
         {
             ServerSchedule rawSchedule = new ServerSchedule();
 
@@ -291,7 +291,7 @@ namespace TelviTec.FusionView.UILogic
                 return; //don't notify app of its own actions
             SecurityManager smgr = SecurityManager.GetInstance();
 
-            ServerCyvitixID parentCyvitix = notif.parentId;
+            ServerViqID parentCyvitix = notif.parentId;
 
             // Only administrators on the parent camera get user change notices.
             if ( !smgr.IsAdministratorOnCamera(parentCyvitix) )
@@ -332,7 +332,7 @@ namespace TelviTec.FusionView.UILogic
                 return; //don't notify app of its own actions
             SecurityManager smgr = SecurityManager.GetInstance();
 
-            ServerCyvitixID parentCyvitix = notif.parentId; // camera ID
+            ServerViqID parentCyvitix = notif.parentId; // camera ID
 
             // Non-administrators get no group details, only their own recomputed rights on the
             // parent camera.

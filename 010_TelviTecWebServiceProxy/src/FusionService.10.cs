@@ -11,7 +11,7 @@ namespace TelviTec.WebServiceProxy {
     /// <remarks/>
     public partial class FusionService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         /// <remarks/>
-        public System.IAsyncResult BeginptzFocus(string sessionId, ServerCyvitixID cameraId, bool near, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzFocus(string sessionId, ServerViqID cameraId, bool near, System.AsyncCallback callback, object asyncState) {
             // Begin, End and Async variants find their SOAP wire mapping through the method named
             // by this string, so it must match a method on this class that carries the SOAP
             // attributes. The array is matched to that method's parameters by position, so its
@@ -31,14 +31,14 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void ptzFocusAsync(string sessionId, ServerCyvitixID cameraId, bool near) {
+        public void ptzFocusAsync(string sessionId, ServerViqID cameraId, bool near) {
             // The null user state means this call cannot be cancelled on its own through
             // CancelAsync, but any number of such calls can be pending at once.
             this.ptzFocusAsync(sessionId, cameraId, near, null);
         }
         
         /// <remarks/>
-        public void ptzFocusAsync(string sessionId, ServerCyvitixID cameraId, bool near, object userState) {
+        public void ptzFocusAsync(string sessionId, ServerViqID cameraId, bool near, object userState) {
             // The delegate is built on first use and reused by every later call on this instance.
             // The completion is posted through the SynchronizationContext current when the call
             // started, so a call made on a UI thread raises its event on that thread.
@@ -71,7 +71,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void ptzStop(string sessionId, ServerCyvitixID cameraId) {
+        public void ptzStop(string sessionId, ServerViqID cameraId) {
             // Blocks the calling thread until the server answers or Timeout runs out. A server
             // fault is thrown as SoapException.
             this.Invoke("ptzStop", new object[] {
@@ -80,7 +80,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginptzStop(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzStop(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             // Same contract as BeginptzFocus: the array order follows ptzStop's parameters, and
             // EndptzStop must be called to observe errors.
             return this.BeginInvoke("ptzStop", new object[] {
@@ -95,12 +95,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void ptzStopAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void ptzStopAsync(string sessionId, ServerViqID cameraId) {
             this.ptzStopAsync(sessionId, cameraId, null);
         }
         
         /// <remarks/>
-        public void ptzStopAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void ptzStopAsync(string sessionId, ServerViqID cameraId, object userState) {
             // The delegate is created once and shared, so concurrent calls only differ by their
             // userState.
             if ((this.ptzStopOperationCompleted == null)) {
@@ -125,7 +125,7 @@ namespace TelviTec.WebServiceProxy {
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("ptzGetPresetsReturn")]
-        public ServerPtzPreset[] ptzGetPresets(string sessionId, ServerCyvitixID cameraId) {
+        public ServerPtzPreset[] ptzGetPresets(string sessionId, ServerViqID cameraId) {
             // Invoke returns the response values in an array with the return value at index 0.
             object[] results = this.Invoke("ptzGetPresets", new object[] {
                         sessionId,
@@ -136,7 +136,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginptzGetPresets(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzGetPresets(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             // The presets are read with EndptzGetPresets, which applies the same index-0 rule.
             return this.BeginInvoke("ptzGetPresets", new object[] {
                         sessionId,
@@ -152,12 +152,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void ptzGetPresetsAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void ptzGetPresetsAsync(string sessionId, ServerViqID cameraId) {
             this.ptzGetPresetsAsync(sessionId, cameraId, null);
         }
         
         /// <remarks/>
-        public void ptzGetPresetsAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void ptzGetPresetsAsync(string sessionId, ServerViqID cameraId, object userState) {
             // One shared completion delegate serves every pending call on this instance.
             if ((this.ptzGetPresetsOperationCompleted == null)) {
                 this.ptzGetPresetsOperationCompleted = new System.Threading.SendOrPostCallback(this.OnptzGetPresetsOperationCompleted);
@@ -181,7 +181,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void ptzSetPreset(string sessionId, ServerCyvitixID cameraId, int preset) {
+        public void ptzSetPreset(string sessionId, ServerViqID cameraId, int preset) {
             // Only the preset number is sent. The full preset object travels only in
             // ptzUpdatePreset.
             this.Invoke("ptzSetPreset", new object[] {
@@ -191,7 +191,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginptzSetPreset(string sessionId, ServerCyvitixID cameraId, int preset, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzSetPreset(string sessionId, ServerViqID cameraId, int preset, System.AsyncCallback callback, object asyncState) {
             // Argument order must follow ptzSetPreset's parameters.
             return this.BeginInvoke("ptzSetPreset", new object[] {
                         sessionId,
@@ -206,12 +206,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void ptzSetPresetAsync(string sessionId, ServerCyvitixID cameraId, int preset) {
+        public void ptzSetPresetAsync(string sessionId, ServerViqID cameraId, int preset) {
             this.ptzSetPresetAsync(sessionId, cameraId, preset, null);
         }
         
         /// <remarks/>
-        public void ptzSetPresetAsync(string sessionId, ServerCyvitixID cameraId, int preset, object userState) {
+        public void ptzSetPresetAsync(string sessionId, ServerViqID cameraId, int preset, object userState) {
             if ((this.ptzSetPresetOperationCompleted == null)) {
                 this.ptzSetPresetOperationCompleted = new System.Threading.SendOrPostCallback(this.OnptzSetPresetOperationCompleted);
             }
@@ -234,7 +234,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void ptzUpdatePreset(string sessionId, ServerCyvitixID cameraId, ServerPtzPreset preset) {
+        public void ptzUpdatePreset(string sessionId, ServerViqID cameraId, ServerPtzPreset preset) {
             // The whole ServerPtzPreset is serialized with SOAP encoding as the third parameter.
             // Changing its serializable members changes what the server receives.
             this.Invoke("ptzUpdatePreset", new object[] {
@@ -244,7 +244,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginptzUpdatePreset(string sessionId, ServerCyvitixID cameraId, ServerPtzPreset preset, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzUpdatePreset(string sessionId, ServerViqID cameraId, ServerPtzPreset preset, System.AsyncCallback callback, object asyncState) {
             // The array position of preset must stay third to match ptzUpdatePreset's parameters.
             return this.BeginInvoke("ptzUpdatePreset", new object[] {
                         sessionId,
@@ -259,12 +259,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void ptzUpdatePresetAsync(string sessionId, ServerCyvitixID cameraId, ServerPtzPreset preset) {
+        public void ptzUpdatePresetAsync(string sessionId, ServerViqID cameraId, ServerPtzPreset preset) {
             this.ptzUpdatePresetAsync(sessionId, cameraId, preset, null);
         }
         
         /// <remarks/>
-        public void ptzUpdatePresetAsync(string sessionId, ServerCyvitixID cameraId, ServerPtzPreset preset, object userState) {
+        public void ptzUpdatePresetAsync(string sessionId, ServerViqID cameraId, ServerPtzPreset preset, object userState) {
             if ((this.ptzUpdatePresetOperationCompleted == null)) {
                 this.ptzUpdatePresetOperationCompleted = new System.Threading.SendOrPostCallback(this.OnptzUpdatePresetOperationCompleted);
             }
@@ -287,7 +287,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void ptzClearPreset(string sessionId, ServerCyvitixID cameraId, int preset) {
+        public void ptzClearPreset(string sessionId, ServerViqID cameraId, int preset) {
             // Sends the preset number only, the same form as ptzSetPreset and ptzGoToPreset.
             this.Invoke("ptzClearPreset", new object[] {
                         sessionId,
@@ -296,7 +296,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginptzClearPreset(string sessionId, ServerCyvitixID cameraId, int preset, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzClearPreset(string sessionId, ServerViqID cameraId, int preset, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("ptzClearPreset", new object[] {
                         sessionId,
                         cameraId,
@@ -310,12 +310,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void ptzClearPresetAsync(string sessionId, ServerCyvitixID cameraId, int preset) {
+        public void ptzClearPresetAsync(string sessionId, ServerViqID cameraId, int preset) {
             this.ptzClearPresetAsync(sessionId, cameraId, preset, null);
         }
         
         /// <remarks/>
-        public void ptzClearPresetAsync(string sessionId, ServerCyvitixID cameraId, int preset, object userState) {
+        public void ptzClearPresetAsync(string sessionId, ServerViqID cameraId, int preset, object userState) {
             if ((this.ptzClearPresetOperationCompleted == null)) {
                 this.ptzClearPresetOperationCompleted = new System.Threading.SendOrPostCallback(this.OnptzClearPresetOperationCompleted);
             }
@@ -338,7 +338,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void ptzGoToPreset(string sessionId, ServerCyvitixID cameraId, int preset) {
+        public void ptzGoToPreset(string sessionId, ServerViqID cameraId, int preset) {
             // Returns once the server answers. Nothing in this call waits for the camera to reach
             // the preset.
             this.Invoke("ptzGoToPreset", new object[] {
@@ -348,7 +348,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginptzGoToPreset(string sessionId, ServerCyvitixID cameraId, int preset, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzGoToPreset(string sessionId, ServerViqID cameraId, int preset, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("ptzGoToPreset", new object[] {
                         sessionId,
                         cameraId,
@@ -362,12 +362,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void ptzGoToPresetAsync(string sessionId, ServerCyvitixID cameraId, int preset) {
+        public void ptzGoToPresetAsync(string sessionId, ServerViqID cameraId, int preset) {
             this.ptzGoToPresetAsync(sessionId, cameraId, preset, null);
         }
         
         /// <remarks/>
-        public void ptzGoToPresetAsync(string sessionId, ServerCyvitixID cameraId, int preset, object userState) {
+        public void ptzGoToPresetAsync(string sessionId, ServerViqID cameraId, int preset, object userState) {
             if ((this.ptzGoToPresetOperationCompleted == null)) {
                 this.ptzGoToPresetOperationCompleted = new System.Threading.SendOrPostCallback(this.OnptzGoToPresetOperationCompleted);
             }
@@ -391,7 +391,7 @@ namespace TelviTec.WebServiceProxy {
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("ptzIsHomeReturn")]
-        public bool ptzIsHome(string sessionId, ServerCyvitixID cameraId) {
+        public bool ptzIsHome(string sessionId, ServerViqID cameraId) {
             // The return element is named ptzIsHomeReturn, as set on this method's return
             // attribute.
             object[] results = this.Invoke("ptzIsHome", new object[] {
@@ -403,7 +403,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginptzIsHome(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzIsHome(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("ptzIsHome", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -418,12 +418,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void ptzIsHomeAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void ptzIsHomeAsync(string sessionId, ServerViqID cameraId) {
             this.ptzIsHomeAsync(sessionId, cameraId, null);
         }
         
         /// <remarks/>
-        public void ptzIsHomeAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void ptzIsHomeAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.ptzIsHomeOperationCompleted == null)) {
                 this.ptzIsHomeOperationCompleted = new System.Threading.SendOrPostCallback(this.OnptzIsHomeOperationCompleted);
             }
@@ -443,7 +443,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void ptzSetIrisOpen(string sessionId, ServerCyvitixID cameraId, bool open) {
+        public void ptzSetIrisOpen(string sessionId, ServerViqID cameraId, bool open) {
             // open is sent as a SOAP boolean in the third position.
             this.Invoke("ptzSetIrisOpen", new object[] {
                         sessionId,
@@ -452,7 +452,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginptzSetIrisOpen(string sessionId, ServerCyvitixID cameraId, bool open, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzSetIrisOpen(string sessionId, ServerViqID cameraId, bool open, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("ptzSetIrisOpen", new object[] {
                         sessionId,
                         cameraId,
@@ -466,12 +466,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void ptzSetIrisOpenAsync(string sessionId, ServerCyvitixID cameraId, bool open) {
+        public void ptzSetIrisOpenAsync(string sessionId, ServerViqID cameraId, bool open) {
             this.ptzSetIrisOpenAsync(sessionId, cameraId, open, null);
         }
         
         /// <remarks/>
-        public void ptzSetIrisOpenAsync(string sessionId, ServerCyvitixID cameraId, bool open, object userState) {
+        public void ptzSetIrisOpenAsync(string sessionId, ServerViqID cameraId, bool open, object userState) {
             if ((this.ptzSetIrisOpenOperationCompleted == null)) {
                 this.ptzSetIrisOpenOperationCompleted = new System.Threading.SendOrPostCallback(this.OnptzSetIrisOpenOperationCompleted);
             }
@@ -494,7 +494,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void ptzReset(string sessionId, ServerCyvitixID cameraId) {
+        public void ptzReset(string sessionId, ServerViqID cameraId) {
             // Takes only the session and the camera. Any further effect of the reset is decided by
             // the server.
             this.Invoke("ptzReset", new object[] {
@@ -503,7 +503,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginptzReset(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzReset(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("ptzReset", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -516,12 +516,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void ptzResetAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void ptzResetAsync(string sessionId, ServerViqID cameraId) {
             this.ptzResetAsync(sessionId, cameraId, null);
         }
         
         /// <remarks/>
-        public void ptzResetAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void ptzResetAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.ptzResetOperationCompleted == null)) {
                 this.ptzResetOperationCompleted = new System.Threading.SendOrPostCallback(this.OnptzResetOperationCompleted);
             }
@@ -543,7 +543,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void pauseAnalytics(string sessionId, ServerCyvitixID cameraId, bool pause) {
+        public void pauseAnalytics(string sessionId, ServerViqID cameraId, bool pause) {
             // pause is sent as a SOAP boolean in the third position, after sessionId and cameraId.
             this.Invoke("pauseAnalytics", new object[] {
                         sessionId,
@@ -552,7 +552,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginpauseAnalytics(string sessionId, ServerCyvitixID cameraId, bool pause, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginpauseAnalytics(string sessionId, ServerViqID cameraId, bool pause, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("pauseAnalytics", new object[] {
                         sessionId,
                         cameraId,
@@ -566,12 +566,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void pauseAnalyticsAsync(string sessionId, ServerCyvitixID cameraId, bool pause) {
+        public void pauseAnalyticsAsync(string sessionId, ServerViqID cameraId, bool pause) {
             this.pauseAnalyticsAsync(sessionId, cameraId, pause, null);
         }
         
         /// <remarks/>
-        public void pauseAnalyticsAsync(string sessionId, ServerCyvitixID cameraId, bool pause, object userState) {
+        public void pauseAnalyticsAsync(string sessionId, ServerViqID cameraId, bool pause, object userState) {
             if ((this.pauseAnalyticsOperationCompleted == null)) {
                 this.pauseAnalyticsOperationCompleted = new System.Threading.SendOrPostCallback(this.OnpauseAnalyticsOperationCompleted);
             }
@@ -594,7 +594,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void learnAndOptimizeAnalytics(string sessionId, ServerCyvitixID cameraId) {
+        public void learnAndOptimizeAnalytics(string sessionId, ServerViqID cameraId) {
             // The call returns when the server answers the request. Nothing here waits for any
             // training to finish.
             this.Invoke("learnAndOptimizeAnalytics", new object[] {
@@ -603,7 +603,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginlearnAndOptimizeAnalytics(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginlearnAndOptimizeAnalytics(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("learnAndOptimizeAnalytics", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -616,12 +616,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void learnAndOptimizeAnalyticsAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void learnAndOptimizeAnalyticsAsync(string sessionId, ServerViqID cameraId) {
             this.learnAndOptimizeAnalyticsAsync(sessionId, cameraId, null);
         }
         
         /// <remarks/>
-        public void learnAndOptimizeAnalyticsAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void learnAndOptimizeAnalyticsAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.learnAndOptimizeAnalyticsOperationCompleted == null)) {
                 this.learnAndOptimizeAnalyticsOperationCompleted = new System.Threading.SendOrPostCallback(this.OnlearnAndOptimizeAnalyticsOperationCompleted);
             }

@@ -16,7 +16,7 @@ namespace TelviTec.WebServiceProxy
 		/// from that method's metadata. The array must list the arguments in that method's
 		/// parameter order.
 		/// </summary>
-		public System.IAsyncResult BeginupdateStream(string sessionId, ServerCyvitixID cameraId, string url, System.DateTime updateTime, System.AsyncCallback callback, object asyncState) {
+		public System.IAsyncResult BeginupdateStream(string sessionId, ServerViqID cameraId, string url, System.DateTime updateTime, System.AsyncCallback callback, object asyncState) {
 			return this.BeginInvoke("updateStream", new object[] {
 						sessionId,
 						cameraId,
@@ -39,11 +39,11 @@ namespace TelviTec.WebServiceProxy
 		/// Passes a null user state, so this call cannot be singled out later by CancelAsync. Any
 		/// number of such calls may be pending at once.
 		/// </summary>
-		public void updateStreamAsync(string sessionId, ServerCyvitixID cameraId, string url, System.DateTime updateTime) {
+		public void updateStreamAsync(string sessionId, ServerViqID cameraId, string url, System.DateTime updateTime) {
 			this.updateStreamAsync(sessionId, cameraId, url, updateTime, null);
 		}
 		
-		public void updateStreamAsync(string sessionId, ServerCyvitixID cameraId, string url, System.DateTime updateTime, object userState) {
+		public void updateStreamAsync(string sessionId, ServerViqID cameraId, string url, System.DateTime updateTime, object userState) {
 			// The completion delegate is created on first use and then reused for every later
 			// updateStream call on this instance.
 			if ((this.updateStreamOperationCompleted == null)) {
@@ -80,7 +80,7 @@ namespace TelviTec.WebServiceProxy
 		/// receives.
 		/// </summary>
 		[System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-		public void releaseStream(string sessionId, ServerCyvitixID cameraId, string url) {
+		public void releaseStream(string sessionId, ServerViqID cameraId, string url) {
 			// The argument order must match the declared parameters. The framework pairs each
 			// value with a parameter by position, not by name.
 			this.Invoke("releaseStream", new object[] {
@@ -89,7 +89,7 @@ namespace TelviTec.WebServiceProxy
 						url});
 		}
 		
-		public System.IAsyncResult BeginreleaseStream(string sessionId, ServerCyvitixID cameraId, string url, System.AsyncCallback callback, object asyncState) {
+		public System.IAsyncResult BeginreleaseStream(string sessionId, ServerViqID cameraId, string url, System.AsyncCallback callback, object asyncState) {
 			return this.BeginInvoke("releaseStream", new object[] {
 						sessionId,
 						cameraId,
@@ -104,11 +104,11 @@ namespace TelviTec.WebServiceProxy
 			this.EndInvoke(asyncResult);
 		}
 		
-		public void releaseStreamAsync(string sessionId, ServerCyvitixID cameraId, string url) {
+		public void releaseStreamAsync(string sessionId, ServerViqID cameraId, string url) {
 			this.releaseStreamAsync(sessionId, cameraId, url, null);
 		}
 		
-		public void releaseStreamAsync(string sessionId, ServerCyvitixID cameraId, string url, object userState) {
+		public void releaseStreamAsync(string sessionId, ServerViqID cameraId, string url, object userState) {
 			if ((this.releaseStreamOperationCompleted == null)) {
 				this.releaseStreamOperationCompleted = new System.Threading.SendOrPostCallback(this.OnreleaseStreamOperationCompleted);
 			}
@@ -133,7 +133,7 @@ namespace TelviTec.WebServiceProxy
 		/// </summary>
 		[System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
 		[return: System.Xml.Serialization.SoapElementAttribute("getAllNotificationServersReturn")]
-		public ServerNotificationServerConfiguration[] getAllNotificationServers(string sessionId, ServerCyvitixID cameraId) {
+		public ServerNotificationServerConfiguration[] getAllNotificationServers(string sessionId, ServerViqID cameraId) {
 			object[] results = this.Invoke("getAllNotificationServers", new object[] {
 						sessionId,
 						cameraId});
@@ -141,7 +141,7 @@ namespace TelviTec.WebServiceProxy
 			return ((ServerNotificationServerConfiguration[])(results[0]));
 		}
 		
-		public System.IAsyncResult BegingetAllNotificationServers(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+		public System.IAsyncResult BegingetAllNotificationServers(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
 			return this.BeginInvoke("getAllNotificationServers", new object[] {
 						sessionId,
 						cameraId}, callback, asyncState);
@@ -154,11 +154,11 @@ namespace TelviTec.WebServiceProxy
 			return ((ServerNotificationServerConfiguration[])(results[0]));
 		}
 		
-		public void getAllNotificationServersAsync(string sessionId, ServerCyvitixID cameraId) {
+		public void getAllNotificationServersAsync(string sessionId, ServerViqID cameraId) {
 			this.getAllNotificationServersAsync(sessionId, cameraId, null);
 		}
 		
-		public void getAllNotificationServersAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+		public void getAllNotificationServersAsync(string sessionId, ServerViqID cameraId, object userState) {
 			if ((this.getAllNotificationServersOperationCompleted == null)) {
 				this.getAllNotificationServersOperationCompleted = new System.Threading.SendOrPostCallback(this.OngetAllNotificationServersOperationCompleted);
 			}
@@ -180,7 +180,7 @@ namespace TelviTec.WebServiceProxy
 		/// </summary>
 		[System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
 		[return: System.Xml.Serialization.SoapElementAttribute("getNotificationServerReturn")]
-		public ServerNotificationServerConfiguration getNotificationServer(string sessionId, ServerCyvitixID configId) {
+		public ServerNotificationServerConfiguration getNotificationServer(string sessionId, ServerViqID configId) {
 			object[] results = this.Invoke("getNotificationServer", new object[] {
 						sessionId,
 						configId});
@@ -188,7 +188,7 @@ namespace TelviTec.WebServiceProxy
 			return ((ServerNotificationServerConfiguration)(results[0]));
 		}
 		
-		public System.IAsyncResult BegingetNotificationServer(string sessionId, ServerCyvitixID configId, System.AsyncCallback callback, object asyncState) {
+		public System.IAsyncResult BegingetNotificationServer(string sessionId, ServerViqID configId, System.AsyncCallback callback, object asyncState) {
 			return this.BeginInvoke("getNotificationServer", new object[] {
 						sessionId,
 						configId}, callback, asyncState);
@@ -199,11 +199,11 @@ namespace TelviTec.WebServiceProxy
 			return ((ServerNotificationServerConfiguration)(results[0]));
 		}
 		
-		public void getNotificationServerAsync(string sessionId, ServerCyvitixID configId) {
+		public void getNotificationServerAsync(string sessionId, ServerViqID configId) {
 			this.getNotificationServerAsync(sessionId, configId, null);
 		}
 		
-		public void getNotificationServerAsync(string sessionId, ServerCyvitixID configId, object userState) {
+		public void getNotificationServerAsync(string sessionId, ServerViqID configId, object userState) {
 			if ((this.getNotificationServerOperationCompleted == null)) {
 				this.getNotificationServerOperationCompleted = new System.Threading.SendOrPostCallback(this.OngetNotificationServerOperationCompleted);
 			}
@@ -220,38 +220,38 @@ namespace TelviTec.WebServiceProxy
 		}
 		
 		/// <summary>
-		/// Returns the ServerCyvitixID the service reports for the added entry. cameraId and data
+		/// Returns the ServerViqID the service reports for the added entry. cameraId and data
 		/// are sent in that order.
 		/// </summary>
 		[System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
 		[return: System.Xml.Serialization.SoapElementAttribute("addNotificationServerReturn")]
-		public ServerCyvitixID addNotificationServer(string sessionId, ServerCyvitixID cameraId, ServerNotificationServerConfigurationData data) {
+		public ServerViqID addNotificationServer(string sessionId, ServerViqID cameraId, ServerNotificationServerConfigurationData data) {
 			object[] results = this.Invoke("addNotificationServer", new object[] {
 						sessionId,
 						cameraId,
 						data});
 			// The identifier comes only from the reply. Nothing on the client side generates or
 			// checks it.
-			return ((ServerCyvitixID)(results[0]));
+			return ((ServerViqID)(results[0]));
 		}
 		
-		public System.IAsyncResult BeginaddNotificationServer(string sessionId, ServerCyvitixID cameraId, ServerNotificationServerConfigurationData data, System.AsyncCallback callback, object asyncState) {
+		public System.IAsyncResult BeginaddNotificationServer(string sessionId, ServerViqID cameraId, ServerNotificationServerConfigurationData data, System.AsyncCallback callback, object asyncState) {
 			return this.BeginInvoke("addNotificationServer", new object[] {
 						sessionId,
 						cameraId,
 						data}, callback, asyncState);
 		}
 		
-		public ServerCyvitixID EndaddNotificationServer(System.IAsyncResult asyncResult) {
+		public ServerViqID EndaddNotificationServer(System.IAsyncResult asyncResult) {
 			object[] results = this.EndInvoke(asyncResult);
-			return ((ServerCyvitixID)(results[0]));
+			return ((ServerViqID)(results[0]));
 		}
 		
-		public void addNotificationServerAsync(string sessionId, ServerCyvitixID cameraId, ServerNotificationServerConfigurationData data) {
+		public void addNotificationServerAsync(string sessionId, ServerViqID cameraId, ServerNotificationServerConfigurationData data) {
 			this.addNotificationServerAsync(sessionId, cameraId, data, null);
 		}
 		
-		public void addNotificationServerAsync(string sessionId, ServerCyvitixID cameraId, ServerNotificationServerConfigurationData data, object userState) {
+		public void addNotificationServerAsync(string sessionId, ServerViqID cameraId, ServerNotificationServerConfigurationData data, object userState) {
 			if ((this.addNotificationServerOperationCompleted == null)) {
 				this.addNotificationServerOperationCompleted = new System.Threading.SendOrPostCallback(this.OnaddNotificationServerOperationCompleted);
 			}
@@ -275,33 +275,33 @@ namespace TelviTec.WebServiceProxy
 		/// </summary>
 		[System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
 		[return: System.Xml.Serialization.SoapElementAttribute("updateNotificationServerReturn")]
-		public ServerCyvitixID updateNotificationServer(string sessionId, ServerCyvitixID recipientId, ServerNotificationServerConfigurationData data) {
+		public ServerViqID updateNotificationServer(string sessionId, ServerViqID recipientId, ServerNotificationServerConfigurationData data) {
 			object[] results = this.Invoke("updateNotificationServer", new object[] {
 						sessionId,
 						recipientId,
 						data});
-			// Returns whatever ServerCyvitixID the reply holds. The shown code does not compare it
+			// Returns whatever ServerViqID the reply holds. The shown code does not compare it
 			// with recipientId.
-			return ((ServerCyvitixID)(results[0]));
+			return ((ServerViqID)(results[0]));
 		}
 		
-		public System.IAsyncResult BeginupdateNotificationServer(string sessionId, ServerCyvitixID recipientId, ServerNotificationServerConfigurationData data, System.AsyncCallback callback, object asyncState) {
+		public System.IAsyncResult BeginupdateNotificationServer(string sessionId, ServerViqID recipientId, ServerNotificationServerConfigurationData data, System.AsyncCallback callback, object asyncState) {
 			return this.BeginInvoke("updateNotificationServer", new object[] {
 						sessionId,
 						recipientId,
 						data}, callback, asyncState);
 		}
 		
-		public ServerCyvitixID EndupdateNotificationServer(System.IAsyncResult asyncResult) {
+		public ServerViqID EndupdateNotificationServer(System.IAsyncResult asyncResult) {
 			object[] results = this.EndInvoke(asyncResult);
-			return ((ServerCyvitixID)(results[0]));
+			return ((ServerViqID)(results[0]));
 		}
 		
-		public void updateNotificationServerAsync(string sessionId, ServerCyvitixID recipientId, ServerNotificationServerConfigurationData data) {
+		public void updateNotificationServerAsync(string sessionId, ServerViqID recipientId, ServerNotificationServerConfigurationData data) {
 			this.updateNotificationServerAsync(sessionId, recipientId, data, null);
 		}
 		
-		public void updateNotificationServerAsync(string sessionId, ServerCyvitixID recipientId, ServerNotificationServerConfigurationData data, object userState) {
+		public void updateNotificationServerAsync(string sessionId, ServerViqID recipientId, ServerNotificationServerConfigurationData data, object userState) {
 			if ((this.updateNotificationServerOperationCompleted == null)) {
 				this.updateNotificationServerOperationCompleted = new System.Threading.SendOrPostCallback(this.OnupdateNotificationServerOperationCompleted);
 			}
@@ -323,13 +323,13 @@ namespace TelviTec.WebServiceProxy
 		/// success means only that no exception was thrown.
 		/// </summary>
 		[System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-		public void deleteNotificationServer(string sessionId, ServerCyvitixID recipientId) {
+		public void deleteNotificationServer(string sessionId, ServerViqID recipientId) {
 			this.Invoke("deleteNotificationServer", new object[] {
 						sessionId,
 						recipientId});
 		}
 		
-		public System.IAsyncResult BegindeleteNotificationServer(string sessionId, ServerCyvitixID recipientId, System.AsyncCallback callback, object asyncState) {
+		public System.IAsyncResult BegindeleteNotificationServer(string sessionId, ServerViqID recipientId, System.AsyncCallback callback, object asyncState) {
 			return this.BeginInvoke("deleteNotificationServer", new object[] {
 						sessionId,
 						recipientId}, callback, asyncState);
@@ -343,11 +343,11 @@ namespace TelviTec.WebServiceProxy
 			this.EndInvoke(asyncResult);
 		}
 		
-		public void deleteNotificationServerAsync(string sessionId, ServerCyvitixID recipientId) {
+		public void deleteNotificationServerAsync(string sessionId, ServerViqID recipientId) {
 			this.deleteNotificationServerAsync(sessionId, recipientId, null);
 		}
 		
-		public void deleteNotificationServerAsync(string sessionId, ServerCyvitixID recipientId, object userState) {
+		public void deleteNotificationServerAsync(string sessionId, ServerViqID recipientId, object userState) {
 			if ((this.deleteNotificationServerOperationCompleted == null)) {
 				this.deleteNotificationServerOperationCompleted = new System.Threading.SendOrPostCallback(this.OndeleteNotificationServerOperationCompleted);
 			}
@@ -368,14 +368,14 @@ namespace TelviTec.WebServiceProxy
 		/// event-driven form.
 		/// </summary>
 		[System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-		public void testNotificationServer(string sessionId, ServerCyvitixID cameraId, ServerNotificationServerConfigurationData data) {
+		public void testNotificationServer(string sessionId, ServerViqID cameraId, ServerNotificationServerConfigurationData data) {
 			this.Invoke("testNotificationServer", new object[] {
 						sessionId,
 						cameraId,
 						data});
 		}
 		
-		public System.IAsyncResult BegintestNotificationServer(string sessionId, ServerCyvitixID cameraId, ServerNotificationServerConfigurationData data, System.AsyncCallback callback, object asyncState) {
+		public System.IAsyncResult BegintestNotificationServer(string sessionId, ServerViqID cameraId, ServerNotificationServerConfigurationData data, System.AsyncCallback callback, object asyncState) {
 			return this.BeginInvoke("testNotificationServer", new object[] {
 						sessionId,
 						cameraId,
@@ -386,11 +386,11 @@ namespace TelviTec.WebServiceProxy
 			this.EndInvoke(asyncResult);
 		}
 		
-		public void testNotificationServerAsync(string sessionId, ServerCyvitixID cameraId, ServerNotificationServerConfigurationData data) {
+		public void testNotificationServerAsync(string sessionId, ServerViqID cameraId, ServerNotificationServerConfigurationData data) {
 			this.testNotificationServerAsync(sessionId, cameraId, data, null);
 		}
 		
-		public void testNotificationServerAsync(string sessionId, ServerCyvitixID cameraId, ServerNotificationServerConfigurationData data, object userState) {
+		public void testNotificationServerAsync(string sessionId, ServerViqID cameraId, ServerNotificationServerConfigurationData data, object userState) {
 			if ((this.testNotificationServerOperationCompleted == null)) {
 				this.testNotificationServerOperationCompleted = new System.Threading.SendOrPostCallback(this.OntestNotificationServerOperationCompleted);
 			}
@@ -416,7 +416,7 @@ namespace TelviTec.WebServiceProxy
         /// </summary>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace = "http://service.server.fusion.telvitec.com", ResponseNamespace = "http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getAllRecipientsReturn")]
-        public ServerRecipient[] getAllRecipients(string sessionId, ServerCyvitixID cameraId)
+        public ServerRecipient[] getAllRecipients(string sessionId, ServerViqID cameraId)
         {
             object[] results = this.Invoke("getAllRecipients", new object[] {
                         sessionId,
@@ -425,7 +425,7 @@ namespace TelviTec.WebServiceProxy
             return ((ServerRecipient[])(results[0]));
         }
 
-        public System.IAsyncResult BegingetAllRecipients(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState)
+        public System.IAsyncResult BegingetAllRecipients(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState)
         {
             return this.BeginInvoke("getAllRecipients", new object[] {
                         sessionId,
@@ -441,12 +441,12 @@ namespace TelviTec.WebServiceProxy
             return ((ServerRecipient[])(results[0]));
         }
 
-        public void getAllRecipientsAsync(string sessionId, ServerCyvitixID cameraId)
+        public void getAllRecipientsAsync(string sessionId, ServerViqID cameraId)
         {
             this.getAllRecipientsAsync(sessionId, cameraId, null);
         }
 
-        public void getAllRecipientsAsync(string sessionId, ServerCyvitixID cameraId, object userState)
+        public void getAllRecipientsAsync(string sessionId, ServerViqID cameraId, object userState)
         {
             // Lazy creation means the delegate field is null until the first event-driven call.
             if ((this.getAllRecipientsOperationCompleted == null))
@@ -471,22 +471,22 @@ namespace TelviTec.WebServiceProxy
         }
 
         /// <summary>
-        /// Returns the ServerCyvitixID the service reports for the added recipient.
+        /// Returns the ServerViqID the service reports for the added recipient.
         /// </summary>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace = "http://service.server.fusion.telvitec.com", ResponseNamespace = "http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("addRecipientReturn")]
-        public ServerCyvitixID addRecipient(string sessionId, ServerCyvitixID cameraId, ServerRecipientData data)
+        public ServerViqID addRecipient(string sessionId, ServerViqID cameraId, ServerRecipientData data)
         {
             object[] results = this.Invoke("addRecipient", new object[] {
                         sessionId,
                         cameraId,
                         data});
-            // The cast assumes the first result slot holds a ServerCyvitixID or null. Any other
+            // The cast assumes the first result slot holds a ServerViqID or null. Any other
             // type throws InvalidCastException here.
-            return ((ServerCyvitixID)(results[0]));
+            return ((ServerViqID)(results[0]));
         }
 
-        public System.IAsyncResult BeginaddRecipient(string sessionId, ServerCyvitixID cameraId, ServerRecipientData data, System.AsyncCallback callback, object asyncState)
+        public System.IAsyncResult BeginaddRecipient(string sessionId, ServerViqID cameraId, ServerRecipientData data, System.AsyncCallback callback, object asyncState)
         {
             return this.BeginInvoke("addRecipient", new object[] {
                         sessionId,
@@ -494,18 +494,18 @@ namespace TelviTec.WebServiceProxy
                         data}, callback, asyncState);
         }
 
-        public ServerCyvitixID EndaddRecipient(System.IAsyncResult asyncResult)
+        public ServerViqID EndaddRecipient(System.IAsyncResult asyncResult)
         {
             object[] results = this.EndInvoke(asyncResult);
-            return ((ServerCyvitixID)(results[0]));
+            return ((ServerViqID)(results[0]));
         }
 
-        public void addRecipientAsync(string sessionId, ServerCyvitixID cameraId, ServerRecipientData data)
+        public void addRecipientAsync(string sessionId, ServerViqID cameraId, ServerRecipientData data)
         {
             this.addRecipientAsync(sessionId, cameraId, data, null);
         }
 
-        public void addRecipientAsync(string sessionId, ServerCyvitixID cameraId, ServerRecipientData data, object userState)
+        public void addRecipientAsync(string sessionId, ServerViqID cameraId, ServerRecipientData data, object userState)
         {
             if ((this.addRecipientOperationCompleted == null))
             {
@@ -531,7 +531,7 @@ namespace TelviTec.WebServiceProxy
         /// </summary>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace = "http://service.server.fusion.telvitec.com", ResponseNamespace = "http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getRecipientReturn")]
-        public ServerRecipient getRecipient(string sessionId, ServerCyvitixID recipientId)
+        public ServerRecipient getRecipient(string sessionId, ServerViqID recipientId)
         {
             object[] results = this.Invoke("getRecipient", new object[] {
                         sessionId,
@@ -540,7 +540,7 @@ namespace TelviTec.WebServiceProxy
             return ((ServerRecipient)(results[0]));
         }
 
-        public System.IAsyncResult BegingetRecipient(string sessionId, ServerCyvitixID recipientId, System.AsyncCallback callback, object asyncState)
+        public System.IAsyncResult BegingetRecipient(string sessionId, ServerViqID recipientId, System.AsyncCallback callback, object asyncState)
         {
             return this.BeginInvoke("getRecipient", new object[] {
                         sessionId,
@@ -553,12 +553,12 @@ namespace TelviTec.WebServiceProxy
             return ((ServerRecipient)(results[0]));
         }
 
-        public void getRecipientAsync(string sessionId, ServerCyvitixID recipientId)
+        public void getRecipientAsync(string sessionId, ServerViqID recipientId)
         {
             this.getRecipientAsync(sessionId, recipientId, null);
         }
 
-        public void getRecipientAsync(string sessionId, ServerCyvitixID recipientId, object userState)
+        public void getRecipientAsync(string sessionId, ServerViqID recipientId, object userState)
         {
             if ((this.getRecipientOperationCompleted == null))
             {
@@ -583,16 +583,16 @@ namespace TelviTec.WebServiceProxy
         /// </summary>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace = "http://service.server.fusion.telvitec.com", ResponseNamespace = "http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("updateRecipientReturn")]
-        public ServerCyvitixID updateRecipient(string sessionId, ServerCyvitixID recipientId, ServerRecipientData data)
+        public ServerViqID updateRecipient(string sessionId, ServerViqID recipientId, ServerRecipientData data)
         {
             object[] results = this.Invoke("updateRecipient", new object[] {
                         sessionId,
                         recipientId,
                         data});
-            return ((ServerCyvitixID)(results[0]));
+            return ((ServerViqID)(results[0]));
         }
 
-        public System.IAsyncResult BeginupdateRecipient(string sessionId, ServerCyvitixID recipientId, ServerRecipientData data, System.AsyncCallback callback, object asyncState)
+        public System.IAsyncResult BeginupdateRecipient(string sessionId, ServerViqID recipientId, ServerRecipientData data, System.AsyncCallback callback, object asyncState)
         {
             return this.BeginInvoke("updateRecipient", new object[] {
                         sessionId,
@@ -600,18 +600,18 @@ namespace TelviTec.WebServiceProxy
                         data}, callback, asyncState);
         }
 
-        public ServerCyvitixID EndupdateRecipient(System.IAsyncResult asyncResult)
+        public ServerViqID EndupdateRecipient(System.IAsyncResult asyncResult)
         {
             object[] results = this.EndInvoke(asyncResult);
-            return ((ServerCyvitixID)(results[0]));
+            return ((ServerViqID)(results[0]));
         }
 
-        public void updateRecipientAsync(string sessionId, ServerCyvitixID recipientId, ServerRecipientData data)
+        public void updateRecipientAsync(string sessionId, ServerViqID recipientId, ServerRecipientData data)
         {
             this.updateRecipientAsync(sessionId, recipientId, data, null);
         }
 
-        public void updateRecipientAsync(string sessionId, ServerCyvitixID recipientId, ServerRecipientData data, object userState)
+        public void updateRecipientAsync(string sessionId, ServerViqID recipientId, ServerRecipientData data, object userState)
         {
             if ((this.updateRecipientOperationCompleted == null))
             {
@@ -636,14 +636,14 @@ namespace TelviTec.WebServiceProxy
         /// There is no return value. Success means only that no exception was thrown.
         /// </summary>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace = "http://service.server.fusion.telvitec.com", ResponseNamespace = "http://127.0.0.1:8080/services/FusionLiteService")]
-        public void deleteRecipient(string sessionId, ServerCyvitixID recipientId)
+        public void deleteRecipient(string sessionId, ServerViqID recipientId)
         {
             this.Invoke("deleteRecipient", new object[] {
                         sessionId,
                         recipientId});
         }
 
-        public System.IAsyncResult BegindeleteRecipient(string sessionId, ServerCyvitixID recipientId, System.AsyncCallback callback, object asyncState)
+        public System.IAsyncResult BegindeleteRecipient(string sessionId, ServerViqID recipientId, System.AsyncCallback callback, object asyncState)
         {
             return this.BeginInvoke("deleteRecipient", new object[] {
                         sessionId,
@@ -658,12 +658,12 @@ namespace TelviTec.WebServiceProxy
             this.EndInvoke(asyncResult);
         }
 
-        public void deleteRecipientAsync(string sessionId, ServerCyvitixID recipientId)
+        public void deleteRecipientAsync(string sessionId, ServerViqID recipientId)
         {
             this.deleteRecipientAsync(sessionId, recipientId, null);
         }
 
-        public void deleteRecipientAsync(string sessionId, ServerCyvitixID recipientId, object userState)
+        public void deleteRecipientAsync(string sessionId, ServerViqID recipientId, object userState)
         {
             if ((this.deleteRecipientOperationCompleted == null))
             {
@@ -690,7 +690,7 @@ namespace TelviTec.WebServiceProxy
         /// is reported only through an exception.
         /// </summary>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace = "http://service.server.fusion.telvitec.com", ResponseNamespace = "http://127.0.0.1:8080/services/FusionLiteService")]
-        public void sendTestMessage(string sessionId, ServerCyvitixID cameraId, ServerRecipientData data)
+        public void sendTestMessage(string sessionId, ServerViqID cameraId, ServerRecipientData data)
         {
             this.Invoke("sendTestMessage", new object[] {
                         sessionId,
@@ -698,7 +698,7 @@ namespace TelviTec.WebServiceProxy
                         data});
         }
 
-        public System.IAsyncResult BeginsendTestMessage(string sessionId, ServerCyvitixID cameraId, ServerRecipientData data, System.AsyncCallback callback, object asyncState)
+        public System.IAsyncResult BeginsendTestMessage(string sessionId, ServerViqID cameraId, ServerRecipientData data, System.AsyncCallback callback, object asyncState)
         {
             return this.BeginInvoke("sendTestMessage", new object[] {
                         sessionId,
@@ -712,12 +712,12 @@ namespace TelviTec.WebServiceProxy
             this.EndInvoke(asyncResult);
         }
 
-        public void sendTestMessageAsync(string sessionId, ServerCyvitixID cameraId, ServerRecipientData data)
+        public void sendTestMessageAsync(string sessionId, ServerViqID cameraId, ServerRecipientData data)
         {
             this.sendTestMessageAsync(sessionId, cameraId, data, null);
         }
 
-        public void sendTestMessageAsync(string sessionId, ServerCyvitixID cameraId, ServerRecipientData data, object userState)
+        public void sendTestMessageAsync(string sessionId, ServerViqID cameraId, ServerRecipientData data, object userState)
         {
             if ((this.sendTestMessageOperationCompleted == null))
             {
@@ -744,7 +744,7 @@ namespace TelviTec.WebServiceProxy
         /// </summary>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace = "http://service.server.fusion.telvitec.com", ResponseNamespace = "http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getAllSchedulesReturn")]
-        public ServerSchedule[] getAllSchedules(string sessionId, ServerCyvitixID cameraId)
+        public ServerSchedule[] getAllSchedules(string sessionId, ServerViqID cameraId)
         {
             object[] results = this.Invoke("getAllSchedules", new object[] {
                         sessionId,

@@ -9,14 +9,14 @@ namespace TelviTec.WebServiceProxy {
     public partial class FusionService : SoapHttpClientProtocol {
         
         /// <remarks/>
-        public void updateUserAsync(string sessionId, ServerCyvitixID userId, ServerUserData userData) {
+        public void updateUserAsync(string sessionId, ServerViqID userId, ServerUserData userData) {
             // Passes null as userState, so the Completed event for this call carries no token that
             // tells it apart from other pending updateUser calls.
             this.updateUserAsync(sessionId, userId, userData, null);
         }
         
         /// <remarks/>
-        public void updateUserAsync(string sessionId, ServerCyvitixID userId, ServerUserData userData, object userState) {
+        public void updateUserAsync(string sessionId, ServerViqID userId, ServerUserData userData, object userState) {
             // The completion delegate is built on the first event-based call and kept in the
             // field. Later calls reuse that one instance instead of allocating a new delegate each
             // time.
@@ -52,7 +52,7 @@ namespace TelviTec.WebServiceProxy {
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("changeUserPasswordReturn")]
-        public ServerCyvitixID changeUserPassword(string sessionId, ServerCyvitixID userId, ServerUserData userData, string oldPassword) {
+        public ServerViqID changeUserPassword(string sessionId, ServerViqID userId, ServerUserData userData, string oldPassword) {
             // Invoke looks up the serialization mapping by this name string and maps the array by
             // position. The string must stay equal to this method's name, and the array must match
             // its parameter list in count and order. The empty action in SoapRpcMethodAttribute
@@ -66,11 +66,11 @@ namespace TelviTec.WebServiceProxy {
             // Invoke returns the return value first in the results array, read from the element
             // named by SoapElementAttribute. A SOAP fault is thrown as SoapException before this
             // line is reached, and a transport failure as WebException.
-            return ((ServerCyvitixID)(results[0]));
+            return ((ServerViqID)(results[0]));
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginchangeUserPassword(string sessionId, ServerCyvitixID userId, ServerUserData userData, string oldPassword, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginchangeUserPassword(string sessionId, ServerViqID userId, ServerUserData userData, string oldPassword, System.AsyncCallback callback, object asyncState) {
             // Pass the returned IAsyncResult only to EndchangeUserPassword, because the cast there
             // assumes this operation's return type.
             return this.BeginInvoke("changeUserPassword", new object[] {
@@ -81,21 +81,21 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public ServerCyvitixID EndchangeUserPassword(System.IAsyncResult asyncResult) {
+        public ServerViqID EndchangeUserPassword(System.IAsyncResult asyncResult) {
             // EndInvoke blocks until the reply arrives. It rethrows any fault or transport error
             // the call hit, so failures from BeginchangeUserPassword surface here and not in the
             // Begin call.
             object[] results = this.EndInvoke(asyncResult);
-            return ((ServerCyvitixID)(results[0]));
+            return ((ServerViqID)(results[0]));
         }
         
         /// <remarks/>
-        public void changeUserPasswordAsync(string sessionId, ServerCyvitixID userId, ServerUserData userData, string oldPassword) {
+        public void changeUserPasswordAsync(string sessionId, ServerViqID userId, ServerUserData userData, string oldPassword) {
             this.changeUserPasswordAsync(sessionId, userId, userData, oldPassword, null);
         }
         
         /// <remarks/>
-        public void changeUserPasswordAsync(string sessionId, ServerCyvitixID userId, ServerUserData userData, string oldPassword, object userState) {
+        public void changeUserPasswordAsync(string sessionId, ServerViqID userId, ServerUserData userData, string oldPassword, object userState) {
             // Same lazy, once-only delegate creation as in updateUserAsync.
             if ((this.changeUserPasswordOperationCompleted == null)) {
                 this.changeUserPasswordOperationCompleted = new System.Threading.SendOrPostCallback(this.OnchangeUserPasswordOperationCompleted);
@@ -118,7 +118,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void deleteUser(string sessionId, ServerCyvitixID userId) {
+        public void deleteUser(string sessionId, ServerViqID userId) {
             // No return value is read. Success shows only as the absence of an exception, and no
             // confirmation value comes back.
             this.Invoke("deleteUser", new object[] {
@@ -127,7 +127,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BegindeleteUser(string sessionId, ServerCyvitixID userId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BegindeleteUser(string sessionId, ServerViqID userId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("deleteUser", new object[] {
                         sessionId,
                         userId}, callback, asyncState);
@@ -141,14 +141,14 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void deleteUserAsync(string sessionId, ServerCyvitixID userId) {
+        public void deleteUserAsync(string sessionId, ServerViqID userId) {
             // A null userState gives handlers of deleteUserCompleted nothing to tell overlapping
             // deletes apart.
             this.deleteUserAsync(sessionId, userId, null);
         }
         
         /// <remarks/>
-        public void deleteUserAsync(string sessionId, ServerCyvitixID userId, object userState) {
+        public void deleteUserAsync(string sessionId, ServerViqID userId, object userState) {
             if ((this.deleteUserOperationCompleted == null)) {
                 this.deleteUserOperationCompleted = new System.Threading.SendOrPostCallback(this.OndeleteUserOperationCompleted);
             }
@@ -215,7 +215,7 @@ namespace TelviTec.WebServiceProxy {
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getCameraUserGroupsReturn")]
-        public ServerUserGroup[] getCameraUserGroups(string sessionId, ServerCyvitixID cameraId) {
+        public ServerUserGroup[] getCameraUserGroups(string sessionId, ServerViqID cameraId) {
             object[] results = this.Invoke("getCameraUserGroups", new object[] {
                         sessionId,
                         cameraId});
@@ -225,7 +225,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BegingetCameraUserGroups(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BegingetCameraUserGroups(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("getCameraUserGroups", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -238,12 +238,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void getCameraUserGroupsAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void getCameraUserGroupsAsync(string sessionId, ServerViqID cameraId) {
             this.getCameraUserGroupsAsync(sessionId, cameraId, null);
         }
         
         /// <remarks/>
-        public void getCameraUserGroupsAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void getCameraUserGroupsAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.getCameraUserGroupsOperationCompleted == null)) {
                 this.getCameraUserGroupsOperationCompleted = new System.Threading.SendOrPostCallback(this.OngetCameraUserGroupsOperationCompleted);
             }
@@ -262,7 +262,7 @@ namespace TelviTec.WebServiceProxy {
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getUserGroupReturn")]
-        public ServerUserGroup getUserGroup(string sessionId, ServerCyvitixID groupId) {
+        public ServerUserGroup getUserGroup(string sessionId, ServerViqID groupId) {
             // Unlike the two list calls, this returns a single group, read from the
             // getUserGroupReturn element.
             object[] results = this.Invoke("getUserGroup", new object[] {
@@ -272,7 +272,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BegingetUserGroup(string sessionId, ServerCyvitixID groupId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BegingetUserGroup(string sessionId, ServerViqID groupId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("getUserGroup", new object[] {
                         sessionId,
                         groupId}, callback, asyncState);
@@ -285,12 +285,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void getUserGroupAsync(string sessionId, ServerCyvitixID groupId) {
+        public void getUserGroupAsync(string sessionId, ServerViqID groupId) {
             this.getUserGroupAsync(sessionId, groupId, null);
         }
         
         /// <remarks/>
-        public void getUserGroupAsync(string sessionId, ServerCyvitixID groupId, object userState) {
+        public void getUserGroupAsync(string sessionId, ServerViqID groupId, object userState) {
             if ((this.getUserGroupOperationCompleted == null)) {
                 this.getUserGroupOperationCompleted = new System.Threading.SendOrPostCallback(this.OngetUserGroupOperationCompleted);
             }
@@ -309,20 +309,20 @@ namespace TelviTec.WebServiceProxy {
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("updateUserGroupReturn")]
-        public ServerCyvitixID updateUserGroup(string sessionId, ServerCyvitixID groupId, ServerUserGroupData groupData) {
+        public ServerViqID updateUserGroup(string sessionId, ServerViqID groupId, ServerUserGroupData groupData) {
             // groupId names the group to change, and groupData carries the new content. Both are
             // serialized with the SOAP encoding set on this method.
             object[] results = this.Invoke("updateUserGroup", new object[] {
                         sessionId,
                         groupId,
                         groupData});
-            // The reply is the ServerCyvitixID read from updateUserGroupReturn, not the group
+            // The reply is the ServerViqID read from updateUserGroupReturn, not the group
             // data.
-            return ((ServerCyvitixID)(results[0]));
+            return ((ServerViqID)(results[0]));
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginupdateUserGroup(string sessionId, ServerCyvitixID groupId, ServerUserGroupData groupData, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginupdateUserGroup(string sessionId, ServerViqID groupId, ServerUserGroupData groupData, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("updateUserGroup", new object[] {
                         sessionId,
                         groupId,
@@ -330,18 +330,18 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public ServerCyvitixID EndupdateUserGroup(System.IAsyncResult asyncResult) {
+        public ServerViqID EndupdateUserGroup(System.IAsyncResult asyncResult) {
             object[] results = this.EndInvoke(asyncResult);
-            return ((ServerCyvitixID)(results[0]));
+            return ((ServerViqID)(results[0]));
         }
         
         /// <remarks/>
-        public void updateUserGroupAsync(string sessionId, ServerCyvitixID groupId, ServerUserGroupData groupData) {
+        public void updateUserGroupAsync(string sessionId, ServerViqID groupId, ServerUserGroupData groupData) {
             this.updateUserGroupAsync(sessionId, groupId, groupData, null);
         }
         
         /// <remarks/>
-        public void updateUserGroupAsync(string sessionId, ServerCyvitixID groupId, ServerUserGroupData groupData, object userState) {
+        public void updateUserGroupAsync(string sessionId, ServerViqID groupId, ServerUserGroupData groupData, object userState) {
             if ((this.updateUserGroupOperationCompleted == null)) {
                 this.updateUserGroupOperationCompleted = new System.Threading.SendOrPostCallback(this.OnupdateUserGroupOperationCompleted);
             }
@@ -361,7 +361,7 @@ namespace TelviTec.WebServiceProxy {
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getAllCameraSettingsReturn")]
-        public ServerTypedNamedValue[] getAllCameraSettings(string sessionId, ServerCyvitixID cameraId) {
+        public ServerTypedNamedValue[] getAllCameraSettings(string sessionId, ServerViqID cameraId) {
             // Fetches every setting of the camera. getCameraSettings fetches only the names it is
             // given.
             object[] results = this.Invoke("getAllCameraSettings", new object[] {
@@ -371,7 +371,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BegingetAllCameraSettings(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BegingetAllCameraSettings(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("getAllCameraSettings", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -384,12 +384,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void getAllCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void getAllCameraSettingsAsync(string sessionId, ServerViqID cameraId) {
             this.getAllCameraSettingsAsync(sessionId, cameraId, null);
         }
         
         /// <remarks/>
-        public void getAllCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void getAllCameraSettingsAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.getAllCameraSettingsOperationCompleted == null)) {
                 this.getAllCameraSettingsOperationCompleted = new System.Threading.SendOrPostCallback(this.OngetAllCameraSettingsOperationCompleted);
             }
@@ -408,7 +408,7 @@ namespace TelviTec.WebServiceProxy {
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getCameraSettingsReturn")]
-        public ServerTypedNamedValue[] getCameraSettings(string sessionId, ServerCyvitixID cameraId, string[] names) {
+        public ServerTypedNamedValue[] getCameraSettings(string sessionId, ServerViqID cameraId, string[] names) {
             // The names array travels as a SOAP-encoded string array. Only the listed settings are
             // requested, and the proxy does not compare the reply against the names sent.
             object[] results = this.Invoke("getCameraSettings", new object[] {
@@ -421,7 +421,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BegingetCameraSettings(string sessionId, ServerCyvitixID cameraId, string[] names, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BegingetCameraSettings(string sessionId, ServerViqID cameraId, string[] names, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("getCameraSettings", new object[] {
                         sessionId,
                         cameraId,
@@ -435,12 +435,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void getCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId, string[] names) {
+        public void getCameraSettingsAsync(string sessionId, ServerViqID cameraId, string[] names) {
             this.getCameraSettingsAsync(sessionId, cameraId, names, null);
         }
         
         /// <remarks/>
-        public void getCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId, string[] names, object userState) {
+        public void getCameraSettingsAsync(string sessionId, ServerViqID cameraId, string[] names, object userState) {
             if ((this.getCameraSettingsOperationCompleted == null)) {
                 this.getCameraSettingsOperationCompleted = new System.Threading.SendOrPostCallback(this.OngetCameraSettingsOperationCompleted);
             }
@@ -459,7 +459,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void setCameraSettings(string sessionId, ServerCyvitixID cameraId, ServerTypedNamedValue[] values) {
+        public void setCameraSettings(string sessionId, ServerViqID cameraId, ServerTypedNamedValue[] values) {
             // values uses the same ServerTypedNamedValue type that the get calls return. Nothing
             // is returned, and success shows only as the absence of an exception.
             this.Invoke("setCameraSettings", new object[] {
@@ -469,7 +469,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginsetCameraSettings(string sessionId, ServerCyvitixID cameraId, ServerTypedNamedValue[] values, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginsetCameraSettings(string sessionId, ServerViqID cameraId, ServerTypedNamedValue[] values, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("setCameraSettings", new object[] {
                         sessionId,
                         cameraId,
@@ -484,12 +484,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void setCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId, ServerTypedNamedValue[] values) {
+        public void setCameraSettingsAsync(string sessionId, ServerViqID cameraId, ServerTypedNamedValue[] values) {
             this.setCameraSettingsAsync(sessionId, cameraId, values, null);
         }
         
         /// <remarks/>
-        public void setCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId, ServerTypedNamedValue[] values, object userState) {
+        public void setCameraSettingsAsync(string sessionId, ServerViqID cameraId, ServerTypedNamedValue[] values, object userState) {
             if ((this.setCameraSettingsOperationCompleted == null)) {
                 this.setCameraSettingsOperationCompleted = new System.Threading.SendOrPostCallback(this.OnsetCameraSettingsOperationCompleted);
             }
@@ -510,7 +510,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void restoreFactoryCameraSettings(string sessionId, ServerCyvitixID cameraId) {
+        public void restoreFactoryCameraSettings(string sessionId, ServerViqID cameraId) {
             // Each restore and save operation is its own request with no return value. The proxy
             // neither chains nor orders them.
             this.Invoke("restoreFactoryCameraSettings", new object[] {
@@ -519,7 +519,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginrestoreFactoryCameraSettings(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginrestoreFactoryCameraSettings(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("restoreFactoryCameraSettings", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -531,12 +531,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void restoreFactoryCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void restoreFactoryCameraSettingsAsync(string sessionId, ServerViqID cameraId) {
             this.restoreFactoryCameraSettingsAsync(sessionId, cameraId, null);
         }
         
         /// <remarks/>
-        public void restoreFactoryCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void restoreFactoryCameraSettingsAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.restoreFactoryCameraSettingsOperationCompleted == null)) {
                 this.restoreFactoryCameraSettingsOperationCompleted = new System.Threading.SendOrPostCallback(this.OnrestoreFactoryCameraSettingsOperationCompleted);
             }
@@ -554,7 +554,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void restoreCameraSettings(string sessionId, ServerCyvitixID cameraId) {
+        public void restoreCameraSettings(string sessionId, ServerViqID cameraId) {
             // A separate operation from restoreFactoryCameraSettings, with the same two arguments.
             // The method name string chooses which one the server runs.
             this.Invoke("restoreCameraSettings", new object[] {
@@ -563,7 +563,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginrestoreCameraSettings(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginrestoreCameraSettings(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("restoreCameraSettings", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -575,12 +575,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void restoreCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void restoreCameraSettingsAsync(string sessionId, ServerViqID cameraId) {
             this.restoreCameraSettingsAsync(sessionId, cameraId, null);
         }
         
         /// <remarks/>
-        public void restoreCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void restoreCameraSettingsAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.restoreCameraSettingsOperationCompleted == null)) {
                 this.restoreCameraSettingsOperationCompleted = new System.Threading.SendOrPostCallback(this.OnrestoreCameraSettingsOperationCompleted);
             }
@@ -598,7 +598,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void saveCameraSettings(string sessionId, ServerCyvitixID cameraId) {
+        public void saveCameraSettings(string sessionId, ServerViqID cameraId) {
             // The proxy does not join this call to setCameraSettings. Any order the caller needs
             // between setting and saving must be kept by the caller.
             this.Invoke("saveCameraSettings", new object[] {
@@ -607,7 +607,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginsaveCameraSettings(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginsaveCameraSettings(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("saveCameraSettings", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -619,12 +619,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void saveCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void saveCameraSettingsAsync(string sessionId, ServerViqID cameraId) {
             this.saveCameraSettingsAsync(sessionId, cameraId, null);
         }
         
         /// <remarks/>
-        public void saveCameraSettingsAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void saveCameraSettingsAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.saveCameraSettingsOperationCompleted == null)) {
                 this.saveCameraSettingsOperationCompleted = new System.Threading.SendOrPostCallback(this.OnsaveCameraSettingsOperationCompleted);
             }
@@ -642,7 +642,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void restoreFactoryCameraImagerSettings(string sessionId, ServerCyvitixID cameraId) {
+        public void restoreFactoryCameraImagerSettings(string sessionId, ServerViqID cameraId) {
             // The imager operations take the same sessionId and cameraId pair as the
             // camera-settings operations. Only the name string sent tells them apart.
             this.Invoke("restoreFactoryCameraImagerSettings", new object[] {
@@ -651,7 +651,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginrestoreFactoryCameraImagerSettings(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginrestoreFactoryCameraImagerSettings(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("restoreFactoryCameraImagerSettings", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -663,12 +663,12 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void restoreFactoryCameraImagerSettingsAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void restoreFactoryCameraImagerSettingsAsync(string sessionId, ServerViqID cameraId) {
             this.restoreFactoryCameraImagerSettingsAsync(sessionId, cameraId, null);
         }
         
         /// <remarks/>
-        public void restoreFactoryCameraImagerSettingsAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void restoreFactoryCameraImagerSettingsAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.restoreFactoryCameraImagerSettingsOperationCompleted == null)) {
                 this.restoreFactoryCameraImagerSettingsOperationCompleted = new System.Threading.SendOrPostCallback(this.OnrestoreFactoryCameraImagerSettingsOperationCompleted);
             }
@@ -686,7 +686,7 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void restoreCameraImagerSettings(string sessionId, ServerCyvitixID cameraId) {
+        public void restoreCameraImagerSettings(string sessionId, ServerViqID cameraId) {
             // Like the other restore calls, this sends only the session and camera. A fault is
             // thrown here in the blocking form and at EndInvoke in the begin/end form.
             this.Invoke("restoreCameraImagerSettings", new object[] {
@@ -695,7 +695,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public System.IAsyncResult BeginrestoreCameraImagerSettings(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginrestoreCameraImagerSettings(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("restoreCameraImagerSettings", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -707,7 +707,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         /// <remarks/>
-        public void restoreCameraImagerSettingsAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void restoreCameraImagerSettingsAsync(string sessionId, ServerViqID cameraId) {
             // Passes null as userState, as the other short overloads do, so the Completed event
             // carries no token to tell overlapping calls apart.
             this.restoreCameraImagerSettingsAsync(sessionId, cameraId, null);

@@ -16,8 +16,8 @@ namespace TelviTec.WebServiceProxy
     [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerRuleSensor))]
     [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerTimeInterval))]
     [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerRuleRecipient))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerCyvitixObjectData))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerCyvitixObject))]
+    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerViqObjectData))]
+    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerViqObject))]
     [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerNamedValue))]
     [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerVideoSearchResult))]
     [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerIncidentSearchResult))]
@@ -28,7 +28,7 @@ namespace TelviTec.WebServiceProxy
     [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerCameraSessionCharacteristics))]
     public partial class FusionService : System.Web.Services.Protocols.SoapHttpClientProtocol {
 
-        public void restoreCameraImagerSettingsAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void restoreCameraImagerSettingsAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.restoreCameraImagerSettingsOperationCompleted == null)) {
                 this.restoreCameraImagerSettingsOperationCompleted = new System.Threading.SendOrPostCallback(this.OnrestoreCameraImagerSettingsOperationCompleted);
             }
@@ -45,13 +45,13 @@ namespace TelviTec.WebServiceProxy
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void saveCameraImagerSettings(string sessionId, ServerCyvitixID cameraId) {
+        public void saveCameraImagerSettings(string sessionId, ServerViqID cameraId) {
             this.Invoke("saveCameraImagerSettings", new object[] {
                         sessionId,
                         cameraId});
         }
         
-        public System.IAsyncResult BeginsaveCameraImagerSettings(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginsaveCameraImagerSettings(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("saveCameraImagerSettings", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -61,11 +61,11 @@ namespace TelviTec.WebServiceProxy
             this.EndInvoke(asyncResult);
         }
         
-        public void saveCameraImagerSettingsAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void saveCameraImagerSettingsAsync(string sessionId, ServerViqID cameraId) {
             this.saveCameraImagerSettingsAsync(sessionId, cameraId, null);
         }
         
-        public void saveCameraImagerSettingsAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void saveCameraImagerSettingsAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.saveCameraImagerSettingsOperationCompleted == null)) {
                 this.saveCameraImagerSettingsOperationCompleted = new System.Threading.SendOrPostCallback(this.OnsaveCameraImagerSettingsOperationCompleted);
             }
@@ -83,14 +83,14 @@ namespace TelviTec.WebServiceProxy
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getCameraFirmwareUpgradeURLReturn")]
-        public string getCameraFirmwareUpgradeURL(string sessionId, ServerCyvitixID cameraId) {
+        public string getCameraFirmwareUpgradeURL(string sessionId, ServerViqID cameraId) {
             object[] results = this.Invoke("getCameraFirmwareUpgradeURL", new object[] {
                         sessionId,
                         cameraId});
             return ((string)(results[0]));
         }
         
-        public System.IAsyncResult BegingetCameraFirmwareUpgradeURL(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BegingetCameraFirmwareUpgradeURL(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("getCameraFirmwareUpgradeURL", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -101,11 +101,11 @@ namespace TelviTec.WebServiceProxy
             return ((string)(results[0]));
         }
         
-        public void getCameraFirmwareUpgradeURLAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void getCameraFirmwareUpgradeURLAsync(string sessionId, ServerViqID cameraId) {
             this.getCameraFirmwareUpgradeURLAsync(sessionId, cameraId, null);
         }
         
-        public void getCameraFirmwareUpgradeURLAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void getCameraFirmwareUpgradeURLAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.getCameraFirmwareUpgradeURLOperationCompleted == null)) {
                 this.getCameraFirmwareUpgradeURLOperationCompleted = new System.Threading.SendOrPostCallback(this.OngetCameraFirmwareUpgradeURLOperationCompleted);
             }
@@ -123,14 +123,14 @@ namespace TelviTec.WebServiceProxy
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getCameraRebootURLReturn")]
-        public string getCameraRebootURL(string sessionId, ServerCyvitixID cameraId) {
+        public string getCameraRebootURL(string sessionId, ServerViqID cameraId) {
             object[] results = this.Invoke("getCameraRebootURL", new object[] {
                         sessionId,
                         cameraId});
             return ((string)(results[0]));
         }
         
-        public System.IAsyncResult BegingetCameraRebootURL(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BegingetCameraRebootURL(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("getCameraRebootURL", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -141,11 +141,11 @@ namespace TelviTec.WebServiceProxy
             return ((string)(results[0]));
         }
         
-        public void getCameraRebootURLAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void getCameraRebootURLAsync(string sessionId, ServerViqID cameraId) {
             this.getCameraRebootURLAsync(sessionId, cameraId, null);
         }
         
-        public void getCameraRebootURLAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void getCameraRebootURLAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.getCameraRebootURLOperationCompleted == null)) {
                 this.getCameraRebootURLOperationCompleted = new System.Threading.SendOrPostCallback(this.OngetCameraRebootURLOperationCompleted);
             }
@@ -163,14 +163,14 @@ namespace TelviTec.WebServiceProxy
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getCameraFirmwareVersionReturn")]
-        public string getCameraFirmwareVersion(string sessionId, ServerCyvitixID cameraId) {
+        public string getCameraFirmwareVersion(string sessionId, ServerViqID cameraId) {
             object[] results = this.Invoke("getCameraFirmwareVersion", new object[] {
                         sessionId,
                         cameraId});
             return ((string)(results[0]));
         }
         
-        public System.IAsyncResult BegingetCameraFirmwareVersion(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BegingetCameraFirmwareVersion(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("getCameraFirmwareVersion", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -181,11 +181,11 @@ namespace TelviTec.WebServiceProxy
             return ((string)(results[0]));
         }
         
-        public void getCameraFirmwareVersionAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void getCameraFirmwareVersionAsync(string sessionId, ServerViqID cameraId) {
             this.getCameraFirmwareVersionAsync(sessionId, cameraId, null);
         }
         
-        public void getCameraFirmwareVersionAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void getCameraFirmwareVersionAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.getCameraFirmwareVersionOperationCompleted == null)) {
                 this.getCameraFirmwareVersionOperationCompleted = new System.Threading.SendOrPostCallback(this.OngetCameraFirmwareVersionOperationCompleted);
             }
@@ -236,14 +236,14 @@ namespace TelviTec.WebServiceProxy
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void setCameraArmedState(string sessionId, ServerCyvitixID cameraId, int armedState) {
+        public void setCameraArmedState(string sessionId, ServerViqID cameraId, int armedState) {
             this.Invoke("setCameraArmedState", new object[] {
                         sessionId,
                         cameraId,
                         armedState});
         }
         
-        public System.IAsyncResult BeginsetCameraArmedState(string sessionId, ServerCyvitixID cameraId, int armedState, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginsetCameraArmedState(string sessionId, ServerViqID cameraId, int armedState, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("setCameraArmedState", new object[] {
                         sessionId,
                         cameraId,
@@ -254,11 +254,11 @@ namespace TelviTec.WebServiceProxy
             this.EndInvoke(asyncResult);
         }
         
-        public void setCameraArmedStateAsync(string sessionId, ServerCyvitixID cameraId, int armedState) {
+        public void setCameraArmedStateAsync(string sessionId, ServerViqID cameraId, int armedState) {
             this.setCameraArmedStateAsync(sessionId, cameraId, armedState, null);
         }
         
-        public void setCameraArmedStateAsync(string sessionId, ServerCyvitixID cameraId, int armedState, object userState) {
+        public void setCameraArmedStateAsync(string sessionId, ServerViqID cameraId, int armedState, object userState) {
             if ((this.setCameraArmedStateOperationCompleted == null)) {
                 this.setCameraArmedStateOperationCompleted = new System.Threading.SendOrPostCallback(this.OnsetCameraArmedStateOperationCompleted);
             }
@@ -277,14 +277,14 @@ namespace TelviTec.WebServiceProxy
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getCameraArmedStateReturn")]
-        public int getCameraArmedState(string sessionId, ServerCyvitixID cameraId) {
+        public int getCameraArmedState(string sessionId, ServerViqID cameraId) {
             object[] results = this.Invoke("getCameraArmedState", new object[] {
                         sessionId,
                         cameraId});
             return ((int)(results[0]));
         }
         
-        public System.IAsyncResult BegingetCameraArmedState(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BegingetCameraArmedState(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("getCameraArmedState", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -295,11 +295,11 @@ namespace TelviTec.WebServiceProxy
             return ((int)(results[0]));
         }
         
-        public void getCameraArmedStateAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void getCameraArmedStateAsync(string sessionId, ServerViqID cameraId) {
             this.getCameraArmedStateAsync(sessionId, cameraId, null);
         }
         
-        public void getCameraArmedStateAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void getCameraArmedStateAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.getCameraArmedStateOperationCompleted == null)) {
                 this.getCameraArmedStateOperationCompleted = new System.Threading.SendOrPostCallback(this.OngetCameraArmedStateOperationCompleted);
             }
@@ -316,13 +316,13 @@ namespace TelviTec.WebServiceProxy
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void rebootCamera(string sessionId, ServerCyvitixID cameraId) {
+        public void rebootCamera(string sessionId, ServerViqID cameraId) {
             this.Invoke("rebootCamera", new object[] {
                         sessionId,
                         cameraId});
         }
         
-        public System.IAsyncResult BeginrebootCamera(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginrebootCamera(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("rebootCamera", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -332,11 +332,11 @@ namespace TelviTec.WebServiceProxy
             this.EndInvoke(asyncResult);
         }
         
-        public void rebootCameraAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void rebootCameraAsync(string sessionId, ServerViqID cameraId) {
             this.rebootCameraAsync(sessionId, cameraId, null);
         }
         
-        public void rebootCameraAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void rebootCameraAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.rebootCameraOperationCompleted == null)) {
                 this.rebootCameraOperationCompleted = new System.Threading.SendOrPostCallback(this.OnrebootCameraOperationCompleted);
             }
@@ -353,13 +353,13 @@ namespace TelviTec.WebServiceProxy
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void eraseCameraStorage(string sessionId, ServerCyvitixID cameraId) {
+        public void eraseCameraStorage(string sessionId, ServerViqID cameraId) {
             this.Invoke("eraseCameraStorage", new object[] {
                         sessionId,
                         cameraId});
         }
         
-        public System.IAsyncResult BegineraseCameraStorage(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BegineraseCameraStorage(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("eraseCameraStorage", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -369,11 +369,11 @@ namespace TelviTec.WebServiceProxy
             this.EndInvoke(asyncResult);
         }
         
-        public void eraseCameraStorageAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void eraseCameraStorageAsync(string sessionId, ServerViqID cameraId) {
             this.eraseCameraStorageAsync(sessionId, cameraId, null);
         }
         
-        public void eraseCameraStorageAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void eraseCameraStorageAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.eraseCameraStorageOperationCompleted == null)) {
                 this.eraseCameraStorageOperationCompleted = new System.Threading.SendOrPostCallback(this.OneraseCameraStorageOperationCompleted);
             }
@@ -390,14 +390,14 @@ namespace TelviTec.WebServiceProxy
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void setCameraZoom(string sessionId, ServerCyvitixID cameraId, int zoom) {
+        public void setCameraZoom(string sessionId, ServerViqID cameraId, int zoom) {
             this.Invoke("setCameraZoom", new object[] {
                         sessionId,
                         cameraId,
                         zoom});
         }
         
-        public System.IAsyncResult BeginsetCameraZoom(string sessionId, ServerCyvitixID cameraId, int zoom, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginsetCameraZoom(string sessionId, ServerViqID cameraId, int zoom, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("setCameraZoom", new object[] {
                         sessionId,
                         cameraId,
@@ -408,11 +408,11 @@ namespace TelviTec.WebServiceProxy
             this.EndInvoke(asyncResult);
         }
         
-        public void setCameraZoomAsync(string sessionId, ServerCyvitixID cameraId, int zoom) {
+        public void setCameraZoomAsync(string sessionId, ServerViqID cameraId, int zoom) {
             this.setCameraZoomAsync(sessionId, cameraId, zoom, null);
         }
         
-        public void setCameraZoomAsync(string sessionId, ServerCyvitixID cameraId, int zoom, object userState) {
+        public void setCameraZoomAsync(string sessionId, ServerViqID cameraId, int zoom, object userState) {
             if ((this.setCameraZoomOperationCompleted == null)) {
                 this.setCameraZoomOperationCompleted = new System.Threading.SendOrPostCallback(this.OnsetCameraZoomOperationCompleted);
             }
@@ -430,14 +430,14 @@ namespace TelviTec.WebServiceProxy
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void setCameraFocus(string sessionId, ServerCyvitixID cameraId, int focus) {
+        public void setCameraFocus(string sessionId, ServerViqID cameraId, int focus) {
             this.Invoke("setCameraFocus", new object[] {
                         sessionId,
                         cameraId,
                         focus});
         }
         
-        public System.IAsyncResult BeginsetCameraFocus(string sessionId, ServerCyvitixID cameraId, int focus, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginsetCameraFocus(string sessionId, ServerViqID cameraId, int focus, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("setCameraFocus", new object[] {
                         sessionId,
                         cameraId,
@@ -448,11 +448,11 @@ namespace TelviTec.WebServiceProxy
             this.EndInvoke(asyncResult);
         }
         
-        public void setCameraFocusAsync(string sessionId, ServerCyvitixID cameraId, int focus) {
+        public void setCameraFocusAsync(string sessionId, ServerViqID cameraId, int focus) {
             this.setCameraFocusAsync(sessionId, cameraId, focus, null);
         }
         
-        public void setCameraFocusAsync(string sessionId, ServerCyvitixID cameraId, int focus, object userState) {
+        public void setCameraFocusAsync(string sessionId, ServerViqID cameraId, int focus, object userState) {
             if ((this.setCameraFocusOperationCompleted == null)) {
                 this.setCameraFocusOperationCompleted = new System.Threading.SendOrPostCallback(this.OnsetCameraFocusOperationCompleted);
             }
@@ -470,13 +470,13 @@ namespace TelviTec.WebServiceProxy
         }
 
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void autoFocus(string sessionId, ServerCyvitixID cameraId) {
+        public void autoFocus(string sessionId, ServerViqID cameraId) {
             this.Invoke("autoFocus", new object[] {
                         sessionId,
                         cameraId});
         }
         
-        public System.IAsyncResult BeginautoFocus(string sessionId, ServerCyvitixID cameraId, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginautoFocus(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("autoFocus", new object[] {
                         sessionId,
                         cameraId}, callback, asyncState);
@@ -486,11 +486,11 @@ namespace TelviTec.WebServiceProxy
             this.EndInvoke(asyncResult);
         }
         
-        public void autoFocusAsync(string sessionId, ServerCyvitixID cameraId) {
+        public void autoFocusAsync(string sessionId, ServerViqID cameraId) {
             this.autoFocusAsync(sessionId, cameraId, null);
         }
         
-        public void autoFocusAsync(string sessionId, ServerCyvitixID cameraId, object userState) {
+        public void autoFocusAsync(string sessionId, ServerViqID cameraId, object userState) {
             if ((this.autoFocusOperationCompleted == null)) {
                 this.autoFocusOperationCompleted = new System.Threading.SendOrPostCallback(this.OnautoFocusOperationCompleted);
             }
@@ -507,7 +507,7 @@ namespace TelviTec.WebServiceProxy
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void ptzMove(string sessionId, ServerCyvitixID cameraId, int horzSpeed, int vertSpeed) {
+        public void ptzMove(string sessionId, ServerViqID cameraId, int horzSpeed, int vertSpeed) {
             this.Invoke("ptzMove", new object[] {
                         sessionId,
                         cameraId,
@@ -515,7 +515,7 @@ namespace TelviTec.WebServiceProxy
                         vertSpeed});
         }
         
-        public System.IAsyncResult BeginptzMove(string sessionId, ServerCyvitixID cameraId, int horzSpeed, int vertSpeed, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzMove(string sessionId, ServerViqID cameraId, int horzSpeed, int vertSpeed, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("ptzMove", new object[] {
                         sessionId,
                         cameraId,
@@ -527,11 +527,11 @@ namespace TelviTec.WebServiceProxy
             this.EndInvoke(asyncResult);
         }
         
-        public void ptzMoveAsync(string sessionId, ServerCyvitixID cameraId, int horzSpeed, int vertSpeed) {
+        public void ptzMoveAsync(string sessionId, ServerViqID cameraId, int horzSpeed, int vertSpeed) {
             this.ptzMoveAsync(sessionId, cameraId, horzSpeed, vertSpeed, null);
         }
         
-        public void ptzMoveAsync(string sessionId, ServerCyvitixID cameraId, int horzSpeed, int vertSpeed, object userState) {
+        public void ptzMoveAsync(string sessionId, ServerViqID cameraId, int horzSpeed, int vertSpeed, object userState) {
             if ((this.ptzMoveOperationCompleted == null)) {
                 this.ptzMoveOperationCompleted = new System.Threading.SendOrPostCallback(this.OnptzMoveOperationCompleted);
             }
@@ -550,14 +550,14 @@ namespace TelviTec.WebServiceProxy
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void ptzZoom(string sessionId, ServerCyvitixID cameraId, bool wide) {
+        public void ptzZoom(string sessionId, ServerViqID cameraId, bool wide) {
             this.Invoke("ptzZoom", new object[] {
                         sessionId,
                         cameraId,
                         wide});
         }
         
-        public System.IAsyncResult BeginptzZoom(string sessionId, ServerCyvitixID cameraId, bool wide, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginptzZoom(string sessionId, ServerViqID cameraId, bool wide, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("ptzZoom", new object[] {
                         sessionId,
                         cameraId,
@@ -568,11 +568,11 @@ namespace TelviTec.WebServiceProxy
             this.EndInvoke(asyncResult);
         }
         
-        public void ptzZoomAsync(string sessionId, ServerCyvitixID cameraId, bool wide) {
+        public void ptzZoomAsync(string sessionId, ServerViqID cameraId, bool wide) {
             this.ptzZoomAsync(sessionId, cameraId, wide, null);
         }
         
-        public void ptzZoomAsync(string sessionId, ServerCyvitixID cameraId, bool wide, object userState) {
+        public void ptzZoomAsync(string sessionId, ServerViqID cameraId, bool wide, object userState) {
             if ((this.ptzZoomOperationCompleted == null)) {
                 this.ptzZoomOperationCompleted = new System.Threading.SendOrPostCallback(this.OnptzZoomOperationCompleted);
             }
@@ -590,7 +590,7 @@ namespace TelviTec.WebServiceProxy
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void ptzFocus(string sessionId, ServerCyvitixID cameraId, bool near) {
+        public void ptzFocus(string sessionId, ServerViqID cameraId, bool near) {
             this.Invoke("ptzFocus", new object[] {
                         sessionId,
                         cameraId,

@@ -13,7 +13,7 @@ namespace TelviTec.FusionView.UISupport
 
 			if (incident != null)
 			{
-				ServerCyvitixID cameraID = incident.PrimaryCameraID;
+				ServerViqID cameraID = incident.PrimaryCameraID;
 
 				if (cameraID == null)
 				{
@@ -81,7 +81,7 @@ namespace TelviTec.FusionView.UISupport
 			return movie;
 		}
 
-		public static Movie CreateHistorical(ServerCyvitixID cameraID, DateTime cameraStartTime, DateTime startTime, DateTime endTime)
+		public static Movie CreateHistorical(ServerViqID cameraID, DateTime cameraStartTime, DateTime startTime, DateTime endTime)
 		{
 			Movie movie = null;
 

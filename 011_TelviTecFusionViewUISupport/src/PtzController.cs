@@ -222,7 +222,7 @@ namespace TelviTec.FusionView.UISupport
 		/// to, queues a stop that matches the last action. Also called from sendPtzCommand while
 		/// the lock is already held, which works because Monitor locks are re-entrant.
 		/// </summary>
-		public void HandlePtzControlToCameraLost(ServerCyvitixID cameraId)
+		public void HandlePtzControlToCameraLost(ServerViqID cameraId)
 		{
 			if (cameraId == null)
 			{

@@ -27,7 +27,7 @@ namespace TelviTec.FusionView.CloudSetup
 		/// is removed once, in operationWithDeviceCompleted, and every removal moves the progress
 		/// bar one step.
 		/// </summary>
-		List<ServerCyvitixID>              _processingDeviceIDs = new List<ServerCyvitixID>();
+		List<ServerViqID>              _processingDeviceIDs = new List<ServerViqID>();
 		string                         _progressTitle = "";
 		string                         _userName;
 		eResolveType                   _resolveType;
@@ -211,7 +211,7 @@ namespace TelviTec.FusionView.CloudSetup
 
 		#region internal utilities
 
-		private void loginToCamera(ServerCyvitixID deviceId, string userName, string password)
+		private void loginToCamera(ServerViqID deviceId, string userName, string password)
 		{
 			// The second argument is the thread's timeout. If the start call returns false or
 			// throws, the device is completed at once, so the progress count still reaches zero.
@@ -287,7 +287,7 @@ namespace TelviTec.FusionView.CloudSetup
 			}
 		}
 
-		private void on_EventCameraWakingUpChanged(ServerCyvitixID deviceId)
+		private void on_EventCameraWakingUpChanged(ServerViqID deviceId)
 		{
 			if (_processingDeviceIDs.Contains(deviceId))
 			{
@@ -308,7 +308,7 @@ namespace TelviTec.FusionView.CloudSetup
 			}
 		}
 
-		private void operationWithDeviceCompleted(ServerCyvitixID deviceId)
+		private void operationWithDeviceCompleted(ServerViqID deviceId)
 		{
 			_log.Write("!@! operationWithDeviceCompleted {0}. Called from {1}", deviceId.ToStringShort(), Util.GetCallStack(6));
 
