@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using TelviTec.FusionView.Utilities;
 using TelviTec.PSIA;
 using TelviTec.WebServiceProxy;
-using TelviTec.ResourcesVersion3;
 
 namespace TelviTec.FusionView.UILogic
 {

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using TelviTec.WebServiceProxy;
 using TelviTec.FusionView.Utilities;
 using TelviTec.FusionView.Resources;
-using TelviTec.ClientSystem;
 
 using System.Windows.Forms;
 using System.Text.RegularExpressions;

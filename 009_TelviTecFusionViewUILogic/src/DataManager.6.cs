@@ -8,7 +8,6 @@ namespace TelviTec.FusionView.UILogic
     using System.Web;
     using Logger = TelviTec.FusionView.Utilities.Logger;
     using TelviTec.FusionView.Utilities;
-    using TelviTec.FusionView.WebServiceManager;
     using TelviTec.WebServiceProxy;
     using TelviTec.FusionView.UILogic.Properties;
 

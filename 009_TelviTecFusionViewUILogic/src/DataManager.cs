@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using TelviTec.FusionView.Communications;
 using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;
-using TelviTec.FusionView.UILogic.Alarm;
-using TelviTec.FusionView.UILogic.Constants;
 
 namespace TelviTec.FusionView.UILogic
 {

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using TelviTec.FusionView.Utilities;
-using TelviTec.Network;
 
 namespace TelviTec.FusionView.UILogic
 {

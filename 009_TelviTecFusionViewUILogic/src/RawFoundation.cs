@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 
-using TelviTec.Admin;
 using TelviTec.WebServiceProxy;
-using TelviTec.FusionView.Data;
 using TelviTec.FusionView.Utilities;
 using TelviTec.FusionView.Utilities.Replayer;
 

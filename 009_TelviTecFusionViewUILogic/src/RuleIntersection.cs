@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;
-using TelviTec.Admin;
 
 namespace TelviTec.FusionView.UILogic
 {

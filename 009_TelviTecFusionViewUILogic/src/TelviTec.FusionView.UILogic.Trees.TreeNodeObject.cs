@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 
-using TelviTec.Utilities.Log.Client.ConsoleLogClient;
 using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;
 

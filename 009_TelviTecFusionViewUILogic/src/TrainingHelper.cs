@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using TelviTec.FusionView.Utilities;
-using TelviTec.W3C;
 
 namespace TelviTec.FusionView.UILogic
 {

@@ -2,12 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using TelviTec.FusionView.Utilities;
-using TelviTec.Video;
-using TelviTec.Video.Behaviors;
-using TelviTec.Video.Calibration;
-using TelviTec.Video.CodecConfiguration;
-using TelviTec.Video.Regions;
-using TelviTec.WebServiceProvider;
 
 namespace TelviTec.FusionView.UILogic
 {

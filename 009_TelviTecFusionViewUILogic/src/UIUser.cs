@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using TelviTec.Sitemap;
 using TelviTec.FusionView.Resources;
 using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 
-using TelviTec.Sitemap;
 using TelviTec.FusionView.Resources;
 using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using TelviTec.FusionView.Utilities;
-using TelviTec.Sitemap;
 using TelviTec.WebServiceProxy;
 using TelviTec.FusionView.Resources;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using FusionWebService;
 using TelviTec.FusionView.Utilities;
-using TelviTec.Utilities;
 using TelviTec.WebServiceProxy;
 
 namespace TelviTec.FusionView.UILogic
