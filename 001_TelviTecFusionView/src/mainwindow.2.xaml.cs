@@ -25,7 +25,7 @@ using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;
 using Misc = TelviTec.FusionView.UISupport.Misc;
-using CyvitixButton = TelviTec.FusionView.ControlLib.CyvitixButton;
+using ViqButton = TelviTec.FusionView.ControlLib.ViqButton;
 using DebugIni = TelviTec.FusionView.Utilities.DebugIni;
 using Screen = System.Windows.Forms.Screen;
 #endregion
@@ -846,7 +846,7 @@ namespace TelviTec.FusionView
         {
             if (!AdHocTestStarter.IsInitialized)
             {
-                CyvitixButton xButton = new CyvitixButton();
+                ViqButton xButton = new ViqButton();
                 xButton.Content = "Test";
                 xButton.VerticalAlignment = VerticalAlignment.Bottom;
                 xButton.HorizontalAlignment = HorizontalAlignment.Left;

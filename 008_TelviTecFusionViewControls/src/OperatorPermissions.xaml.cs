@@ -14,7 +14,7 @@ namespace TelviTec.FusionView.Controls
     public partial class OperatorPermissions
     {
         #region Data
-        private List<CyvitixCheckBox> _userRightCheckBoxes = new List<CyvitixCheckBox>();
+        private List<ViqCheckBox> _userRightCheckBoxes = new List<ViqCheckBox>();
         private bool _isEnabled;
         private SecurityManager _sm = SecurityManager.GetInstance();
         private List<bool?> _originalPermissions;
@@ -34,7 +34,7 @@ namespace TelviTec.FusionView.Controls
             {
                 Style style = this.Resources["CheckBox"] as Style;
 
-                CyvitixCheckBox cyvitixCheckBox = new CyvitixCheckBox();
+                ViqCheckBox cyvitixCheckBox = new ViqCheckBox();
                 cyvitixCheckBox.Style = style;
                 // The tag holds the right so the change handler can tell which rule applies.
                 cyvitixCheckBox.Tag = currRight;
@@ -79,7 +79,7 @@ namespace TelviTec.FusionView.Controls
                 _originalPermissions = value;
                 for (int i = 0; i < _userRightCheckBoxes.Count; i++)
                 {
-                    CyvitixCheckBox chkBox = _userRightCheckBoxes[i];
+                    ViqCheckBox chkBox = _userRightCheckBoxes[i];
                     // Missing or short input leaves the remaining boxes unchecked; a null list
                     // clears all of them.
                     chkBox.IsChecked = false;

@@ -18,7 +18,7 @@ namespace TelviTec.FusionView.Controls
         bool _isInitialized;
         RuleEditManager _ruleEditManager;
 
-        private List<ControlLib.CyvitixCheckBox> _alarmOutputs = new List<ControlLib.CyvitixCheckBox>();
+        private List<ControlLib.ViqCheckBox> _alarmOutputs = new List<ControlLib.ViqCheckBox>();
         private ServerViqID _videoServerId;
         private string[] _videoServerOutputNames = null;
 
@@ -34,7 +34,7 @@ namespace TelviTec.FusionView.Controls
 
             this.Background = System.Windows.Media.Brushes.Transparent;
 
-            foreach (ControlLib.CyvitixCheckBox cb in _alarmOutputs)
+            foreach (ControlLib.ViqCheckBox cb in _alarmOutputs)
             {
                 cb.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.White);
             }
@@ -279,7 +279,7 @@ namespace TelviTec.FusionView.Controls
                     if (videoServer == null)
                         return;
 
-                    foreach (ControlLib.CyvitixCheckBox cb in this._alarmOutputs)
+                    foreach (ControlLib.ViqCheckBox cb in this._alarmOutputs)
                     {
                         cb.IsChecked = false;
                     }
@@ -327,7 +327,7 @@ namespace TelviTec.FusionView.Controls
             // on_AlarmOutputSelectionChanged.
             for (int i = 0; i < _videoServerOutputNames.Length; ++i)
             {
-                ControlLib.CyvitixCheckBox cb = _alarmOutputs[i];
+                ControlLib.ViqCheckBox cb = _alarmOutputs[i];
                 cb.Content = _videoServerOutputNames[i];
                 cb.IsChecked = _ruleEditManager.CommonAlarmOutputs[i];
             }
@@ -362,7 +362,7 @@ namespace TelviTec.FusionView.Controls
                 if (this.xAlarmOutput.IsChecked == true && xAlarmOutputPanel.Visibility == Visibility.Visible)    // Only check if alarm outputs are configurable
                 {
                     bool foundOne = false;
-                    foreach (ControlLib.CyvitixCheckBox cb in _alarmOutputs)
+                    foreach (ControlLib.ViqCheckBox cb in _alarmOutputs)
                     {
                         if (cb.IsChecked == true)
                         {
@@ -558,7 +558,7 @@ namespace TelviTec.FusionView.Controls
         //---------------------------------------------
         private void on_AlarmOutputSelectionChanged(object sender, RoutedEventArgs e)
         {
-            ControlLib.CyvitixCheckBox cb = sender as ControlLib.CyvitixCheckBox;
+            ControlLib.ViqCheckBox cb = sender as ControlLib.ViqCheckBox;
             // Tag holds the 0-based output index as text, set in the XAML.
             int outputIndex = Util.ParseIntNeutral(cb.Tag as string);
             _ruleEditManager.SetAlarmOutputEnabled(outputIndex, cb.IsChecked);

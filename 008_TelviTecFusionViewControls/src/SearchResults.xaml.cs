@@ -464,7 +464,7 @@ namespace TelviTec.FusionView.Controls
         /*--------------------------------------------------------------*/
         private Button createDebugMessageButton(UIIncident incident)
         {
-            CyvitixButton button = new CyvitixButton();
+            ViqButton button = new ViqButton();
 
             button.Style = System.Windows.Application.Current.Resources["FusionTextButton"] as System.Windows.Style;
 

@@ -48,11 +48,11 @@ namespace TelviTec.FusionView.CloudSetup
         /// <summary>
         /// The toggle button comes from Tag. It is null when Tag holds anything else.
         /// </summary>
-        public CyvitixTextToggleButton ToggleButton
+        public ViqTextToggleButton ToggleButton
         {
             get
             {
-                return Tag as CyvitixTextToggleButton;
+                return Tag as ViqTextToggleButton;
             }
         }
         public string PageTitle
