@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using TelviTec.CameraEngine;
 
 namespace TelviTec.FusionView.Utilities
 {
