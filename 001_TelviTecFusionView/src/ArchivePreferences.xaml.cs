@@ -113,7 +113,7 @@ namespace TelviTec.FusionView
             // they are saved.
             if (!_sm.IsKnownUser(xUserName.Text.Trim(), xPassword.Password.Trim()))
             {
-                ViqMessageBox.ShowError("ErrInvalidUserCredentials");
+                CyvitixMessageBox.ShowError("ErrInvalidUserCredentials");
                 xUserName.SelectAll();
                 xUserName.Focus();
                 return false;
@@ -124,7 +124,7 @@ namespace TelviTec.FusionView
                 _config.storeUserPath == "" ||
                 _config.storePath == "")
             {
-                ViqMessageBox.ShowError("ErrInvalidArchiverRoot");
+                CyvitixMessageBox.ShowError("ErrInvalidArchiverRoot");
                 xArchiveRootFolder.SelectAll();
                 xArchiveRootFolder.Focus();
                 return false;
@@ -135,7 +135,7 @@ namespace TelviTec.FusionView
 
                 if (!Directory.Exists(root))
                 {
-                    ViqMessageBox.ShowError("ErrInvalidArchiverRoot");
+                    CyvitixMessageBox.ShowError("ErrInvalidArchiverRoot");
                     xArchiveRootFolder.SelectAll();
                     xArchiveRootFolder.Focus();
                     return false;
@@ -146,7 +146,7 @@ namespace TelviTec.FusionView
                 (xRadioAgingSize.IsChecked != true) &&
                 (xRadioAgingNever.IsChecked != true))
             {
-                ViqMessageBox.ShowError("ErrInvalidArchiverCleanupType");
+                CyvitixMessageBox.ShowError("ErrInvalidArchiverCleanupType");
                 xRadioAgingDays.Focus();
                 return false;
             }
@@ -162,7 +162,7 @@ namespace TelviTec.FusionView
             if (xArchiveRootFolder.Text != _config.storeUserPath &&
                 !pathToConfigPath(xArchiveRootFolder.Text, false))
             {
-                ViqMessageBox.ShowError("ErrInvalidArchiverRoot");
+                CyvitixMessageBox.ShowError("ErrInvalidArchiverRoot");
                 return;
             }
 
@@ -195,9 +195,9 @@ namespace TelviTec.FusionView
                 {
                     _wsw.SetArchiverConfiguration(_config);
                 }
-                catch (ViqException vex)
+                catch (CyvitixException vex)
                 {
-                    ViqMessageBox.Show(vex.Error, false);
+                    CyvitixMessageBox.Show(vex.Error, false);
                     return;
                 }
                 Close();
@@ -247,7 +247,7 @@ namespace TelviTec.FusionView
             Logger.Assert(_config != null, "Server returned null Archiver Configuration");
             if (_config == null)
             {
-                ViqMessageBox.ShowError("ErrGetArchiverConfigFailed");
+                CyvitixMessageBox.ShowError("ErrGetArchiverConfigFailed");
                 Close();
                 return;
             }

@@ -22,7 +22,7 @@ namespace TelviTec.FusionView
         private    List<UICamera> _cameras = new List<UICamera>();
         private    ArchiveCameraConfigIntersection _configIntersection;
         private    List<ArchiverCameraConfiguration> _configsToSave;    // configs that need to be saved
-        private     List<ViqError> _saveErrors;
+        private     List<CyvitixError> _saveErrors;
         private    WebServiceWrapper _wsw;
         private    DataManager _dm;
         private    SecurityManager _sm;
@@ -373,9 +373,9 @@ namespace TelviTec.FusionView
                     // save                    
                     _wsw.SetArchiverCameraConfigurationAsync(cfg);
                 }
-                catch (ViqException ex)
+                catch (CyvitixException ex)
                 {
-                    ViqMessageBox.Show(ex.Error, false);
+                    CyvitixMessageBox.Show(ex.Error, false);
                 }
             }
             Close();
@@ -426,7 +426,7 @@ namespace TelviTec.FusionView
             validateConfig();
         }
      
-        private void on_SetArchiverCameraConfigurationCompleted(ArchiverCameraConfiguration config, ViqError err)
+        private void on_SetArchiverCameraConfigurationCompleted(ArchiverCameraConfiguration config, CyvitixError err)
         {            
             Logger.Assert(config != null);
             Logger.Assert(_configsToSave.Contains(config));
@@ -435,7 +435,7 @@ namespace TelviTec.FusionView
                 // Errors accumulate across all pending saves and are reported once at the end.
                 if (_saveErrors == null)
                 {
-                    _saveErrors = new List<ViqError>();
+                    _saveErrors = new List<CyvitixError>();
                 }
                 _saveErrors.Add(err);
             }
@@ -450,7 +450,7 @@ namespace TelviTec.FusionView
                 if (_saveErrors != null)
                 {
                     // Only the first error is shown, even when several saves failed.
-                    ViqMessageBox.Show(_saveErrors[0], false);
+                    CyvitixMessageBox.Show(_saveErrors[0], false);
                 }                
                 // This is the last pending save, so this handler is no longer needed; detaching
                 // here pairs with the conditional detach in Window_Closed.

@@ -185,7 +185,7 @@ namespace TelviTec.FusionView {
                 xCameraTree.NodeSelectionChanged += onNodeSelectionChanged;
             }
             else {
-                ViqMessageBox.ShowErrorText(UIText.Get("RootNodeIsNull"));
+                CyvitixMessageBox.ShowErrorText(UIText.Get("RootNodeIsNull"));
                 MiscUtils.ThrowStopEvent();
             }
         }
@@ -680,7 +680,7 @@ namespace TelviTec.FusionView {
         /// Actually remove camera tree node. This happens for existing and empty groups
         /// </summary>
         private void deleteGroup(UICameraGroup group) {
-            ViqError err;
+            CyvitixError err;
             DataManager.GetInstance().DeleteCameraGroup(group, out err);
         }
         /// <summary>
@@ -761,7 +761,7 @@ namespace TelviTec.FusionView {
             MessageBoxLauncher.EventMessageWindowClosed -= on_DeleteCamerasConfirmed;
             MessageBoxLauncher.EventMessageWindowClosed += on_DeleteCamerasConfirmed;
 
-            ViqMessageBox.Show(_messageList, UIText.Get("WarningMessageBoxTitle"), true);
+            CyvitixMessageBox.Show(_messageList, UIText.Get("WarningMessageBoxTitle"), true);
         }
         #endregion
 
@@ -1259,7 +1259,7 @@ namespace TelviTec.FusionView {
         /// reconnects is cleared. An error is reported only for reconnects started from this
         /// control.
         /// </summary>
-        public void onCameraReconnected(UICamera camera, ViqError err) {
+        public void onCameraReconnected(UICamera camera, CyvitixError err) {
             if (camera == null) {
                 // All cameras have reloaded
                 _log.WriteError("onCameraReconnected: camera is null. Clearing _camerasToReconnect");
@@ -1269,7 +1269,7 @@ namespace TelviTec.FusionView {
             if (_camerasToReconnect.Contains(camera.ID)) {
                 _camerasToReconnect.Remove(camera.ID);
                 if (err != null) {
-                    ViqMessageBox.ShowError("ErrCameraReconnect", camera.Name);
+                    CyvitixMessageBox.ShowError("ErrCameraReconnect", camera.Name);
                 }
             }
             // A reconnect that succeeds selects the selected camera again, so the controls that
@@ -1446,7 +1446,7 @@ namespace TelviTec.FusionView {
         }
         /// <summary>
         /// Discovery runs on a BelowNormal background thread. The completion callback always clears
-        /// the in-progress flag and turns the button on again. Only a ViqException is shown to the
+        /// the in-progress flag and turns the button on again. Only a CyvitixException is shown to the
         /// user.
         /// </summary>
         void DiscoveryButton_Click(object sender, RoutedEventArgs e) {
@@ -1469,10 +1469,10 @@ namespace TelviTec.FusionView {
                 Progress.Finish();
                 _discoveryInProgress = false;
                 DiscoveryButton.IsEnabled = true;
-                if (ex != null && ex is ViqException) {
-                    ViqException ve = ex as ViqException;
+                if (ex != null && ex is CyvitixException) {
+                    CyvitixException ve = ex as CyvitixException;
                     ve.Error.LogError();
-                    ViqMessageBox.Show(ve.Error, false);
+                    CyvitixMessageBox.Show(ve.Error, false);
                 }
             }, ThreadPriority.BelowNormal);
         }
@@ -1636,7 +1636,7 @@ namespace TelviTec.FusionView {
             // A progress window that is still open means an import or export is running, so a
             // second import is refused.
             if (_treeExporterProgress != null) {
-                ViqMessageBox.ShowWarning("DeviceTreeImportInProgress");
+                CyvitixMessageBox.ShowWarning("DeviceTreeImportInProgress");
             }
             else {
                 string fpath = "";
@@ -1647,7 +1647,7 @@ namespace TelviTec.FusionView {
                 }
                 openFileDialog.Filter = UIText.Get("CameraTreeFilesFilter");
                 if (openFileDialog.ShowDialog(MiscUtils.ApplicationWindow).GetValueOrDefault()) {
-                    if (ViqMessageBox.ShowQuestion(MiscUtils.ApplicationWindow, "ImportingCameraTreeQuestion") == MessageBoxResult.Yes) {
+                    if (CyvitixMessageBox.ShowQuestion(MiscUtils.ApplicationWindow, "ImportingCameraTreeQuestion") == MessageBoxResult.Yes) {
                         fpath = openFileDialog.FileName;
                         _lastTreeExportFolder = Path.GetDirectoryName(fpath);
                         import = true;
@@ -1686,7 +1686,7 @@ namespace TelviTec.FusionView {
                             _treeImporter.PopulateCameraTree();
                         }
                         else {
-                            ViqMessageBox.ShowError("ErrImportingCameraTree");
+                            CyvitixMessageBox.ShowError("ErrImportingCameraTree");
                         }
                     });
                 }
@@ -1707,7 +1707,7 @@ namespace TelviTec.FusionView {
                     _treeImporter.HarvestResultsOfImport();
                     string msg = _treeImporter.GetErrorMessage();
                     if (msg != "") {
-                        ViqMessageBox.ShowModelessText(msg, UIText.Get("CameraTreeImport"), true, MiscUtils.WindowPosition.Center);
+                        CyvitixMessageBox.ShowModelessText(msg, UIText.Get("CameraTreeImport"), true, MiscUtils.WindowPosition.Center);
                     }
                     _treeImporter.UnsubscribeFromImportCanceled();
                     _treeImporter = null;

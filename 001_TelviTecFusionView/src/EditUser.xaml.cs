@@ -169,7 +169,7 @@ namespace TelviTec.FusionView
         {
             if (xUserName.Text.Trim() == String.Empty)
             {
-                ViqMessageBox.ShowError("ErrInvalidUserName");
+                CyvitixMessageBox.ShowError("ErrInvalidUserName");
                 xUserName.SelectAll();
                 xUserName.Focus();
                 return;
@@ -178,7 +178,7 @@ namespace TelviTec.FusionView
             int minPasswordChars = 4;
             if (xPasswordsDiffer.Visibility != Visibility.Visible && xPassword.Password.Length < minPasswordChars)
             {
-                ViqMessageBox.ShowError("ErrPasswordTooShortFormat", minPasswordChars.ToString());
+                CyvitixMessageBox.ShowError("ErrPasswordTooShortFormat", minPasswordChars.ToString());
                 xPassword.Password = "";
                 xConfirmPassword.Password = "";
                 xPassword.Focus();
@@ -187,7 +187,7 @@ namespace TelviTec.FusionView
 
             if (xPassword.Password != xConfirmPassword.Password)
             {
-                ViqMessageBox.ShowError("ErrPasswordsDonotMatch");
+                CyvitixMessageBox.ShowError("ErrPasswordsDonotMatch");
                 xPassword.Password = "";
                 xConfirmPassword.Password = "";
                 xPassword.Focus();

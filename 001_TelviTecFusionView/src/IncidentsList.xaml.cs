@@ -39,7 +39,7 @@ namespace TelviTec.FusionView
         List<ServerViqID> _incidentIDsToAcknowledge = new List<ServerViqID>();
         private WebServiceWrapper _wsw = WebServiceWrapper.GetInstance();
 
-        public event GenericEventHandler<ServerViqID, ViqError> EventIncidentAcknowledged;
+        public event GenericEventHandler<ServerViqID, CyvitixError> EventIncidentAcknowledged;
         public event GenericEventHandler<UIIncident> EventIncidentDoubleClicked;
 
         private Logger _log = Logger.GetInstance();
@@ -362,7 +362,7 @@ namespace TelviTec.FusionView
             }
         }
 
-        private void on_EventIncidentAckCompleted(UIIncident incident, ViqError err)
+        private void on_EventIncidentAckCompleted(UIIncident incident, CyvitixError err)
         {
             if (_incidentIDsToAcknowledge.Contains(incident.ID))
             {
@@ -371,7 +371,7 @@ namespace TelviTec.FusionView
             }
         }
 
-        private void on_EventCameraIncidentsAckCompleted(ServerViqID[] incidentIDs, ViqError err)
+        private void on_EventCameraIncidentsAckCompleted(ServerViqID[] incidentIDs, CyvitixError err)
         {
             foreach (var incidentID in incidentIDs)
             {

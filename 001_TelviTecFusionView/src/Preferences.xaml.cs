@@ -106,7 +106,7 @@ namespace TelviTec.FusionView
                         // The settings above are already written to _config, but Persist, the
                         // broadcasts and Close run only when closeMe stays true.
                         closeMe = false;
-                        ViqMessageBox.ShowErrorText(errMsg);
+                        CyvitixMessageBox.ShowErrorText(errMsg);
                     }
                 }
                 else
@@ -115,13 +115,13 @@ namespace TelviTec.FusionView
                     if (errMsg != "")
                     {
                         closeMe = false;
-                        ViqMessageBox.ShowErrorText(errMsg);
+                        CyvitixMessageBox.ShowErrorText(errMsg);
                     }
                 }
             }
             // Clears every missing-sound flag first so files that now exist drop off, then
             // re-flags each missing one. This runs even when the dialog stays open.
-            ViqStatus.RemoveItem(ViqStatus.ItemType.AlarmSoundDirectory, "");
+            CyvitixStatus.RemoveItem(CyvitixStatus.ItemType.AlarmSoundDirectory, "");
             if (_config.AlarmSoundPreferences != null)
             {
                 foreach (AlarmSoundPreference pref in _config.AlarmSoundPreferences)
@@ -130,7 +130,7 @@ namespace TelviTec.FusionView
                     // set is flagged as missing.
                     if (!System.IO.File.Exists(pref.SoundFile))
                     {
-                        ViqStatus.AddItem(ViqStatus.ItemType.AlarmSoundDirectory, "", "", pref.SoundFile);
+                        CyvitixStatus.AddItem(CyvitixStatus.ItemType.AlarmSoundDirectory, "", "", pref.SoundFile);
                     }
                 }
             }

@@ -275,10 +275,10 @@ namespace TelviTec.FusionView
                     {
                         foreach (UIRuleGroup group in groupsToDelete)
                         {
-                            ViqError error;
+                            CyvitixError error;
                             if (!_dm.DeleteRuleGroup(group, out error))
                             {
-                                ViqMessageBox.Show(error, false);
+                                CyvitixMessageBox.Show(error, false);
                             }
                         }
                         UpdateRuleList();

@@ -51,7 +51,7 @@ namespace TelviTec.FusionView
 			string url = xProtocol.Text + xCameraIpAddress.Text + "/";
 			if ( xDeviceType.SelectedItem == xDeviceTypeRS )
 			{
-				MessageBoxResult messageBoxResult = ViqMessageBox.ShowYesNoCancelQuestionText( UIText.Get( "QuestionRebootAllBlades" ) );
+				MessageBoxResult messageBoxResult = CyvitixMessageBox.ShowYesNoCancelQuestionText( UIText.Get( "QuestionRebootAllBlades" ) );
 				if ( messageBoxResult == MessageBoxResult.Cancel )
 					return false;
 
@@ -281,7 +281,7 @@ namespace TelviTec.FusionView
 			// open.
 			if ( _firmwareUpgradeIsInProgress )
 			{
-				MessageBoxResult messageBoxResult = ViqMessageBox.ShowQuestion( this, "WarningFirmwareUpgradeIsStillOn" );
+				MessageBoxResult messageBoxResult = CyvitixMessageBox.ShowQuestion( this, "WarningFirmwareUpgradeIsStillOn" );
 				if ( messageBoxResult != MessageBoxResult.Yes )
 				{
 					e.Cancel = true;

@@ -126,7 +126,7 @@ namespace TelviTec.FusionView
                 return (true);
             }
 
-            MessageBoxResult result = ViqMessageBox.ShowWarningQuestionText(UIText.Get("TouchingCloudUserWarning"));
+            MessageBoxResult result = CyvitixMessageBox.ShowWarningQuestionText(UIText.Get("TouchingCloudUserWarning"));
             if (MessageBoxResult.Yes == result)
             {
                 return (true);
@@ -158,7 +158,7 @@ namespace TelviTec.FusionView
 
             // Local private variables for the thread to update locally
             UICameraUser newUser = dlg.CameraUsers[0];
-            ViqError error = null;
+            CyvitixError error = null;
 
             MiscUtils.DoThread(
                 "AddUser",
@@ -176,7 +176,7 @@ namespace TelviTec.FusionView
 
                     if (null != error)
                     {
-                        ViqMessageBox.Show(error, true);
+                        CyvitixMessageBox.Show(error, true);
                     }
                     else
                     {
@@ -224,7 +224,7 @@ namespace TelviTec.FusionView
             }
             showInfoMessage();
 
-            ViqError error = null;
+            CyvitixError error = null;
 
             MiscUtils.DoThread(
                 "UpdateUsers",
@@ -239,7 +239,7 @@ namespace TelviTec.FusionView
 
                     if (null != error)
                     {
-                        ViqMessageBox.Show(error, false);
+                        CyvitixMessageBox.Show(error, false);
                     }
 
                     // Refreshed even after an error, since some cameras may have been updated
@@ -263,7 +263,7 @@ namespace TelviTec.FusionView
             }
             showInfoMessage();
 
-            ViqError error = null;
+            CyvitixError error = null;
 
             MiscUtils.DoThread(
                 "DeleteUser",
@@ -279,7 +279,7 @@ namespace TelviTec.FusionView
 
                     if (null != error)
                     {
-                        ViqMessageBox.Show(error, false);
+                        CyvitixMessageBox.Show(error, false);
                     }
                     else
                     {

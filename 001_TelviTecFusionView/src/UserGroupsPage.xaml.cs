@@ -64,7 +64,7 @@ namespace TelviTec.FusionView
         private bool _operatorPermissionsChanged;
 
         // First error (or the general one for many errors) while applying permissions
-        private ViqError _applyError;
+        private CyvitixError _applyError;
 
         /// <summary>
         /// Separate brushes are used so the unselected group rows can be reset before the highlight
@@ -280,7 +280,7 @@ namespace TelviTec.FusionView
             long oldRights = operatorGroup.GetUserRights(camera.ID);
             // Captured on the UI thread, since the worker delegate must not read the control.
             var newPermissions = xPermissions.Permissions;
-            ViqError updateError = null;
+            CyvitixError updateError = null;
 
             MiscUtils.DoThread(
                 "UpdateOperatorRights_" + camera.ID.ToStringShort(),
@@ -333,7 +333,7 @@ namespace TelviTec.FusionView
                         }
                         else // Many errors, make a really general message the last error
                         {
-                            _applyError = new ViqError("ErrUpdateUserGroupOnMultipleCameras");
+                            _applyError = new CyvitixError("ErrUpdateUserGroupOnMultipleCameras");
                         }
                     }
 
@@ -345,7 +345,7 @@ namespace TelviTec.FusionView
                         this.closeInfoMessage();
                         if (null != _applyError)
                         {
-                            ViqMessageBox.Show(_applyError, false);
+                            CyvitixMessageBox.Show(_applyError, false);
 
                             // Reset settings after the update failure
                             this.handleSelectionChanged();
@@ -394,7 +394,7 @@ namespace TelviTec.FusionView
             // Checked here, as updatePermissionsOnCamera dereferences the group without a check.
             if (null == operatorGroup)
             {
-                ViqMessageBox.ShowErrorText(string.Format("Couldn't find operator group {0}", groupName));
+                CyvitixMessageBox.ShowErrorText(string.Format("Couldn't find operator group {0}", groupName));
                 return;
             }
             showInfoMessage();

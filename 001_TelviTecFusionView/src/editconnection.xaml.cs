@@ -140,7 +140,7 @@ namespace TelviTec.FusionView
                     MiscUtils.ParseEssentialVersion("2.0.0"))
                 {
                     xStreamingMethod.SelectedItem = xStreamOverUDP;
-                    ViqMessageBox.ShowError(this, "ErrCameraTooOldForTunneling");
+                    CyvitixMessageBox.ShowError(this, "ErrCameraTooOldForTunneling");
                 }
                 else
                 {
@@ -266,7 +266,7 @@ namespace TelviTec.FusionView
             Visibility = Visibility.Hidden;
         }
 
-        private void on_dm_EventUpdateCameraConnection(UICamera camera, AsynchTransactionData token, ViqError error)
+        private void on_dm_EventUpdateCameraConnection(UICamera camera, AsynchTransactionData token, CyvitixError error)
         {
             Logger.Assert(token != null, "Async token is null");
 
@@ -298,22 +298,22 @@ namespace TelviTec.FusionView
                         // camera's as {1}, so the parameters are swapped on purpose. Missing or
                         // null parameters become empty strings.
                         string text = string.Format(xIpAndPortNotUniqueText.Text, otherIPAddress, IPAddress);
-                        ViqMessageBox.ShowErrorText(this, text);
+                        CyvitixMessageBox.ShowErrorText(this, text);
                         return;
                     }
 
                     if (error.ErrorId == "SrvErrCanNotConnect")
                     {
-                        ViqMessageBox.Show(error, false /* report now */);
+                        CyvitixMessageBox.Show(error, false /* report now */);
                         return;
                     }
                     if (error.ErrorId == "SrvErrIncompatibleVersion")
                     {
-                        ViqMessageBox.Show(error, false /* report now */);
+                        CyvitixMessageBox.Show(error, false /* report now */);
                         return;
                     }
 
-                    ViqMessageBox.ShowErrorText(this, xEditConnectionFailedText.Text);
+                    CyvitixMessageBox.ShowErrorText(this, xEditConnectionFailedText.Text);
                 }
                 else
                 {

@@ -161,7 +161,7 @@ namespace TelviTec.FusionView.CloudSetup
                 // devices alone do not.
                 if (_devicesToLogin.Count > 0 || _devicesToForceLogin.Count > 0)
                 {
-                    if (ViqMessageBox.ShowQuestion("WantToFixDeviceProblems") == MessageBoxResult.Yes)
+                    if (CyvitixMessageBox.ShowQuestion("WantToFixDeviceProblems") == MessageBoxResult.Yes)
                     {
                         // On Yes the wizard goes to the relogin page instead of tree setup.
                         // changePage is called directly, so the leaving-page handling below is
@@ -223,22 +223,22 @@ namespace TelviTec.FusionView.CloudSetup
                     {
                         progressWnd.Close();
 
-                        ViqError error = null;
+                        CyvitixError error = null;
 
                         if (ex != null)
                         {
-                            error = new ViqError("LoginToCloudFailed");
+                            error = new CyvitixError("LoginToCloudFailed");
                             error.InnerErrorMessage = ex.Message;
                         }
                         else if (!isLoggedInCloud)
                         {
-                            error = new ViqError("LoginToCloudFailed");
+                            error = new CyvitixError("LoginToCloudFailed");
                         }
 
                         if (error != null)
                         {
                             // The login to cloud failed
-                            ViqMessageBox.Show(error, false);
+                            CyvitixMessageBox.Show(error, false);
                             xLoginPage.xPassword.Clear();
                         }
                         else
@@ -443,7 +443,7 @@ namespace TelviTec.FusionView.CloudSetup
 
         private void on_Finish(object sender, RoutedEventArgs e)
         {
-            if (ViqMessageBox.ShowQuestionText("Are you sure?") == MessageBoxResult.Yes)
+            if (CyvitixMessageBox.ShowQuestionText("Are you sure?") == MessageBoxResult.Yes)
             {
                 Close();
             }
