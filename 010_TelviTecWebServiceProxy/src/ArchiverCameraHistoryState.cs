@@ -1,7 +1,5 @@
 using System.Web.Services;
 using System.Xml.Serialization;
-using TelviTec.Resources;
-using TelviTec.Utilities;
 
 
 namespace TelviTec.WebServiceProxy {

@@ -1,6 +1,4 @@
 using System.Resources;
-using TelviTec.Resources;
-using TelviTec.Utilities;
 
 
 namespace TelviTec.WebServiceProxy {

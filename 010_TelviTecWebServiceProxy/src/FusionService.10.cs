@@ -59,13 +59,13 @@ namespace TelviTec.WebServiceProxy {
         /// is raised or thrown.
         /// </summary>
         private void OnptzFocusOperationCompleted(object arg) {
-            if ((this.ptzFocusCompleted != null)) {
+            if ((this.dy != null)) {
                 // InvokeAsync always hands in InvokeCompletedEventArgs. Results are not passed on
                 // because this operation returns nothing.
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // Failures reach the handler through Error instead of being thrown, and Cancelled
                 // is true after CancelAsync with this call's user state.
-                this.ptzFocusCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dy(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -116,9 +116,9 @@ namespace TelviTec.WebServiceProxy {
         /// With no subscriber, the completion and its error are discarded.
         /// </summary>
         private void OnptzStopOperationCompleted(object arg) {
-            if ((this.ptzStopCompleted != null)) {
+            if ((this.dz != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ptzStopCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dz(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -171,11 +171,11 @@ namespace TelviTec.WebServiceProxy {
         /// With no subscriber, the fetched presets and any error are dropped.
         /// </summary>
         private void OnptzGetPresetsOperationCompleted(object arg) {
-            if ((this.ptzGetPresetsCompleted != null)) {
+            if ((this.ea != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // Unlike the void operations, the typed arguments keep Results so the handler can
                 // read the preset array.
-                this.ptzGetPresetsCompleted(this, new ptzGetPresetsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ea(this, new ptzGetPresetsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -226,9 +226,9 @@ namespace TelviTec.WebServiceProxy {
         /// The outcome is discarded when no handler is attached.
         /// </summary>
         private void OnptzSetPresetOperationCompleted(object arg) {
-            if ((this.ptzSetPresetCompleted != null)) {
+            if ((this.eb != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ptzSetPresetCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.eb(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -279,9 +279,9 @@ namespace TelviTec.WebServiceProxy {
         /// Without a subscriber, the update result and any error are lost.
         /// </summary>
         private void OnptzUpdatePresetOperationCompleted(object arg) {
-            if ((this.ptzUpdatePresetCompleted != null)) {
+            if ((this.ec != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ptzUpdatePresetCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ec(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -330,9 +330,9 @@ namespace TelviTec.WebServiceProxy {
         /// Nothing is raised when no handler is subscribed.
         /// </summary>
         private void OnptzClearPresetOperationCompleted(object arg) {
-            if ((this.ptzClearPresetCompleted != null)) {
+            if ((this.ed != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ptzClearPresetCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ed(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -382,9 +382,9 @@ namespace TelviTec.WebServiceProxy {
         /// A dropped completion also drops any error from this request.
         /// </summary>
         private void OnptzGoToPresetOperationCompleted(object arg) {
-            if ((this.ptzGoToPresetCompleted != null)) {
+            if ((this.ee != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ptzGoToPresetCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ee(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -434,10 +434,10 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnptzIsHomeOperationCompleted(object arg) {
-            if ((this.ptzIsHomeCompleted != null)) {
+            if ((this.ef != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // The typed arguments keep Results so the handler can read the bool.
-                this.ptzIsHomeCompleted(this, new ptzIsHomeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ef(this, new ptzIsHomeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -486,9 +486,9 @@ namespace TelviTec.WebServiceProxy {
         /// With no subscriber, the completion and its error are dropped.
         /// </summary>
         private void OnptzSetIrisOpenOperationCompleted(object arg) {
-            if ((this.ptzSetIrisOpenCompleted != null)) {
+            if ((this.eg != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ptzSetIrisOpenCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.eg(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -535,9 +535,9 @@ namespace TelviTec.WebServiceProxy {
         /// Nothing is raised when no handler is subscribed.
         /// </summary>
         private void OnptzResetOperationCompleted(object arg) {
-            if ((this.ptzResetCompleted != null)) {
+            if ((this.eh != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ptzResetCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.eh(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -586,9 +586,9 @@ namespace TelviTec.WebServiceProxy {
         /// The outcome and any error are discarded without a subscriber.
         /// </summary>
         private void OnpauseAnalyticsOperationCompleted(object arg) {
-            if ((this.pauseAnalyticsCompleted != null)) {
+            if ((this.ei != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.pauseAnalyticsCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ei(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -635,9 +635,9 @@ namespace TelviTec.WebServiceProxy {
         /// Without a handler, the completion is dropped.
         /// </summary>
         private void OnlearnAndOptimizeAnalyticsOperationCompleted(object arg) {
-            if ((this.learnAndOptimizeAnalyticsCompleted != null)) {
+            if ((this.ej != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.learnAndOptimizeAnalyticsCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ej(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -686,10 +686,10 @@ namespace TelviTec.WebServiceProxy {
         /// With no subscriber, the status and any error are dropped.
         /// </summary>
         private void OngetArchiverStatusOperationCompleted(object arg) {
-            if ((this.getArchiverStatusCompleted != null)) {
+            if ((this.ek != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // The typed arguments keep Results so the handler can read the status.
-                this.getArchiverStatusCompleted(this, new getArchiverStatusCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ek(this, new getArchiverStatusCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -736,9 +736,9 @@ namespace TelviTec.WebServiceProxy {
         /// Nothing is raised when no handler is subscribed.
         /// </summary>
         private void OnsetArchiverConfigurationOperationCompleted(object arg) {
-            if ((this.setArchiverConfigurationCompleted != null)) {
+            if ((this.el != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.setArchiverConfigurationCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.el(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

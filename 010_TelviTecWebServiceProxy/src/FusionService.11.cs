@@ -14,9 +14,9 @@ namespace TelviTec.WebServiceProxy {
         /// error.
         /// </summary>
         private void OnsetArchiverCameraConfigurationOperationCompleted(object arg) {
-            if ((this.setArchiverCameraConfigurationCompleted != null)) {
+            if ((this.em != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.setArchiverCameraConfigurationCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.em(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -87,11 +87,11 @@ namespace TelviTec.WebServiceProxy {
         private void OngetArchiveHistoryOperationCompleted(object arg) {
             // The result is read only when a handler is attached. Otherwise the reply and any
             // error are discarded.
-            if ((this.getArchiveHistoryCompleted != null)) {
+            if ((this.en != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // Error and Cancelled are passed along so handlers can tell a failed or cancelled
                 // call from one that returned data.
-                this.getArchiveHistoryCompleted(this, new getArchiveHistoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.en(this, new getArchiveHistoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -145,9 +145,9 @@ namespace TelviTec.WebServiceProxy {
         
         private void OngetArchiveCameraHistoryOperationCompleted(object arg) {
             // With no handler attached, the reply is discarded.
-            if ((this.getArchiveCameraHistoryCompleted != null)) {
+            if ((this.eo != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.getArchiveCameraHistoryCompleted(this, new getArchiveCameraHistoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.eo(this, new getArchiveCameraHistoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -192,9 +192,9 @@ namespace TelviTec.WebServiceProxy {
         /// Without a handler, the result is dropped.
         /// </summary>
         private void OngetArchiveHistoryEntryOperationCompleted(object arg) {
-            if ((this.getArchiveHistoryEntryCompleted != null)) {
+            if ((this.ep != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.getArchiveHistoryEntryCompleted(this, new getArchiveHistoryEntryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ep(this, new getArchiveHistoryEntryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -245,9 +245,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetOldestAvailableVideoTimeOperationCompleted(object arg) {
-            if ((this.getOldestAvailableVideoTimeCompleted != null)) {
+            if ((this.eq != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.getOldestAvailableVideoTimeCompleted(this, new getOldestAvailableVideoTimeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.eq(this, new getOldestAvailableVideoTimeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -302,9 +302,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetVideoFilesOperationCompleted(object arg) {
-            if ((this.getVideoFilesCompleted != null)) {
+            if ((this.er != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.getVideoFilesCompleted(this, new getVideoFilesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.er(this, new getVideoFilesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -351,9 +351,9 @@ namespace TelviTec.WebServiceProxy {
         
         private void OnactivateManualAlarmOutputOperationCompleted(object arg) {
             // No result to forward, only the error, cancel flag and state.
-            if ((this.activateManualAlarmOutputCompleted != null)) {
+            if ((this.es != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.activateManualAlarmOutputCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.es(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -397,9 +397,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OndeactivateManualAlarmOutputOperationCompleted(object arg) {
-            if ((this.deactivateManualAlarmOutputCompleted != null)) {
+            if ((this.et != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.deactivateManualAlarmOutputCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.et(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -450,9 +450,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnstartAudioTestToneOperationCompleted(object arg) {
-            if ((this.startAudioTestToneCompleted != null)) {
+            if ((this.eu != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.startAudioTestToneCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.eu(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -496,9 +496,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnstopAudioTestToneOperationCompleted(object arg) {
-            if ((this.stopAudioTestToneCompleted != null)) {
+            if ((this.ev != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.stopAudioTestToneCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ev(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -547,9 +547,9 @@ namespace TelviTec.WebServiceProxy {
         
         private void OngetAnalyticsFilterOperationCompleted(object arg) {
             // The filter string reaches handlers only through the typed event args.
-            if ((this.getAnalyticsFilterCompleted != null)) {
+            if ((this.ew != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.getAnalyticsFilterCompleted(this, new getAnalyticsFilterCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ew(this, new getAnalyticsFilterCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -598,9 +598,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnsetAnalyticsFilterOperationCompleted(object arg) {
-            if ((this.setAnalyticsFilterCompleted != null)) {
+            if ((this.ex != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.setAnalyticsFilterCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ex(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

@@ -9,25 +9,6 @@ using System.Xml;
 
 namespace TelviTec.WebServiceProxy {
 
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerPlaylist))]
-[System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "2.0.50727.3038")]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerScheduleEntry))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerRuleSensor))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerTimeInterval))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerRuleRecipient))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerViqObjectData))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerViqObject))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerNamedValue))]
-[System.Diagnostics.DebuggerStepThroughAttribute()]
-[System.ComponentModel.DesignerCategoryAttribute("code")]
-[System.Web.Services.WebServiceBindingAttribute(Name="FusionLiteServiceSoapBinding", Namespace="http://127.0.0.1:8080/services/FusionLiteService")]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerVideoSearchResult))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerIncidentSearchResult))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerCameraSearchStatus))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ArchiverCameraStatus))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerSearchAppearanceTargetID))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerError))]
-[System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerCameraSessionCharacteristics))]
 public partial class FusionService : System.Web.Services.Protocols.SoapHttpClientProtocol {
 
     private void OngetRootCameraGroupOperationCompleted(object arg) {
@@ -68,9 +49,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnaddCameraGroupOperationCompleted(object arg) {
-        if ((this.addCameraGroupCompleted != null)) {
+        if ((this.k != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.addCameraGroupCompleted(this, new addCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.k(this, new addCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -111,9 +92,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnmoveCameraOperationCompleted(object arg) {
-        if ((this.moveCameraCompleted != null)) {
+        if ((this.l != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.moveCameraCompleted(this, new moveCameraCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.l(this, new moveCameraCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -154,9 +135,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnmoveCameraGroupOperationCompleted(object arg) {
-        if ((this.moveCameraGroupCompleted != null)) {
+        if ((this.m != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.moveCameraGroupCompleted(this, new moveCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.m(this, new moveCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -197,9 +178,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnupdateCameraGroupOperationCompleted(object arg) {
-        if ((this.updateCameraGroupCompleted != null)) {
+        if ((this.n != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.updateCameraGroupCompleted(this, new updateCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.n(this, new updateCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -240,9 +221,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OngetArchiverConfigurationOperationCompleted(object arg) {
-        if ((this.getArchiverConfigurationCompleted != null)) {
+        if ((this.o != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.getArchiverConfigurationCompleted(this, new getArchiverConfigurationCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.o(this, new getArchiverConfigurationCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -277,9 +258,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OngetArchiverCameraConfigurationsOperationCompleted(object arg) {
-        if ((this.getArchiverCameraConfigurationsCompleted != null)) {
+        if ((this.p != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.getArchiverCameraConfigurationsCompleted(this, new getArchiverCameraConfigurationsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.p(this, new getArchiverCameraConfigurationsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -314,9 +295,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OngetArchiverCameraConfigurationOperationCompleted(object arg) {
-        if ((this.getArchiverCameraConfigurationCompleted != null)) {
+        if ((this.q != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.getArchiverCameraConfigurationCompleted(this, new getArchiverCameraConfigurationCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.q(this, new getArchiverCameraConfigurationCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -354,9 +335,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OndeleteArchiverCameraConfigurationOperationCompleted(object arg) {
-        if ((this.deleteArchiverCameraConfigurationCompleted != null)) {
+        if ((this.r != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.deleteArchiverCameraConfigurationCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.r(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -391,9 +372,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OngetCamerasOperationCompleted(object arg) {
-        if ((this.getCamerasCompleted != null)) {
+        if ((this.s != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.getCamerasCompleted(this, new getCamerasCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.s(this, new getCamerasCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -431,9 +412,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnlogoffOperationCompleted(object arg) {
-        if ((this.logoffCompleted != null)) {
+        if ((this.t != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.logoffCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.t(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -465,9 +446,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnremoveMessageOperationCompleted(object arg) {
-        if ((this.removeMessageCompleted != null)) {
+        if ((this.u != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.removeMessageCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.u(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -505,9 +486,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnreconnectCameraOperationCompleted(object arg) {
-        if ((this.reconnectCameraCompleted != null)) {
+        if ((this.v != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.reconnectCameraCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.v(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -542,9 +523,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OngetAllCameraIdsOperationCompleted(object arg) {
-        if ((this.getAllCameraIdsCompleted != null)) {
+        if ((this.w != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.getAllCameraIdsCompleted(this, new getAllCameraIdsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.w(this, new getAllCameraIdsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 

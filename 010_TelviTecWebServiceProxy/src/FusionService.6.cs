@@ -61,15 +61,15 @@ namespace TelviTec.WebServiceProxy
 		}
 		
 		/// <summary>
-		/// Runs once for each finished updateStreamAsync call. If no handler is attached to br, the
+		/// Runs once for each finished updateStreamAsync call. If no handler is attached to updateStreamCompleted, the
 		/// outcome is dropped silently, and so is any error.
 		/// </summary>
 		private void OnupdateStreamOperationCompleted(object arg) {
-			if ((this.br != null)) {
+			if ((this.updateStreamCompleted != null)) {
 				System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
 				// Error, Cancelled and UserState are passed through unchanged. The reply array
 				// stays inside Results for the event args to unwrap.
-				this.br(this, new updateStreamCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+				this.updateStreamCompleted(this, new updateStreamCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
 			}
 		}
 		
@@ -119,11 +119,11 @@ namespace TelviTec.WebServiceProxy
 		}
 		
 		private void OnreleaseStreamOperationCompleted(object arg) {
-			if ((this.bs != null)) {
+			if ((this.releaseStreamCompleted != null)) {
 				System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
 				// This operation returns nothing, so plain AsyncCompletedEventArgs carry only the
 				// error, the cancellation flag and the user state.
-				this.bs(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+				this.releaseStreamCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
 			}
 		}
 		
@@ -168,9 +168,9 @@ namespace TelviTec.WebServiceProxy
 		}
 		
 		private void OngetAllNotificationServersOperationCompleted(object arg) {
-			if ((this.bt != null)) {
+			if ((this.getAllNotificationServersCompleted != null)) {
 				System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-				this.bt(this, new getAllNotificationServersCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+				this.getAllNotificationServersCompleted(this, new getAllNotificationServersCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
 			}
 		}
 		
@@ -213,9 +213,9 @@ namespace TelviTec.WebServiceProxy
 		}
 		
 		private void OngetNotificationServerOperationCompleted(object arg) {
-			if ((this.bu != null)) {
+			if ((this.getNotificationServerCompleted != null)) {
 				System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-				this.bu(this, new getNotificationServerCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+				this.getNotificationServerCompleted(this, new getNotificationServerCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
 			}
 		}
 		
@@ -262,9 +262,9 @@ namespace TelviTec.WebServiceProxy
 		}
 		
 		private void OnaddNotificationServerOperationCompleted(object arg) {
-			if ((this.bv != null)) {
+			if ((this.addNotificationServerCompleted != null)) {
 				System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-				this.bv(this, new addNotificationServerCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+				this.addNotificationServerCompleted(this, new addNotificationServerCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
 			}
 		}
 		
@@ -312,9 +312,9 @@ namespace TelviTec.WebServiceProxy
 		}
 		
 		private void OnupdateNotificationServerOperationCompleted(object arg) {
-			if ((this.bw != null)) {
+			if ((this.updateNotificationServerCompleted != null)) {
 				System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-				this.bw(this, new updateNotificationServerCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+				this.updateNotificationServerCompleted(this, new updateNotificationServerCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
 			}
 		}
 		
@@ -357,9 +357,9 @@ namespace TelviTec.WebServiceProxy
 		}
 		
 		private void OndeleteNotificationServerOperationCompleted(object arg) {
-			if ((this.bx != null)) {
+			if ((this.deleteNotificationServerCompleted != null)) {
 				System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-				this.bx(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+				this.deleteNotificationServerCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
 			}
 		}
 		
@@ -404,9 +404,9 @@ namespace TelviTec.WebServiceProxy
 		/// If no handler is attached to bz, a failed test in the event-driven form goes unreported.
 		/// </summary>
 		private void OntestNotificationServerOperationCompleted(object arg) {
-			if ((this.bz != null)) {
+			if ((this.testNotificationServerCompleted != null)) {
 				System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-				this.bz(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+				this.testNotificationServerCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
 			}
 		}
 
@@ -463,10 +463,10 @@ namespace TelviTec.WebServiceProxy
         /// </summary>
         private void OngetAllRecipientsOperationCompleted(object arg)
         {
-            if ((this.ca != null))
+            if ((this.getAllRecipientsCompleted != null))
             {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ca(this, new getAllRecipientsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getAllRecipientsCompleted(this, new getAllRecipientsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -519,10 +519,10 @@ namespace TelviTec.WebServiceProxy
 
         private void OnaddRecipientOperationCompleted(object arg)
         {
-            if ((this.cb != null))
+            if ((this.addRecipientCompleted != null))
             {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.cb(this, new addRecipientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.addRecipientCompleted(this, new addRecipientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -571,10 +571,10 @@ namespace TelviTec.WebServiceProxy
 
         private void OngetRecipientOperationCompleted(object arg)
         {
-            if ((this.cc != null))
+            if ((this.getRecipientCompleted != null))
             {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.cc(this, new getRecipientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getRecipientCompleted(this, new getRecipientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -625,10 +625,10 @@ namespace TelviTec.WebServiceProxy
 
         private void OnupdateRecipientOperationCompleted(object arg)
         {
-            if ((this.cd != null))
+            if ((this.updateRecipientCompleted != null))
             {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.cd(this, new updateRecipientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.updateRecipientCompleted(this, new updateRecipientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -678,10 +678,10 @@ namespace TelviTec.WebServiceProxy
         {
             // If no handler is attached to ce, a failed delete goes unnoticed in the event-driven
             // form.
-            if ((this.ce != null))
+            if ((this.deleteRecipientCompleted != null))
             {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ce(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.deleteRecipientCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -732,10 +732,10 @@ namespace TelviTec.WebServiceProxy
         private void OnsendTestMessageOperationCompleted(object arg)
         {
             // If no handler is attached to cf, the outcome of the test message is dropped.
-            if ((this.cf != null))
+            if ((this.sendTestMessageCompleted != null))
             {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.cf(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.sendTestMessageCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 

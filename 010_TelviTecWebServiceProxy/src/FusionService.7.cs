@@ -7,25 +7,6 @@ namespace TelviTec.WebServiceProxy {
     using System.Xml.Serialization;
     
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "2.0.50727.3038")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerScheduleEntry))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerNamedValue))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerViqObjectData))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerPlaylist))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerRuleRecipient))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerRuleSensor))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerTimeInterval))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerViqObject))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerIncidentSearchResult))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerCameraSearchStatus))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ArchiverCameraStatus))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerSearchAppearanceTargetID))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerError))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerCameraSessionCharacteristics))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerVideoSearchResult))]
-    [System.Web.Services.WebServiceBindingAttribute(Name="FusionLiteServiceSoapBinding", Namespace="http://127.0.0.1:8080/services/FusionLiteService")]
     public partial class FusionService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public System.IAsyncResult BegingetAllSchedules(string sessionId, ServerViqID cameraId, System.AsyncCallback callback, object asyncState) {

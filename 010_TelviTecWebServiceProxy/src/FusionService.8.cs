@@ -158,11 +158,11 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OndeleteUserOperationCompleted(object arg) {
-            if ((this.deleteUserCompleted != null)) {
+            if ((this.cw != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
                 // deleteUser has no result, so plain AsyncCompletedEventArgs is used. Handlers get
                 // only Error, Cancelled and UserState.
-                this.deleteUserCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.cw(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -206,9 +206,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetAllUserGroupsOperationCompleted(object arg) {
-            if ((this.getAllUserGroupsCompleted != null)) {
+            if ((this.cx != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.getAllUserGroupsCompleted(this, new getAllUserGroupsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.cx(this, new getAllUserGroupsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -253,9 +253,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetCameraUserGroupsOperationCompleted(object arg) {
-            if ((this.getCameraUserGroupsCompleted != null)) {
+            if ((this.cy != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.getCameraUserGroupsCompleted(this, new getCameraUserGroupsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.cy(this, new getCameraUserGroupsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -300,9 +300,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetUserGroupOperationCompleted(object arg) {
-            if ((this.getUserGroupCompleted != null)) {
+            if ((this.cz != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.getUserGroupCompleted(this, new getUserGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.cz(this, new getUserGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -352,9 +352,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnupdateUserGroupOperationCompleted(object arg) {
-            if ((this.updateUserGroupCompleted != null)) {
+            if ((this.da != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.updateUserGroupCompleted(this, new updateUserGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.da(this, new updateUserGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -399,9 +399,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetAllCameraSettingsOperationCompleted(object arg) {
-            if ((this.getAllCameraSettingsCompleted != null)) {
+            if ((this.db != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.getAllCameraSettingsCompleted(this, new getAllCameraSettingsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.db(this, new getAllCameraSettingsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -451,9 +451,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetCameraSettingsOperationCompleted(object arg) {
-            if ((this.getCameraSettingsCompleted != null)) {
+            if ((this.dc != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.getCameraSettingsCompleted(this, new getCameraSettingsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dc(this, new getCameraSettingsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -500,11 +500,11 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnsetCameraSettingsOperationCompleted(object arg) {
-            if ((this.setCameraSettingsCompleted != null)) {
+            if ((this.dd != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
                 // No result, so plain AsyncCompletedEventArgs is used, as for the other operations
                 // that return nothing.
-                this.setCameraSettingsCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dd(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -546,9 +546,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnrestoreFactoryCameraSettingsOperationCompleted(object arg) {
-            if ((this.restoreFactoryCameraSettingsCompleted != null)) {
+            if ((this.de != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.restoreFactoryCameraSettingsCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.de(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -590,9 +590,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnrestoreCameraSettingsOperationCompleted(object arg) {
-            if ((this.restoreCameraSettingsCompleted != null)) {
+            if ((this.df != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.restoreCameraSettingsCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.df(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -634,9 +634,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnsaveCameraSettingsOperationCompleted(object arg) {
-            if ((this.saveCameraSettingsCompleted != null)) {
+            if ((this.dg != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.saveCameraSettingsCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dg(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -678,9 +678,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnrestoreFactoryCameraImagerSettingsOperationCompleted(object arg) {
-            if ((this.restoreFactoryCameraImagerSettingsCompleted != null)) {
+            if ((this.dh != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.restoreFactoryCameraImagerSettingsCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dh(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

@@ -7,25 +7,6 @@ namespace TelviTec.WebServiceProxy
     using System;
     using System.Xml.Serialization;
 
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "2.0.50727.3038")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Web.Services.WebServiceBindingAttribute(Name="FusionLiteServiceSoapBinding", Namespace="http://127.0.0.1:8080/services/FusionLiteService")]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerPlaylist))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerScheduleEntry))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerRuleSensor))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerTimeInterval))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerRuleRecipient))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerViqObjectData))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerViqObject))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerNamedValue))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerVideoSearchResult))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerIncidentSearchResult))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerCameraSearchStatus))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ArchiverCameraStatus))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerSearchAppearanceTargetID))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerError))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ServerCameraSessionCharacteristics))]
     public partial class FusionService : System.Web.Services.Protocols.SoapHttpClientProtocol {
 
         public void restoreCameraImagerSettingsAsync(string sessionId, ServerViqID cameraId, object userState) {
@@ -38,9 +19,9 @@ namespace TelviTec.WebServiceProxy
         }
 
         private void OnrestoreCameraImagerSettingsOperationCompleted(object arg) {
-            if ((this.restoreCameraImagerSettingsCompleted != null)) {
+            if ((this.di != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.restoreCameraImagerSettingsCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.di(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -75,9 +56,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OnsaveCameraImagerSettingsOperationCompleted(object arg) {
-            if ((this.saveCameraImagerSettingsCompleted != null)) {
+            if ((this.dj != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.saveCameraImagerSettingsCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dj(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -115,9 +96,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OngetCameraFirmwareUpgradeURLOperationCompleted(object arg) {
-            if ((this.getCameraFirmwareUpgradeURLCompleted != null)) {
+            if ((this.dk != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.getCameraFirmwareUpgradeURLCompleted(this, new getCameraFirmwareUpgradeURLCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dk(this, new getCameraFirmwareUpgradeURLCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -155,9 +136,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OngetCameraRebootURLOperationCompleted(object arg) {
-            if ((this.getCameraRebootURLCompleted != null)) {
+            if ((this.dl != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.getCameraRebootURLCompleted(this, new getCameraRebootURLCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dl(this, new getCameraRebootURLCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -195,9 +176,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OngetCameraFirmwareVersionOperationCompleted(object arg) {
-            if ((this.getCameraFirmwareVersionCompleted != null)) {
+            if ((this.dm != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.getCameraFirmwareVersionCompleted(this, new getCameraFirmwareVersionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dm(this, new getCameraFirmwareVersionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -229,9 +210,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OndiscoverCamerasOperationCompleted(object arg) {
-            if ((this.discoverCamerasCompleted != null)) {
+            if ((this.dn != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.discoverCamerasCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dn(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -269,9 +250,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OnsetCameraArmedStateOperationCompleted(object arg) {
-            if ((this.setCameraArmedStateCompleted != null)) {
+            if ((this.dp != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.setCameraArmedStateCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dp(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -309,9 +290,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OngetCameraArmedStateOperationCompleted(object arg) {
-            if ((this.getCameraArmedStateCompleted != null)) {
+            if ((this.dq != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.getCameraArmedStateCompleted(this, new getCameraArmedStateCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dq(this, new getCameraArmedStateCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -346,9 +327,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OnrebootCameraOperationCompleted(object arg) {
-            if ((this.rebootCameraCompleted != null)) {
+            if ((this.dr != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.rebootCameraCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dr(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -383,9 +364,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OneraseCameraStorageOperationCompleted(object arg) {
-            if ((this.eraseCameraStorageCompleted != null)) {
+            if ((this.ds != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eraseCameraStorageCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ds(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -423,9 +404,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OnsetCameraZoomOperationCompleted(object arg) {
-            if ((this.setCameraZoomCompleted != null)) {
+            if ((this.dt != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.setCameraZoomCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dt(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -463,9 +444,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OnsetCameraFocusOperationCompleted(object arg) {
-            if ((this.setCameraFocusCompleted != null)) {
+            if ((this.du != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.setCameraFocusCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.du(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -500,9 +481,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OnautoFocusOperationCompleted(object arg) {
-            if ((this.autoFocusCompleted != null)) {
+            if ((this.dv != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.autoFocusCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dv(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -543,9 +524,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OnptzMoveOperationCompleted(object arg) {
-            if ((this.ptzMoveCompleted != null)) {
+            if ((this.dw != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ptzMoveCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dw(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -583,9 +564,9 @@ namespace TelviTec.WebServiceProxy
         }
         
         private void OnptzZoomOperationCompleted(object arg) {
-            if ((this.ptzZoomCompleted != null)) {
+            if ((this.dx != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ptzZoomCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.dx(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

@@ -1,7 +1,5 @@
 using System.Threading;
 using System.Web.Services;
-using TelviTec.Resources;
-using TelviTec.Utilities;
 
 
 namespace TelviTec.WebServiceProxy {

@@ -615,34 +615,34 @@ namespace TelviTec.WebServiceProxy {
 
             switch (this.objectType)
             {
-                case ObjectType.OBJ_INCIDENT: type = "Incident "; break;
-                case ObjectType.OBJ_CAMERA_GROUP: type = "Camera group "; break;
-                case ObjectType.OBJ_CAMERA: type = "Camera "; break;
-                case ObjectType.OBJ_CAMERA_CONNECTION: type = "Camera connection state "; break;
-                case ObjectType.OBJ_CAMERA_CONFIGURATION: type = "Camera configuration "; break;
-                case ObjectType.OBJ_RULE: type = "Rule "; break;
-                case ObjectType.OBJ_USER: type = "User "; break;
-                case ObjectType.OBJ_ROI: type = "Roi "; break;
-                case ObjectType.OBJ_LOI: type = "Loi "; break;
-                case ObjectType.OBJ_USER_GROUP: type = "User group "; break;
-                case ObjectType.OBJ_INCIDENT_SEARCH: type = "Incident search "; break;
-                case ObjectType.OBJ_VIDEO_SEARCH: type = "Video search "; break;
-                case ObjectType.OBJ_CAMERA_STATE: type = "CAMERA_STATE "; break;
-                case ObjectType.OBJ_ARCHIVER_CONFIGURATION: type = "ARCHIVER_CONFIGURATION "; break;
-                case ObjectType.OBJ_ARCHIVER_CAMERA_CONFIGURATION: type = "ARCHIVER_CAMERA_CONFIGURATION "; break;
-                case ObjectType.OBJ_ARCHIVER_CAMERA_HISTORY: type = "ARCHIVER_CAMERA_HISTORY "; break;
-                case ObjectType.OBJ_ARCHIVER_STATUS: type = "ARCHIVER_STATUS "; break;
-                case ObjectType.OBJ_RECIPIENT: type = "RECIPIENT "; break;
-                case ObjectType.OBJ_FTP_SERVER: type = "FTP_SERVER "; break;
-                case ObjectType.OBJ_HTTP_SERVER: type = "HTTP_SERVER "; break;
-                case ObjectType.OBJ_SCHEDULE: type = "SCHEDULE "; break;
-                case ObjectType.OBJ_PTZ_PRESET: type = "PTZ_PRESET "; break;
-                case ObjectType.OBJ_PUSH_SERVER: type = "PUSH_SERVER "; break;
-                case ObjectType.OBJ_PTZ: type = "PTZ "; break;
-                case ObjectType.OBJ_AUDIO: type = "AUDIO "; break;
-                case ObjectType.OBJ_ALARMIO: type = "ALARMIO "; break;
-                case ObjectType.OBJ_RECORDING: type = "RECORDING "; break;
-                case ObjectType.OBJ_TIME: type = "TIME "; break;
+                case ServerNotificationObjectType.INCIDENT: type = "Incident "; break;
+                case ServerNotificationObjectType.CAMERA_GROUP: type = "Camera group "; break;
+                case ServerNotificationObjectType.CAMERA: type = "Camera "; break;
+                case ServerNotificationObjectType.CAMERA_CONNECTION: type = "Camera connection state "; break;
+                case ServerNotificationObjectType.CAMERA_CONFIGURATION: type = "Camera configuration "; break;
+                case ServerNotificationObjectType.RULE: type = "Rule "; break;
+                case ServerNotificationObjectType.USER: type = "User "; break;
+                case ServerNotificationObjectType.ROI: type = "Roi "; break;
+                case ServerNotificationObjectType.LOI: type = "Loi "; break;
+                case ServerNotificationObjectType.USER_GROUP: type = "User group "; break;
+                case ServerNotificationObjectType.INCIDENT_SEARCH_STATUS: type = "Incident search "; break;
+                case ServerNotificationObjectType.VIDEO_SEARCH_STATUS: type = "Video search "; break;
+                case ServerNotificationObjectType.CAMERA_STATE: type = "CAMERA_STATE "; break;
+                case ServerNotificationObjectType.ARCHIVER_CONFIGURATION: type = "ARCHIVER_CONFIGURATION "; break;
+                case ServerNotificationObjectType.ARCHIVER_CAMERA_CONFIGURATION: type = "ARCHIVER_CAMERA_CONFIGURATION "; break;
+                case ServerNotificationObjectType.ARCHIVER_CAMERA_HISTORY: type = "ARCHIVER_CAMERA_HISTORY "; break;
+                case ServerNotificationObjectType.ARCHIVER_STATUS: type = "ARCHIVER_STATUS "; break;
+                case ServerNotificationObjectType.RECIPIENT: type = "RECIPIENT "; break;
+                case ServerNotificationObjectType.FTP_SERVER: type = "FTP_SERVER "; break;
+                case ServerNotificationObjectType.HTTP_SERVER: type = "HTTP_SERVER "; break;
+                case ServerNotificationObjectType.SCHEDULE: type = "SCHEDULE "; break;
+                case ServerNotificationObjectType.PTZ_PRESET: type = "PTZ_PRESET "; break;
+                case ServerNotificationObjectType.PUSH_SERVER: type = "PUSH_SERVER "; break;
+                case ServerNotificationObjectType.PTZ: type = "PTZ "; break;
+                case ServerNotificationObjectType.AUDIO: type = "AUDIO "; break;
+                case ServerNotificationObjectType.ALARMIO: type = "ALARMIO "; break;
+                case ServerNotificationObjectType.RECORDING: type = "RECORDING "; break;
+                case ServerNotificationObjectType.TIME: type = "TIME "; break;
 
                 default: type = "Undefined, "; break;
             }
@@ -654,14 +654,14 @@ namespace TelviTec.WebServiceProxy {
 
             switch (this.notificationType)
             {
-                case NotificationType.CREATED:      sb.Append("Create");       break;
-                case NotificationType.UPDATED:      sb.Append("Updated");      break;
-                case NotificationType.DELETED:      sb.Append("Deleted");      break;
-                case NotificationType.MOVED:        sb.Append("Moved");        break;
-                case NotificationType.CONNECTED:    sb.Append("connected");    break;
-                case NotificationType.DISCONNECTED: sb.Append("disconnected"); break;
-                case NotificationType.LOG_IN:       sb.Append("Logged in");    break;
-                case NotificationType.LOG_IN_FAILED: sb.Append("Login failed"); break;
+                case ServerNotificationType.OBJECT_CREATED:      sb.Append("Create");       break;
+                case ServerNotificationType.OBJECT_UPDATED:      sb.Append("Updated");      break;
+                case ServerNotificationType.OBJECT_DELETED:      sb.Append("Deleted");      break;
+                case ServerNotificationType.OBJECT_MOVED:        sb.Append("Moved");        break;
+                case ServerNotificationType.CONNECTED:    sb.Append("connected");    break;
+                case ServerNotificationType.DISCONNECTED: sb.Append("disconnected"); break;
+                case ServerNotificationType.CONNECTED_LOGGED_IN:       sb.Append("Logged in");    break;
+                case ServerNotificationType.CONNECTED_LOGIN_FAILED: sb.Append("Login failed"); break;
 
                 default: sb.Append("Undefined"); break;
             }

@@ -1,7 +1,5 @@
 using System.Web.Services;
 using System.Xml.Serialization;
-using TelviTec.Utilities;
-using TelviTec.Resources;
 
 
 namespace TelviTec.WebServiceProxy {

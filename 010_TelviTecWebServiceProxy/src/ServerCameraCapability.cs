@@ -1,8 +1,6 @@
 using System;
 using System.Web.Services;
 using System.Xml.Serialization;
-using TelviTec.Resources;
-using TelviTec.Utilities;
 
 
 namespace TelviTec.WebServiceProxy {

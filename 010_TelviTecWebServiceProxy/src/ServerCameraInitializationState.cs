@@ -1,5 +1,3 @@
-using TelviTec.Resources;
-using TelviTec.Utilities;
 
 
 namespace TelviTec.WebServiceProxy {

@@ -1,7 +1,6 @@
 namespace TelviTec.WebServiceProxy {
     using System.Diagnostics;
     using System.Xml.Serialization;
-    using Utilities;
     using System;
     using System.ComponentModel;
 
