@@ -104,7 +104,7 @@ namespace ConfigureICVRs
                             if (item.Text.ToLower() == ip)
                             {
                                 item.ForeColor = Color.Red;
-                                if (item.SubItems[1].Text == ipMacData.Mac)
+                                if (item.SubItems[1].Text == Util.FormatMac(ipMacData.Mac))
                                 {
                                     exists = true;
                                     break;

@@ -240,9 +240,8 @@ namespace ConfigureICVRs
 
 				UdpClient listener = createListener();
 
-				// createListener leaves _status at Init on success, so this comparison is true
-				// unless DiscoveryStatus was set to OK from outside.
-				if (_status != DeviceDiscovery.Status.OK || listener == null)
+				// createListener leaves _status at Init on success.
+				if (_status != DeviceDiscovery.Status.Init || listener == null)
 				{
 					return;
 				}
