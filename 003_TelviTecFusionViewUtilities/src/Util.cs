@@ -298,7 +298,8 @@ namespace TelviTec.FusionView.Utilities
 
         public static uint Reendian(uint fullword)
         {
-            return MiscUtils.Reendian(fullword);
+            // Not through MiscUtils: its WPF fields keep it from loading under Mono (002).
+            return (fullword >> 24) | ((fullword >> 8) & 0xFF00) | ((fullword << 8) & 0xFF0000) | (fullword << 24);
         }
 
         /// <summary>
@@ -381,7 +382,10 @@ namespace TelviTec.FusionView.Utilities
         /// </summary>
         public static byte[] AppendBytes(byte[] first, byte[] second)
         {
-            return MiscUtils.ConcatenateArrays(first, second) ?? new byte[0];
+            byte[] result = new byte[(first?.Length ?? 0) + (second?.Length ?? 0)];
+            first?.CopyTo(result, 0);
+            second?.CopyTo(result, first?.Length ?? 0);
+            return result;
         }
 
         public static byte[] Subarray(byte[] bytes, int start, int length)
