@@ -545,7 +545,8 @@ namespace TelviTec.FusionView.Utilities
             catch (Exception ex)
             {
                 if (logError)
-                    Logger.GetInstance().WriteError("Problem deserializing " + type.Name + ": " + ex.Message + (ex.InnerException == null ? "" : " " + ex.InnerException.Message));
+                    Logger.GetInstance().WriteError("Problem deserializing {0}: {1} {2}", type.Name, ex.Message,
+                        ex.InnerException == null ? "" : ex.InnerException.Message);
                 return null;
             }
         }
