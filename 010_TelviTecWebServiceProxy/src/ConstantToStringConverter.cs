@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TelviTec.FusionView.Resources;
 
 namespace TelviTec.WebServiceProxy {
@@ -9,6 +10,54 @@ namespace TelviTec.WebServiceProxy {
 
         public static string GetActivityString(int activity) {
             return UIText.Get(activityKey(activity));
+        }
+
+        /// <summary>The longer text of an activity, as rule descriptions show it.</summary>
+        public static string GetActivityStringLong(int activity) {
+            return UIText.Get(activityKey(activity) + "Long");
+        }
+
+        /// <summary>The kind of one object, as an incident names it.</summary>
+        public static string GetObjectTypeString(int objectType) {
+            switch (objectType) {
+                case (int)ObjectType.PERSON: return UIText.Get("ObjectTypePerson");
+                case (int)ObjectType.VEHICLE: return UIText.Get("ObjectTypeVehicle");
+                case (int)ObjectType.UNKNOWN: return UIText.Get("ObjectTypeUnknown");
+                default: return UIText.Get("ObjectTypeUndefined");
+            }
+        }
+
+        /// <summary>The kind of objects one bit of a rule's or search's object type mask stands for.</summary>
+        public static string GetObjectTypeMaskString(int mask) {
+            switch (mask) {
+                case (int)ObjectType.PERSON: return UIText.Get("ObjectTypeMaskPeople");
+                case (int)ObjectType.VEHICLE: return UIText.Get("ObjectTypeMaskVehicles");
+                case (int)ObjectType.UNKNOWN: return UIText.Get("ObjectTypeMaskUnknownObjects");
+                default: return UIText.Get("ObjectTypeUndefined");
+            }
+        }
+
+        /// <summary>
+        /// One text for each action bit set in actionTypes, lowest bit first. A recorded clip is
+        /// named with audio only when hasAudioInput is true (null: the cameras differ).
+        /// </summary>
+        public static List<string> GetActionTypeStringList(int actionTypes, bool? hasAudioInput) {
+            List<string> list = new List<string>();
+            for (int bit = 1; bit <= EventAction.MAX_ACTION; bit *= 2) {
+                if ((actionTypes & bit) == 0) {
+                    continue;
+                }
+                switch (bit) {
+                    case EventAction.ACTIVATE_ALARM_OUTPUT: list.Add(UIText.Get("ActionActivateAlarmOutput")); break;
+                    case EventAction.RECORD_CLIP: list.Add(UIText.Get(hasAudioInput == true ? "ActionRecordClipWithAudio" : "ActionRecordClip")); break;
+                    case EventAction.RECORD_MAXIMUM_QUALITY: list.Add(UIText.Get("ActionRecordMaximumQuality")); break;
+                    case EventAction.RECORD_MINIMUM_QUALITY: list.Add(UIText.Get("ActionRecordMinimumQuality")); break;
+                    case EventAction.SEND_ALARMS: list.Add(UIText.Get("ActionSendAlarms")); break;
+                    case EventAction.SEND_EMAIL: list.Add(UIText.Get("ActionSendEmail")); break;
+                    case EventAction.STORE_METADATA: list.Add(UIText.Get("ActionStoreMetadata")); break;
+                }
+            }
+            return list;
         }
 
         private static string activityKey(int activity) {

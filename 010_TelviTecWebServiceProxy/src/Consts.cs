@@ -470,4 +470,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public const int MAX_VALUE = 9;
     }
+
+    /// <summary>
+    /// Kinds of object the analytics tell apart. Each is one bit, so a rule or a search holds a
+    /// set of them as a mask; an incident names a single one.
+    /// </summary>
+    [System.Flags]
+    public enum ObjectType {
+        PERSON = 1,
+        VEHICLE = 2,
+        UNKNOWN = 4
+    }
+
+    /// <summary>
+    /// The actions of a rule, one bit each, combined with OR into the rule's action types.
+    /// MAX_ACTION is the highest bit.
+    /// </summary>
+    public class EventAction {
+        public const int ACTIVATE_ALARM_OUTPUT = 1;
+        public const int RECORD_CLIP = 2;
+        public const int RECORD_MAXIMUM_QUALITY = 4;
+        public const int RECORD_MINIMUM_QUALITY = 8;
+        public const int SEND_ALARMS = 16;
+        public const int SEND_EMAIL = 32;
+        public const int STORE_METADATA = 64;
+        public const int MAX_ACTION = 64;
+    }
 }

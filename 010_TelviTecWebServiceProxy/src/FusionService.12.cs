@@ -563,11 +563,13 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
-        public void moveUserToGroup(string sessionId, ServerViqID userId, ServerViqID userGroupId) {
-            this.Invoke("moveUserToGroup", new object[] {
+        [return: System.Xml.Serialization.SoapElementAttribute("moveUserToGroupReturn")]
+        public ServerViqID moveUserToGroup(string sessionId, ServerViqID userId, ServerViqID userGroupId) {
+            object[] results = this.Invoke("moveUserToGroup", new object[] {
                         sessionId,
                         userId,
                         userGroupId});
+            return ((ServerViqID)(results[0]));
         }
         
         /// <remarks/>

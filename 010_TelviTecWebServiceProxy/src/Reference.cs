@@ -524,6 +524,34 @@ namespace TelviTec.WebServiceProxy {
     [System.Xml.Serialization.SoapTypeAttribute(Namespace="http://service.server.fusion.telvitec.com/")]
     public class ServerNotification {
         
+        /// <summary>Values of notificationType for changes of an object.</summary>
+        public const int OBJECT_ADDED = ServerNotificationType.OBJECT_CREATED;
+        public const int OBJECT_MODIFIED = ServerNotificationType.OBJECT_UPDATED;
+        public const int OBJECT_DELETED = ServerNotificationType.OBJECT_DELETED;
+        public const int OBJECT_MOVED = ServerNotificationType.OBJECT_MOVED;
+        
+        /// <summary>
+        /// Values of objectType that a change notice for a camera's objects carries; those with no
+        /// ServerNotificationObjectType counterpart follow its last value.
+        /// </summary>
+        public static class OBJECT_TYPE {
+            public const int CAMERA_GROUP = ServerNotificationObjectType.CAMERA_GROUP;
+            public const int CAMERA = ServerNotificationObjectType.CAMERA;
+            public const int CAMERA_SETTINGS = ServerNotificationObjectType.CAMERA_CONFIGURATION;
+            public const int RULE = ServerNotificationObjectType.RULE;
+            public const int ROI = ServerNotificationObjectType.ROI;
+            public const int LOI = ServerNotificationObjectType.LOI;
+            public const int PTZ_PRESETS = ServerNotificationObjectType.PTZ_PRESET;
+            public const int COLOR_BASELINE = 30;
+            public const int SCPARAMS_CHANGE = 31;
+            public const int BIRTH_TIME_CHANGE = 32;
+            public const int WDR_CHANGE = 33;
+            public const int PERSONALITY_CHANGE = 34;
+            public const int CAMERA_DEVICE_TYPE_CHANGE = 35;
+            public const int LAST_MOTION_START_TIME_CHANGE = 36;
+            public const int SM_STATE_CHANGE = 37;
+        }
+        
         private ServerViqID newParentIdField;
         
         private int notificationTypeField;

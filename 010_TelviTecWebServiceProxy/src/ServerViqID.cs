@@ -115,6 +115,15 @@ namespace TelviTec.WebServiceProxy {
 			return s;
 		}
 
+		/// <summary>The device (camera or channel) this id belongs to, in the short form.</summary>
+		public string DeviceIdShort {
+			get {
+				ServerViqID device = this.Clone();
+				device.objectId = null;
+				return device.ToStringShort();
+			}
+		}
+
 		/// <summary>Reads the form written by ToString(); a lone part is the container.</summary>
 		public static ServerViqID CreateFromString(string str) {
 			ServerViqID id = new ServerViqID();
