@@ -1849,7 +1849,7 @@ namespace TelviTec.FusionView.UISupport
         }
 
         private void on_PlaylistsReady(
-            ServerPlaylist[] playlists, AsynchTransactionData token, ViqError viqError)
+            ServerPlaylist[] playlists, AsynchTransactionData token, CyvitixError viqError)
         {
             _log.WriteVerbose("Movie.on_PlaylistsReady:  Playlists present: {0}",
                 playlists != null);

@@ -1,11 +1,9 @@
 using System;
 using System.Net.NetworkInformation;
 
-using TelviTec.LongPolling;
 using TelviTec.WebServiceProxy;
 using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.Utilities;
-using TelviTec.FusionView.Utilities.Diagnostics;
 
 using WinDebug = System.Diagnostics.Debug;
 
