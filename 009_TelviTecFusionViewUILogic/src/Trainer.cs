@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TelviTec.FusionView.Utilities;
-using Serialization = TelviTec.FusionView.Utilities.Serialization;
 
 namespace TelviTec.FusionView.UILogic
 {
