@@ -32,7 +32,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzFocusCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.dy, ptzFocusCompleted3, ptzFocusCompleted2);
                 }
-                while ((ptzFocusCompleted1 != ptzFocusCompleted2));
+                while (((object)ptzFocusCompleted1 != (object)ptzFocusCompleted2));
             }
             // Lock-free unsubscribe, the mirror of the add accessor. The same snapshot, rebuild
             // and compare-and-swap cycle keeps concurrent add and remove calls from losing each
@@ -50,7 +50,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzFocusCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.dy, ptzFocusCompleted3, ptzFocusCompleted2);
                 }
-                while ((ptzFocusCompleted1 != ptzFocusCompleted2));
+                while (((object)ptzFocusCompleted1 != (object)ptzFocusCompleted2));
             }
         }
         
@@ -71,7 +71,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzStopCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.dz, ptzStopCompleted3, ptzStopCompleted2);
                 }
-                while ((ptzStopCompleted1 != ptzStopCompleted2));
+                while (((object)ptzStopCompleted1 != (object)ptzStopCompleted2));
             }
             remove {
                 ptzStopCompletedEventHandler ptzStopCompleted1 = this.dz;
@@ -85,7 +85,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzStopCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.dz, ptzStopCompleted3, ptzStopCompleted2);
                 }
-                while ((ptzStopCompleted1 != ptzStopCompleted2));
+                while (((object)ptzStopCompleted1 != (object)ptzStopCompleted2));
             }
         }
         
@@ -106,7 +106,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzGetPresetsCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ea, ptzGetPresetsCompleted3, ptzGetPresetsCompleted2);
                 }
-                while ((ptzGetPresetsCompleted1 != ptzGetPresetsCompleted2));
+                while (((object)ptzGetPresetsCompleted1 != (object)ptzGetPresetsCompleted2));
             }
             remove {
                 ptzGetPresetsCompletedEventHandler ptzGetPresetsCompleted1 = this.ea;
@@ -120,7 +120,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzGetPresetsCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ea, ptzGetPresetsCompleted3, ptzGetPresetsCompleted2);
                 }
-                while ((ptzGetPresetsCompleted1 != ptzGetPresetsCompleted2));
+                while (((object)ptzGetPresetsCompleted1 != (object)ptzGetPresetsCompleted2));
             }
         }
         
@@ -140,7 +140,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzSetPresetCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eb, ptzSetPresetCompleted3, ptzSetPresetCompleted2);
                 }
-                while ((ptzSetPresetCompleted1 != ptzSetPresetCompleted2));
+                while (((object)ptzSetPresetCompleted1 != (object)ptzSetPresetCompleted2));
             }
             remove {
                 ptzSetPresetCompletedEventHandler ptzSetPresetCompleted1 = this.eb;
@@ -154,7 +154,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzSetPresetCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eb, ptzSetPresetCompleted3, ptzSetPresetCompleted2);
                 }
-                while ((ptzSetPresetCompleted1 != ptzSetPresetCompleted2));
+                while (((object)ptzSetPresetCompleted1 != (object)ptzSetPresetCompleted2));
             }
         }
         
@@ -174,7 +174,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzUpdatePresetCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ec, ptzUpdatePresetCompleted3, ptzUpdatePresetCompleted2);
                 }
-                while ((ptzUpdatePresetCompleted1 != ptzUpdatePresetCompleted2));
+                while (((object)ptzUpdatePresetCompleted1 != (object)ptzUpdatePresetCompleted2));
             }
             remove {
                 ptzUpdatePresetCompletedEventHandler ptzUpdatePresetCompleted1 = this.ec;
@@ -188,7 +188,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzUpdatePresetCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ec, ptzUpdatePresetCompleted3, ptzUpdatePresetCompleted2);
                 }
-                while ((ptzUpdatePresetCompleted1 != ptzUpdatePresetCompleted2));
+                while (((object)ptzUpdatePresetCompleted1 != (object)ptzUpdatePresetCompleted2));
             }
         }
         
@@ -208,7 +208,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzClearPresetCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ed, ptzClearPresetCompleted3, ptzClearPresetCompleted2);
                 }
-                while ((ptzClearPresetCompleted1 != ptzClearPresetCompleted2));
+                while (((object)ptzClearPresetCompleted1 != (object)ptzClearPresetCompleted2));
             }
             remove {
                 ptzClearPresetCompletedEventHandler ptzClearPresetCompleted1 = this.ed;
@@ -221,7 +221,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzClearPresetCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ed, ptzClearPresetCompleted3, ptzClearPresetCompleted2);
                 }
-                while ((ptzClearPresetCompleted1 != ptzClearPresetCompleted2));
+                while (((object)ptzClearPresetCompleted1 != (object)ptzClearPresetCompleted2));
             }
         }
         
@@ -240,7 +240,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzGoToPresetCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ee, ptzGoToPresetCompleted3, ptzGoToPresetCompleted2);
                 }
-                while ((ptzGoToPresetCompleted1 != ptzGoToPresetCompleted2));
+                while (((object)ptzGoToPresetCompleted1 != (object)ptzGoToPresetCompleted2));
             }
             remove {
                 ptzGoToPresetCompletedEventHandler ptzGoToPresetCompleted1 = this.ee;
@@ -254,7 +254,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzGoToPresetCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ee, ptzGoToPresetCompleted3, ptzGoToPresetCompleted2);
                 }
-                while ((ptzGoToPresetCompleted1 != ptzGoToPresetCompleted2));
+                while (((object)ptzGoToPresetCompleted1 != (object)ptzGoToPresetCompleted2));
             }
         }
         
@@ -274,7 +274,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzIsHomeCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ef, ptzIsHomeCompleted3, ptzIsHomeCompleted2);
                 }
-                while ((ptzIsHomeCompleted1 != ptzIsHomeCompleted2));
+                while (((object)ptzIsHomeCompleted1 != (object)ptzIsHomeCompleted2));
             }
             remove {
                 ptzIsHomeCompletedEventHandler ptzIsHomeCompleted1 = this.ef;
@@ -287,7 +287,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzIsHomeCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ef, ptzIsHomeCompleted3, ptzIsHomeCompleted2);
                 }
-                while ((ptzIsHomeCompleted1 != ptzIsHomeCompleted2));
+                while (((object)ptzIsHomeCompleted1 != (object)ptzIsHomeCompleted2));
             }
         }
         
@@ -306,7 +306,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzSetIrisOpenCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eg, ptzSetIrisOpenCompleted3, ptzSetIrisOpenCompleted2);
                 }
-                while ((ptzSetIrisOpenCompleted1 != ptzSetIrisOpenCompleted2));
+                while (((object)ptzSetIrisOpenCompleted1 != (object)ptzSetIrisOpenCompleted2));
             }
             remove {
                 ptzSetIrisOpenCompletedEventHandler ptzSetIrisOpenCompleted1 = this.eg;
@@ -320,7 +320,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzSetIrisOpenCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eg, ptzSetIrisOpenCompleted3, ptzSetIrisOpenCompleted2);
                 }
-                while ((ptzSetIrisOpenCompleted1 != ptzSetIrisOpenCompleted2));
+                while (((object)ptzSetIrisOpenCompleted1 != (object)ptzSetIrisOpenCompleted2));
             }
         }
         
@@ -340,7 +340,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzResetCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eh, ptzResetCompleted3, ptzResetCompleted2);
                 }
-                while ((ptzResetCompleted1 != ptzResetCompleted2));
+                while (((object)ptzResetCompleted1 != (object)ptzResetCompleted2));
             }
             remove {
                 ptzResetCompletedEventHandler ptzResetCompleted1 = this.eh;
@@ -354,7 +354,7 @@ namespace TelviTec.WebServiceProxy {
                     ptzResetCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eh, ptzResetCompleted3, ptzResetCompleted2);
                 }
-                while ((ptzResetCompleted1 != ptzResetCompleted2));
+                while (((object)ptzResetCompleted1 != (object)ptzResetCompleted2));
             }
         }
         
@@ -373,7 +373,7 @@ namespace TelviTec.WebServiceProxy {
                     pauseAnalyticsCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ei, pauseAnalyticsCompleted3, pauseAnalyticsCompleted2);
                 }
-                while ((pauseAnalyticsCompleted1 != pauseAnalyticsCompleted2));
+                while (((object)pauseAnalyticsCompleted1 != (object)pauseAnalyticsCompleted2));
             }
             remove {
                 pauseAnalyticsCompletedEventHandler pauseAnalyticsCompleted1 = this.ei;
@@ -386,7 +386,7 @@ namespace TelviTec.WebServiceProxy {
                     pauseAnalyticsCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ei, pauseAnalyticsCompleted3, pauseAnalyticsCompleted2);
                 }
-                while ((pauseAnalyticsCompleted1 != pauseAnalyticsCompleted2));
+                while (((object)pauseAnalyticsCompleted1 != (object)pauseAnalyticsCompleted2));
             }
         }
         
@@ -406,7 +406,7 @@ namespace TelviTec.WebServiceProxy {
                     learnAndOptimizeAnalyticsCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ej, learnAndOptimizeAnalyticsCompleted3, learnAndOptimizeAnalyticsCompleted2);
                 }
-                while ((learnAndOptimizeAnalyticsCompleted1 != learnAndOptimizeAnalyticsCompleted2));
+                while (((object)learnAndOptimizeAnalyticsCompleted1 != (object)learnAndOptimizeAnalyticsCompleted2));
             }
             remove {
                 learnAndOptimizeAnalyticsCompletedEventHandler learnAndOptimizeAnalyticsCompleted1 = this.ej;
@@ -419,7 +419,7 @@ namespace TelviTec.WebServiceProxy {
                     learnAndOptimizeAnalyticsCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ej, learnAndOptimizeAnalyticsCompleted3, learnAndOptimizeAnalyticsCompleted2);
                 }
-                while ((learnAndOptimizeAnalyticsCompleted1 != learnAndOptimizeAnalyticsCompleted2));
+                while (((object)learnAndOptimizeAnalyticsCompleted1 != (object)learnAndOptimizeAnalyticsCompleted2));
             }
         }
         
@@ -438,7 +438,7 @@ namespace TelviTec.WebServiceProxy {
                     getArchiverStatusCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ek, getArchiverStatusCompleted3, getArchiverStatusCompleted2);
                 }
-                while ((getArchiverStatusCompleted1 != getArchiverStatusCompleted2));
+                while (((object)getArchiverStatusCompleted1 != (object)getArchiverStatusCompleted2));
             }
             remove {
                 getArchiverStatusCompletedEventHandler getArchiverStatusCompleted1 = this.ek;
@@ -451,7 +451,7 @@ namespace TelviTec.WebServiceProxy {
                     getArchiverStatusCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ek, getArchiverStatusCompleted3, getArchiverStatusCompleted2);
                 }
-                while ((getArchiverStatusCompleted1 != getArchiverStatusCompleted2));
+                while (((object)getArchiverStatusCompleted1 != (object)getArchiverStatusCompleted2));
             }
         }
         
@@ -471,7 +471,7 @@ namespace TelviTec.WebServiceProxy {
                     setArchiverConfigurationCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.el, setArchiverConfigurationCompleted3, setArchiverConfigurationCompleted2);
                 }
-                while ((setArchiverConfigurationCompleted1 != setArchiverConfigurationCompleted2));
+                while (((object)setArchiverConfigurationCompleted1 != (object)setArchiverConfigurationCompleted2));
             }
             remove {
                 setArchiverConfigurationCompletedEventHandler setArchiverConfigurationCompleted1 = this.el;
@@ -484,7 +484,7 @@ namespace TelviTec.WebServiceProxy {
                     setArchiverConfigurationCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.el, setArchiverConfigurationCompleted3, setArchiverConfigurationCompleted2);
                 }
-                while ((setArchiverConfigurationCompleted1 != setArchiverConfigurationCompleted2));
+                while (((object)setArchiverConfigurationCompleted1 != (object)setArchiverConfigurationCompleted2));
             }
         }
         
@@ -503,7 +503,7 @@ namespace TelviTec.WebServiceProxy {
                     setArchiverCameraConfigurationCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.em, setArchiverCameraConfigurationCompleted3, setArchiverCameraConfigurationCompleted2);
                 }
-                while ((setArchiverCameraConfigurationCompleted1 != setArchiverCameraConfigurationCompleted2));
+                while (((object)setArchiverCameraConfigurationCompleted1 != (object)setArchiverCameraConfigurationCompleted2));
             }
             remove {
                 setArchiverCameraConfigurationCompletedEventHandler setArchiverCameraConfigurationCompleted1 = this.em;
@@ -517,7 +517,7 @@ namespace TelviTec.WebServiceProxy {
                     setArchiverCameraConfigurationCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.em, setArchiverCameraConfigurationCompleted3, setArchiverCameraConfigurationCompleted2);
                 }
-                while ((setArchiverCameraConfigurationCompleted1 != setArchiverCameraConfigurationCompleted2));
+                while (((object)setArchiverCameraConfigurationCompleted1 != (object)setArchiverCameraConfigurationCompleted2));
             }
         }
         
@@ -537,7 +537,7 @@ namespace TelviTec.WebServiceProxy {
                     getArchiveHistoryCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.en, getArchiveHistoryCompleted3, getArchiveHistoryCompleted2);
                 }
-                while ((getArchiveHistoryCompleted1 != getArchiveHistoryCompleted2));
+                while (((object)getArchiveHistoryCompleted1 != (object)getArchiveHistoryCompleted2));
             }
             remove {
                 getArchiveHistoryCompletedEventHandler getArchiveHistoryCompleted1 = this.en;
@@ -550,7 +550,7 @@ namespace TelviTec.WebServiceProxy {
                     getArchiveHistoryCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.en, getArchiveHistoryCompleted3, getArchiveHistoryCompleted2);
                 }
-                while ((getArchiveHistoryCompleted1 != getArchiveHistoryCompleted2));
+                while (((object)getArchiveHistoryCompleted1 != (object)getArchiveHistoryCompleted2));
             }
         }
         
@@ -569,7 +569,7 @@ namespace TelviTec.WebServiceProxy {
                     getArchiveCameraHistoryCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eo, getArchiveCameraHistoryCompleted3, getArchiveCameraHistoryCompleted2);
                 }
-                while ((getArchiveCameraHistoryCompleted1 != getArchiveCameraHistoryCompleted2));
+                while (((object)getArchiveCameraHistoryCompleted1 != (object)getArchiveCameraHistoryCompleted2));
             }
             remove {
                 getArchiveCameraHistoryCompletedEventHandler getArchiveCameraHistoryCompleted1 = this.eo;
@@ -582,7 +582,7 @@ namespace TelviTec.WebServiceProxy {
                     getArchiveCameraHistoryCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eo, getArchiveCameraHistoryCompleted3, getArchiveCameraHistoryCompleted2);
                 }
-                while ((getArchiveCameraHistoryCompleted1 != getArchiveCameraHistoryCompleted2));
+                while (((object)getArchiveCameraHistoryCompleted1 != (object)getArchiveCameraHistoryCompleted2));
             }
         }
         
@@ -601,7 +601,7 @@ namespace TelviTec.WebServiceProxy {
                     getArchiveHistoryEntryCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ep, getArchiveHistoryEntryCompleted3, getArchiveHistoryEntryCompleted2);
                 }
-                while ((getArchiveHistoryEntryCompleted1 != getArchiveHistoryEntryCompleted2));
+                while (((object)getArchiveHistoryEntryCompleted1 != (object)getArchiveHistoryEntryCompleted2));
             }
             remove {
                 getArchiveHistoryEntryCompletedEventHandler getArchiveHistoryEntryCompleted1 = this.ep;
@@ -614,7 +614,7 @@ namespace TelviTec.WebServiceProxy {
                     getArchiveHistoryEntryCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ep, getArchiveHistoryEntryCompleted3, getArchiveHistoryEntryCompleted2);
                 }
-                while ((getArchiveHistoryEntryCompleted1 != getArchiveHistoryEntryCompleted2));
+                while (((object)getArchiveHistoryEntryCompleted1 != (object)getArchiveHistoryEntryCompleted2));
             }
         }
         
@@ -633,7 +633,7 @@ namespace TelviTec.WebServiceProxy {
                     getOldestAvailableVideoTimeCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eq, getOldestAvailableVideoTimeCompleted3, getOldestAvailableVideoTimeCompleted2);
                 }
-                while ((getOldestAvailableVideoTimeCompleted1 != getOldestAvailableVideoTimeCompleted2));
+                while (((object)getOldestAvailableVideoTimeCompleted1 != (object)getOldestAvailableVideoTimeCompleted2));
             }
             remove {
                 getOldestAvailableVideoTimeCompletedEventHandler getOldestAvailableVideoTimeCompleted1 = this.eq;
@@ -646,7 +646,7 @@ namespace TelviTec.WebServiceProxy {
                     getOldestAvailableVideoTimeCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eq, getOldestAvailableVideoTimeCompleted3, getOldestAvailableVideoTimeCompleted2);
                 }
-                while ((getOldestAvailableVideoTimeCompleted1 != getOldestAvailableVideoTimeCompleted2));
+                while (((object)getOldestAvailableVideoTimeCompleted1 != (object)getOldestAvailableVideoTimeCompleted2));
             }
         }
         
@@ -665,7 +665,7 @@ namespace TelviTec.WebServiceProxy {
                     getVideoFilesCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.er, getVideoFilesCompleted3, getVideoFilesCompleted2);
                 }
-                while ((getVideoFilesCompleted1 != getVideoFilesCompleted2));
+                while (((object)getVideoFilesCompleted1 != (object)getVideoFilesCompleted2));
             }
             remove {
                 getVideoFilesCompletedEventHandler getVideoFilesCompleted1 = this.er;
@@ -678,7 +678,7 @@ namespace TelviTec.WebServiceProxy {
                     getVideoFilesCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.er, getVideoFilesCompleted3, getVideoFilesCompleted2);
                 }
-                while ((getVideoFilesCompleted1 != getVideoFilesCompleted2));
+                while (((object)getVideoFilesCompleted1 != (object)getVideoFilesCompleted2));
             }
         }
         
@@ -697,7 +697,7 @@ namespace TelviTec.WebServiceProxy {
                     activateManualAlarmOutputCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.es, activateManualAlarmOutputCompleted3, activateManualAlarmOutputCompleted2);
                 }
-                while ((activateManualAlarmOutputCompleted1 != activateManualAlarmOutputCompleted2));
+                while (((object)activateManualAlarmOutputCompleted1 != (object)activateManualAlarmOutputCompleted2));
             }
             remove {
                 activateManualAlarmOutputCompletedEventHandler activateManualAlarmOutputCompleted1 = this.es;
@@ -710,7 +710,7 @@ namespace TelviTec.WebServiceProxy {
                     activateManualAlarmOutputCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.es, activateManualAlarmOutputCompleted3, activateManualAlarmOutputCompleted2);
                 }
-                while ((activateManualAlarmOutputCompleted1 != activateManualAlarmOutputCompleted2));
+                while (((object)activateManualAlarmOutputCompleted1 != (object)activateManualAlarmOutputCompleted2));
             }
         }
         
@@ -729,7 +729,7 @@ namespace TelviTec.WebServiceProxy {
                     deactivateManualAlarmOutputCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.et, deactivateManualAlarmOutputCompleted3, deactivateManualAlarmOutputCompleted2);
                 }
-                while ((deactivateManualAlarmOutputCompleted1 != deactivateManualAlarmOutputCompleted2));
+                while (((object)deactivateManualAlarmOutputCompleted1 != (object)deactivateManualAlarmOutputCompleted2));
             }
             remove {
                 deactivateManualAlarmOutputCompletedEventHandler deactivateManualAlarmOutputCompleted1 = this.et;
@@ -742,7 +742,7 @@ namespace TelviTec.WebServiceProxy {
                     deactivateManualAlarmOutputCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.et, deactivateManualAlarmOutputCompleted3, deactivateManualAlarmOutputCompleted2);
                 }
-                while ((deactivateManualAlarmOutputCompleted1 != deactivateManualAlarmOutputCompleted2));
+                while (((object)deactivateManualAlarmOutputCompleted1 != (object)deactivateManualAlarmOutputCompleted2));
             }
         }
         
@@ -761,7 +761,7 @@ namespace TelviTec.WebServiceProxy {
                     startAudioTestToneCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eu, startAudioTestToneCompleted3, startAudioTestToneCompleted2);
                 }
-                while ((startAudioTestToneCompleted1 != startAudioTestToneCompleted2));
+                while (((object)startAudioTestToneCompleted1 != (object)startAudioTestToneCompleted2));
             }
             remove {
                 startAudioTestToneCompletedEventHandler startAudioTestToneCompleted1 = this.eu;
@@ -774,7 +774,7 @@ namespace TelviTec.WebServiceProxy {
                     startAudioTestToneCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.eu, startAudioTestToneCompleted3, startAudioTestToneCompleted2);
                 }
-                while ((startAudioTestToneCompleted1 != startAudioTestToneCompleted2));
+                while (((object)startAudioTestToneCompleted1 != (object)startAudioTestToneCompleted2));
             }
         }
         
@@ -793,7 +793,7 @@ namespace TelviTec.WebServiceProxy {
                     stopAudioTestToneCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ev, stopAudioTestToneCompleted3, stopAudioTestToneCompleted2);
                 }
-                while ((stopAudioTestToneCompleted1 != stopAudioTestToneCompleted2));
+                while (((object)stopAudioTestToneCompleted1 != (object)stopAudioTestToneCompleted2));
             }
             remove {
                 stopAudioTestToneCompletedEventHandler stopAudioTestToneCompleted1 = this.ev;
@@ -806,7 +806,7 @@ namespace TelviTec.WebServiceProxy {
                     stopAudioTestToneCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ev, stopAudioTestToneCompleted3, stopAudioTestToneCompleted2);
                 }
-                while ((stopAudioTestToneCompleted1 != stopAudioTestToneCompleted2));
+                while (((object)stopAudioTestToneCompleted1 != (object)stopAudioTestToneCompleted2));
             }
         }
         
@@ -825,7 +825,7 @@ namespace TelviTec.WebServiceProxy {
                     getAnalyticsFilterCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ew, getAnalyticsFilterCompleted3, getAnalyticsFilterCompleted2);
                 }
-                while ((getAnalyticsFilterCompleted1 != getAnalyticsFilterCompleted2));
+                while (((object)getAnalyticsFilterCompleted1 != (object)getAnalyticsFilterCompleted2));
             }
             remove {
                 getAnalyticsFilterCompletedEventHandler getAnalyticsFilterCompleted1 = this.ew;
@@ -838,7 +838,7 @@ namespace TelviTec.WebServiceProxy {
                     getAnalyticsFilterCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ew, getAnalyticsFilterCompleted3, getAnalyticsFilterCompleted2);
                 }
-                while ((getAnalyticsFilterCompleted1 != getAnalyticsFilterCompleted2));
+                while (((object)getAnalyticsFilterCompleted1 != (object)getAnalyticsFilterCompleted2));
             }
         }
         
@@ -858,7 +858,7 @@ namespace TelviTec.WebServiceProxy {
                     setAnalyticsFilterCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ex, setAnalyticsFilterCompleted3, setAnalyticsFilterCompleted2);
                 }
-                while ((setAnalyticsFilterCompleted1 != setAnalyticsFilterCompleted2));
+                while (((object)setAnalyticsFilterCompleted1 != (object)setAnalyticsFilterCompleted2));
             }
             remove {
                 setAnalyticsFilterCompletedEventHandler setAnalyticsFilterCompleted1 = this.ex;
@@ -872,7 +872,7 @@ namespace TelviTec.WebServiceProxy {
                     setAnalyticsFilterCompleted1 = 
                             System.Threading.Interlocked.CompareExchange(ref this.ex, setAnalyticsFilterCompleted3, setAnalyticsFilterCompleted2);
                 }
-                while ((setAnalyticsFilterCompleted1 != setAnalyticsFilterCompleted2));
+                while (((object)setAnalyticsFilterCompleted1 != (object)setAnalyticsFilterCompleted2));
             }
         }
     }
