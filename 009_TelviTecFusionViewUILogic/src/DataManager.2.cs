@@ -35,7 +35,7 @@ namespace TelviTec.FusionView.UILogic
             this._ruleManager.DataManager = this;
             this._sm = SecurityManager.GetInstance();
             this._sm.EventRequestCleanup += new GenericEventHandler(this.onCleanupRequest);
-            this._sm.EventCameraUserInfoObtained += new GenericEventHandler<ServerViqID, ViqError>(this.on_EventCameraUserInfoObtained);
+            this._sm.EventCameraUserInfoObtained += new GenericEventHandler<ServerViqID, CyvitixError>(this.on_EventCameraUserInfoObtained);
             this._wsw.EventCameraDeleted += new GenericEventHandler<ServerViqID>(this.on_EventCameraDeleted);
             this.subscribeToWrapperEvents();
             DataManager._dm = this;
@@ -267,7 +267,7 @@ namespace TelviTec.FusionView.UILogic
 		});
             // If deserialization gives null, the abilities are left unchanged and nothing is
             // logged.
-            ViqDeviceState dstate = Util.DeserializeObjectFromXmlString(deviceStateEncoded, typeof(ViqDeviceState), false) as ViqDeviceState;
+            CyvitixDeviceState dstate = Util.DeserializeObjectFromXmlString(deviceStateEncoded, typeof(CyvitixDeviceState), false) as CyvitixDeviceState;
             if (dstate != null)
             {
                 cam.UpdateAbilities(dstate);
@@ -299,17 +299,6 @@ namespace TelviTec.FusionView.UILogic
             }, delegate(Exception ex)
             {
             }, ThreadPriority.BelowNormal);
-        }
-
-        private void handleModifiedPTZness(ServerViqID videoServerId)
-        {
-			// The request object carries the server id and this manager into the thread body and
-			// its completion. isPtzArray starts as null.
-			DataManager.k ptzUpdate = new DataManager.k
-			{
-				videoServerId = videoServerId, nt = this, isPtzArray = null
-			};
-			MiscUtils.DoThread("UpdatePTZness_" + ptzUpdate.videoServerId.ToStringShort(), 30000, new GenericEventHandler(ptzUpdate.nu), new GenericEventHandler<Exception>(ptzUpdate.nv), ThreadPriority.BelowNormal);
         }
 
         private void handleModifiedCameraGroup(ServerNotification notif)

@@ -9,7 +9,6 @@ namespace TelviTec.FusionView.UILogic
     using Logger = TelviTec.FusionView.Utilities.Logger;
     using TelviTec.FusionView.Utilities;
     using TelviTec.WebServiceProxy;
-    using TelviTec.FusionView.UILogic.Properties;
 
     public partial class DataManager
     {
@@ -383,12 +382,12 @@ namespace TelviTec.FusionView.UILogic
             /// This handler is called when we receive the list of rules for the camera
             /// we just requested.
             /// </summary>
-            public void CameraRulesForGroupReceivedHandler(List<UIRule> rules, UICameraGroup group, UICamera camera, AsynchTransactionData token, ViqError error)
+            public void CameraRulesForGroupReceivedHandler(List<UIRule> rules, UICameraGroup group, UICamera camera, AsynchTransactionData token, CyvitixError error)
             {
                 CameraRulesReceivedHandler(rules, camera, token, error);
             }
 
-            public void CameraRulesReceivedHandler(List<UIRule> rules, UICamera camera, AsynchTransactionData token, ViqError error)
+            public void CameraRulesReceivedHandler(List<UIRule> rules, UICamera camera, AsynchTransactionData token, CyvitixError error)
             {
                 try
                 {
@@ -887,7 +886,7 @@ namespace TelviTec.FusionView.UILogic
         /// Completion handler for getting PTZ presets. Stores the named presets 
         /// of the camera and notifies the listeners. 
         /// </summary>
-        private void on_wsw_EventPtzGetPresetsCompleted(ServerViqID cameraId, ServerPtzPreset[] presets, ViqError error)
+        private void on_wsw_EventPtzGetPresetsCompleted(ServerViqID cameraId, ServerPtzPreset[] presets, CyvitixError error)
         {
             // With no presets the cached list stays untouched, and the error argument is not
             // looked at.
@@ -925,7 +924,7 @@ namespace TelviTec.FusionView.UILogic
         /// </summary>
         /// <seealso cif="getUIObjectCompleted" />
         private void getCameraFor_GetCameraGroupContentCompleted(ServerViqID cameraId, UICamera camera,
-            AsynchTransactionData token, ViqError error)
+            AsynchTransactionData token, CyvitixError error)
         {
             if (cameraId == null)
                 return;
@@ -1033,7 +1032,7 @@ namespace TelviTec.FusionView.UILogic
         /// <summary>
         /// Callback called from getRulesForCamera.
         /// </summary>
-        private void getCameraRulesCompleted(List<UIRule> rules, AsynchTransactionData token, ViqError error)
+        private void getCameraRulesCompleted(List<UIRule> rules, AsynchTransactionData token, CyvitixError error)
         {
             UICamera camera = token.Parameter as UICamera;
             Logger.Assert(camera != null, "getCameraRulesCompleted: camera is null");
@@ -1053,7 +1052,7 @@ namespace TelviTec.FusionView.UILogic
             EventsHelper.Fire(ei, rules, camera, token, error);
         }
 
-        private void getCameraRulesFor_GetRulesForCameraGroupCompleted(List<UIRule> rules, AsynchTransactionDataWithParameter token, ViqError error)
+        private void getCameraRulesFor_GetRulesForCameraGroupCompleted(List<UIRule> rules, AsynchTransactionDataWithParameter token, CyvitixError error)
         {
             _log.WriteSystem("--> getCameraRulesFor_GetRulesForCameraGroupCompleted");
 
@@ -1075,7 +1074,7 @@ namespace TelviTec.FusionView.UILogic
         /// </summary>
         /// <param name="uiObject">The object received from the server</param>
         /// <param name="token">Token (caller, callback, param objects)</param>
-        private void getUIObjectCompleted(Object uiObject, AsynchTransactionData token, ViqError error)
+        private void getUIObjectCompleted(Object uiObject, AsynchTransactionData token, CyvitixError error)
         {
             Logger.Assert(token != null);
 
@@ -1092,7 +1091,7 @@ namespace TelviTec.FusionView.UILogic
                     // do nothing
                 }
                 else
-                    ViqMessageBox.Show(error, false);
+                    CyvitixMessageBox.Show(error, false);
                 return;
             }
 
@@ -1124,7 +1123,7 @@ namespace TelviTec.FusionView.UILogic
 
         #region Camera related methods
 
-        private void updateCameraCompleted(UICamera camera, AsynchTransactionData token, ViqError error)
+        private void updateCameraCompleted(UICamera camera, AsynchTransactionData token, CyvitixError error)
         {
             _log.WriteDebugCamera("--> updateCameraCompleted");
 
@@ -1142,7 +1141,7 @@ namespace TelviTec.FusionView.UILogic
 
             if (error == null)
             {
-                EventsHelper.Fire(dr, oldName, camera, (ViqError)null);
+                EventsHelper.Fire(dr, oldName, camera, (CyvitixError)null);
             }
             else
             {
@@ -1162,20 +1161,20 @@ namespace TelviTec.FusionView.UILogic
         #region Rule related methods
 
 
-        private void updateRuleCompleted(UIRule updatedRule, ViqError error)
+        private void updateRuleCompleted(UIRule updatedRule, CyvitixError error)
         {
             // Progress is finished before the error check, so it ends on every path.
             Progress.Finish();
 
             if (error != null)
             {
-                ViqError viqError;
+                CyvitixError viqError;
                 if (updatedRule != null)
                 {
                     UICamera camera = updatedRule.Camera;
                     // The server error becomes the inner error of a message that names the rule
                     // and its camera.
-                    viqError = new ViqError("ErrUpdateRuleFailedFormat", updatedRule.Name, camera.Name);
+                    viqError = new CyvitixError("ErrUpdateRuleFailedFormat", updatedRule.Name, camera.Name);
                     viqError.SetInnerError(error);
                     _log.WriteSystem("--> *** error in updateRuleCompleted for rule {0} camera {1}", updatedRule.Name, camera.Name);
                 }
@@ -1189,7 +1188,7 @@ namespace TelviTec.FusionView.UILogic
 
             Logger.Assert(updatedRule != null, "updateRuleCompleted: updatedRule object is null");
 
-            ViqError finalError;
+            CyvitixError finalError;
             updateRule(updatedRule, out finalError);
 
             _log.WriteDebugRule("--> updateRuleCompleted for rule {0}", updatedRule.Name);

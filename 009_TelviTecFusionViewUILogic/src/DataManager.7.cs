@@ -6,7 +6,6 @@ using System.ComponentModel;
 using TelviTec.FusionView.Utilities;
 using TelviTec.FusionView.Resources;
 using TelviTec.WebServiceProxy;
-using PSIADevice;
 
 namespace TelviTec.FusionView.UILogic
 {

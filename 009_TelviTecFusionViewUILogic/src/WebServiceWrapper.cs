@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using Microsoft.Win32.SafeHandles;
 using TelviTec.WebServiceProxy;
 using TelviTec.FusionView.Utilities;
-using Resources = TelviTec.FusionView.UILogic.Properties.Resources;
 #endregion Using System;
 
 #region Namespace TelviTec.FusionView.UILogic
@@ -72,24 +71,24 @@ namespace TelviTec.FusionView.UILogic
         #region Events implementation for the direct callers
         #region Camera events
 
-        internal event GenericEventHandler<ServerViqID, UICamera, AsynchTransactionData, ViqError> EventGetCamera;
-        internal event GenericEventHandler<UICamera, AsynchTransactionData, ViqError> EventAddCamera;
+        internal event GenericEventHandler<ServerViqID, UICamera, AsynchTransactionData, CyvitixError> EventGetCamera;
+        internal event GenericEventHandler<UICamera, AsynchTransactionData, CyvitixError> EventAddCamera;
 
-        public event GenericEventHandler<UICamera, ViqError> EventReconnectCamera;
+        public event GenericEventHandler<UICamera, CyvitixError> EventReconnectCamera;
 
-        internal event GenericEventHandler<UICamera, AsynchTransactionData, ViqError> EventUpdateCamera;
+        internal event GenericEventHandler<UICamera, AsynchTransactionData, CyvitixError> EventUpdateCamera;
 
         #endregion Camera events
 
         #region Generic events
 
-        internal event GenericEventHandler<object, AsynchTransactionData, ViqError> EventGetUIObject;
+        internal event GenericEventHandler<object, AsynchTransactionData, CyvitixError> EventGetUIObject;
 
         #endregion Generic events
 
         #region Rule events
 
-        internal event GenericEventHandler<UIRule, ViqError> EventUpdateRule;
+        internal event GenericEventHandler<UIRule, CyvitixError> EventUpdateRule;
 
         #endregion Rule events
         #endregion Events implementation for the direct callers
@@ -99,8 +98,8 @@ namespace TelviTec.FusionView.UILogic
         /// <summary>
         /// Raised to indirect callers, with the server id the active incidents belong to.
         /// </summary>
-        internal event GenericEventHandler<List<UIIncident>, ServerViqID, ViqError> EventGetActiveIncidents;
-        public event GenericEventHandler<ServerPlaylist[], AsynchTransactionData, ViqError> EventGetAlarmStream;
+        internal event GenericEventHandler<List<UIIncident>, ServerViqID, CyvitixError> EventGetActiveIncidents;
+        public event GenericEventHandler<ServerPlaylist[], AsynchTransactionData, CyvitixError> EventGetAlarmStream;
 
         #endregion Camera events
         #endregion Events implementation for the indirect callers
