@@ -25,25 +25,13 @@ namespace TelviTec.FusionView.ControlLib
 
         public NumericUpDown()
         {
-            RepeatButton up = new RepeatButton { Content = "\u25B2", FontSize = 7, Focusable = false };
-            RepeatButton down = new RepeatButton { Content = "\u25BC", FontSize = 7, Focusable = false };
-            up.Click += (s, e) => Value = NumericRange.Step(_value, Pitch, _min, _max);
-            down.Click += (s, e) => Value = NumericRange.Step(_value, -Pitch, _min, _max);
             _textBox.PreviewTextInput += (s, e) => e.Handled = !(e.Text.Length > 0 && (char.IsDigit(e.Text[0]) || (e.Text[0] == '-' && _min < 0)));
             _textBox.TextChanged += on_TextChanged;
             _textBox.LostKeyboardFocus += (s, e) => showValue();
             _textBox.PreviewKeyDown += on_PreviewKeyDown;
 
-            Grid grid = new Grid();
-            grid.ColumnDefinitions.Add(new ColumnDefinition());
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-            UniformGrid buttons = new UniformGrid { Rows = 2, Columns = 1 };
-            buttons.Children.Add(up);
-            buttons.Children.Add(down);
-            Grid.SetColumn(buttons, 1);
-            grid.Children.Add(_textBox);
-            grid.Children.Add(buttons);
-            Content = grid;
+            Content = SpinLayout.Build(_textBox, () => Value = NumericRange.Step(_value, Pitch, _min, _max),
+                () => Value = NumericRange.Step(_value, -Pitch, _min, _max));
             showValue();
         }
 
@@ -113,6 +101,28 @@ namespace TelviTec.FusionView.ControlLib
             }
             else if (e.Key == Key.Enter)
                 showValue();
+        }
+    }
+
+    /// <summary>A text box with up and down buttons beside it.</summary>
+    internal static class SpinLayout
+    {
+        public static Grid Build(TextBox textBox, Action up, Action down)
+        {
+            RepeatButton upButton = new RepeatButton { Content = "\u25B2", FontSize = 7, Focusable = false };
+            RepeatButton downButton = new RepeatButton { Content = "\u25BC", FontSize = 7, Focusable = false };
+            upButton.Click += (s, e) => up();
+            downButton.Click += (s, e) => down();
+            UniformGrid buttons = new UniformGrid { Rows = 2, Columns = 1 };
+            buttons.Children.Add(upButton);
+            buttons.Children.Add(downButton);
+            Grid.SetColumn(buttons, 1);
+            Grid grid = new Grid();
+            grid.ColumnDefinitions.Add(new ColumnDefinition());
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            grid.Children.Add(textBox);
+            grid.Children.Add(buttons);
+            return grid;
         }
     }
 

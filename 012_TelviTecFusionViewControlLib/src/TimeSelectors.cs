@@ -24,24 +24,11 @@ namespace TelviTec.FusionView.ControlLib
 
         public TimeSelector()
         {
-            RepeatButton up = new RepeatButton { Content = "\u25B2", FontSize = 7, Focusable = false };
-            RepeatButton down = new RepeatButton { Content = "\u25BC", FontSize = 7, Focusable = false };
-            up.Click += (s, e) => step(1);
-            down.Click += (s, e) => step(-1);
             _textBox.TextChanged += on_TextChanged;
             _textBox.LostKeyboardFocus += (s, e) => showValue();
             _textBox.PreviewKeyDown += on_PreviewKeyDown;
 
-            Grid grid = new Grid();
-            grid.ColumnDefinitions.Add(new ColumnDefinition());
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-            UniformGrid buttons = new UniformGrid { Rows = 2, Columns = 1 };
-            buttons.Children.Add(up);
-            buttons.Children.Add(down);
-            Grid.SetColumn(buttons, 1);
-            grid.Children.Add(_textBox);
-            grid.Children.Add(buttons);
-            Content = grid;
+            Content = SpinLayout.Build(_textBox, () => step(1), () => step(-1));
             showValue();
         }
 

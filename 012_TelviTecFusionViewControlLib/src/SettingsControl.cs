@@ -1,0 +1,392 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using TelviTec.FusionView.UILogic;
+using TelviTec.FusionView.UISupport;
+using TelviTec.FusionView.Utilities;
+
+namespace TelviTec.FusionView.ControlLib
+{
+    /// <summary>
+    /// Base of a camera settings page. A control under ControlsRoot whose Tag is a setting name
+    /// ("!" before it for the radio button meaning the opposite) is bound to that setting:
+    /// Init lists it in SettingNames, RefreshUI shows the setting's value in it, and a user change
+    /// of a text box, check box, combo box, slider or address box is written back through
+    /// setOneParameter. The static ApplyButton, Hider and ElementsToDisable are those of the
+    /// settings window now open.
+    /// </summary>
+    public class SettingsControl : UserControl
+    {
+        protected static Logger _log = Logger.GetInstance();
+
+        protected static Button _applyButton;
+        protected static FrameworkElement _hider;
+        protected static List<UIElement> _elementsToDisable;
+
+        public static bool SuppressFireEventLeavingSettingsPage;
+
+        /// <summary>A page was shown (true) or hidden (false).</summary>
+        public static event GenericEventHandler<SettingsControl, bool> EventLeavingSettingsPage;
+
+        /// <summary>A setting that all channels share was changed on this page (name, value).</summary>
+        public event GenericEventHandler<string, string> EventCommonSettingChanged;
+        public event GenericEventHandler EventFirstLoaded;
+        public event GenericEventHandler EventFirstVisible;
+
+        protected CameraSettingsManager _settingsMgr;
+        protected UICamera _currentCamera;
+        protected List<CameraSettingsManager> _allSettingsManagers = new List<CameraSettingsManager>();
+        protected List<SettingsControl> _subPages = new List<SettingsControl>();
+        protected string _pageName = "";
+        protected bool _initialized;
+        protected bool _refreshedInternally;
+        protected bool _weAreRefreshingBaseUI;
+        protected bool _changed;
+
+        private List<string> _settingNames = new List<string>();
+        private readonly Dictionary<FrameworkElement, string> _boundControls = new Dictionary<FrameworkElement, string>();
+        private bool _wasLoaded;
+        private bool _wasVisible;
+
+        public SettingsControl()
+        {
+            Loaded += on_Loaded;
+            IsVisibleChanged += on_IsVisibleChanged;
+        }
+
+        public static Button ApplyButton
+        {
+            get { return _applyButton; }
+            set { _applyButton = value; }
+        }
+
+        public static FrameworkElement Hider
+        {
+            get { return _hider; }
+            set { _hider = value; }
+        }
+
+        public static List<UIElement> ElementsToDisable
+        {
+            get { return _elementsToDisable; }
+            set { _elementsToDisable = value; }
+        }
+
+        /// <summary>The panel whose tagged controls are bound to settings; none by default.</summary>
+        protected virtual Panel ControlsRoot
+        {
+            get { return null; }
+        }
+
+        public virtual CameraSettingsManager SettingsManager
+        {
+            get { return _settingsMgr; }
+            set
+            {
+                _settingsMgr = value;
+                _currentCamera = value == null ? null : value.Camera;
+            }
+        }
+
+        public virtual List<string> SettingNames
+        {
+            get { return _settingNames; }
+        }
+
+        public List<SettingsControl> SubPages
+        {
+            get { return _subPages; }
+        }
+
+        public string PageName
+        {
+            get { return _pageName; }
+        }
+
+        public bool RefreshedInternally
+        {
+            get { return _refreshedInternally; }
+            set { _refreshedInternally = value; }
+        }
+
+        /// <summary>The settings group of this page: the dotted prefix that all its setting names share.</summary>
+        public string SettingsGroups
+        {
+            get { return SettingNamePrefix.Common(SettingNames); }
+        }
+
+        /// <summary>Lists and binds the tagged controls under ControlsRoot.</summary>
+        public virtual void Init()
+        {
+            _settingNames = new List<string>();
+            foreach (FrameworkElement element in _boundControls.Keys)
+                attach(element, false);
+            _boundControls.Clear();
+            if (ControlsRoot != null)
+                collectTagged(ControlsRoot);
+        }
+
+        /// <summary>Shows the values of the current settings manager in the tagged controls.</summary>
+        public virtual void RefreshUI()
+        {
+            if (_settingsMgr == null)
+                return;
+            _weAreRefreshingBaseUI = true;
+            try
+            {
+                foreach (KeyValuePair<FrameworkElement, string> bound in _boundControls)
+                    show(bound.Key, bound.Value);
+            }
+            finally
+            {
+                _weAreRefreshingBaseUI = false;
+            }
+        }
+
+        public virtual void ApplyChanges()
+        {
+        }
+
+        /// <summary>"" when the page's values can be applied, else the message telling what is wrong.</summary>
+        public virtual string ValidateChanges()
+        {
+            return "";
+        }
+
+        public virtual void Finish()
+        {
+        }
+
+        /// <summary>Brings one of this page's sub-pages forward.</summary>
+        public virtual void ShowPage(SettingsControl page)
+        {
+        }
+
+        /// <summary>Loads what this page needs beyond the common settings; run before the page is first shown.</summary>
+        public virtual void LoadSpecific()
+        {
+        }
+
+        /// <summary>Adjusts the page each time it is shown.</summary>
+        public virtual void AdjustOnVisible()
+        {
+        }
+
+        public virtual void HandleCameraSelectionChanged()
+        {
+            LoadSpecific();
+            RefreshUI();
+            UpdateChangedStatus();
+        }
+
+        public void ImposeSettingsManagers(List<CameraSettingsManager> settingsManagers)
+        {
+            _allSettingsManagers = settingsManagers;
+            foreach (SettingsControl page in _subPages)
+                page.ImposeSettingsManagers(settingsManagers);
+        }
+
+        /// <summary>Reads this page's settings group from the camera again.</summary>
+        public bool LoadSettingsGroupFromCamera()
+        {
+            return _settingsMgr.LoadSettingsFromCamera(new string[] { SettingsGroups }, null, out var err);
+        }
+
+        /// <summary>True when none of the page's settings differs from the camera's value.</summary>
+        protected virtual bool AreSettingValuesSameAsCamera
+        {
+            get
+            {
+                if (_settingsMgr == null)
+                    return true;
+                foreach (string name in SettingNames)
+                    if (_settingsMgr.IsChanged(name))
+                        return false;
+                return true;
+            }
+        }
+
+        /// <summary>Apply is usable while this page or the settings manager holds a change.</summary>
+        protected virtual void UpdateChangedStatus()
+        {
+            if (_applyButton == null || _settingsMgr == null)
+                return;
+            Misc.Enable(_applyButton, !AreSettingValuesSameAsCamera || _settingsMgr.UserSettingsAreDifferentFromCameraSettings);
+        }
+
+        protected void setOneParameter(string name, string value)
+        {
+            if (_settingsMgr == null || !_initialized || _settingsMgr[name] == value)
+                return;
+            _settingsMgr[name] = value;
+            _changed = true;
+            UpdateChangedStatus();
+        }
+
+        protected void FireEventCommonSettingChanged(string name, string value)
+        {
+            EventCommonSettingChanged?.Invoke(name, value);
+        }
+
+        /// <summary>
+        /// True when the embedded date/time would stand at the same place as the camera title:
+        /// a new title location against a shown date/time, or (checkTitleToo) a new date/time
+        /// location against a shown title.
+        /// </summary>
+        protected bool IsEmbeddedTimeConflictingWithTitle(string newLocation, bool checkTitleToo)
+        {
+            if (_settingsMgr == null)
+                return false;
+            if (checkTitleToo)
+                return !string.IsNullOrEmpty(_settingsMgr["Video.Icvrhd.Basic.CameraTitle.Text"])
+                    && _settingsMgr["Video.Icvrhd.Basic.CameraTitle.Location"] == newLocation;
+            return Util.Good(_settingsMgr["Video.Icvrhd.Basic.DateTime.Enabled"]).ToLower() == "true"
+                && _settingsMgr["Video.Icvrhd.Basic.DateTime.Location"] == newLocation;
+        }
+
+        private void collectTagged(DependencyObject parent)
+        {
+            foreach (object child in LogicalTreeHelper.GetChildren(parent))
+            {
+                FrameworkElement element = child as FrameworkElement;
+                if (element == null)
+                    continue;
+                string tag = element.Tag as string;
+                string name = tag == null ? null : tag.TrimStart('!');
+                if (name != null && name.Contains(".") && char.IsLetter(name[0]))
+                {
+                    if (!_settingNames.Contains(name))
+                        _settingNames.Add(name);
+                    _boundControls[element] = tag;
+                    attach(element, true);
+                }
+                collectTagged(element);
+            }
+        }
+
+        private void attach(FrameworkElement element, bool indeed)
+        {
+            if (element is TextBox)
+            {
+                ((TextBox)element).TextChanged -= on_BoundControlChanged;
+                if (indeed) ((TextBox)element).TextChanged += on_BoundControlChanged;
+            }
+            else if (element is ToggleButton && !(element is RadioButton))
+            {
+                ((ToggleButton)element).Checked -= on_BoundControlChanged;
+                ((ToggleButton)element).Unchecked -= on_BoundControlChanged;
+                if (indeed) { ((ToggleButton)element).Checked += on_BoundControlChanged; ((ToggleButton)element).Unchecked += on_BoundControlChanged; }
+            }
+            else if (element is Selector)
+            {
+                ((Selector)element).SelectionChanged -= on_BoundControlChanged;
+                if (indeed) ((Selector)element).SelectionChanged += on_BoundControlChanged;
+            }
+            else if (element is RangeBase)
+            {
+                ((RangeBase)element).ValueChanged -= on_BoundControlChanged;
+                if (indeed) ((RangeBase)element).ValueChanged += on_BoundControlChanged;
+            }
+            else if (element is IPAddressBox)
+            {
+                ((IPAddressBox)element).Changed -= on_AddressChanged;
+                if (indeed) ((IPAddressBox)element).Changed += on_AddressChanged;
+            }
+        }
+
+        private void show(FrameworkElement element, string tag)
+        {
+            string value = Util.Good(_settingsMgr[tag.TrimStart('!')]);
+            bool truth = value.ToLower() == "true" || value == "1";
+            int number;
+            int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out number);
+            if (element is TextBox)
+                ((TextBox)element).Text = value;
+            else if (element is TextBlock)
+                ((TextBlock)element).Text = value;
+            else if (element is RadioButton)
+                ((RadioButton)element).IsChecked = tag.StartsWith("!") ? !truth : truth;
+            else if (element is ToggleButton)
+                ((ToggleButton)element).IsChecked = truth;
+            else if (element is Selector)
+                ((Selector)element).SelectedIndex = number;
+            else if (element is RangeBase)
+                ((RangeBase)element).Value = number;
+            else if (element is NumericUpDown)
+                ((NumericUpDown)element).Value = number;
+            else if (element is IPAddressBox)
+                ((IPAddressBox)element).Address = value;
+        }
+
+        private void on_BoundControlChanged(object sender, RoutedEventArgs e)
+        {
+            if (_weAreRefreshingBaseUI || _refreshedInternally)
+                return;
+            FrameworkElement element = (FrameworkElement)sender;
+            string value;
+            if (element is TextBox)
+                value = ((TextBox)element).Text;
+            else if (element is ToggleButton)
+                value = ((ToggleButton)element).IsChecked == true ? "true" : "false";
+            else if (element is Selector)
+                value = ((Selector)element).SelectedIndex.ToString(CultureInfo.InvariantCulture);
+            else
+                value = ((int)((RangeBase)element).Value).ToString(CultureInfo.InvariantCulture);
+            setOneParameter(_boundControls[element].TrimStart('!'), value);
+        }
+
+        private void on_AddressChanged(IPAddressBox box)
+        {
+            if (!_weAreRefreshingBaseUI && !_refreshedInternally)
+                setOneParameter(_boundControls[box].TrimStart('!'), box.Address);
+        }
+
+        private void on_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (_wasLoaded)
+                return;
+            _wasLoaded = true;
+            EventFirstLoaded?.Invoke();
+        }
+
+        private void on_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (IsVisible && !_wasVisible && _settingsMgr != null)
+            {
+                _wasVisible = true;
+                LoadSpecific();
+                RefreshUI();
+                EventFirstVisible?.Invoke();
+            }
+            if (IsVisible)
+                AdjustOnVisible();
+            if (!SuppressFireEventLeavingSettingsPage)
+                EventLeavingSettingsPage?.Invoke(this, IsVisible);
+        }
+    }
+
+    /// <summary>Setting-name arithmetic of SettingsControl.</summary>
+    public static class SettingNamePrefix
+    {
+        /// <summary>The longest dotted prefix shared by all names, without the last part of any
+        /// ("Video.Basic" for "Video.Basic.A" and "Video.Basic.B"); "" when there are none.</summary>
+        public static string Common(IList<string> names)
+        {
+            if (names.Count == 0)
+                return "";
+            string[] common = names[0].Split('.');
+            int length = common.Length - 1;
+            foreach (string name in names)
+            {
+                string[] parts = name.Split('.');
+                length = System.Math.Min(length, parts.Length - 1);
+                for (int i = 0; i < length; i++)
+                    if (parts[i] != common[i])
+                        length = i;
+            }
+            return string.Join(".", common, 0, length);
+        }
+    }
+}

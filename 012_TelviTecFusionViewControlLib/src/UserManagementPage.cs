@@ -1,0 +1,36 @@
+using System.Windows.Controls;
+using TelviTec.FusionView.UILogic;
+using TelviTec.FusionView.Utilities;
+
+namespace TelviTec.FusionView.ControlLib
+{
+    /// <summary>
+    /// Base of a page of the user management window. A page tells the window when it shows or
+    /// closes its "operation in progress" message and when the camera list must be read again;
+    /// both events are static, so the window hears every page.
+    /// </summary>
+    public class UserManagementPage : UserControl
+    {
+        public static event GenericEventHandler<UserManagementPage, bool> EventShowInfoMessageChanged;
+        public static event GenericEventHandler EventRefreshCameraList;
+
+        protected SecurityManager _sm = SecurityManager.GetInstance();
+        protected bool _isAdministratorOnAllCameras;
+        protected bool _isCurrentUserOnAtLeastOneCamera;
+
+        protected void showInfoMessage()
+        {
+            EventShowInfoMessageChanged?.Invoke(this, true);
+        }
+
+        protected void closeInfoMessage()
+        {
+            EventShowInfoMessageChanged?.Invoke(this, false);
+        }
+
+        protected void fireEventRefreshCameraList()
+        {
+            EventRefreshCameraList?.Invoke();
+        }
+    }
+}
