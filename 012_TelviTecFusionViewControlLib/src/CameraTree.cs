@@ -115,13 +115,14 @@ namespace TelviTec.FusionView.ControlLib
         private readonly List<TreeNode> _selectedNodes = new List<TreeNode>();
         private readonly List<TreeViewItem> _markedItems = new List<TreeViewItem>();
         private List<UICamera> _greyCameras = new List<UICamera>();
-        private List<TreeNodeObject> _menuTargets = new List<TreeNodeObject>();
+        private readonly DeviceMenuHelper _menu;
         private SoiMode _soiMode = SoiMode.SoiModeAll;
         private TreeNode _root;
 
         public CameraTree()
         {
             ItemTemplateSelector = new NodeTemplateSelector { Tree = this };
+            _menu = new DeviceMenuHelper(this);
         }
 
         public event RoutedEventHandler NodeSelectionChanged
@@ -247,7 +248,7 @@ namespace TelviTec.FusionView.ControlLib
                 item.ClearValue(Control.BackgroundProperty);
             _markedItems.Clear();
             _selectedNodes.Clear();
-            _menuTargets = new List<TreeNodeObject>();
+            _menu.MenuTargets = null;
             TreeViewItem selected = SelectedItem == null ? null : showNode(SelectedItem as TreeNode, false);
             if (selected != null)
                 selected.IsSelected = false;
@@ -346,29 +347,23 @@ namespace TelviTec.FusionView.ControlLib
         /// <summary>The objects of the selected nodes, unless set otherwise.</summary>
         public List<TreeNodeObject> MenuTargets
         {
-            get { return _menuTargets; }
-            set { _menuTargets = value ?? new List<TreeNodeObject>(); }
+            get { return _menu.MenuTargets; }
+            set { _menu.MenuTargets = value; }
         }
 
         public void CreateContextMenu()
         {
-            RemoveContextMenu();
-            ContextMenu = new ContextMenu();
+            _menu.CreateContextMenu();
         }
 
         public void RemoveContextMenu()
         {
-            if (ContextMenu != null)
-            {
-                ContextMenu.Items.Clear();
-                ContextMenu = null;
-            }
+            _menu.RemoveContextMenu();
         }
 
         public void AddContextMenuItem(MenuItem menuItem)
         {
-            if (ContextMenu != null)
-                Misc.AddMenuItem(ContextMenu.Items, menuItem);
+            _menu.AddContextMenuItem(menuItem);
         }
 
         /// <summary>Enables the tool bar button of a feature and shows or hides its menu item.</summary>
@@ -376,12 +371,8 @@ namespace TelviTec.FusionView.ControlLib
         {
             if (btn != null)
                 btn.IsEnabled = isEnabled;
-            if (ContextMenu == null || menuItem == null)
-                return;
-            if (isEnabled)
-                Misc.AddMenuItem(ContextMenu.Items, menuItem);
-            else
-                Misc.RemoveMenuItem(ContextMenu.Items, menuItem);
+            if (menuItem != null)
+                _menu.EnableContextFeature(btn, menuItem, isEnabled);
         }
 
         #endregion
@@ -402,7 +393,7 @@ namespace TelviTec.FusionView.ControlLib
             if (CheckOperationsAllowed(node))
             {
                 _selectedNodes.Add(node);
-                _menuTargets = new List<TreeNodeObject> { node.Tag };
+                _menu.MenuTargets.Add(node.Tag);
             }
             RaiseNodeSelectionChangedEvent();
         }
@@ -417,7 +408,7 @@ namespace TelviTec.FusionView.ControlLib
             if (_selectedNodes.Contains(node))
             {
                 _selectedNodes.Remove(node);
-                _menuTargets.Remove(node.Tag);
+                _menu.MenuTargets.Remove(node.Tag);
                 item.ClearValue(Control.BackgroundProperty);
                 _markedItems.Remove(item);
             }
@@ -440,13 +431,13 @@ namespace TelviTec.FusionView.ControlLib
                 item.ClearValue(Control.BackgroundProperty);
             _markedItems.Clear();
             _selectedNodes.Clear();
-            _menuTargets = new List<TreeNodeObject>();
+            _menu.MenuTargets = null;
         }
 
         private void mark(TreeViewItem item, TreeNode node)
         {
             _selectedNodes.Add(node);
-            _menuTargets.Add(node.Tag);
+            _menu.MenuTargets.Add(node.Tag);
             item.Background = SystemColors.HighlightBrush;
             _markedItems.Add(item);
         }
