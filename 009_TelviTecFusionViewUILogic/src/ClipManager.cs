@@ -761,10 +761,10 @@ namespace TelviTec.FusionView.UILogic
                     if (_diskIsFullModelessBox == null &&
                         ((TimeSpan)(DateTime.Now - _lastTimeWeSaidDiskFull)).TotalMinutes > ANNOYING_MINUTES_FOR_DISK_FULL)
                     {
-                        _diskIsFullModelessBox = ViqMessageBox.ShowModelessText(UIText.Get("ErrDiskAlmostFull"));
+                        _diskIsFullModelessBox = CyvitixMessageBox.ShowModelessText(UIText.Get("ErrDiskAlmostFull"));
                         _lastTimeWeSaidDiskFull = DateTime.Now;
                     }
-                    ViqStatus.AddItem(ViqStatus.ItemType.DiskStatus, "", "", "");
+                    CyvitixStatus.AddItem(CyvitixStatus.ItemType.DiskAlmostFull, "", "", "");
                 }
                 else
                 {
@@ -775,7 +775,7 @@ namespace TelviTec.FusionView.UILogic
 
                     _diskIsFullModelessBox = null;
                     _diskIsFull = false;
-                    ViqStatus.RemoveItem(ViqStatus.ItemType.DiskStatus, "");
+                    CyvitixStatus.RemoveItem(CyvitixStatus.ItemType.DiskAlmostFull, "");
                 }
             }
             else

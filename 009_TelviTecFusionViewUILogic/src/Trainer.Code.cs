@@ -760,19 +760,19 @@ namespace TelviTec.FusionView.UILogic
             {
                 switch (node.Parameter)
                 {
-                    case (uint)TreeAttribute.POSITION_X:
+                    case (int)TreeAttribute.POSITION_X:
                         result = mdata.PositionX >= node.dthreshold;
                         break;
-                    case (uint)TreeAttribute.POSITION_Y:
+                    case (int)TreeAttribute.POSITION_Y:
                         result = mdata.PositionY >= node.dthreshold;
                         break;
-                    case (uint)TreeAttribute.HEIGHT:
+                    case (int)TreeAttribute.HEIGHT:
                         result = mdata.Height >= node.dthreshold;
                         break;
-                    case (uint)TreeAttribute.WIDTH:
+                    case (int)TreeAttribute.WIDTH:
                         result = mdata.Width >= node.dthreshold;
                         break;
-                    case (uint)TreeAttribute.ASPECT_RATIO:
+                    case (int)TreeAttribute.ASPECT_RATIO:
                         result = mdata.AspectRatio >= node.dthreshold;
                         break;
                     default:

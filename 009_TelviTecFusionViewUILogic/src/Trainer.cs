@@ -73,6 +73,12 @@ namespace TelviTec.FusionView.UILogic
 
         #region Helper Functions for Testing
 
+        /// <summary>
+        /// Fills test data: its body is the MakeTestData.txt that generateMakeData writes, pasted
+        /// into a partial file when wanted. Without one, the call in TestFromMakeData compiles away.
+        /// </summary>
+        static partial void MakeData(List<TrainingAlarm> alarms, List<FrameMetadata> frames, List<TrainingObject> objects);
+
         private static void AddHuman(List<TrainingObject> boxes, int id, int left, int top, int width, int height, double confidence)
         {
         }

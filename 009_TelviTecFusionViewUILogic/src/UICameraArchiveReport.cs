@@ -148,15 +148,15 @@ namespace TelviTec.FusionView.UILogic
                 var sb = new StringBuilder();
                 var progress = 0;
 
-                switch ((WebServiceProxy.ArchiverCameraHistoryState)entry.state)
+                switch (entry.state)
                 {
-                    case WebServiceProxy.ArchiverCameraHistoryState.kStarting:
+                    case WebServiceProxy.ArchiverCameraHistoryState.STARTING:
                         // A starting run shows no percentage.
                         return UIText.Get("ArchiverHistoryStarting");
-                    case WebServiceProxy.ArchiverCameraHistoryState.kStarted:
+                    case WebServiceProxy.ArchiverCameraHistoryState.WORKING:
                         sb.Append(UIText.Get("ArchiverHistoryWorking"));
                         break;
-                    case WebServiceProxy.ArchiverCameraHistoryState.kFinished:
+                    case WebServiceProxy.ArchiverCameraHistoryState.FINISHED:
                         // Success is reported only when every event and non-event file was
                         // archived; a finished run with any shortfall gets the plain finished
                         // text.
@@ -168,17 +168,17 @@ namespace TelviTec.FusionView.UILogic
                         // computed below replaces it.
                         progress = 100;
                         break;
-                    case WebServiceProxy.ArchiverCameraHistoryState.kErrored:
+                    case WebServiceProxy.ArchiverCameraHistoryState.FAILED:
                         sb.Append(UIText.Get("ArchiverHistoryFailed"));
-                        switch ((WebServiceProxy.ArchiverCameraHistoryError)entry.error)
+                        switch (entry.error)
                         {
-                            case WebServiceProxy.ArchiverCameraHistoryError.kAuthorization:
+                            case WebServiceProxy.ArchiverCameraHistoryError.AUTHORIZATION_FAILED:
                                 sb.Append(UIText.Get("ErrArchiverAuthorization"));
                                 break;
-                            case WebServiceProxy.ArchiverCameraHistoryError.kConnection:
+                            case WebServiceProxy.ArchiverCameraHistoryError.CONNECTION_FAILED:
                                 sb.Append(UIText.Get("ErrArchiverConnection"));
                                 break;
-                            case WebServiceProxy.ArchiverCameraHistoryError.kAbort:
+                            case WebServiceProxy.ArchiverCameraHistoryError.ABORTED:
                                 sb.Append(UIText.Get("ErrArchiverAborted"));
                                 break;
                         }

@@ -36,7 +36,7 @@ namespace TelviTec.FusionView.UILogic
         private bool _restored = false;
         private DateTime _reportedTime;
 
-        private IncidentTransition _transition = IncidentTransition.Undetermined;
+        private IncidentTransition _transition = IncidentTransition.None;
 
         #endregion
 
@@ -876,17 +876,17 @@ namespace TelviTec.FusionView.UILogic
             }
             else if (_rawIncident.start != null && _rawIncident.end == null)
             {
-                _transition = IncidentTransition.Started;
+                _transition = IncidentTransition.Start;
                 _active = true;
             }
             else if (_rawIncident.end != null)
             {
-                _transition = IncidentTransition.Completed;
+                _transition = IncidentTransition.EndNormal;
                 _active = false;
             }
             else
             {
-                _transition = IncidentTransition.Undetermined;
+                _transition = IncidentTransition.None;
                 _active = null;
             }
         }

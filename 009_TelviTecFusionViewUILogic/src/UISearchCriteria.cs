@@ -277,3 +277,17 @@ namespace TelviTec.FusionView.UILogic
         }
     }
 }
+
+namespace TelviTec.FusionView.UILogic
+{
+    /// <summary>
+    /// Orders search results by clip key, newest (largest) first.
+    /// </summary>
+    public class DescendingStringComparer : IComparer<string>
+    {
+        public int Compare(string x, string y)
+        {
+            return string.CompareOrdinal(y, x);
+        }
+    }
+}

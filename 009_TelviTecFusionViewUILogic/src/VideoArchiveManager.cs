@@ -61,10 +61,10 @@ namespace TelviTec.FusionView.UILogic
         /// </summary>
         public event GenericEventHandler<
                             List<ServerVideoSearchResult>,
-                            List<ViqError>,
+                            List<CyvitixError>,
                             ServerCameraSearchStatus[],
                             int,
-                            ViqError
+                            CyvitixError
                         > EventArchiveSearchResults;
 
         /// <summary>
@@ -415,7 +415,7 @@ namespace TelviTec.FusionView.UILogic
                 }
                 ServerCameraSearchStatus cameraSearchStatus = new ServerCameraSearchStatus();
                 cameraSearchStatus.cameraId = cameraId;
-                cameraSearchStatus.cameraSearchState = (int)ServerCameraState.Searching;
+                cameraSearchStatus.cameraSearchState = ServerCameraSearchState.WORKING;
                 // One unit equals 1000 seconds, and the +1 keeps totalFiles at least 1 so later
                 // divisions cannot divide by zero. Example: a 3600 s search gives 4 units.
                 cameraSearchStatus.totalFiles = (int)(searchTimeIntervalInSeconds / 1000 + 1);
@@ -783,11 +783,11 @@ namespace TelviTec.FusionView.UILogic
 
         private void fireEventArchiveSearchResults(List<ServerVideoSearchResult> results)
         {
-            List<ViqError> myErrors = null;
+            List<CyvitixError> myErrors = null;
             // The UI always receives zero as the total, and null as errors and as the subsequent
             // command.
             int totalResults = 0;
-            ViqError subseqCommand = null;
+            CyvitixError subseqCommand = null;
             EventsHelper.Fire(EventArchiveSearchResults, results, myErrors, _progressArray, totalResults, subseqCommand);
             // give the UI an opportunity to catch up - dirty, but VERY effective fix
             System.Threading.Thread.Sleep(IDEAL_RESULT_BATCH_SIZE);
@@ -850,7 +850,7 @@ namespace TelviTec.FusionView.UILogic
             {
                 return true;
             }
-            ViqMessageBox.ShowError("ArchivingNotConfigured");
+            CyvitixMessageBox.ShowError("ArchivingNotConfigured");
             return false;
         }
         private bool quietlyCheckArchiveConfiguration()
