@@ -38,9 +38,14 @@ namespace TelviTec.FusionView.ControlLib
         }
     }
 
-    /// <summary>A toggle button showing a text.</summary>
+    /// <summary>A toggle button showing a text; IsPressed is its checked (pressed in) state.</summary>
     public class ViqTextToggleButton : ToggleButton
     {
+        public new bool IsPressed
+        {
+            get { return IsChecked == true; }
+            set { IsChecked = value; }
+        }
     }
 
     /// <summary>The program's menu item.</summary>

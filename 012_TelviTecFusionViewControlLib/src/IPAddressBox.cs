@@ -7,12 +7,13 @@ using TelviTec.FusionView.Utilities;
 namespace TelviTec.FusionView.ControlLib
 {
     /// <summary>
-    /// An IPv4 address entered as four octets (TextMode.Entry), or a text that is only shown
-    /// (TextMode.Normal). Address is the octets joined by dots, "" when all are empty.
+    /// An IPv4 address entered as four octets in EditBoxes, numbered 3 (leftmost) to 0
+    /// (TextMode.Entry), or a text that is only shown (TextMode.Normal). Address is the octets
+    /// joined by dots, "" when all are empty.
     /// </summary>
     public class IPAddressBox : UserControl
     {
-        private readonly TextBox[] _octets = new TextBox[4];
+        private readonly EditBox[] _octets = new EditBox[4];
         private readonly StackPanel _entry = new StackPanel { Orientation = Orientation.Horizontal };
         private readonly TextBlock _display = new TextBlock { Visibility = Visibility.Collapsed, VerticalAlignment = VerticalAlignment.Center };
         private TextMode _mode = TextMode.Entry;
@@ -31,7 +32,7 @@ namespace TelviTec.FusionView.ControlLib
             {
                 if (i > 0)
                     _entry.Children.Add(new TextBlock { Text = ".", VerticalAlignment = VerticalAlignment.Bottom });
-                TextBox box = new TextBox { MinWidth = 28, MaxLength = 3, HorizontalContentAlignment = HorizontalAlignment.Center };
+                EditBox box = new EditBox { MinWidth = 28, MaxLength = 3, HorizontalContentAlignment = HorizontalAlignment.Center };
                 box.PreviewTextInput += on_OctetPreviewTextInput;
                 box.PreviewKeyDown += on_OctetPreviewKeyDown;
                 box.TextChanged += on_OctetTextChanged;
@@ -56,6 +57,12 @@ namespace TelviTec.FusionView.ControlLib
                 _settingAddress = false;
                 _display.Text = Address;
             }
+        }
+
+        /// <summary>The entry box of the first (leftmost) octet.</summary>
+        public EditBox Octet3EditBox
+        {
+            get { return _octets[0]; }
         }
 
         /// <summary>The text shown in TextMode.Normal.</summary>
@@ -90,7 +97,7 @@ namespace TelviTec.FusionView.ControlLib
 
         private void on_OctetPreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            TextBox box = (TextBox)sender;
+            EditBox box = (EditBox)sender;
             if (e.Text == ".")
             {
                 moveFocus(box, 1);
@@ -105,7 +112,7 @@ namespace TelviTec.FusionView.ControlLib
 
         private void on_OctetPreviewKeyDown(object sender, KeyEventArgs e)
         {
-            TextBox box = (TextBox)sender;
+            EditBox box = (EditBox)sender;
             if (e.Key == Key.Enter)
                 EventEnterKeyPressed?.Invoke(this);
             else if (e.Key == Key.Back && box.Text.Length == 0)
@@ -114,7 +121,7 @@ namespace TelviTec.FusionView.ControlLib
 
         private void on_OctetTextChanged(object sender, TextChangedEventArgs e)
         {
-            TextBox box = (TextBox)sender;
+            EditBox box = (EditBox)sender;
             if (_settingAddress)
                 return;
             if (box.Text.Length == 3 && box.CaretIndex == 3)
@@ -123,7 +130,7 @@ namespace TelviTec.FusionView.ControlLib
             Changed?.Invoke(this);
         }
 
-        private void moveFocus(TextBox box, int step)
+        private void moveFocus(EditBox box, int step)
         {
             int i = Array.IndexOf(_octets, box) + step;
             if (i >= 0 && i < 4)
