@@ -38,6 +38,9 @@ namespace TelviTec.FusionView.Utilities
 
         public const int MaxNumAlarmOutputs = 5;
 
+        // Virtual cameras (channels) of a video server.
+        public const int NUM_VIRTUAL_CAMERAS = 4;
+
         public const int RuleTimeoutInfinite = -1;
 
         /// <summary>

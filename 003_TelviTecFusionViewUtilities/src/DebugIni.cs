@@ -32,6 +32,7 @@ namespace TelviTec.FusionView.Utilities
         public static bool NoArchiveClipDownload;
         public static bool NoIncidentNotify;
         public static string Password = "";
+        public static bool PreservePlaylists;
         public static bool QuietAssert;
         public static bool SearchFeedback;
         public static bool ShowPlayerDebug;

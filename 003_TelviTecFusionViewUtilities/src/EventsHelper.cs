@@ -166,22 +166,22 @@ namespace TelviTec.FusionView.Utilities
             unsafeFireShell(del, true);
         }
 
-        public static void Fire<T>(GenericEventHandler<T> del, T t)
+        public static void Fire<T>(this GenericEventHandler<T> del, T t)
         {
             unsafeFireShell(del, true, t);
         }
 
-        public static void Fire<T, U>(GenericEventHandler<T, U> del, T t, U u)
+        public static void Fire<T, U>(this GenericEventHandler<T, U> del, T t, U u)
         {
             unsafeFireShell(del, true, t, u);
         }
 
-        public static void Fire<T, U, V>(GenericEventHandler<T, U, V> del, T t, U u, V v)
+        public static void Fire<T, U, V>(this GenericEventHandler<T, U, V> del, T t, U u, V v)
         {
             unsafeFireShell(del, true, t, u, v);
         }
 
-        public static void Fire<T, U, V, W>(GenericEventHandler<T, U, V, W> del, T t, U u, V v, W w)
+        public static void Fire<T, U, V, W>(this GenericEventHandler<T, U, V, W> del, T t, U u, V v, W w)
         {
             unsafeFireShell(del, true, t, u, v, w);
         }
