@@ -15,30 +15,6 @@ using TelviTec.WebServiceProxy;
 namespace TelviTec.FusionView.ControlLib
 {
     /// <summary>
-    /// The kind of sight a tree node stands for: the CameraTree's display modes (SoiMode...) and
-    /// the values that SoiPanel and the rule editor name.
-    /// </summary>
-    public enum SoiMode
-    {
-        SoiModeAll,
-        SoiModeRoi,
-        SoiModeLoi,
-        SoiModeOoi,
-        SoiModeFullView,
-        Default,
-        None,
-        ROI,
-        LOI,
-        Alarm,
-        CameraROI,
-        Image,
-        Roi,
-        Loi,
-        Ooi,
-        Camera
-    }
-
-    /// <summary>
     /// Chooses the template of a camera tree node: its name, dimmed where the tree does not allow
     /// it, over its children; under a camera only the sights of CameraNodeSoiDisplayMode.
     /// </summary>
