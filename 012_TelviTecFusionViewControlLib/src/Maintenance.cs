@@ -144,16 +144,24 @@ namespace TelviTec.FusionView.ControlLib
                 return;
             _wired = true;
             if (dataGrid != null)
+            {
                 dataGrid.LayoutUpdated += on_LayoutUpdated;
+                dataGrid.SelectedItemsChanged += updateButtons;
+            }
             if (editButton != null)
                 editButton.Click += (s, a) => setEditing(true);
             if (cancelButton != null)
-            {
                 cancelButton.Click += on_Cancel;
-                Misc.Enable(cancelButton, false);
-            }
             if (applyButton != null)
                 applyButton.Click += (s, a) => setEditing(false);
+            updateButtons();
+        }
+
+        /// <summary>Edit is usable for a selection while not editing, Cancel while editing.</summary>
+        private void updateButtons()
+        {
+            Misc.Enable(editButton, !_editingDevices && dataGrid != null && dataGrid.SelectedItems.Count > 0);
+            Misc.Enable(cancelButton, _editingDevices);
         }
 
         private void on_Cancel(object sender, RoutedEventArgs e)
@@ -168,8 +176,7 @@ namespace TelviTec.FusionView.ControlLib
             _editingDevices = indeed;
             if (quickEditControl != null)
                 quickEditControl.IsEditing = indeed;
-            Misc.Enable(editButton, !indeed);
-            Misc.Enable(cancelButton, indeed);
+            updateButtons();
             updateRowAppearance();
             if (indeed)
                 EventStartedManagingDevices?.Invoke();
