@@ -274,7 +274,7 @@ namespace TelviTec.FusionView.UILogic
             // share a vertex are not reported.
             bool straight = AreReallyStraight(a, c, b) ||
                             AreReallyStraight(a, d, b) ||
-                            AreReallyStraight(c, a, b) ||
+                            AreReallyStraight(c, a, d) ||
                             AreReallyStraight(c, b, d);
 
             bool result = crosses && !straight;

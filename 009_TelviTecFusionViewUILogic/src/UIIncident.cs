@@ -28,6 +28,15 @@ namespace TelviTec.FusionView.UILogic
         private const int CAMERA_DISCONNECTED_ACTIVITY = 106;
         private const int CAMERA_BUSY_ACTIVITY = 108;
 
+        /// <summary>
+        /// Activity codes the client tells apart beyond the server's; VehicleAlarm takes 20, a
+        /// code no server activity uses.
+        /// </summary>
+        public enum ActivityTypes
+        {
+            VehicleAlarm = 20,
+        }
+
         #region Private Fields
 
         private ServerIncident _rawIncident;

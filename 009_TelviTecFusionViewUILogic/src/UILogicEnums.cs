@@ -131,7 +131,7 @@ namespace TelviTec.FusionView.UILogic
     public enum ExportStatus
     {
         Pending,
-        Complete,
+        Completed,
         Failed,
         Unavailable,
     }

@@ -11,6 +11,12 @@ namespace TelviTec.FusionView.UILogic
 	public class UIRule : ICloneable
 	{
 		public const int ALL_OBJECT_TYPES = (int)ObjectType.PERSON | (int)ObjectType.VEHICLE | (int)ObjectType.UNKNOWN;
+		public const int OBJECT_TYPE_PERSON = (int)ObjectType.PERSON;
+		public const int OBJECT_TYPE_VEHICLE = (int)ObjectType.VEHICLE;
+		public const int OBJECT_TYPE_SUSPICIOUS = (int)ObjectType.UNKNOWN;
+		// Activity flags: a monitored object's occlusion is ignored; objects are matched as a group.
+		public const int ACTIVITY_FLAG_IGNORE_OCCLUSION_PERIOD = (int)ActivityModifierFlag.TargetBlocked;
+		public const int ACTIVITY_FLAG_VIQBRAIN_GROUP_MATCHING = 4;
 
 		RawRule _rawRule;
 		RawActions _actions;
