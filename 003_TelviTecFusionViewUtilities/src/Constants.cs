@@ -77,6 +77,7 @@ namespace TelviTec.FusionView.Utilities
         public const double DegreesInRadian = 57.2957795130823210;
 
         public const int DaysInWeek = 7;
+        public const int SECONDS_PER_DAY = 24 * 60 * 60;
 
         // critical error codes
         public const int CriticalDecoderError    = -1000;
