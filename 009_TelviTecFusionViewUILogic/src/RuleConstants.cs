@@ -156,3 +156,22 @@ namespace TelviTec.FusionView.UILogic
         }
     }
 }
+
+namespace TelviTec.FusionView.UILogic
+{
+    /// <summary>A camera's configuration state as UICamera.State reports it.</summary>
+    public enum CONFIGURATION_STATE
+    {
+        NOT_CONFIGURED = ServerCameraState.DISCONNECTED,
+    }
+
+    /// <summary>
+    /// Camera failure codes (UICamera.FailureCode) that the tree import does not report as
+    /// unconfigured cameras. A duplicate ID has no server failure code; it takes the next free one.
+    /// </summary>
+    public enum eSERVER_ERRORIDX
+    {
+        eIncompatibleHardware = ServerCameraFailure.OLD_API_VERSION,
+        eDuplicateCameraId = ServerCameraFailure.MAX_VALUE + 1,
+    }
+}
