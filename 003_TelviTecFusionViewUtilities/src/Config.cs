@@ -213,6 +213,8 @@ namespace TelviTec.FusionView.Utilities
 
         public string GetExtendedLiveViewPositionFile() { return Path.Combine(GetConfigFolder(), "ExtendedLiveViewPosition.xml"); }
 
+        public string GetLiveVideoLayoutFile() { return Path.Combine(GetConfigFolder(), "LiveVideoLayout.xml"); }
+
         #endregion
 
         #region Remembered credentials
