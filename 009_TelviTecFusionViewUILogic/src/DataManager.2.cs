@@ -154,7 +154,7 @@ namespace TelviTec.FusionView.UILogic
                         {
                             Logger.Assert(false, string.Format("New parent group for moved camera {0} not found", existingCamera.Name));
                         }
-                        EventsHelper.Fire(this.dn, existingCamera);
+                        EventsHelper.Fire(this._eventCameraModified, existingCamera);
                         break;
                     }
                 case ServerNotification.OBJECT_MODIFIED:
@@ -235,7 +235,7 @@ namespace TelviTec.FusionView.UILogic
 					{
 						// For an ordinary camera any other settings change only raises the
 						// camera-changed event. No data is re-read.
-						EventsHelper.Fire(this.dn, camera);
+						EventsHelper.Fire(this._eventCameraModified, camera);
 					}
 				}
 			}
@@ -293,8 +293,8 @@ namespace TelviTec.FusionView.UILogic
 					});
                     // Both events are raised for each sub camera after the shared capability
                     // update.
-                    EventsHelper.Fire(this.dp, sc);
-                    EventsHelper.Fire(this.dn, sc);
+                    EventsHelper.Fire(this._eventCameraSettingsModified, sc);
+                    EventsHelper.Fire(this._eventCameraModified, sc);
                 }
             }, delegate(Exception ex)
             {
@@ -330,7 +330,7 @@ namespace TelviTec.FusionView.UILogic
                             return;
                         }
                     }
-                    EventsHelper.Fire(this.eb, notif.objectId, notif.parentId, 1);
+                    EventsHelper.Fire(this._eventNotificationRuleChanged, notif.objectId, notif.parentId, 1);
                     break;
                 case ServerNotification.OBJECT_DELETED:
                     if (r == null)
@@ -338,7 +338,7 @@ namespace TelviTec.FusionView.UILogic
                         return;
                     }
                     this._ruleManager.RemoveRule(r);
-                    EventsHelper.Fire(this.dv, r);
+                    EventsHelper.Fire(this._eventRuleDeleted, r);
                     break;
                 case ServerNotification.OBJECT_MOVED:
                     Logger.Fail("Impossible: a rule has been moved", new object[0]);
@@ -348,7 +348,7 @@ namespace TelviTec.FusionView.UILogic
                     {
                         return;
                     }
-                    EventsHelper.Fire(this.eb, notif.objectId, notif.parentId, 2);
+                    EventsHelper.Fire(this._eventNotificationRuleChanged, notif.objectId, notif.parentId, 2);
                     break;
                 default:
                     break;
@@ -387,7 +387,7 @@ namespace TelviTec.FusionView.UILogic
                         parentCamera.RemoveRoi(modifiedRoi);
                     }
                     this.RemoveRulesForSoi(modifiedRoi);
-                    EventsHelper.Fire<UISoi>(this.dz, modifiedRoi);
+                    EventsHelper.Fire<UISoi>(this._eventSoiDeleted, modifiedRoi);
                     break;
                 case ServerNotification.OBJECT_MOVED:
                     Logger.Fail("Impossible: ROI has been moved", new object[0]);
@@ -459,7 +459,7 @@ namespace TelviTec.FusionView.UILogic
                     return;
                 }
                 knownRoi.UpdateFrom(modifiedRoi);
-                EventsHelper.Fire<UISoi>(this.dy, knownRoi);
+                EventsHelper.Fire<UISoi>(this._eventSoiModified, knownRoi);
             }, ThreadPriority.BelowNormal);
         }
 
@@ -495,7 +495,7 @@ namespace TelviTec.FusionView.UILogic
                         parentCamera.RemoveLoi(modifiedLoi);
                     }
                     this.RemoveRulesForSoi(modifiedLoi);
-                    EventsHelper.Fire<UISoi>(this.dz, modifiedLoi);
+                    EventsHelper.Fire<UISoi>(this._eventSoiDeleted, modifiedLoi);
                     break;
                 case ServerNotification.OBJECT_MOVED:
                     Logger.Fail("Impossible: LOI has been moved", new object[0]);
@@ -557,7 +557,7 @@ namespace TelviTec.FusionView.UILogic
                     return;
                 }
                 knownLoi.UpdateFrom(modifiedLoi);
-                EventsHelper.Fire<UISoi>(this.dy, knownLoi);
+                EventsHelper.Fire<UISoi>(this._eventSoiModified, knownLoi);
             }, ThreadPriority.BelowNormal);
         }
 
@@ -578,7 +578,7 @@ namespace TelviTec.FusionView.UILogic
 				if (camera.IsSupportingPtzPresets)
 				{
 					this.ptzGetPresetsAsync(cameraServerId);
-					EventsHelper.Fire(this.ec, cameraServerId);
+					EventsHelper.Fire(this._eventPtzPresetsChanged, cameraServerId);
 				}
 				else
 				{
@@ -622,12 +622,15 @@ namespace TelviTec.FusionView.UILogic
             // place and the rename event needs the previous name.
             string oldName = knownRule.Name;
             this._ruleManager.UpdateRuleFrom(modifiedRule);
-            EventsHelper.Fire(this.dw, knownRule);
+            EventsHelper.Fire(this._eventRuleModified, knownRule);
             if (oldName != modifiedRule.Name)
             {
-                EventsHelper.Fire(this.dx, oldName, knownRule);
+                EventsHelper.Fire(this._eventRuleNameChanged, oldName, knownRule);
             }
         }
+
+        private GenericEventHandler<UICamera> ee;
+        private GenericEventHandler<ServerViqID> eg;
 
         public event GenericEventHandler<UIRule> EventRuleAdded
         {
@@ -635,25 +638,25 @@ namespace TelviTec.FusionView.UILogic
             // concurrent change to the handler list.
             add
             {
-                GenericEventHandler<UIRule> genericEventHandler = this.ed;
+                GenericEventHandler<UIRule> genericEventHandler = this._eventRuleCreated;
                 GenericEventHandler<UIRule> genericEventHandler2;
                 do
                 {
                     genericEventHandler2 = genericEventHandler;
                     GenericEventHandler<UIRule> value2 = (GenericEventHandler<UIRule>)Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UIRule>>(ref this.ed, value2, genericEventHandler2);
+                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UIRule>>(ref this._eventRuleCreated, value2, genericEventHandler2);
                 }
                 while (genericEventHandler != genericEventHandler2);
             }
             remove
             {
-                GenericEventHandler<UIRule> genericEventHandler = this.ed;
+                GenericEventHandler<UIRule> genericEventHandler = this._eventRuleCreated;
                 GenericEventHandler<UIRule> genericEventHandler2;
                 do
                 {
                     genericEventHandler2 = genericEventHandler;
                     GenericEventHandler<UIRule> value2 = (GenericEventHandler<UIRule>)Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UIRule>>(ref this.ed, value2, genericEventHandler2);
+                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UIRule>>(ref this._eventRuleCreated, value2, genericEventHandler2);
                 }
                 while (genericEventHandler != genericEventHandler2);
             }
@@ -691,25 +694,25 @@ namespace TelviTec.FusionView.UILogic
         {
             add
             {
-                GenericEventHandler<ServerViqID> genericEventHandler = this.ef;
+                GenericEventHandler<ServerViqID> genericEventHandler = this._eventViqIdRemoved;
                 GenericEventHandler<ServerViqID> genericEventHandler2;
                 do
                 {
                     genericEventHandler2 = genericEventHandler;
                     GenericEventHandler<ServerViqID> value2 = (GenericEventHandler<ServerViqID>)Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this.ef, value2, genericEventHandler2);
+                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventViqIdRemoved, value2, genericEventHandler2);
                 }
                 while (genericEventHandler != genericEventHandler2);
             }
             remove
             {
-                GenericEventHandler<ServerViqID> genericEventHandler = this.ef;
+                GenericEventHandler<ServerViqID> genericEventHandler = this._eventViqIdRemoved;
                 GenericEventHandler<ServerViqID> genericEventHandler2;
                 do
                 {
                     genericEventHandler2 = genericEventHandler;
                     GenericEventHandler<ServerViqID> value2 = (GenericEventHandler<ServerViqID>)Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this.ef, value2, genericEventHandler2);
+                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventViqIdRemoved, value2, genericEventHandler2);
                 }
                 while (genericEventHandler != genericEventHandler2);
             }

@@ -139,7 +139,7 @@ namespace TelviTec.FusionView.UILogic
 
         public List<UIRule> GetCameraRules(UICamera camera)
         {
-            ViqError err = null;
+            CyvitixError err = null;
             List<UIRule> rules = null;
 
             // A null camera returns null, the same as a failed server call.
@@ -155,7 +155,7 @@ namespace TelviTec.FusionView.UILogic
                 rules = _wsw.GetCameraRules(camera.ID);
 
             }
-            catch (ViqException e)
+            catch (CyvitixException e)
             {
                 // On a server error the method returns before the event fires, so the error
                 // captured here never reaches listeners.
@@ -164,7 +164,7 @@ namespace TelviTec.FusionView.UILogic
             }
 
             // Fires only after a successful read, so err is always null at this point.
-            EventsHelper.Fire(ei, rules, camera, null, err);
+            EventsHelper.Fire(EventGetCameraRules, rules, camera, null, err);
 
             return rules;
         } /* GetCameraRules */
@@ -213,9 +213,9 @@ namespace TelviTec.FusionView.UILogic
                     // Replaces the server's name with the localized tree root text.
                     _deviceRootGroup.Name = UIText.Get("TreeRootName");
                 }
-                catch (ViqException e)
+                catch (CyvitixException e)
                 {
-                    ViqError err = e.Error;
+                    CyvitixError err = e.Error;
                     return null;
                 }
             }
@@ -284,7 +284,7 @@ namespace TelviTec.FusionView.UILogic
         /// Must run on the GUI thread. Returns a group's subgroups, or null on a server error with
         /// err set. An empty list is returned when the group has no subgroup IDs.
         /// </summary>
-        public List<UICameraGroup> GetAllSubgroups(UICameraGroup parentGroup, out ViqError err)
+        public List<UICameraGroup> GetAllSubgroups(UICameraGroup parentGroup, out CyvitixError err)
         {
             MiscUtils.CheckGUI();
 
@@ -325,7 +325,7 @@ namespace TelviTec.FusionView.UILogic
                     {
                         subgroups = _wsw.GetAllCameraSubgroups(parentGroup as UIDeviceGroup);
                     }
-                    catch (ViqException e)
+                    catch (CyvitixException e)
                     {
                         err = e.Error;
                         return null;
@@ -411,7 +411,7 @@ namespace TelviTec.FusionView.UILogic
                     // returns null below.
                     cam = _wsw.GetCamera(id);
                 }
-                catch (ViqException e)
+                catch (CyvitixException e)
                 {
                     _log.WriteError("GetCamera failed: {0} Exception: {1}", id.ToStringShort(), e.Message);
                 }
@@ -448,7 +448,7 @@ namespace TelviTec.FusionView.UILogic
         }
 
         // Returns true if the operation was successful
-        public bool MoveCamera(UICamera camera, UICameraGroup toGroup, out ViqError err)
+        public bool MoveCamera(UICamera camera, UICameraGroup toGroup, out CyvitixError err)
         {
             err = null;
             
@@ -475,14 +475,14 @@ namespace TelviTec.FusionView.UILogic
                 {
                     _wsw.MoveCamera(cameraToMove, toGroup as UIDeviceGroup);
                 }
-                catch (ViqException e)
+                catch (CyvitixException e)
                 {
                     // The error names the camera that was picked, not the video server that was
                     // actually sent.
-                    err = new ViqError("ErrMoveCamera", camera.Name, toGroup.Name);
+                    err = new CyvitixError("ErrMoveCamera", camera.Name, toGroup.Name);
                     err.SetInnerError(e.Error);
 
-                    ViqMessageBox.Show(err, false);
+                    CyvitixMessageBox.Show(err, false);
 
                     return false;
                 }
@@ -501,12 +501,12 @@ namespace TelviTec.FusionView.UILogic
         // Returns true if the operation was successful
         public bool MoveCamera(UICamera camera, UICameraGroup toGroup)
         {
-            ViqError err;
+            CyvitixError err;
             return MoveCamera(camera, toGroup, out err);
         }
 
         // Returns true if the operation was successful
-        public bool MoveCameraGroup(UICameraGroup subGroup, UICameraGroup toGroup, out ViqError err)
+        public bool MoveCameraGroup(UICameraGroup subGroup, UICameraGroup toGroup, out CyvitixError err)
         {
             err = null;
 
@@ -524,11 +524,11 @@ namespace TelviTec.FusionView.UILogic
                 {
                     _wsw.MoveCameraGroup(subGroup as UIDeviceGroup, toGroup as UIDeviceGroup);
                 }
-                catch (ViqException e)
+                catch (CyvitixException e)
                 {
-                    err = new ViqError("ErrMoveCameraGroup", subGroup.Name, toGroup.Name);
+                    err = new CyvitixError("ErrMoveCameraGroup", subGroup.Name, toGroup.Name);
                     err.SetInnerError(e.Error);
-                    ViqMessageBox.Show(err, false);
+                    CyvitixMessageBox.Show(err, false);
                     return false;
                 }
 
@@ -540,7 +540,7 @@ namespace TelviTec.FusionView.UILogic
         // Returns true if the operation was successful
         public bool MoveCameraGroup(UICameraGroup subGroup, UICameraGroup toGroup)
         {
-            ViqError err;
+            CyvitixError err;
             return MoveCameraGroup(subGroup, toGroup, out err);
         }
 
@@ -558,7 +558,7 @@ namespace TelviTec.FusionView.UILogic
                 _log.WriteError("AddCameraGroup: group is null");
                 MiscUtils.DoInGuiThread(() =>
                 {
-                    ViqMessageBox.ShowErrorText("Internal Error: AddCameraGroup: group is null");
+                    CyvitixMessageBox.ShowErrorText("Internal Error: AddCameraGroup: group is null");
                     throw new Exception("Internal Error: AddCameraGroup: group is null");
                 });
             }
@@ -575,7 +575,7 @@ namespace TelviTec.FusionView.UILogic
                 _log.WriteError("AddCameraGroup: attempt to add root node again");
                 MiscUtils.DoInGuiThread(() =>
                 {
-                    ViqMessageBox.ShowErrorText("Internal Error: AddCameraGroup: attempt to add root node again");
+                    CyvitixMessageBox.ShowErrorText("Internal Error: AddCameraGroup: attempt to add root node again");
                     throw new Exception("Internal Error: AddCameraGroup: attempt to add root node again");
                 });
             }
@@ -645,7 +645,7 @@ namespace TelviTec.FusionView.UILogic
             }
         }
         
-        public bool UpdateCameraGroup(UICameraGroup group, out ViqError err)
+        public bool UpdateCameraGroup(UICameraGroup group, out CyvitixError err)
         {
             err = null;
 
@@ -657,7 +657,7 @@ namespace TelviTec.FusionView.UILogic
                 {
                     _wsw.UpdateCameraGroup(group as UIDeviceGroup);
                 }
-                catch (ViqException e)
+                catch (CyvitixException e)
                 {
                     err = e.Error;
                     return false;
@@ -673,7 +673,7 @@ namespace TelviTec.FusionView.UILogic
         }
 
         //-------------------------------------------------------------------------------------------------
-        public bool DeleteCamera(UICamera camera, out ViqError err)
+        public bool DeleteCamera(UICamera camera, out CyvitixError err)
         {
             err = null;
             // Returns true even when the server delete fails. The failure is logged and passed
@@ -689,9 +689,9 @@ namespace TelviTec.FusionView.UILogic
 
                     _wsw.DeleteCamera(camera);
                 }
-                catch (ViqException e)
+                catch (CyvitixException e)
                 {
-                    err = new ViqError("ErrDeleteCamera", camera.Name);
+                    err = new CyvitixError("ErrDeleteCamera", camera.Name);
                     err.SetInnerError(e.Error);
                     err.LogError();
                 }
@@ -771,7 +771,7 @@ namespace TelviTec.FusionView.UILogic
                     ForgetSoi(soi.ID);
                 }
 
-                EventsHelper.Fire<UICamera>(dl, camera);
+                EventsHelper.Fire<UICamera>(_eventCameraDeleted, camera);
 
                 // The overload that takes a camera also removes the node of each of its channels.
                 RemoveCameraNode(camera);
@@ -784,7 +784,7 @@ namespace TelviTec.FusionView.UILogic
 
             // Anybody who wants to record in this will have to take
             // care of their own stuff
-            EventsHelper.Fire(ef, cameraId);
+            EventsHelper.Fire(_eventViqIdRemoved, cameraId);
 
             lock (_allTreeNodeObjects)
             {
@@ -848,7 +848,7 @@ namespace TelviTec.FusionView.UILogic
         }
 
         //-----------------------
-        public bool DeleteCameraGroup(UICameraGroup group, out ViqError err)
+        public bool DeleteCameraGroup(UICameraGroup group, out CyvitixError err)
         {
             err = null;
             // Returns false only when a device group fails to delete on the server. An invalid or
@@ -861,7 +861,7 @@ namespace TelviTec.FusionView.UILogic
                     {
                         _wsw.DeleteCameraGroup(group as UIDeviceGroup);
                     }
-                    catch (ViqException e)
+                    catch (CyvitixException e)
                     {
                         err = e.Error;
                         return false;
@@ -892,7 +892,7 @@ namespace TelviTec.FusionView.UILogic
             // removed, so both still see the group. The root node is never taken out of the tree.
             if (group != null && group.ID != null && group.ID.IsValid())
             {
-                EventsHelper.Fire<ServerViqID>(ef, group.ID);
+                EventsHelper.Fire<ServerViqID>(_eventViqIdRemoved, group.ID);
 
                 TreeNode tn = FindCameraTreeNode(group);
 
@@ -901,7 +901,7 @@ namespace TelviTec.FusionView.UILogic
                     _allTreeNodeObjects.Remove(group.ID);
                 }
 
-                EventsHelper.Fire<UICameraGroup>(du, group);
+                EventsHelper.Fire<UICameraGroup>(_eventCameraGroupDeleted, group);
 
                 if (!group.IsRoot)
                 {
@@ -1157,14 +1157,14 @@ namespace TelviTec.FusionView.UILogic
         }
 
         //-------------------------------------------------------------------------
-        public UIRule GetRule(ServerViqID id, out ViqError err)
+        public UIRule GetRule(ServerViqID id, out CyvitixError err)
         {
             err = null;
             try
             {
                 return _wsw.GetRule(id);
             }
-            catch (ViqException e)
+            catch (CyvitixException e)
             {
                 err = e.Error;
             }
@@ -1174,7 +1174,7 @@ namespace TelviTec.FusionView.UILogic
 
         public UIRule GetRule(ServerViqID id)
         {
-            ViqError dummy;
+            CyvitixError dummy;
 
             return GetRule(id, out dummy);
         }

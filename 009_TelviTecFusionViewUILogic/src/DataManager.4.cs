@@ -17,23 +17,23 @@ namespace TelviTec.FusionView.UILogic
         /// <summary>
         /// firing this event adds a camera to the model
         /// </summary>
-        public event GenericEventHandler<UICamera, AsynchTransactionData, ViqError> EventAddCamera;
+        public event GenericEventHandler<UICamera, AsynchTransactionData, CyvitixError> EventAddCamera;
 
         /// <summary>
         /// firing this event retrieves a list of rules that uses camera and other cameras that are not yet in the local cache
         /// </summary>
-        public event GenericEventHandler<List<UIRule>, UICamera, AsynchTransactionData, ViqError> EventGetCameraRules;
+        public event GenericEventHandler<List<UIRule>, UICamera, AsynchTransactionData, CyvitixError> EventGetCameraRules;
 
         /// <summary>
         /// firing this event retrieves a list of rules that uses a camera group and other cameras that are not yet in the local cache
         /// </summary>
-        public event GenericEventHandler<List<UIRule>, UICameraGroup, UICamera, AsynchTransactionData, ViqError>
+        public event GenericEventHandler<List<UIRule>, UICameraGroup, UICamera, AsynchTransactionData, CyvitixError>
             EventGetCameraRulesFor_GetRulesForCameraGroup;
         
         /// <summary>
         /// firing this event changes the connection information of a camera
         /// </summary>
-        public event GenericEventHandler<UICamera, AsynchTransactionData, ViqError> EventUpdateCameraConnection;
+        public event GenericEventHandler<UICamera, AsynchTransactionData, CyvitixError> EventUpdateCameraConnection;
 
         /// <summary>
         /// Fires when the video server reports a rule engine status of armed.
@@ -46,7 +46,7 @@ namespace TelviTec.FusionView.UILogic
         /// that was passed as a target in the ImportCameraAsync call and a confirmed 
         /// ImportCameraInfo.
         /// </summary>
-        public event GenericEventHandler<UICamera, ImportCameraInfo, ViqError>
+        public event GenericEventHandler<UICamera, ImportCameraInfo, CyvitixError>
             EventImportCameraCompleted;
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace TelviTec.FusionView.UILogic
                     // Thread.Abort raises ThreadAbortException in the target thread. The aborted
                     // event fires only for ids that had a thread.
                     _goodMorningThreads[idString].Abort();
-                    EventsHelper.Fire(EventGoodMorningAborted, cameraId);
+                    EventsHelper.Fire(eg, cameraId);
                 }
                 // Removing a missing key is harmless, so this runs unconditionally.
                 _goodMorningThreads.Remove(idString);
@@ -352,7 +352,7 @@ namespace TelviTec.FusionView.UILogic
         /// <summary>
         /// handler for EventCameraUserInfoObtained of this wrapper
         /// </summary>
-        private void on_EventCameraUserInfoObtained(ServerViqID cameraId, ViqError err) {
+        private void on_EventCameraUserInfoObtained(ServerViqID cameraId, CyvitixError err) {
             if (err == null) {
                 UICamera camera = FindCamera(cameraId);
                 if (camera == null) {

@@ -47,10 +47,10 @@ namespace TelviTec.FusionView.UILogic
                 // only logged.
                 token.AtomicOperationCompleted();
                 Progress.Finish();
-                ViqError err = null;
+                CyvitixError err = null;
                 if (ex != null)
                 {
-                    err = new ViqError(ex.Message);
+                    err = new CyvitixError(ex.Message);
                 }
                 if (err != null)
                 {
@@ -114,15 +114,15 @@ namespace TelviTec.FusionView.UILogic
         // Get camera group content:
         public bool GetCameraGroupContentAsync(object caller, UICameraGroup group)
         {
-            ViqError err;
+            CyvitixError err;
             return GetCameraGroupContentAsync(caller, group, true, out err);
         }
 
-        public bool GetCameraGroupContentAsync(object caller, UICameraGroup group, bool controlProgressBar, out ViqError err)
+        public bool GetCameraGroupContentAsync(object caller, UICameraGroup group, bool controlProgressBar, out CyvitixError err)
         {
             if (group == null || ServerViqID.IsValid(group.ID) == false)
             {
-                err = new ViqError("ErrInvalidParameter", "group");
+                err = new CyvitixError("ErrInvalidParameter", "group");
                 _log.WriteError("--->GetCameraGroupContentAsync: " + err.FullErrorDescription);
                 return false;
             }
@@ -183,7 +183,7 @@ namespace TelviTec.FusionView.UILogic
                         else
                         {
                             Dispatcher disp = EventsHelper.UIDispatcher;
-                            disp.BeginInvoke(new GenericEventHandler<ServerViqID, UICamera, AsynchTransactionData, ViqError>(getCameraFor_GetCameraGroupContentCompleted),
+                            disp.BeginInvoke(new GenericEventHandler<ServerViqID, UICamera, AsynchTransactionData, CyvitixError>(getCameraFor_GetCameraGroupContentCompleted),
                                 cameraId, cam, token, null);
                         }
                     }
@@ -203,7 +203,7 @@ namespace TelviTec.FusionView.UILogic
         // Get rules for camera group:
         public bool GetRulesForCameraGroupAsync(object caller, UICameraGroup group, bool addRulesToFiltered)
         {
-            ViqError err;
+            CyvitixError err;
             return getRulesForCameraGroupAsync(caller, group, addRulesToFiltered, true, out err);
         }
 
@@ -295,7 +295,7 @@ namespace TelviTec.FusionView.UILogic
                         // else. It stays in the table until the completion handler removes it, and
                         // that handler runs on both success and exception.
                         _goodMorningThreads[cameraId.ToStringShort()] = Thread.CurrentThread;
-                        EventsHelper.Fire(eventGoodMorningStateChanged, cameraId);
+                        EventsHelper.Fire(eg, cameraId);
                     }
                     _log.WriteDebugCamera("GoodMorningCamera {0}: initial camera state = {1}", cameraId.ToStringShort(), knownCamera.StateText);
                     // The login call is made only when the camera is connected but not logged in,
@@ -319,14 +319,14 @@ namespace TelviTec.FusionView.UILogic
                     // the ErrCameraDeleted error, and it logs that error and cleans up.
                     if (isCameraDeleted(cameraId))
                     {
-                        throw new ViqException("ErrCameraDeleted", cameraId.ToStringShort());
+                        throw new CyvitixException("ErrCameraDeleted", cameraId.ToStringShort());
                     }
 
                     UICamera camera = _wsw.GetCamera(cameraId);
 
                     if (isCameraDeleted(cameraId))
                     {
-                        throw new ViqException("ErrCameraDeleted", cameraId.ToStringShort());
+                        throw new CyvitixException("ErrCameraDeleted", cameraId.ToStringShort());
                     }
 
                     if (camera == null)
@@ -357,7 +357,7 @@ namespace TelviTec.FusionView.UILogic
 
                     if (isCameraDeleted(cameraId))
                     {
-                        throw new ViqException("ErrCameraDeleted", cameraId.ToStringShort());
+                        throw new CyvitixException("ErrCameraDeleted", cameraId.ToStringShort());
                     }
 
                     // User info and the logged-in event apply only to a camera or video server,
@@ -391,14 +391,14 @@ namespace TelviTec.FusionView.UILogic
                     lock (_goodMorningThreads)
                     {
                         _goodMorningThreads.Remove(cameraId.ToStringShort());
-                        EventsHelper.Fire(eventGoodMorningStateChanged, cameraId);
+                        EventsHelper.Fire(eg, cameraId);
                     }
                     if (ex != null)
                     {
                         _log.WriteError("Exception in GoodMorningCamera {0}: {1}", cameraId.ToStringShort(), ex.Message);
-                        if (ex is ViqException)
+                        if (ex is CyvitixException)
                         {
-                            ViqError err = (ex as ViqException).Error;
+                            CyvitixError err = (ex as CyvitixException).Error;
                             if (err != null)
                             {
                                 // A communication error logs the session off on its own thread so
@@ -413,7 +413,7 @@ namespace TelviTec.FusionView.UILogic
                                         },
                                         delegate(Exception exx) 
                                         { 
-                                            ViqMessageBox.ShowErrorText(UIText.Format("ErrGoodMorningCommunicationError", cameraId)); 
+                                            CyvitixMessageBox.ShowErrorText(UIText.Format("ErrGoodMorningCommunicationError", cameraId)); 
                                         },
                                         System.Threading.ThreadPriority.BelowNormal);
                                 }
@@ -544,11 +544,11 @@ namespace TelviTec.FusionView.UILogic
                         // single-camera and group types are handled here.
                         if (token.TransactionType == AsyncTransactionType.GetCameraRulesAsync)
                         {
-                            EventsHelper.Fire(eventGetCameraRulesCompleted, rules, camera, token, (ViqError)null);
+                            EventsHelper.Fire(EventGetCameraRules, rules, camera, token, (CyvitixError)null);
                         }
                         else if (token.TransactionType == AsyncTransactionType.GetRulesForCameraGroupAsync)
                         {
-                            EventsHelper.Fire(eventGetRulesForCameraGroupCompleted, rules, token.Parameter as UICameraGroup, camera, token, (ViqError)null);
+                            EventsHelper.Fire(EventGetCameraRulesFor_GetRulesForCameraGroup, rules, token.Parameter as UICameraGroup, camera, token, (CyvitixError)null);
                         }
                         else
                         {
@@ -581,7 +581,7 @@ namespace TelviTec.FusionView.UILogic
                     // RulesUpdated is cleared so the next request goes to the server instead of
                     // using cached rules.
                     camera.RulesUpdated = false;
-                    ViqError err = null;
+                    CyvitixError err = null;
                     if (camera.State != UICamera.CONNECTED_LOGGED_IN)
                     {
                         _log.WriteError("getCameraRules: camera {0} state {1} is not CONNECTED_LOGGED_IN", camera.ID.ToStringShort(), camera.State);
@@ -591,27 +591,27 @@ namespace TelviTec.FusionView.UILogic
                             // error, so the event fires with null rules and a null error.
                             if (!camera.IsLoggedIn)
                             {
-                                err = new ViqError("ErrCameraNotLoggedOn");
+                                err = new CyvitixError("ErrCameraNotLoggedOn");
                             }
                         }
                         else
                         {
-                            err = new ViqError("ErrCameraDisconnected");
+                            err = new CyvitixError("ErrCameraDisconnected");
                         }
                     }
                     else
                     {
                         _log.WriteError("getCameraRules: user on camera {0} doesn't have READ_RULES rights.", camera.ID.ToStringShort());
-                        err = new ViqError("ErrUserHasNoRights");
+                        err = new CyvitixError("ErrUserHasNoRights");
                     }
 
                     if (token.TransactionType == AsyncTransactionType.GetCameraRulesAsync)
                     {
-                        EventsHelper.Fire(eventGetCameraRulesCompleted, (List<UIRule>)null, camera, token, err);
+                        EventsHelper.Fire(EventGetCameraRules, (List<UIRule>)null, camera, token, err);
                     }
                     else if (token.TransactionType == AsyncTransactionType.GetRulesForCameraGroupAsync)
                     {
-                        EventsHelper.Fire(eventGetRulesForCameraGroupCompleted, (List<UIRule>)null, token.Parameter as UICameraGroup, camera, token, err);
+                        EventsHelper.Fire(EventGetCameraRulesFor_GetRulesForCameraGroup, (List<UIRule>)null, token.Parameter as UICameraGroup, camera, token, err);
                     }
                     else
                     {
@@ -631,15 +631,15 @@ namespace TelviTec.FusionView.UILogic
             {
                 // This path fires the event but does not complete the operation on the token.
                 string name = (camera == null) ? "camera" : camera.Name;
-                ViqError err = new ViqError("ErrInvalidParameter", name);
+                CyvitixError err = new CyvitixError("ErrInvalidParameter", name);
                 _log.WriteError(err.FullErrorDescription);
                 if (token.TransactionType == AsyncTransactionType.GetCameraRulesAsync)
                 {
-                    EventsHelper.Fire(eventGetCameraRulesCompleted, (List<UIRule>)null, camera, token, err);
+                    EventsHelper.Fire(EventGetCameraRules, (List<UIRule>)null, camera, token, err);
                 }
                 else if (token.TransactionType == AsyncTransactionType.GetRulesForCameraGroupAsync)
                 {
-                    EventsHelper.Fire(eventGetRulesForCameraGroupCompleted, (List<UIRule>)null, token.Parameter as UICameraGroup, camera, token, err);
+                    EventsHelper.Fire(EventGetCameraRulesFor_GetRulesForCameraGroup, (List<UIRule>)null, token.Parameter as UICameraGroup, camera, token, err);
                 }
                 else
                 {
@@ -650,12 +650,12 @@ namespace TelviTec.FusionView.UILogic
         }
 
         // Get rules for camera group:
-        bool getRulesForCameraGroupAsync(object caller, UICameraGroup group, bool addRulesToFiltered, bool controlProgressBar, out ViqError err)
+        bool getRulesForCameraGroupAsync(object caller, UICameraGroup group, bool addRulesToFiltered, bool controlProgressBar, out CyvitixError err)
         {
             _log.WriteSystem("--->getRulesForCameraGroupAsync for {0}", group == null ? "NULL" : group.Name);
             if (group == null || ServerViqID.IsValid(group.ID) == false)
             {
-                err = new ViqError("ErrInvalidParameter", "group");
+                err = new CyvitixError("ErrInvalidParameter", "group");
                 _log.WriteError(err.FullErrorDescription);
                 return false;
             }
@@ -751,7 +751,7 @@ namespace TelviTec.FusionView.UILogic
         /// <param name="camera">Retrieved camera</param>
         /// <param name="token">Token</param>
         /// <param name="error">Error</param>
-        void getCameraCompleted(ServerViqID cameraId, UICamera camera, AsynchTransactionData token, ViqError error)
+        void getCameraCompleted(ServerViqID cameraId, UICamera camera, AsynchTransactionData token, CyvitixError error)
         {
             Logger.Assert(token != null);
             UICamera newUiCamera = null;
@@ -789,14 +789,14 @@ namespace TelviTec.FusionView.UILogic
                     if (newUiCamera != null)
                     {
                         _log.WriteDebugCamera("getCameraCompleted: fire EventCameraModified for camera: {0}", newUiCamera.ID.ToStringShort());
-                        EventsHelper.Fire(eventCameraModified, newUiCamera);
+                        EventsHelper.Fire(_eventCameraModified, newUiCamera);
                         if (newUiCamera.IsVideoServer)
                         {
                             // Each channel of a video server gets its own modified event, because
                             // views may show channels on their own.
                             foreach (UICamera channel in camera.SubCameras)
                             {
-                                EventsHelper.Fire(eventCameraModified, channel);
+                                EventsHelper.Fire(_eventCameraModified, channel);
                             }
                         }
                     }
@@ -818,7 +818,7 @@ namespace TelviTec.FusionView.UILogic
             }
         }
 
-        void addCameraCompleted(UICamera camera, AsynchTransactionData token, ViqError error)
+        void addCameraCompleted(UICamera camera, AsynchTransactionData token, CyvitixError error)
         {
             Logger.Assert(token != null);
             // The operation completes before the event, whether or not the camera was added.
@@ -836,15 +836,15 @@ namespace TelviTec.FusionView.UILogic
                 bool checkSize = true;
                 newCamera = attachCameraToTree(camera, newParent, checkSize);
 
-                EventsHelper.Fire(eventAddCameraCompleted, newCamera, token, error);
+                EventsHelper.Fire(EventAddCamera, newCamera, token, error);
             }
             else
             {
-                EventsHelper.Fire(eventAddCameraCompleted, (UICamera)null, token, error);
+                EventsHelper.Fire(EventAddCamera, (UICamera)null, token, error);
             }
         }
 
-        void on_wsw_EventImportCameraCompleted(UICamera camera, ImportCameraInfo info, ViqError error)
+        void on_wsw_EventImportCameraCompleted(UICamera camera, ImportCameraInfo info, CyvitixError error)
         {
             UICamera newCamera = null;
             UICameraGroup newParent = null;
@@ -865,10 +865,10 @@ namespace TelviTec.FusionView.UILogic
                 camera = info.CreateCamera();
                 newCamera = attachCameraToTree(camera, newParent);
             }
-            EventsHelper.Fire(eventImportCameraCompleted, newCamera, info, error);
+            EventsHelper.Fire(EventImportCameraCompleted, newCamera, info, error);
         }
 
-        void on_wsw_EventUpdateCameraConnectionCompleted(UICamera camera, AsynchTransactionData token, ViqError error)
+        void on_wsw_EventUpdateCameraConnectionCompleted(UICamera camera, AsynchTransactionData token, CyvitixError error)
         {
             Logger.Assert(token != null);
             // The operation completes before the event, even when the update failed.
@@ -893,11 +893,11 @@ namespace TelviTec.FusionView.UILogic
                     }
                 }
 
-                EventsHelper.Fire(eventUpdateCameraConnectionCompleted, camera, token, error);
+                EventsHelper.Fire(EventUpdateCameraConnection, camera, token, error);
             }
             else
             {
-                EventsHelper.Fire(eventUpdateCameraConnectionCompleted, (UICamera)null, token, error);
+                EventsHelper.Fire(EventUpdateCameraConnection, (UICamera)null, token, error);
             }
         }
 

@@ -913,7 +913,7 @@ namespace TelviTec.FusionView.UILogic
 
             _definedPtzPresets[cameraId] = _presets;
 
-            EventsHelper.Fire(eo, cameraId, _presets);
+            EventsHelper.Fire(EventPtzCameraPresetsChanged, cameraId, _presets);
         }
 
         #endregion
@@ -1017,7 +1017,7 @@ namespace TelviTec.FusionView.UILogic
 
                 if (fireCameraUpdatedEvent)
                 {
-                    EventsHelper.Fire(em, existingCamera);
+                    EventsHelper.Fire(EventRuleEngineArmed, existingCamera);
                 }
             });
 
@@ -1049,7 +1049,7 @@ namespace TelviTec.FusionView.UILogic
             // The operation is completed before listeners run, and it is completed whether or not
             // rules arrived.
             token.AtomicOperationCompleted();
-            EventsHelper.Fire(ei, rules, camera, token, error);
+            EventsHelper.Fire(EventGetCameraRules, rules, camera, token, error);
         }
 
         private void getCameraRulesFor_GetRulesForCameraGroupCompleted(List<UIRule> rules, AsynchTransactionDataWithParameter token, CyvitixError error)
@@ -1066,7 +1066,7 @@ namespace TelviTec.FusionView.UILogic
             // parameter, and the camera comes from the additional parameter.
             parentData.AtomicOperationCompleted();
 
-            EventsHelper.Fire(ej, rules, group as UICameraGroup, camera, parentData, error);
+            EventsHelper.Fire(EventGetCameraRulesFor_GetRulesForCameraGroup, rules, group as UICameraGroup, camera, parentData, error);
         }
 
         /// <summary>
@@ -1141,7 +1141,7 @@ namespace TelviTec.FusionView.UILogic
 
             if (error == null)
             {
-                EventsHelper.Fire(dr, oldName, camera, (CyvitixError)null);
+                EventsHelper.Fire(_eventCameraNameChanged, oldName, camera, (CyvitixError)null);
             }
             else
             {
@@ -1150,7 +1150,7 @@ namespace TelviTec.FusionView.UILogic
                 // When the rename fails, the old name is restored before listeners are told of the
                 // error.
                 camera.RawName = oldName;
-                EventsHelper.Fire(dr, oldName, camera, error);
+                EventsHelper.Fire(_eventCameraNameChanged, oldName, camera, error);
             }
         }
 

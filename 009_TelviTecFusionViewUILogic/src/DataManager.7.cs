@@ -73,7 +73,7 @@ namespace TelviTec.FusionView.UILogic
                                                    // The event fires only for channels whose PTZ bit
                                                    // actually flipped. Channels that were already
                                                    // correct raise no event.
-                                                   EventsHelper.Fire(EventCameraInfoChanged, channel);
+                                                   EventsHelper.Fire(_eventCameraModified, channel);
                                                }
 
                                                // This accumulates over all channels, changed or

@@ -226,8 +226,8 @@ namespace TelviTec.FusionView.UILogic
 				ViqRoi[] psiaRois = null;
 				ViqLoi[] psiaLois = null;
 
-				ViqVirtualCameraList psiaChannelInfo = read(baseuri, "PSIA/VIQ/System/VirtualCamera/channels", typeof(ViqVirtualCameraList)) as ViqVirtualCameraList;
-				ViqVirtualCamera[] psiaChannels = null;
+				CyvitixVirtualCameraList psiaChannelInfo = read(baseuri, "PSIA/VIQ/System/VirtualCamera/channels", typeof(CyvitixVirtualCameraList)) as CyvitixVirtualCameraList;
+				CyvitixVirtualCamera[] psiaChannels = null;
 				StreamingChannel[] psiaStreamingChannels = null;
 				AudioChannel[] psiaAudios = null;
 				Size[] resolutions = getResolutions(baseuri);
@@ -240,15 +240,15 @@ namespace TelviTec.FusionView.UILogic
 
 				if (psiaChannelInfo != null)
 				{
-					psiaChannels = psiaChannelInfo.ViqVirtualCamera;
+					psiaChannels = psiaChannelInfo.CyvitixVirtualCamera;
 				}
 				else
 				{
 					// presumably the camera has not yet been configured through the web UI
-					psiaChannels = new ViqVirtualCamera[4] { new ViqVirtualCamera(), new ViqVirtualCamera(), new ViqVirtualCamera(), new ViqVirtualCamera() };
+					psiaChannels = new CyvitixVirtualCamera[4] { new CyvitixVirtualCamera(), new CyvitixVirtualCamera(), new CyvitixVirtualCamera(), new CyvitixVirtualCamera() };
 					for (int i = 0; i < psiaChannels.Length; ++i)
 					{
-						ViqVirtualCamera p = psiaChannels[i];
+						CyvitixVirtualCamera p = psiaChannels[i];
 						p.id = "" + i;
 
 						ServerViqID id = camera.id.Clone();
@@ -303,9 +303,9 @@ namespace TelviTec.FusionView.UILogic
 				answer.chassisId = (answer.chassisId == null) ? "" : answer.chassisId.Replace(":", "");
 				if (!string.IsNullOrWhiteSpace(answer.chassisId))
 				{
-					if ((info != null) && (info.Extensions != null) && (info.Extensions.ViqDeviceInfo != null) && info.Extensions.ViqDeviceInfo.slotIdSpecified)
+					if ((info != null) && (info.Extensions != null) && (info.Extensions.CyvitixDeviceInfo != null) && info.Extensions.CyvitixDeviceInfo.slotIdSpecified)
 					{
-						answer.SlotId = info.Extensions.ViqDeviceInfo.slotId;
+						answer.SlotId = info.Extensions.CyvitixDeviceInfo.slotId;
 					}
 
 					ServerViqID foundationId = ServerViqID.CreateFromShortCameraIdString(answer.chassisId);
@@ -333,7 +333,7 @@ namespace TelviTec.FusionView.UILogic
 
 		public void ObtainFoundationDiskState(ServerViqID foundationId, int hdState, string baseuri)
 		{
-			ViqVideoStorage storage = read(baseuri, "PSIA/VIQ/System/Storage/volumes/0", typeof(ViqVideoStorage)) as ViqVideoStorage;
+			CyvitixVideoStorage storage = read(baseuri, "PSIA/VIQ/System/Storage/volumes/0", typeof(CyvitixVideoStorage)) as CyvitixVideoStorage;
 			if (storage == null)
 			{
 				_log.WriteError("ObtainFoundationDiskState: Foundation: {0} - failed to read storage", foundationId);
@@ -375,10 +375,10 @@ namespace TelviTec.FusionView.UILogic
 				for (int channelNo = 0; channelNo < 4 && channelNo < channels.VideoInputChannel.Length; ++channelNo)
 				{
 					VideoInputChannel info = channels.VideoInputChannel[channelNo];
-					if ((info != null) && (info.Extensions != null) && (info.Extensions.ViqVideoInputChannel != null)
-						&& (info.Extensions.ViqVideoInputChannel.ip != null))
+					if ((info != null) && (info.Extensions != null) && (info.Extensions.CyvitixVideoInputChannel != null)
+						&& (info.Extensions.CyvitixVideoInputChannel.ip != null))
 					{
-						ViqIpVideoInputChannel ip = info.Extensions.ViqVideoInputChannel.ip;
+						CyvitixIpVideoInputChannel ip = info.Extensions.CyvitixVideoInputChannel.ip;
 						if (!string.IsNullOrWhiteSpace(ip.url))
 						{
 							answer[channelNo] = new Size((double)ip.width, (double)ip.height);
@@ -390,7 +390,7 @@ namespace TelviTec.FusionView.UILogic
 			return answer;
 		}
 
-		private void logSubcameraNames(ViqVirtualCamera[] channels)
+		private void logSubcameraNames(CyvitixVirtualCamera[] channels)
 		{
 			string names = "";
 			if (channels != null)
@@ -414,8 +414,8 @@ namespace TelviTec.FusionView.UILogic
 				if (audioChannelList != null)
 				{
 					AudioChannel[] psiaAudios = audioChannelList.AudioChannel;
-					ViqVirtualCameraList psiaChannelInfo = read(baseuri, "PSIA/VIQ/System/VirtualCamera/channels", typeof(ViqVirtualCameraList)) as ViqVirtualCameraList;
-					ViqVirtualCamera[] psiaChannels = (psiaChannelInfo == null) ? new ViqVirtualCamera[0] : psiaChannelInfo.ViqVirtualCamera;
+					CyvitixVirtualCameraList psiaChannelInfo = read(baseuri, "PSIA/VIQ/System/VirtualCamera/channels", typeof(CyvitixVirtualCameraList)) as CyvitixVirtualCameraList;
+					CyvitixVirtualCamera[] psiaChannels = (psiaChannelInfo == null) ? new CyvitixVirtualCamera[0] : psiaChannelInfo.CyvitixVirtualCamera;
 
 					for (int i = 0, num = psiaChannels.Length; i < num && i < videoServer.SubCameras.Count; ++i)
 					{
@@ -429,7 +429,7 @@ namespace TelviTec.FusionView.UILogic
 		/// <summary>
 		///  set the audio capabilities from audio configuration to camera capabilities
 		/// </summary>
-		private int setAudioCapabilities(ViqVirtualCamera virtualCamera, AudioChannel[] audios, int capabilities)
+		private int setAudioCapabilities(CyvitixVirtualCamera virtualCamera, AudioChannel[] audios, int capabilities)
 		{
 			if ((virtualCamera == null) || (audios == null))
 			{
@@ -541,7 +541,7 @@ namespace TelviTec.FusionView.UILogic
 			}
 			
 			string baseuri = getBaseUri(camera.ID);
-			ViqVirtualCamera answer = (read(baseuri, "PSIA/VIQ/System/VirtualCamera/channels/" + camera.ID.channelId, typeof(ViqVirtualCamera)) as ViqVirtualCamera);
+			CyvitixVirtualCamera answer = (read(baseuri, "PSIA/VIQ/System/VirtualCamera/channels/" + camera.ID.channelId, typeof(CyvitixVirtualCamera)) as CyvitixVirtualCamera);
 			if (answer != null)
 			{
 				answer.channelName = newName;
@@ -962,7 +962,7 @@ namespace TelviTec.FusionView.UILogic
 			User user = read(baseuri, "PSIA/VIQ/Security/AAA/current/user", typeof(User)) as User;
 			if (user == null)
 			{
-				throw new ViqException("ErrGetCurrentUser", makeViqID(null, userId));
+				throw new CyvitixException("ErrGetCurrentUser", makeViqID(null, userId));
 			}
 
 			string password = oldPassword;
@@ -973,7 +973,7 @@ namespace TelviTec.FusionView.UILogic
 
 			if (password != user.password)
 			{
-				throw new ViqException("ErrOldPasswordIncorrect");
+				throw new CyvitixException("ErrOldPasswordIncorrect");
 			}
 
 			return updateCurrentUser(sessionId, userId, userData, groupId);
@@ -1619,12 +1619,12 @@ namespace TelviTec.FusionView.UILogic
 			if (baseuri != "" && cameraId != null && (!string.IsNullOrEmpty(cameraId.channelId)))
 			{
 				IOPortList ioports = read(baseuri, "PSIA/System/IO", typeof(IOPortList)) as IOPortList;
-				ViqVirtualCamera cameraInfo = read(baseuri, "PSIA/VIQ/System/VirtualCamera/channels/" + cameraId.channelId, typeof(ViqVirtualCamera)) as ViqVirtualCamera;
+				CyvitixVirtualCamera cameraInfo = read(baseuri, "PSIA/VIQ/System/VirtualCamera/channels/" + cameraId.channelId, typeof(CyvitixVirtualCamera)) as CyvitixVirtualCamera;
 				if (ioports != null && ioports.IOOutputPortList != null && ioports.IOOutputPortList.IOOutputPort != null && cameraInfo != null && cameraInfo.alarmOutputChannelIDs != null)
 				{
 					foreach (IOOutputPort port in ioports.IOOutputPortList.IOOutputPort)
 					{
-						if (port.Extensions != null && port.Extensions.ViqIOOutputPort != null && (! string.IsNullOrEmpty(port.Extensions.ViqIOOutputPort.name)))
+						if (port.Extensions != null && port.Extensions.CyvitixIOOutputPort != null && (! string.IsNullOrEmpty(port.Extensions.CyvitixIOOutputPort.name)))
 						{
 							if ((cameraInfo.alarmOutputChannelIDs != null) && (cameraInfo.alarmOutputChannelIDs.id != null))
 							{
@@ -1632,7 +1632,7 @@ namespace TelviTec.FusionView.UILogic
 								{
 									if ((!string.IsNullOrEmpty(id)) && (port.id == id))
 									{
-										manuals.Add(new ManualOutputs.ManualOutput(id, port.Extensions.ViqIOOutputPort.name));
+										manuals.Add(new ManualOutputs.ManualOutput(id, port.Extensions.CyvitixIOOutputPort.name));
 									}
 								}
 							}
@@ -1770,7 +1770,7 @@ namespace TelviTec.FusionView.UILogic
 			if (response == null)
 			{
 				_log.WriteError("{0} Failed: ResponseStatus is null", Util.GetCallingFunctionName());
-				throw new ViqException("ErrPsiaOperationFailed");
+				throw new CyvitixException("ErrPsiaOperationFailed");
 			}
 
 			string[] CODES = new string[] { "Device Busy", "Device Error", "Invalid Operation", "Invalid XML Format", "Invalid XML Content", "Reboot Required" };
@@ -1781,7 +1781,7 @@ namespace TelviTec.FusionView.UILogic
 			if (response.statusCode < 7)
 			{
 				_log.WriteError("{0} Failed: {1}", Util.GetCallingFunctionName(), CODES[response.statusCode - 2]);
-				throw new ViqException("ErrPsiaOperationFailed");
+				throw new CyvitixException("ErrPsiaOperationFailed");
 			}
 			
 			_log.WriteWarning("!!! REBOOT REQUIRED after {0}", Util.GetCallingFunctionName());
@@ -2040,7 +2040,7 @@ namespace TelviTec.FusionView.UILogic
 			answer.hiResURL = makeStreamURL(answer, "hiQ", channelNum);
 			if (video != null)
 			{
-				answer.hiqPreFrame = video.Extensions.ViqVideo.preRecordDuration * 1000; // this comes as seconds, but milliseconds are expected
+				answer.hiqPreFrame = video.Extensions.CyvitixVideo.preRecordDuration * 1000; // this comes as seconds, but milliseconds are expected
 			}
 			if (isPTZ)
 			{

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using TelviTec.WebServiceProxy;
 using TelviTec.FusionView.Utilities;
-using TelviTec.FusionView.Utilities.Replayer;
 
 namespace TelviTec.FusionView.UILogic
 {

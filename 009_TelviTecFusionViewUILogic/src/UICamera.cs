@@ -929,7 +929,8 @@ namespace TelviTec.FusionView.UILogic
                 raw.id.objectId = "-1";
                 raw.cameraId = ID;
                 full = new UIRoi(raw);
-                full.Polygon = SOIDraw.GetFullDefaultROIInCameraCoordinates(ResolutionWidth, ResolutionHeight);
+                full.Polygon = new List<System.Windows.Point> { new System.Windows.Point(0, 0), new System.Windows.Point(ResolutionWidth, 0),
+                    new System.Windows.Point(ResolutionWidth, ResolutionHeight), new System.Windows.Point(0, ResolutionHeight) };
                 _rois.Add(full);
             }
             return full;
