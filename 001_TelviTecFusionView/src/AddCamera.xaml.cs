@@ -13,6 +13,7 @@ using TelviTec.FusionView.ControlLib;
 using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;
 using TelviTec.FusionView.Resources;
+using Progress = TelviTec.FusionView.Utilities.ProgressController;
 
 
 

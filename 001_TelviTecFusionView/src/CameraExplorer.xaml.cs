@@ -18,6 +18,7 @@ using TelviTec.FusionView.UISupport;
 using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;
 using Fusion = TelviTec.FusionView;
+using Progress = TelviTec.FusionView.Utilities.ProgressController;
 
 namespace TelviTec.FusionView {
     public partial class CameraExplorer : UserControl {

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using TelviTec.FusionView.Utilities;
-using TelviTec.FusionView.Utilities.Extensions;
 
 namespace TelviTec.FusionView
 {

@@ -12,6 +12,7 @@ namespace TelviTec.FusionView {
     using TelviTec.FusionView.Utilities;
     using TelviTec.FusionView.UISupport;
     using TelviTec.WebServiceProxy;
+    using Progress = TelviTec.FusionView.Utilities.ProgressController;
     
     
     public partial class AddFoundation : Window {

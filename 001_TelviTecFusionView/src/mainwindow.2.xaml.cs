@@ -28,6 +28,7 @@ using Misc = TelviTec.FusionView.UISupport.Misc;
 using ViqButton = TelviTec.FusionView.ControlLib.ViqButton;
 using DebugIni = TelviTec.FusionView.Utilities.DebugIni;
 using Screen = System.Windows.Forms.Screen;
+using Progress = TelviTec.FusionView.Utilities.ProgressController;
 #endregion
 
 namespace TelviTec.FusionView
