@@ -10,7 +10,7 @@ in the camera's network namespace (see 002_ConfigureICVRs/netns.sh) and
    address to its interface.
 Its IP and MAC are those of its interface; --mac makes it answer with another MAC (a second
 device at the same IP, to show a conflict)."""
-import argparse, select, socket, struct, subprocess
+import argparse, random, select, socket, struct, subprocess, time
 
 DISCOVERY_GROUP, DISCOVERY_PORT = "224.6.7.8", 6895
 MDNS_GROUP, MDNS_PORT, PSIA_SERVICE = "224.0.0.251", 5353, "_psia._tcp.local"
@@ -72,6 +72,7 @@ def main():
             if signature == 9476 and version == 1:
                 reply = struct.pack(">ii", 9476, 1) + utf("TELVITEC") + utf("stand-in.CameraApi")
                 reply += utf("http://%s/" % ip) + utf(mac) + utf("") + utf("")
+                time.sleep(random.uniform(0.2, 0.5))  # answers spread out, as from many devices
                 disc.sendto(reply, (sender, DISCOVERY_PORT))
                 print("answered discovery from", sender, flush=True)
             elif signature == 5894 and version == 1:
@@ -80,7 +81,7 @@ def main():
                 mask, ptr = read_utf(packet, ptr)
                 if target.upper() == mac:
                     prefix = sum(bin(int(b)).count("1") for b in mask.split("."))
-                    done = subprocess.call(["ip", "addr", "add", "%s/%d" % (new_ip, prefix), "dev", iface])
+                    done = subprocess.call(["ip", "addr", "add", "%s/%d" % (new_ip, prefix), "dev", iface], stderr=subprocess.DEVNULL)
                     print("add IP %s/%d: %s" % (new_ip, prefix, "ok" if done == 0 else "failed"), flush=True)
 
 

@@ -1,12 +1,15 @@
 /* Stand-in for SendARP of the Windows library iphlpapi.dll, which ConfigureICVRs' DeviceDiscovery
- * calls (Mono maps the DllImport here through ConfigureICVRs.exe.config). It sends one UDP datagram
- * to the address so that the kernel resolves it by ARP, then reads the answer from the kernel's
- * ARP table /proc/net/arp. Returns 0 with the 6-byte MAC, or ERROR_BAD_NET_NAME (67). */
+ * calls (Mono maps the DllImport here through ConfigureICVRs.exe.config). It drops the kernel's
+ * cached entry for the address (when run as root), sends one UDP datagram to it so that the kernel
+ * asks anew by ARP, then reads the answer from the kernel's ARP table /proc/net/arp.
+ * Returns 0 with the 6-byte MAC, or ERROR_BAD_NET_NAME (67). */
 #include <arpa/inet.h>
+#include <net/if_arp.h>
 #include <netinet/in.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <string.h>
+#include <sys/ioctl.h>
 #include <sys/socket.h>
 #include <unistd.h>
 
@@ -35,13 +38,16 @@ static int lookup(const char *ip, unsigned char *mac)
 int SendARP(uint32_t DestIP, uint32_t SrcIP, unsigned char *pMacAddr, uint32_t *PhyAddrLen)
 {
 	struct sockaddr_in to = { .sin_family = AF_INET, .sin_port = htons(9) };
+	struct arpreq req = { 0 };
 	char ip[INET_ADDRSTRLEN];
 	int s = socket(AF_INET, SOCK_DGRAM, 0);
 	int i;
 
 	to.sin_addr.s_addr = DestIP;
 	inet_ntop(AF_INET, &to.sin_addr, ip, sizeof ip);
+	memcpy(&req.arp_pa, &to, sizeof to);
 	if (s >= 0) {
+		ioctl(s, SIOCDARP, &req);
 		sendto(s, "", 0, 0, (struct sockaddr *)&to, sizeof to);
 		close(s);
 	}

@@ -93,11 +93,12 @@ namespace ConfigureICVRs
 
 			_log.Write("CYVITIX DISCOVERY STARTED");
 
+			// Listening first, so that quick replies are not lost.
+			startListeningThread();
+
 			// Sending broadcast packet
 			byte[] packet = prepareDiscoveryPacket();
 			broadcast(packet);
-
-			startListeningThread();
 		}
 
 		public void StopDiscovery()
