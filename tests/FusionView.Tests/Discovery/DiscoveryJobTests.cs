@@ -12,10 +12,14 @@ using Xunit;
 
 namespace FusionView.Tests.Discovery
 {
+    [CollectionDefinition("Discovery jobs", DisableParallelization = true)]
+    public class DiscoveryJobsCollection { }
+
     /// <summary>
     /// The Discovery Tool's jobs against the camera stand-in. Run inside the tool's namespace of
-    /// 002_ConfigureICVRs/netns.sh, with a display (xvfb-run).
+    /// 002_ConfigureICVRs/netns.sh, with a display (xvfb-run); alone, as they read the shared log.
     /// </summary>
+    [Collection("Discovery jobs")]
     public class DiscoveryJobTests
     {
         static readonly string Repo = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(DiscoveryJobTests).Assembly.Location), "../../../../.."));
