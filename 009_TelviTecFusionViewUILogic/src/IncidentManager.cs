@@ -31,7 +31,7 @@ namespace TelviTec.FusionView.UILogic
         private Dictionary<ServerViqID, UIIncident> _incidents = new Dictionary<ServerViqID, UIIncident>();
         private List<ServerViqID> _completionRequested = new List<ServerViqID>();
         private IncidentsDataSet _dataSet = new IncidentsDataSet();
-        private IncidentsDataView _incidentListIncidents = new IncidentsDataView();
+        private IncidentsDataView _incidentListIncidents = new IncidentsDataView("");
         private SpotIncidents _spotIncidents = new SpotIncidents();
         private ManualResetEvent _backupComplete = new ManualResetEvent(true);
         private List<PersistentIncident> _toRestore = new List<PersistentIncident>();
