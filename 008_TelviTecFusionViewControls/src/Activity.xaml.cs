@@ -10,6 +10,32 @@ namespace TelviTec.FusionView.Controls
 {
     public partial class Activity : UserControl
     {
+        #region Activity types
+
+        // The rule wizard's names of the activity codes (ServerIncidentActivityType).
+        public const int typeOBJECT_PRESENT = ServerIncidentActivityType.OBJECT_PRESENT;
+        public const int typeOBJECT_CROSSED = ServerIncidentActivityType.OBJECT_CROSSED;
+        public const int typeOBJECT_ENTERS = ServerIncidentActivityType.OBJECT_ENTERS;
+        public const int typeOBJECT_LEAVES = ServerIncidentActivityType.OBJECT_LEAVES;
+        public const int typeTOO_MANY = ServerIncidentActivityType.TOO_MANY;
+        public const int typeTOO_FEW = ServerIncidentActivityType.TOO_FEW;
+        public const int typeDIRECTION_VIOLATED = ServerIncidentActivityType.DIRECTION_VIOLATED;
+        public const int typeSOI_SCHEDULE = ServerIncidentActivityType.SCHEDULE_STARTED;
+        public const int typeALARM = ServerIncidentActivityType.ALARM_INPUT;
+        public const int typeOBJECT_MISSING = ServerIncidentActivityType.MONITORED_OBJECT_MISSING;
+        public const int typeOBJECT_LOITERING = ServerIncidentActivityType.OBJECT_LOITERING;
+        public const int typeOBJECT_STOPPED = ServerIncidentActivityType.OBJECT_STOPPED;
+        public const int typeOBJECT_APPEARS = ServerIncidentActivityType.OBJECT_APPEARS;
+        public const int typeOBJECT_DISAPPEARS = ServerIncidentActivityType.OBJECT_DISAPPEARS;
+        public const int typeOBJECTS_ENTER_COUNT = ServerIncidentActivityType.ENTER_COUNTING;
+        public const int typeOBJECTS_LEAVE_COUNT = ServerIncidentActivityType.LEAVE_COUNTING;
+        public const int typeOBJECTS_CROSS_AXIS_COUNT_POSITIVE = ServerIncidentActivityType.CROSSED_COUNTING;
+        public const int typeOBJECT_NOT_PRESENT = ServerIncidentActivityType.OBJECT_NOT_PRESENT;
+        public const int typeVIDEO_LOST = ServerIncidentActivityType.VIDEO_LOSS;
+        public const int typeSCENE_CHANGE = ServerIncidentActivityType.SCENE_CHANGE;
+
+        #endregion
+
         #region Constructors
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using TelviTec.FusionView.ControlLib;
 using TelviTec.FusionView.UILogic;
-using TelviTec.FusionView.UILogic.PsiaSettingsProvider;
 using TelviTec.FusionView.UISupport;
 using TelviTec.FusionView.Resources;
 using TelviTec.FusionView.Utilities;

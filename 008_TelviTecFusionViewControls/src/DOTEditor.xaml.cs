@@ -7,6 +7,11 @@ using System.Windows.Media;
 namespace TelviTec.FusionView.Controls
 {
 	/// <summary>
+	/// Called when the arrow angle of a DOTEditor changes.
+	/// </summary>
+	public delegate void DOTAngleChangedDelegate();
+
+	/// <summary>
 	/// Interaction logic for DOTEditor.xaml
 	/// </summary>
 	public partial class DOTEditor : UserControl

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 using TelviTec.FusionView.ControlLib;
-using TelviTec.FusionView.Routing;
 using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.Utilities;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using TelviTec.FusionView.UILogic;
-using TelviTec.FusionView.UILogic.ViewModels;
 using TelviTec.FusionView.Utilities;
 
 namespace TelviTec.FusionView.Controls

@@ -3,8 +3,6 @@ namespace TelviTec.FusionView.Controls
     using System.Windows;
     using System.Windows.Controls;
     using TelviTec.FusionView.UILogic;
-    using TelviTec.TelviTecWS;
-    using TelviTec.FusionView.UILogic.Models;
 
     /// <summary>
     /// Interaction logic for WeeklySchedule.xaml

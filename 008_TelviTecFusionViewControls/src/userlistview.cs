@@ -7,10 +7,7 @@ using System.Windows.Documents;
 using TelviTec.FusionView.Utilities;
 using TelviTec.FusionView.UILogic;
 
-using TelviTec.Core;
-using TelviTec.Net;
 using TelviTec.WebServiceProxy;
-using TelviTec.CyvitixNet;
 
 namespace TelviTec.FusionView.Controls
 {
