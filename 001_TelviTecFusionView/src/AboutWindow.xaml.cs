@@ -6,7 +6,6 @@ using System.Windows.Shapes;
 using System.Reflection;
 using System.IO;
 
-using TelviTec.FusionView.WebService;
 using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.Resources;
 using TelviTec.FusionView.Utilities;

@@ -11,7 +11,6 @@ using System.Windows.Media.Animation;
 using Xceed.Wpf.DataGrid;
 
 using TelviTec.WebServiceProxy;
-using TelviTec.Resources;
 
 using TelviTec.FusionView.ControlLib;
 using TelviTec.FusionView.UILogic;

@@ -1,13 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using TelviTec.FusionView.Static;
-using TelviTec.FusionView.UILogic.Local;
 using TelviTec.FusionView.Utilities;
 using TelviTec.FusionView.ControlLib;
 using Xceed.Wpf.DataGrid.Converters;
 using TelviTec.FusionView.UISupport;
-using TelviTec.FusionView.Registry;
 using System.Windows.Media;
 
 namespace TelviTec.FusionView

@@ -11,7 +11,6 @@ namespace TelviTec.FusionView
     using System.Windows.Resources;
     using System.Windows.Controls;
     using System.Windows.Markup;
-    using TelviTec.Controls;
     using TelviTec.FusionView;
 	using TelviTec.WebServiceProxy;
     using TelviTec.FusionView.Utilities;

@@ -1,11 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using TelviTec.Fusion.Service;
 using TelviTec.FusionView.Controls;
 using TelviTec.FusionView.ControlLib;
-using TelviTec.FusionView.Controls.PermEditor;
 using TelviTec.FusionView.UILogic;
-using TelviTec.FusionView.UILogic.Cloud;
 
 namespace TelviTec.FusionView.CloudSetup
 {
