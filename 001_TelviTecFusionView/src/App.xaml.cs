@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
-using System.Security;
 using System.Windows;
 using System.Windows.Threading;
 using System.Threading;
