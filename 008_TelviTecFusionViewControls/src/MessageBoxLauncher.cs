@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.Utilities;
 using TelviTec.FusionView.UISupport;
 

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
-using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.UISupport;
 using TelviTec.FusionView.Utilities;
 using res = TelviTec.FusionView.Resources;
