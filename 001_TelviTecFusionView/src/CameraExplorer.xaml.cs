@@ -1359,7 +1359,7 @@ namespace TelviTec.FusionView {
                 return;
             }
             _log.WriteAction("Configuring regions for camera {0}", selectedCamera == null ? "unknown" : selectedCamera.ID.ToString());
-            EditROI.Open(selectedCamera, Application.Current.MainWindow);
+            EditROI.Open(selectedCamera, Application.Current.MainWindow, false);
         }
         void DeleteButton_Click(object sender, RoutedEventArgs e) {
             // For a toolbar button, the last context menu's requestor is cleared, so the button
@@ -1546,7 +1546,7 @@ namespace TelviTec.FusionView {
             if (selectedCamera != null) {
                 bool authorized = _sm.IsAllowed(OperatorRights.CanAdvanced, selectedCamera.ID);
                 if (authorized) {
-                    AdvancedOptionsWindow.ProcessOneCamera(selectedCamera, Application.Current.MainWindow);
+                    AdvancedOptionsWindow.ProcessOneCamera(selectedCamera, Application.Current.MainWindow, false);
                 }
             }
             else {
@@ -1556,7 +1556,7 @@ namespace TelviTec.FusionView {
                     camids.Add(c.ID);
                 }
                 if (camids.Count > 0) {
-                    AdvancedOptionsWindow.ProcessSeveralCameras(camids, MiscUtils.ApplicationWindow);
+                    AdvancedOptionsWindow.ProcessSeveralCameras(camids, MiscUtils.ApplicationWindow, false);
                 }
             }
         }

@@ -13,9 +13,7 @@ using TelviTec.WebServiceProxy;
 using Xceed.Wpf.DataGrid;
 
 using Xceed.Wpf.DataGrid.Views;
-using Xceed.Wpf.Controls;
 using System.Windows.Controls.Primitives;
-using Xceed.Wpf.DataGrid.Converters;
 
 namespace TelviTec.FusionView
 {

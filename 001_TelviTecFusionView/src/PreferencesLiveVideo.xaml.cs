@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using TelviTec.FusionView.Utilities;
 using TelviTec.FusionView.ControlLib;
-using Xceed.Wpf.DataGrid.Converters;
 using TelviTec.FusionView.UISupport;
 using System.Windows.Media;
 
