@@ -146,7 +146,7 @@ namespace TelviTec.FusionView.Controls
         }
         private void on_xUpgradeFirmware_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult result = ViqMessageBox.ShowQuestionText(xAreYouSureToUpgradeText.Text);
+            MessageBoxResult result = CyvitixMessageBox.ShowQuestionText(xAreYouSureToUpgradeText.Text);
             if (result == MessageBoxResult.Yes && _camera != null)
             {
                 CameraFirmwareWindow.UpgradeOneCamera(_camera, MiscUtils.ApplicationWindow);

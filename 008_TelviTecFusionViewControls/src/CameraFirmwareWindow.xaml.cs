@@ -77,7 +77,7 @@ namespace TelviTec.FusionView.Controls
             // device is locked or reserved.
             if (_numberOfOpenUpgradeWindows >= CameraFirmwareWindow.MAX_UPGRADE_WINDOWS)
             {
-                ViqMessageBox.ShowError("TooManyUpgradeFirmwareWindows");
+                CyvitixMessageBox.ShowError("TooManyUpgradeFirmwareWindows");
                 return null;
             }
 
@@ -157,7 +157,7 @@ namespace TelviTec.FusionView.Controls
             // instead. Any other file must end in .image and be at least 1,000,000 bytes.
             if (fi.Extension.ToUpper() == ".BOOT")
             {
-                MessageBoxResult answer = ViqMessageBox.ShowWarningQuestion(parent, "BootloaderWarningQuestion");
+                MessageBoxResult answer = CyvitixMessageBox.ShowWarningQuestion(parent, "BootloaderWarningQuestion");
                 if (answer != MessageBoxResult.Yes)
                 {
                     return false;
@@ -243,14 +243,14 @@ namespace TelviTec.FusionView.Controls
                     // keeps the others. With a single device, the only choice left is to abort.
                     if (cameras.Count > 1)
                     {
-                        MessageBoxResult ans = ViqMessageBox.ShowWarningQuestionText(owner, UIText.Format("DeviceAlreadyUpgradingButThereAreOthers", camera.NameForLog));
+                        MessageBoxResult ans = CyvitixMessageBox.ShowWarningQuestionText(owner, UIText.Format("DeviceAlreadyUpgradingButThereAreOthers", camera.NameForLog));
                         if (ans != MessageBoxResult.No)
                         {
                             continue;
                         }
                         return null;
                     }
-                    ViqMessageBox.ShowWarningQuestionText(owner, UIText.Format("DeviceAlreadyUpgrading", camera.NameForLog));
+                    CyvitixMessageBox.ShowWarningQuestionText(owner, UIText.Format("DeviceAlreadyUpgrading", camera.NameForLog));
                     return null;
                 }
                 cleanList.Add(camera);
@@ -387,7 +387,7 @@ namespace TelviTec.FusionView.Controls
                     {
                         stillleftovers = getUpToFiveCameraNames(camerasWithLaterVersion);
                         bigMessage = String.Format(UIText.Get("DowngradeBootForbidden"), "" + camerasWithLaterVersion.Count, "" + cameras.Count, stillleftovers);
-                        ViqMessageBox.ShowErrorText(bigMessage);
+                        CyvitixMessageBox.ShowErrorText(bigMessage);
                         return false;
                     }
                     else 
@@ -404,7 +404,7 @@ namespace TelviTec.FusionView.Controls
                             format = UIText.Get("DowngradeWarning");
                         }
                         bigMessage = String.Format(format, "" + camerasWithLaterVersion.Count, "" + cameras.Count, stillleftovers);
-                        MessageBoxResult answer = ViqMessageBox.ShowWarningQuestionText(parent, bigMessage);
+                        MessageBoxResult answer = CyvitixMessageBox.ShowWarningQuestionText(parent, bigMessage);
                         if (answer != MessageBoxResult.Yes)
                         {
                             return false;
@@ -573,7 +573,7 @@ namespace TelviTec.FusionView.Controls
                     string stillleftovers = getUpToFiveCameraNames(camerasWithFLIR);
                     string format = UIText.Get("NonFLIRFirmwareWarning");
                     string bigMessage = String.Format(format, "" + camerasWithFLIR.Count, "" + cameras.Count, stillleftovers);
-                    MessageBoxResult answer = ViqMessageBox.ShowWarningQuestionText(parent, bigMessage);
+                    MessageBoxResult answer = CyvitixMessageBox.ShowWarningQuestionText(parent, bigMessage);
                     if (answer != MessageBoxResult.Yes)
                     {
                         Logger.GetInstance().WriteAction("The answer was No");
@@ -639,7 +639,7 @@ namespace TelviTec.FusionView.Controls
                 {
                     _log.WriteError("getFirmwarePushUrl: Cannot upload firmware to R-Series with no good blade.  Device: {0}", cameraname);
 
-                    ViqMessageBox.ShowErrorText(UIText.Format("CannotUpgradeDisconnectedDevice", cameraname));
+                    CyvitixMessageBox.ShowErrorText(UIText.Format("CannotUpgradeDisconnectedDevice", cameraname));
                     return "";
                 }
             }
@@ -736,7 +736,7 @@ namespace TelviTec.FusionView.Controls
             this._imageFile = this.xInputFileName.Text;
             if (string.IsNullOrEmpty(this._imageFile))
             {
-                ViqMessageBox.ShowError("PleaseSelectImageFile");
+                CyvitixMessageBox.ShowError("PleaseSelectImageFile");
                 return;
             }
 
@@ -828,7 +828,7 @@ namespace TelviTec.FusionView.Controls
             // every lock and reservation in place.
             if (_camerasInProgress > 0)
             {
-                MessageBoxResult answer = ViqMessageBox.ShowQuestion(this, "WarningFirmwareUpgradeIsStillOn");
+                MessageBoxResult answer = CyvitixMessageBox.ShowQuestion(this, "WarningFirmwareUpgradeIsStillOn");
                 if (answer != MessageBoxResult.Yes)
                 {
                     e.Cancel = true;

@@ -426,7 +426,7 @@ namespace TelviTec.FusionView.Controls
 				// parse, thresholdIn stays 0, so no gain limit is rejected.
 				if (daynightMode == "0" && gainLimit < thresholdIn)
 				{
-					ViqMessageBox.ShowErrorText("Gain Limit should not be less than Day-Night Threshold In");
+					CyvitixMessageBox.ShowErrorText("Gain Limit should not be less than Day-Night Threshold In");
 					// The flag is raised around the slider reset so the write-back is not treated
 					// as a user change and sent to the camera.
 					_refreshedInternally = true;
@@ -534,11 +534,11 @@ namespace TelviTec.FusionView.Controls
                 if (ex is ThreadAbortException)
                 {
                     _log.WriteError("CalibrateAutoIris: Camera {0}: Exception: Timeout", _currentCamera.NameForLog);
-                    ViqMessageBox.ShowErrorText(UIText.Get("OperationTimedOut"));
+                    CyvitixMessageBox.ShowErrorText(UIText.Get("OperationTimedOut"));
                     return;
                 }
                 _log.WriteError("CalibrateAutoIris: Camera {0}: Exception: {1}", _currentCamera.NameForLog, ex.Message);
-                ViqMessageBox.ShowErrorText(UIText.Get("SrvErrException"));
+                CyvitixMessageBox.ShowErrorText(UIText.Get("SrvErrException"));
             }, ThreadPriority.BelowNormal);
         }
 	}

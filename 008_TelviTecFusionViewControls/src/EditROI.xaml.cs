@@ -18,8 +18,8 @@ namespace TelviTec.FusionView.Controls
     using UISupport;
     using Resources;
 
-    using ViqError = Utilities.ViqError;
-    using ViqMessageBox = Utilities.ViqMessageBox;
+    using CyvitixError = Utilities.CyvitixError;
+    using CyvitixMessageBox = Utilities.CyvitixMessageBox;
     using TelviTec.FusionView.Utilities;
 
     #endregion
@@ -650,7 +650,7 @@ namespace TelviTec.FusionView.Controls
             }
             rulelist += "\r\n\r\n";
             string message = string.Format(UIText.Get("ErrCannotDeleteSoi"), soi.Name, rulelist);
-            ViqMessageBox.ShowErrorText(this, message);
+            CyvitixMessageBox.ShowErrorText(this, message);
         }
 
         private void deleteSOI(SOIDraw soi)
@@ -873,7 +873,7 @@ namespace TelviTec.FusionView.Controls
                         if (_sois.ContainsKey(newName.ToUpper()))
                         {
                             // Returning false keeps the rename panel open.
-                            ViqMessageBox.ShowError(this, "ErrROIDuplicateName");
+                            CyvitixMessageBox.ShowError(this, "ErrROIDuplicateName");
                             success = false;
                         }
                         else
@@ -953,7 +953,7 @@ namespace TelviTec.FusionView.Controls
             string question = UIText.Get("YouEditedOOIQuestion");
             question = string.Format(question, list);
 
-            MessageBoxResult result = ViqMessageBox.ShowQuestionText(this, question);
+            MessageBoxResult result = CyvitixMessageBox.ShowQuestionText(this, question);
             if (result == MessageBoxResult.Yes)
             {
                 return true;
@@ -1121,7 +1121,7 @@ namespace TelviTec.FusionView.Controls
             {
                 _currentROI = null;
                 this.updateListBox("");
-                ViqMessageBox.ShowWarningText(null, string.Format(UIText.Get("MaxOOIsReached"), MAX_OOI));
+                CyvitixMessageBox.ShowWarningText(null, string.Format(UIText.Get("MaxOOIsReached"), MAX_OOI));
             }
         }
 
@@ -1244,7 +1244,7 @@ namespace TelviTec.FusionView.Controls
             }
         }
 
-        private void on_dm_EventGetCameraRules(List<UIRule> cameraRules, UICamera camera, AsynchTransactionData token, ViqError error)
+        private void on_dm_EventGetCameraRules(List<UIRule> cameraRules, UICamera camera, AsynchTransactionData token, CyvitixError error)
         {
             // Other callers share this event, so only replies to this window's own request are
             // handled. The handler unsubscribes only then.
@@ -1274,7 +1274,7 @@ namespace TelviTec.FusionView.Controls
                     {
                         message = UIText.Get("SrvErrException");
                     }
-                    ViqMessageBox.ShowErrorText(message);
+                    CyvitixMessageBox.ShowErrorText(message);
                     _log.WriteError("EditROI.on_dm_EventGetCameraRules for camera {0} failed: {1}", camera.ID.ToStringShort(), error.FullErrorDescription);
                 }
                 // the rules are up to date now; check again whether the soi may be deleted.
@@ -1595,14 +1595,14 @@ namespace TelviTec.FusionView.Controls
                     Progress.Start();
                     // A null result means every change was committed. Otherwise each returned
                     // error is logged and shown before the dialog closes.
-                    List<ViqError> errors = _dm.CommitSoiChanged(_clonedCamera);
+                    List<CyvitixError> errors = _dm.CommitSoiChanged(_clonedCamera);
                     if (errors != null)
                     {
                         Progress.Stop();
-                        foreach (ViqError error in errors)
+                        foreach (CyvitixError error in errors)
                         {
                             error.LogError();
-                            Utilities.ViqMessageBox.Show(this, error, false);
+                            Utilities.CyvitixMessageBox.Show(this, error, false);
                         }
                     }
                     else
@@ -1613,7 +1613,7 @@ namespace TelviTec.FusionView.Controls
                 catch (Exception exception)
                 {
                     Progress.Stop();
-                    Utilities.ViqMessageBox.ShowErrorText(this, exception.Message);
+                    Utilities.CyvitixMessageBox.ShowErrorText(this, exception.Message);
                 }
             }
             // The dialog closes whether the commit succeeded, returned errors or threw. Returning
@@ -1646,7 +1646,7 @@ namespace TelviTec.FusionView.Controls
                     }
                 }
             }
-            ViqMessageBox.ShowError("ErrFailedToRefreshOOI");
+            CyvitixMessageBox.ShowError("ErrFailedToRefreshOOI");
         }
 
         private void on_Closing(object sender, CancelEventArgs e)

@@ -18,7 +18,7 @@ namespace TelviTec.FusionView.Controls
         private UICamera _foundation;
         private UICamera _goodBlade;
         private DataManager _dm = DataManager.GetInstance();
-        private ViqVideoStorage _storage = null;
+        private CyvitixVideoStorage _storage = null;
 
         public FormatDiskWindow(UICamera foundation)
         {
@@ -44,11 +44,11 @@ namespace TelviTec.FusionView.Controls
             if (_goodBlade == null) return;
 
             // get all volumes
-            var storageList = UILogic.PsiaSettingsProvider.Load(_goodBlade, "PSIA/VIQ/System/Storage/volumes", typeof(ViqVideoStorageList)) as ViqVideoStorageList;
+            var storageList = UILogic.PsiaSettingsProvider.Load(_goodBlade, "PSIA/VIQ/System/Storage/volumes", typeof(CyvitixVideoStorageList)) as CyvitixVideoStorageList;
             if (storageList == null) return;
 
             // take the first volume, if any
-            var volume = storageList.ViqVideoStorage;
+            var volume = storageList.CyvitixVideoStorage;
             if (volume == null || volume.Length == 0) return;
             _storage = volume[0];
 
@@ -62,7 +62,7 @@ namespace TelviTec.FusionView.Controls
             if (!Config.Alive) return;
 
             // Only an explicit No closes the window; any other answer goes on to read the storage.
-            if (ViqMessageBox.ShowQuestionText(this.xSevereWarningText.Text) == MessageBoxResult.No)
+            if (CyvitixMessageBox.ShowQuestionText(this.xSevereWarningText.Text) == MessageBoxResult.No)
             {
                 Close();
                 return;
@@ -76,7 +76,7 @@ namespace TelviTec.FusionView.Controls
                 {
                     if (ex != null)
                     {
-                        ViqMessageBox.ShowErrorText(ex.Message);
+                        CyvitixMessageBox.ShowErrorText(ex.Message);
                         return;
                     }
 
@@ -104,7 +104,7 @@ namespace TelviTec.FusionView.Controls
 
             if (string.IsNullOrWhiteSpace(xUsername.Text) || string.IsNullOrWhiteSpace(xPassword.Password))
             {
-                ViqMessageBox.ShowErrorText(res.UIText.Get("ErrInvalidUserCredentials"));
+                CyvitixMessageBox.ShowErrorText(res.UIText.Get("ErrInvalidUserCredentials"));
                 return;
             }
 
@@ -122,13 +122,13 @@ namespace TelviTec.FusionView.Controls
             // sent.
             if (baseuri == "")
             {
-                ViqMessageBox.ShowErrorText(xFailedToGetUrlText.Text);
+                CyvitixMessageBox.ShowErrorText(xFailedToGetUrlText.Text);
                 this.Close();
                 return;
             }
 
             bool ok = false;
-            var format = new ViqVideoStorageFormatType();
+            var format = new CyvitixVideoStorageFormatType();
             // RAID 0 is used unless RAID 1 is checked.
             format.type = (this.xRAID1.IsChecked == true) ? VolumeType.raid1 : VolumeType.raid0;
 
@@ -151,14 +151,14 @@ namespace TelviTec.FusionView.Controls
                     UILogic.UIHttp.UnuseSpecialCredentialsForHost(baseuri);
                     if (ex != null)
                     {
-                        ViqMessageBox.ShowErrorText(ex.Message);
+                        CyvitixMessageBox.ShowErrorText(ex.Message);
                         return;
                     }
 
                     // On error the window stays open so the user can try again.
                     if (ok)
                     {
-                        ViqMessageBox.ShowModelessText(res.UIText.Format("HardDiskFormatStarted", _foundation.Name));
+                        CyvitixMessageBox.ShowModelessText(res.UIText.Format("HardDiskFormatStarted", _foundation.Name));
                         this.Close();
                     }
                 },

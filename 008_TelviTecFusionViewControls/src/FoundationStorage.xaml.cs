@@ -34,7 +34,7 @@ namespace TelviTec.FusionView.Controls
 
 		public event GenericEventHandler EventAllocationsLoaded;
 
-		private ViqVideoStorage _storage;
+		private CyvitixVideoStorage _storage;
 		public const int MIN_ALLOCATION = 10;
 
 		private List<StackPanel> _panels = new List<StackPanel>();
@@ -81,11 +81,11 @@ namespace TelviTec.FusionView.Controls
 						// it is reported as a timeout rather than a generic failure.
 						if (ex is ThreadAbortException)
 						{
-							ViqMessageBox.ShowErrorText(_owner, UIText.Get("OperationTimedOut"));
+							CyvitixMessageBox.ShowErrorText(_owner, UIText.Get("OperationTimedOut"));
 							return;
 						}
 
-						ViqMessageBox.ShowErrorText(_owner, UIText.Get("OperationFailed") + "  " + ex.Message);
+						CyvitixMessageBox.ShowErrorText(_owner, UIText.Get("OperationFailed") + "  " + ex.Message);
 						return;
 					}
 
@@ -93,7 +93,7 @@ namespace TelviTec.FusionView.Controls
 					// null _storage is the only sign of that.
 					if (_storage == null)
 					{
-						ViqMessageBox.ShowErrorText(_owner, UIText.Get("FailedToGetStorage"));
+						CyvitixMessageBox.ShowErrorText(_owner, UIText.Get("FailedToGetStorage"));
 						return;
 					}
 
@@ -107,7 +107,7 @@ namespace TelviTec.FusionView.Controls
 				ThreadPriority.BelowNormal);
 		}
 
-		public static string GetFormattedAsText(ViqVideoStorage storage)
+		public static string GetFormattedAsText(CyvitixVideoStorage storage)
 		{
 			if (storage == null)
 			{
@@ -236,13 +236,13 @@ namespace TelviTec.FusionView.Controls
 			}
 
 			// get storage settings
-			var videoStorageList = PsiaSettingsProvider.Load(blade, "PSIA/VIQ/System/Storage/volumes", typeof(ViqVideoStorageList)) as ViqVideoStorageList;
+			var videoStorageList = PsiaSettingsProvider.Load(blade, "PSIA/VIQ/System/Storage/volumes", typeof(CyvitixVideoStorageList)) as CyvitixVideoStorageList;
 			if (videoStorageList == null)
 			{
 				return;
 			}
 
-			ViqVideoStorage[] storages = videoStorageList.ViqVideoStorage;
+			CyvitixVideoStorage[] storages = videoStorageList.CyvitixVideoStorage;
 			if (storages == null || storages.Length <= 0)
 			{
 				return;
@@ -330,11 +330,11 @@ namespace TelviTec.FusionView.Controls
 		}
 
 		// find allocation by ids
-		private ViqAllocation getAllocation(String deviceId, String channelId)
+		private CyvitixAllocation getAllocation(String deviceId, String channelId)
 		{
-			if (_storage.allocations != null && _storage.allocations.ViqAllocation != null)
+			if (_storage.allocations != null && _storage.allocations.CyvitixAllocation != null)
 			{
-				foreach (var allocation in _storage.allocations.ViqAllocation)
+				foreach (var allocation in _storage.allocations.CyvitixAllocation)
 				{
 					string device = allocation.deviceId;
 					device = device.ToLower();

@@ -38,6 +38,14 @@ namespace TelviTec.FusionView.Controls
 
         public enum PtzMoveDirection: int {Left=0, Right, Up, Down}
 
+        /// <summary>
+        /// Tile spans, in QCIF units, that Resize takes (1, 2 or 4).
+        /// </summary>
+        public static class WindowSizes
+        {
+            public const int Smallest = 1;
+        }
+
         private UniqueID _uniqueId;
 
         private static DispatcherTimer _ptzCommandTimer = null;
@@ -1498,7 +1506,7 @@ namespace TelviTec.FusionView.Controls
                 }
                 else
                 {
-                    ViqMessageBox.ShowErrorText(result.Message);
+                    CyvitixMessageBox.ShowErrorText(result.Message);
                 }
             }
         }

@@ -327,7 +327,7 @@ namespace TelviTec.FusionView.Controls
 
 					if (!result.OK)
 					{
-						ViqMessageBox.ShowErrorText(result.Message);
+						CyvitixMessageBox.ShowErrorText(result.Message);
 						return false;
 					}
 				}
@@ -343,7 +343,7 @@ namespace TelviTec.FusionView.Controls
 			// Check that timezone is set because timezones can be different.
 			if (_commonValues.TimeZone == "")
 			{
-				ViqMessageBox.ShowError("ErrDifferentTimeZones");
+				CyvitixMessageBox.ShowError("ErrDifferentTimeZones");
 				return false;
 			}
 
@@ -371,7 +371,7 @@ namespace TelviTec.FusionView.Controls
 			}
 			catch
 			{
-				ViqMessageBox.ShowError("ErrInvalidManualTime");
+				CyvitixMessageBox.ShowError("ErrInvalidManualTime");
 				return false;
 			}
 
@@ -392,14 +392,14 @@ namespace TelviTec.FusionView.Controls
 				catch (Exception ex)
 				{
 					_log.WriteError("validateChanges: Exception: " + ex.Message);
-					ViqMessageBox.ShowError("ErrInvalidManualTimeForTimeZone");
+					CyvitixMessageBox.ShowError("ErrInvalidManualTimeForTimeZone");
 					return false;
 				}
 			}
 			else
 			{
 				_log.WriteError("validateChanges: null UITimeZone");
-				ViqMessageBox.ShowError("ErrUnknownTimeZone");
+				CyvitixMessageBox.ShowError("ErrUnknownTimeZone");
 				return false;
 			}
 
@@ -429,7 +429,7 @@ namespace TelviTec.FusionView.Controls
 					DateTime dt2 = DateTime.Parse(settings.CameraTime);
 					if (dt < dt2)
 					{
-						if (ViqMessageBox.ShowQuestion("TimeBackwardsOnSomeCamerasQuestion") == MessageBoxResult.Yes)
+						if (CyvitixMessageBox.ShowQuestion("TimeBackwardsOnSomeCamerasQuestion") == MessageBoxResult.Yes)
 						{
 							return true;
 						}
@@ -648,7 +648,7 @@ namespace TelviTec.FusionView.Controls
 			_messageList.HeaderText = string.Format(UIText.Get("SavingSettingsCompletedReport"), _messageList.ProcessedCount, _messageList.TotalCount);
 			_messageList.ShowProgressBar = true;
 			_messageList.HideOKButton = true;
-			ViqMessageBox.Show(_messageList, UIText.Get("SavingDeviceSettings"), false);
+			CyvitixMessageBox.Show(_messageList, UIText.Get("SavingDeviceSettings"), false);
 
 			// The handler is removed before it is added, so repeated applies leave only one
 			// subscription.

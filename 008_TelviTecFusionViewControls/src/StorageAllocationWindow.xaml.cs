@@ -62,16 +62,16 @@ namespace TelviTec.FusionView.Controls
                     // as a timeout and not as a general failure.
                     if (ex is System.Threading.ThreadAbortException)
                     {
-                        ViqMessageBox.ShowErrorText(owner, Resources.UIText.Get("OperationTimedOut"));
+                        CyvitixMessageBox.ShowErrorText(owner, Resources.UIText.Get("OperationTimedOut"));
                     }
                     else
                     {
-                        ViqMessageBox.ShowErrorText(owner, Resources.UIText.Get("OperationFailed") + "  " + ex.Message);
+                        CyvitixMessageBox.ShowErrorText(owner, Resources.UIText.Get("OperationFailed") + "  " + ex.Message);
                     }
                 }
                 else if (me._storage == null)
                 {
-                    ViqMessageBox.ShowErrorText(owner, Resources.UIText.Get("FailedToGetStorage"));
+                    CyvitixMessageBox.ShowErrorText(owner, Resources.UIText.Get("FailedToGetStorage"));
                 }
                 else
                 {
@@ -94,16 +94,16 @@ namespace TelviTec.FusionView.Controls
 
             if (_goodBlade != null)
             {
-                ViqVideoStorageList list = PsiaSettingsProvider.Load
+                CyvitixVideoStorageList list = PsiaSettingsProvider.Load
                 (
                     _goodBlade,
                     "PSIA/VIQ/System/Storage/volumes",
-                    typeof(ViqVideoStorageList)
-                ) as ViqVideoStorageList;
+                    typeof(CyvitixVideoStorageList)
+                ) as CyvitixVideoStorageList;
 
                 if (list != null)
                 {
-                    ViqVideoStorage[] storages = list.ViqVideoStorage;
+                    CyvitixVideoStorage[] storages = list.CyvitixVideoStorage;
                     if (storages != null && storages.Length > 0)
                     {
                         // Only the first volume is used; the save on OK is sent to volumes/0.
@@ -159,7 +159,7 @@ namespace TelviTec.FusionView.Controls
 
                     allocationAmount = FoundationStorage.GetTextBoxFromPanel(cameraPanel);
 
-                    ViqAllocation allocation = getAllocation(blade.MacAddress, "" + camera.Channel);
+                    CyvitixAllocation allocation = getAllocation(blade.MacAddress, "" + camera.Channel);
                     // Cameras with no stored allocation start at 10 GB, the same as the normal
                     // minimum.
                     allocationAmount.Text = (allocation == null) ? "" + 10 : "" + allocation.amount;
@@ -182,11 +182,11 @@ namespace TelviTec.FusionView.Controls
         /// The device's deviceId is lowercased and its colons are removed before comparing, so
         /// "00:11:AA" matches "0011aa"; deviceId must already be in that form.
         /// </summary>
-        ViqAllocation getAllocation(string deviceId, string channelId)
+        CyvitixAllocation getAllocation(string deviceId, string channelId)
         {
-            if (_storage.allocations != null && _storage.allocations.ViqAllocation != null)
+            if (_storage.allocations != null && _storage.allocations.CyvitixAllocation != null)
             {
-                foreach (ViqAllocation allocation in _storage.allocations.ViqAllocation)
+                foreach (CyvitixAllocation allocation in _storage.allocations.CyvitixAllocation)
                 {
                     string key = allocation.deviceId;
                     key = key.ToLower();
@@ -316,14 +316,14 @@ namespace TelviTec.FusionView.Controls
 
             if (_storage.allocations == null)
             {
-                _storage.allocations = new ViqAllocationList();
+                _storage.allocations = new CyvitixAllocationList();
             }
 
             // With no allocations on the device, one entry is built for every camera row, in the
             // order the dictionary lists its keys.
-            if (_storage.allocations.ViqAllocation == null)
+            if (_storage.allocations.CyvitixAllocation == null)
             {
-                _storage.allocations.ViqAllocation = new ViqAllocation[_idToPanel.Keys.Count];
+                _storage.allocations.CyvitixAllocation = new CyvitixAllocation[_idToPanel.Keys.Count];
 
                 int k = 0;
                 foreach (string key in _idToPanel.Keys)
@@ -335,13 +335,13 @@ namespace TelviTec.FusionView.Controls
                     TextBox allocationAmount = FoundationStorage.GetTextBoxFromPanel(panel);
                     int amount = Utilities.Util.ParseIntNeutral(allocationAmount.Text);
 
-                    ViqAllocation allocation = new ViqAllocation();
+                    CyvitixAllocation allocation = new CyvitixAllocation();
                     allocation.amount = amount;
                     allocation.channelId = channelId;
                     allocation.deviceId = deviceId;
                     allocation.version = "1.0";
 
-                    _storage.allocations.ViqAllocation[k] = allocation;
+                    _storage.allocations.CyvitixAllocation[k] = allocation;
                     _outputAllocationAmounts.Add(amount);
                     k++;
                 }
@@ -357,7 +357,7 @@ namespace TelviTec.FusionView.Controls
                     TextBox allocationAmount = FoundationStorage.GetTextBoxFromPanel(panel);
                     int amount = Utilities.Util.ParseIntNeutral(allocationAmount.Text);
 
-                    ViqAllocation allocation = getAllocation(deviceId, channelId);
+                    CyvitixAllocation allocation = getAllocation(deviceId, channelId);
                     // A camera with no matching entry on the device is not added to the record,
                     // but its amount is still included in the callback list.
                     if (allocation != null)
@@ -382,11 +382,11 @@ namespace TelviTec.FusionView.Controls
                 {
                     if (ex is System.Threading.ThreadAbortException)
                     {
-                        ViqMessageBox.ShowErrorText(this, Resources.UIText.Get("OperationTimedOut"));
+                        CyvitixMessageBox.ShowErrorText(this, Resources.UIText.Get("OperationTimedOut"));
                     }
                     else
                     {
-                        ViqMessageBox.ShowErrorText(this, ex.Message);
+                        CyvitixMessageBox.ShowErrorText(this, ex.Message);
                     }
                 }
                 else
@@ -412,7 +412,7 @@ namespace TelviTec.FusionView.Controls
         GenericEventHandler<List<int>> _whereToCallWhenDone;
         UICamera _foundation;
         UICamera _goodBlade;
-        ViqVideoStorage _storage;
+        CyvitixVideoStorage _storage;
         ProgressWindow _progressWindow;
 
         List<StackPanel> _panels = new List<StackPanel>();

@@ -29,7 +29,7 @@ namespace TelviTec.FusionView.Controls
         }
 
 
-        public ViqError Error
+        public CyvitixError Error
         {
             get
             {
@@ -86,7 +86,7 @@ namespace TelviTec.FusionView.Controls
         /// A null error means success; Error and Success are meant to be read after the window
         /// closes.
         /// </summary>
-        public void OnEventTestCompleted(ViqError err)
+        public void OnEventTestCompleted(CyvitixError err)
         {
             _error = err;
             if (err == null)
@@ -104,7 +104,7 @@ namespace TelviTec.FusionView.Controls
         }
 
 
-        ViqError _error = null;
+        CyvitixError _error = null;
         bool _success = false;
         GenericEventHandler<object> _startTestFunction;
         object _parameter;

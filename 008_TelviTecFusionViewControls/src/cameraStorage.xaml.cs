@@ -772,7 +772,7 @@ namespace TelviTec.FusionView.Controls
                 if (MessageBoxWindow.Show(UIText.Get("WarningMessageBoxTitle"),
                    UIText.Get("AudioWarning"),
                     UIText.Get("IAccept"), UIText.Get("Cancel"))
-                    && (ViqMessageBox.ShowQuestionText(UIText.Get("ContinuousAudioStorageWarning")) == MessageBoxResult.Yes))
+                    && (CyvitixMessageBox.ShowQuestionText(UIText.Get("ContinuousAudioStorageWarning")) == MessageBoxResult.Yes))
                 {
                     RecordNormalWithAudioAndAlarm.IsChecked = true;
                 }
@@ -814,7 +814,7 @@ namespace TelviTec.FusionView.Controls
                 // succeeded.
                 if (_ipCameraStatus[_currentCamera.Channel] != 0 && _ipCameraStatus[_currentCamera.Channel] != 200)
                 {
-                    ViqMessageBox.ShowError(Window.GetWindow(this), "SorryCannotProcessIpCamera");
+                    CyvitixMessageBox.ShowError(Window.GetWindow(this), "SorryCannotProcessIpCamera");
                     return;
                 }
             }
