@@ -1,5 +1,6 @@
 using System;
 using TelviTec.FusionView.Utilities;
+using Progress = TelviTec.FusionView.Utilities.ProgressController;
 
 namespace TelviTec.FusionView.UILogic
 {

@@ -11,7 +11,12 @@ namespace TelviTec.FusionView.UILogic
         eCamera,
         eVideoServer,
         eFoundation,
-        eChannel
+        eChannel,
+        eICVR,
+        eHD,
+        eVideoServer_IP,
+        eBlade,
+        eBlade_IP
     }
 
     // a serializable class used to marshal camera data

@@ -205,7 +205,7 @@ namespace TelviTec.FusionView.UILogic
 
         /// <summary>fires the EventRuleAdded event</summary>
         private void ruleAdded(UIRule rule) {
-            EventsHelper.Fire(EventRuleAdded, rule);
+            EventsHelper.Fire(_eventRuleCreated, rule);
         }
 
         /// <summary>

@@ -374,7 +374,7 @@ namespace TelviTec.FusionView.UILogic
                             _log.WriteVerbose("GoodMorningCameraAsync: camera.IsLoggedIn - SaveCameraTreeToFile()");
                             // The tree is saved after a successful login so the new state
                             // persists.
-                            this.SaveCameraTreeToFile();
+                            SaveCameraTreeToFile();
                         }
                     }
                 },
@@ -507,7 +507,7 @@ namespace TelviTec.FusionView.UILogic
             {
                 // Rules are requested only from a camera that is logged in and where the user
                 // holds READ_RULES. Any other case reports an error event for this camera.
-                if (camera.State == UICamera.CONNECTED_LOGGED_IN && _sm.IsAllowed(ServerMaster.EventDefinition.READ_RULES, camera.ID))
+                if (camera.State == UICamera.CONNECTED_LOGGED_IN && _sm.IsAllowed(OperatorRights.RulesRead, camera.ID))
                 {
                     bool rulesUpdated = camera.RulesUpdated;
                     // A video server counts as up to date only if it and every one of its channels
@@ -687,7 +687,7 @@ namespace TelviTec.FusionView.UILogic
                 UICamera cameraObject = FindCamera(cameraId);
                 // Cameras that are not found, or where the user lacks READ_RULES, are skipped
                 // entirely and are never counted.
-                if (cameraObject != null && _sm.IsAllowed(ServerMaster.EventDefinition.READ_RULES, cameraObject.ID))
+                if (cameraObject != null && _sm.IsAllowed(OperatorRights.RulesRead, cameraObject.ID))
                 {
                     // Only non-server entries go into the rule filter. A channel is included here
                     // even though its parent is what gets queried.

@@ -8,6 +8,7 @@ namespace TelviTec.FusionView.UILogic
     using System.Web;
     using Logger = TelviTec.FusionView.Utilities.Logger;
     using TelviTec.FusionView.Utilities;
+    using Progress = TelviTec.FusionView.Utilities.ProgressController;
     using TelviTec.WebServiceProxy;
 
     public partial class DataManager
@@ -47,6 +48,7 @@ namespace TelviTec.FusionView.UILogic
                         {
                             _dm.EventCameraDeleted += new GenericEventHandler<UICamera>(cameraDeletedHandler);
                             _dm.EventRuleDeleted += new GenericEventHandler<UIRule>(ruleDeletedHandler);
+                            _dm.EventSoiDeleted += new GenericEventHandler<UISoi>(soiDeletedHandler);
                         }
                     }
                 }
@@ -987,7 +989,7 @@ namespace TelviTec.FusionView.UILogic
         /// <param name="parentGroup"></param>
         /// <returns>camera updated, or null if it is not known</returns>
 
-        private UICamera updateCameraInTree(UICamera camera, UIDeviceGroup parentGroup)
+        private UICamera updateCameraInTree(UICamera camera, UIDeviceGroup parentGroup = null)
         {
             if (camera == null)
                 return null;
@@ -1007,7 +1009,7 @@ namespace TelviTec.FusionView.UILogic
 
                 // This is compared before attachCameraToTree replaces the data. The event fires
                 // only for an inited camera whose armed state changed.
-                if (camera.State == CameraState.Inited && existingCamera.RuleEngineArmed != camera.RuleEngineArmed)
+                if (camera.State == (int)UICamera.DeviceState.LoggedIn && existingCamera.RuleEngineArmed != camera.RuleEngineArmed)
                 {
                     fireCameraUpdatedEvent = true;
                 }

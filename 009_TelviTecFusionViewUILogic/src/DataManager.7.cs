@@ -156,9 +156,9 @@ namespace TelviTec.FusionView.UILogic
                 // The checks run in priority order: channel, then login state, then rights.
                 if ((_camera.IsChannel))
                     return UIText.Get("Channel");
-                else if (_camera.State != UICameraState.LoggedInToCamera)
+                else if (_camera.State != UICamera.CONNECTED_LOGGED_IN)
                     return UIText.Get("NotLoggedIn");
-                else if (!_sm.IsAllowed(SecurityRoles.AllowConfigureCamera, _camera.ID))
+                else if (!_sm.IsAllowed(OperatorRights.CanConfigureCamera, _camera.ID))
                     return UIText.Get("NotEnoughRights");
 
                 // YES means modification is allowed. Any other value is the localized reason why

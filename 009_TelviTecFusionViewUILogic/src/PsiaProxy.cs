@@ -310,7 +310,7 @@ namespace TelviTec.FusionView.UILogic
 
 					ServerViqID foundationId = ServerViqID.CreateFromShortCameraIdString(answer.chassisId);
 					DataManager.GetInstance().SetFoundationDiskState(foundationId, answer.hardDriveState);
-					if (answer.hardDriveState == (int)DiskStates.FAILED || answer.hardDriveState == (int)DiskStates.DEGRADED)
+					if (answer.hardDriveState == ServerCameraHardDriveState.FAILED || answer.hardDriveState == ServerCameraHardDriveState.DEGRADED)
 					{
 						_log.WriteInfo("GetVideoServer: Foundation: {0}, hardDriveState: {1}, baseuri: {2}", foundationId.ToStringShort(), answer.hardDriveState, baseuri);
 						ObtainFoundationDiskState(foundationId, answer.hardDriveState, baseuri);

@@ -1247,12 +1247,12 @@ namespace TelviTec.FusionView.UILogic
                             {
                                 for (int n = 0; n < outputIds.Length; ++n)
                                 {
-                                    int io = Util.ParseIntNeutral(outputIds[n]);
+                                    int outputNo = Util.ParseIntNeutral(outputIds[n]);
                                     // Output ids 0 to 4 fit the five matrix columns. Larger ids
                                     // are dropped.
-                                    if (0 <= io && io <= 4)
+                                    if (0 <= outputNo && outputNo <= 4)
                                     {
-                                        usageMatrix.Check[i][io] = true;
+                                        usageMatrix.Check[i][outputNo] = true;
                                     }
                                 }
                             }
@@ -2754,7 +2754,7 @@ namespace TelviTec.FusionView.UILogic
             Time t = new Time();
             t.timeZone = getString(PREFIX_TIME + ".Timezone");
 
-            t.localTime = Util.GetTimeFromString(getString(PREFIX_TIME + ".DateTime"));
+            t.localTime = Util.GetTimeFromString(getString(PREFIX_TIME + ".DateTime"), false);
             t.timeMode = (getBool(PREFIX_TIME + ".EnableNTP") ? TimeMode.NTP : TimeMode.manual);
             t.CyvitixTime = new CyvitixTime();
             t.CyvitixTime.ntpDhcpSpecified = true;

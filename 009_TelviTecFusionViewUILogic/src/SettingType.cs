@@ -1,5 +1,3 @@
-using System.IO;
-using System.Xml.Serialization;
 using TelviTec.WebServiceProxy;
 
 namespace TelviTec.FusionView.UILogic
@@ -34,30 +32,6 @@ namespace TelviTec.FusionView.UILogic
         public static bool Is(string name)
         {
             return name != null && name.Contains(SEPARATOR);
-        }
-    }
-
-    /// <summary>
-    /// Writes an object to an XML file under the given root element name and reads it back.
-    /// </summary>
-    public static class ObjectSerializer<T>
-    {
-        public static void Serialize(T obj, string rootName, string filePath)
-        {
-            XmlSerializer serializer = new XmlSerializer(typeof(T), new XmlRootAttribute(rootName));
-            using (StreamWriter writer = new StreamWriter(filePath))
-            {
-                serializer.Serialize(writer, obj);
-            }
-        }
-
-        public static T DeSerialize(string rootName, string filePath)
-        {
-            XmlSerializer serializer = new XmlSerializer(typeof(T), new XmlRootAttribute(rootName));
-            using (StreamReader reader = new StreamReader(filePath))
-            {
-                return (T)serializer.Deserialize(reader);
-            }
         }
     }
 }

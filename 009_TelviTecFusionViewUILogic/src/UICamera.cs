@@ -318,19 +318,29 @@ namespace TelviTec.FusionView.UILogic
         public bool UsesAudioPort { get { return !IsPsia && HasAudioOutput; } }
 
         /// <summary>
-        /// The address with each part zero-padded, so that text order is numeric order.
+        /// The address as one number, so that numeric order is address order (10.0.0.2 before
+        /// 10.0.0.10); 0 for anything that isn't a dotted address.
         /// </summary>
-        public string SortableIpAddress
+        public uint SortableIpAddress
         {
             get
             {
                 string[] parts = IPAddress.Split('.');
-                int n;
-                if (parts.Length != 4 || parts.Any(p => !int.TryParse(p, out n)))
+                uint result = 0;
+                byte part;
+                if (parts.Length != 4)
                 {
-                    return IPAddress;
+                    return 0;
                 }
-                return string.Join(".", parts.Select(p => int.Parse(p).ToString("000")));
+                foreach (string p in parts)
+                {
+                    if (!byte.TryParse(p, out part))
+                    {
+                        return 0;
+                    }
+                    result = (result << 8) | part;
+                }
+                return result;
             }
         }
 

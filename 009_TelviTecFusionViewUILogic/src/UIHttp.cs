@@ -346,7 +346,7 @@ public class UIHttp
         catch (Exception ex)
         {
             _log.WriteError(action + ": {0} - Exception: {1}", url, ex.Message);
-            throw new ViqException(ex.Message);
+            throw new CyvitixException(ex.Message);
         }
         return result;
     }
@@ -399,7 +399,7 @@ public class UIHttp
         catch (Exception ex)
         {
             _log.WriteError("POSTDATA: {0} - Exception: {1}", url, ex.Message);
-            throw new ViqException(ex.Message);
+            throw new CyvitixException(ex.Message);
         }
     }
 
@@ -784,9 +784,9 @@ public class UIHttp
         {
             _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             _socket.NoDelay = true;
-            IPAddress iPAddress = null;
+            System.Net.IPAddress iPAddress = null;
 
-            if (IPAddress.TryParse(ipAddress, out iPAddress))
+            if (System.Net.IPAddress.TryParse(ipAddress, out iPAddress))
             {
                 IPEndPoint point = new IPEndPoint(iPAddress, port);
                 _socket.Connect(point);

@@ -241,7 +241,7 @@ namespace TelviTec.FusionView.UILogic
                     // user or group.
                     EventBroadcaster.FireEventCameraLoggedIn(cameraId, rawCurrentUser, rawGroup);
 
-                    var viqEx = ex as ViqException; 
+                    var viqEx = ex as CyvitixException; 
                     if (viqEx != null)
                     {
                         _log.WriteError("Could not read from camera reported as logged in: {0}", viqEx.Error.ErrorDescription);
@@ -301,11 +301,11 @@ namespace TelviTec.FusionView.UILogic
             if (!_isLoggedIn)
             {
                 _log.WriteSystem("Callback ingnored, logging off"); 
-                hk = null;
+                EventSetArchiverCameraConfigurationCompleted = null;
                 return;
             }
 
-            ViqError error = null;
+            CyvitixError error = null;
             ArchiverCameraConfiguration configuration = null;
 
             if (e.Error != null) 
@@ -323,7 +323,7 @@ namespace TelviTec.FusionView.UILogic
             if(token != null) 
                 configuration = token.Parameter as ArchiverCameraConfiguration;
 
-            hk.Fire(configuration,error);
+            EventSetArchiverCameraConfigurationCompleted.Fire(configuration,error);
         }
         #endregion 
 
@@ -342,7 +342,7 @@ namespace TelviTec.FusionView.UILogic
 
         #region Event Firing
 
-        void fireGetCameraCompletion(ServerViqID cameraId, UICamera camera, object token, ViqError error)
+        void fireGetCameraCompletion(ServerViqID cameraId, UICamera camera, object token, CyvitixError error)
         {
             // A null token means the completion cannot be routed to any listener, so it is
             // dropped.
@@ -421,7 +421,7 @@ namespace TelviTec.FusionView.UILogic
                             // unsynchronized. To overcome this situation we will resend the Get Camera message
                             if (clonedCamera == null || 
                                 camera == null || 
-                                clonedCamera.State != camera.State && clonedCamera.State == (int)CameraStates.Disconnected)
+                                clonedCamera.State != camera.State && clonedCamera.State == (int)UICamera.DeviceState.Disconnected)
                             {
                                 retryGetCameraAsync(cameraId);
                                 return; 
@@ -447,7 +447,7 @@ namespace TelviTec.FusionView.UILogic
                             // refreshed camera.
                             camera.UpdateState(clonedCamera);
 
-                            GenericEventHandler<ServerViqID, UICamera, AsynchTransactionData, ViqError> evToFire;
+                            GenericEventHandler<ServerViqID, UICamera, AsynchTransactionData, CyvitixError> evToFire;
                             String eventName;
                             // Two transaction types share the same event. Any other type aborts
                             // without notifying anyone.
@@ -455,15 +455,15 @@ namespace TelviTec.FusionView.UILogic
                             {
                                 case AsyncTransactionType.GetCameraAsync:
                                     eventName = "GetCameraAsync";
-                                    evToFire = gu;
+                                    evToFire = EventGetCameraCompleted;
                                     break;
                                 case AsyncTransactionType.GetVideoServerEssentialsAsync:
                                     eventName = "GetVideoServerWithNoSoisAsync";
-                                    evToFire = gu;
+                                    evToFire = EventGetCameraCompleted;
                                     break;
                                 case AsyncTransactionType.GetCameraGroupContentAsync:
                                     eventName = "GetCameraFor_GetCameraGroupContent";
-                                    evToFire = hf;
+                                    evToFire = EventGetCameraForGroupContentCompleted;
                                     break;
                                 default:
                                     Logger.Fail("Invalid asynchronous transaction type");
@@ -497,7 +497,7 @@ namespace TelviTec.FusionView.UILogic
                             // user.
                             if (camera != null && camera.IsLoggedIn)
                             {
-                                hi.Fire(camera);                                
+                                EventGetCameraCompletedLoggedIn.Fire(camera);                                
                             }
                         },
                         System.Threading.ThreadPriority.BelowNormal);
@@ -535,7 +535,7 @@ namespace TelviTec.FusionView.UILogic
                 });
         }
 
-        void fireGetCameraRulesCompletion(List<UIRule> rules, object token, ViqError error)
+        void fireGetCameraRulesCompletion(List<UIRule> rules, object token, CyvitixError error)
         {
             if (token == null)
             {
@@ -561,14 +561,14 @@ namespace TelviTec.FusionView.UILogic
             {
                 transData = token as AsynchTransactionData;
                 Logger.Assert(transData.TransactionType == AsyncTransactionType.GetCameraRulesAsync);
-                hg.Fire(rules, transData, error);
+                EventGetCameraRules.Fire(rules, transData, error);
             }
             else if (token is AsynchTransactionDataWithParameter)
             {
                 transDataWithParam = token as AsynchTransactionDataWithParameter;
                 Logger.Assert(transDataWithParam.TransactionData != null);
                 Logger.Assert(transDataWithParam.TransactionData.TransactionType == AsyncTransactionType.GetRulesForCameraGroupAsync);
-                hh.Fire(rules, transDataWithParam, error);
+                EventGetCameraRulesFor_GetRulesForCameraGroup.Fire(rules, transDataWithParam, error);
             }
         }
 
@@ -592,7 +592,7 @@ namespace TelviTec.FusionView.UILogic
 
         #region error processing
         
-        void issueModelessMessageBox(string nameOfAsyncMethod, ViqError err, ServerViqID cameraID)
+        void issueModelessMessageBox(string nameOfAsyncMethod, CyvitixError err, ServerViqID cameraID)
         {            
             // A null camera id is shown as an empty string in the message.
             var idStr = cameraID == null ? "" : cameraID.ToStringShort();
@@ -600,7 +600,7 @@ namespace TelviTec.FusionView.UILogic
             string pattern = UIText.Get("ErrAsyncMethodForCamera");
             string msgStr = string.Format(pattern, nameOfAsyncMethod, idStr, errStr);
 
-            ViqMessageBox.ShowModelessText(msgStr);
+            CyvitixMessageBox.ShowModelessText(msgStr);
         }
 
         #endregion
@@ -716,7 +716,7 @@ namespace TelviTec.FusionView.UILogic
                     AsyncTimeoutMilliseconds,
                     ()=>
                     {
-                        serverMessage = _wsProxy.getMessage(_sessionID, camera.ID, ServerMessageTypes.CameraIDChange);
+                        serverMessage = _wsProxy.getMessage(_sessionID, camera.ID, ServerMessageType.CAMERA_ID_CHANGED);
                     },
                     ex=>
                         {
@@ -813,7 +813,7 @@ namespace TelviTec.FusionView.UILogic
             remove { ia -= value; }
         }
 
-        public event GenericEventHandler<List<UIIncidentSearchResult>, List<ViqError>, ServerCameraSearchStatus[], int, ViqError> EventIncidentSearchResults
+        public event GenericEventHandler<List<UIIncidentSearchResult>, List<CyvitixError>, ServerCameraSearchStatus[], int, CyvitixError> EventIncidentSearchResults
         {
             add { ib += value; }
             remove { ib -= value; }

@@ -65,7 +65,7 @@ namespace TelviTec.FusionView.UILogic
 			{
 				// The timeout comes in seconds: 30 becomes 30000 ms for the async calls, and the
 				// proxy gets the value unchanged.
-				this.AsyncTimeoutMilliseconds = timeout * 1000; // becuse we keep it in msec
+				AsyncTimeoutMilliseconds = timeout * 1000; // becuse we keep it in msec
 				_wsProxy = new UIProxy(url, userName, password, timeout);
 				subscribeToAsyncEvents();
 			}
@@ -248,12 +248,12 @@ namespace TelviTec.FusionView.UILogic
 							_log.WriteSystem(String.Format(": Received P-T-P message {0}: {1}", (MessageType)notif.objectType, notif.parameter));
 						else
 							_log.WriteSystem(String.Format(": Received P-T-P message {0}", (MessageType)notif.objectType));
-						EventsHelper.Fire(EvPeerToPeerMessageReceived, notif);
+						EventsHelper.Fire(EventPeerToPeerMessage, notif);
 					}
 				}
 
 				// Collapses repeated camera-session notifications for the same camera to the last
-				// one, so a burst causes one EvSessionsChanged instead of many.
+				// one, so a burst causes one EventCameraStatusChanged instead of many.
 				List<ServerNotification> serverNotifications = filterNotifications(serverNotifs);
 				foreach (ServerNotification notif in serverNotifications)
 				{
@@ -291,19 +291,19 @@ namespace TelviTec.FusionView.UILogic
 							// my own session causing a broadcast notification?
 							if (_sessionID == notif.sessionId)
 								break;
-							EventsHelper.Fire(EvSessionsChanged, notif);
+							EventsHelper.Fire(EventCameraStatusChanged, notif);
 							break;
 
 						case (int)NotificationObjectType.SET:
-							EventsHelper.Fire(EvSettingsChanged, notif);
+							EventsHelper.Fire(EventCameraAbilitiesChanged, notif);
 							break;
 
 						case (int)NotificationObjectType.CAMERA_GROUP:
-							EventsHelper.Fire(EvCameraGroupChanged, notif.objectId, notif.parentId, notif.notificationType);
+							EventsHelper.Fire(EventObjectModified, notif);
 							break;
 
 						case (int)NotificationObjectType.USER_SUBSCRIPTION:
-							EventsHelper.Fire(EvSubscriptionPinged);
+							EventsHelper.Fire(EventSubscriptionPinged);
 							break;
 
 						case (int)NotificationObjectType.INVALID:
@@ -316,7 +316,7 @@ namespace TelviTec.FusionView.UILogic
 						case (int)NotificationObjectType.ANALYTICS_RESULT:
 						case (int)NotificationObjectType.CALIBRATION:
 						case (int)NotificationObjectType.SERVER_RULE:
-							EventsHelper.Fire(EvCameraChanged, notif);
+							EventsHelper.Fire(EventObjectModified, notif);
 							break;
 						
 						// have to scan every time
@@ -328,11 +328,11 @@ namespace TelviTec.FusionView.UILogic
 							// but we do need to scan for specific ooi, if it has changed
 							if (notif.objectType == (int)NotificationObjectType.OOI && notif.notificationType == (int)NotificationEventType.EVENT_STATE_CHANGED)
 							{
-								EventsHelper.Fire(EvCameraChanged, notif);
+								EventsHelper.Fire(EventObjectModified, notif);
 							}
 							else if (_sessionID != notif.sessionId)
 							{
-								EventsHelper.Fire(EvCameraChanged, notif);
+								EventsHelper.Fire(EventObjectModified, notif);
 							}
 
 							break;
@@ -358,8 +358,8 @@ namespace TelviTec.FusionView.UILogic
 				{
 					// succeeded, announce the connection again
 					_log.WriteInfo("PollingHandler: reconnectServer succeeded - fire events");
-					EventsHelper.Fire(EvConnectionStateChanged, (int)ServerState.CONNECTED, false);
-                    EventsHelper.Fire(EvDatabaseReset, false);
+					EventsHelper.Fire(EventServerConnected, ServerConnectionState.Connected, false);
+                    EventsHelper.Fire(EventServerRestartRequest, false);
 				}
 				else
 				{
@@ -471,7 +471,7 @@ namespace TelviTec.FusionView.UILogic
 			try
 			{
 				_log.WriteInfo("Connecting to server {0}", _wsProxy.Url);
-                EventsHelper.Fire(EvConnectionStateChanged, (int)ServerState.CONNECTING, false);
+                EventsHelper.Fire(EventServerConnected, ServerConnectionState.Connecting, false);
 
 				// check that the protocol version matches
 				// we cannot check that before, becase getServerInfo does not require a sessionID
@@ -487,7 +487,7 @@ namespace TelviTec.FusionView.UILogic
 					clientVersion.minor = 0;
 					CyvitixMessageBox.Show("ErrProtocol", ver.ToString(), clientVersion.ToString());
 					_serverConnected = false;
-                    EventsHelper.Fire(EvConnectionStateChanged, (int)ServerState.DISCONNECTED, false);
+                    EventsHelper.Fire(EventServerConnected, ServerConnectionState.Disconnected, false);
 					return false;
 				}
 
@@ -497,7 +497,7 @@ namespace TelviTec.FusionView.UILogic
 				setSessionId(sessionInfo.sessionId);
 				_log.WriteInfo("Connected to server {0}  Session ID: {1}", _wsProxy.Url, _sessionID);
 				_serverConnected = true;
-                EventsHelper.Fire(EvConnectionStateChanged, (int)ServerState.CONNECTED, false);
+                EventsHelper.Fire(EventServerConnected, ServerConnectionState.Connected, false);
 				return true;
 			}
 			catch (Exception err)
@@ -509,7 +509,7 @@ namespace TelviTec.FusionView.UILogic
 				}
 				_log.WriteError("Failed to connect to server {0}: exception: {1}", _wsProxy.Url, innerMessage);
 				_serverConnected = false;
-                EventsHelper.Fire(EvConnectionStateChanged, (int)ServerState.DISCONNECTED, false);
+                EventsHelper.Fire(EventServerConnected, ServerConnectionState.Disconnected, false);
 				// In silent mode the failure is only logged and announced by event, with no
 				// dialog.
 				if (!silent)
@@ -575,7 +575,7 @@ namespace TelviTec.FusionView.UILogic
 						// session id is bad, stop related stuff
 						if (innerError.ErrorId == "SrvErrInvalidSession")
 						{
-                            EventsHelper.Fire(EvConnectionStateChanged, (int)ServerState.DISCONNECTED, false);
+                            EventsHelper.Fire(EventServerConnected, ServerConnectionState.Disconnected, false);
 							setSessionId("");
 							_serverConnected = false;
 						}
@@ -606,7 +606,7 @@ namespace TelviTec.FusionView.UILogic
 					_wsProxy.logoff(_sessionID);
 					setSessionId("");
 					_serverConnected = false;
-                    EventsHelper.Fire(EvConnectionStateChanged, (int)ServerState.CONNECTED, true);
+                    EventsHelper.Fire(EventServerConnected, ServerConnectionState.Connected, true);
 				}
 			}
 			catch
@@ -642,7 +642,7 @@ namespace TelviTec.FusionView.UILogic
                 _log.WriteDebugCamera("LoginToCamera {0}. LoginToCamera took {1} msec",
                     cameraId.ToStringShort(), (int)(DateTime.Now - start).TotalMilliseconds);
                 // Fired whether the login succeeded or failed; a null error means success.
-                EventsHelper.Fire(EvLoginToCameraCompleted, cameraId, cyvitixError);
+                EventsHelper.Fire(EventLoginCameraCompleted, cameraId, cyvitixError);
             }
             return rval;
 		} // LoginToCamera
@@ -936,11 +936,11 @@ namespace TelviTec.FusionView.UILogic
 					// A camera the server no longer returns is treated as deleted, and listeners
 					// are told so.
 					_log.WriteWarning("GetCameraLocal for {0} returned null. Sending EventCameraDeleted", id);
-					EventsHelper.Fire(EvCameraDeleted, id);
+					EventsHelper.Fire(EventCameraDeleted, id);
 					return null;
 				}
 
-				if (serverCam.state == (int)CameraState.DISCONNECTED && serverCam.failure != (int)CameraError.FAIL_REACHED_RECONNECT_LIMIT)
+				if (serverCam.state == ServerCameraState.DISCONNECTED && serverCam.failure != (int)CameraError.FAIL_REACHED_RECONNECT_LIMIT)
 				{
 					_log.WriteDebugCamera("GetCameraLocal found camera disconnected with failure: {0} - camera: {1} - {2}",
 						serverCam.failure, serverCam.id.ToStringShort(), serverCam.data.name);
@@ -998,7 +998,7 @@ namespace TelviTec.FusionView.UILogic
 
 					foreach (ServerViqID id in orphanIDs)
 					{
-						EventsHelper.Fire(EvCameraDeleted, id);
+						EventsHelper.Fire(EventCameraDeleted, id);
 					}
 				}
 				catch (Exception err)
@@ -1019,7 +1019,7 @@ namespace TelviTec.FusionView.UILogic
 					_wsProxy.deleteCamera(_sessionID, cameraId);
 					_log.WriteInfo("<-- DeleteCamera {0}", cameraId.ToStringShort());
 
-					EventsHelper.Fire(EvCameraDeleted, cameraId);
+					EventsHelper.Fire(EventCameraDeleted, cameraId);
 				}
 				catch (Exception err)
 				{

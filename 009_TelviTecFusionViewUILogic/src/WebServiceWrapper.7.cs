@@ -350,7 +350,7 @@ namespace TelviTec.FusionView.UILogic
                 if (newID == null || !newID.IsValid())
                 {
                     _log.WriteError( "UpdateCameraGroup returned invalid id");
-                    throw new ViqException("ErrServerUnknown");
+                    throw new CyvitixException("ErrServerUnknown");
                 }
                 // If the version is not refreshed, the next update of this group is sent with a
                 // stale version.
@@ -376,7 +376,7 @@ namespace TelviTec.FusionView.UILogic
                 ServerCameraGroup rawGroup = _wsProxy.getCameraGroup(_sessionID, id);
                 if (rawGroup == null)
                 {
-                    throw new ViqException("ErrServerUnknown");
+                    throw new CyvitixException("ErrServerUnknown");
                 }
 
                 UIDeviceGroup retVal = new UIDeviceGroup(rawGroup);
@@ -538,7 +538,7 @@ namespace TelviTec.FusionView.UILogic
         /// in rawCameras are skipped. Any skipped entry triggers one extra call to fetch the latest
         /// errors, so the caller learns why cameras are missing.
         /// </summary>
-        void convertCameras(ServerCamera[] rawCameras, List<UICamera> cameras, List<ViqError> errorList)
+        void convertCameras(ServerCamera[] rawCameras, List<UICamera> cameras, List<CyvitixError> errorList)
         {
             Logger.Assert(cameras != null);
             cameras.Clear();
@@ -592,9 +592,9 @@ namespace TelviTec.FusionView.UILogic
         /// the description. For example, with four arguments the description uses arguments 0 to 2,
         /// while Parameters holds all four.
         /// </summary>
-        ViqError convertServerErrorToViqError(ServerError serverError)
+        CyvitixError convertServerErrorToViqError(ServerError serverError)
         {
-            ViqError viqError = new ViqError();
+            CyvitixError viqError = new CyvitixError();
 
             // When the argument array is null, only the description is set. Parameters and
             // InnerErrorMessage stay at their defaults in that case.
@@ -697,7 +697,7 @@ namespace TelviTec.FusionView.UILogic
                 if (!ServerViqID.IsValid(newID))
                 {
                     _log.WriteError("UpdateRule returned invalid id");
-                    throw new ViqException("ErrServerUnknown");
+                    throw new CyvitixException("ErrServerUnknown");
                 }
 
                 // Only the version of the existing ID object is changed. The method returns the
@@ -755,14 +755,14 @@ namespace TelviTec.FusionView.UILogic
                 rawRule = _wsProxy.getRule(_sessionID, id);
                 if (rawRule == null)
                 {
-                    throw new ViqException("ErrServerUnknown");
+                    throw new CyvitixException("ErrServerUnknown");
                 }
                 _log.WriteInfo( "<-- GetRule");
             }
             catch (Exception ex)
             {
                 // Unlike most fetches, a failed GetRule is reported without the severe dialog.
-                HandleServerExceptions(ex, useSevereDialog: false);
+                HandleServerExceptions(ex, false);
                 return null;
             }
             return new UIRule(rawRule);
@@ -939,7 +939,7 @@ namespace TelviTec.FusionView.UILogic
                 ServerRoi serverRoi = _wsProxy.getRoi(_sessionID, roiId);
                 if (serverRoi == null)
                 {
-                    throw new ViqException("ErrServerUnknown");
+                    throw new CyvitixException("ErrServerUnknown");
                 }
                 else
                 {
@@ -966,7 +966,7 @@ namespace TelviTec.FusionView.UILogic
                 ServerViqID newID = _wsProxy.addRoi(_sessionID, camera.ID, serverRoi.data);
                 if (newID == null || !newID.IsValid())
                 {
-                    throw new ViqException("ErrServerUnknown");
+                    throw new CyvitixException("ErrServerUnknown");
                 }
 
                 // Only the raw copy receives the ID. The local ROI gets the camera ID, and its own
@@ -999,7 +999,7 @@ namespace TelviTec.FusionView.UILogic
                 // checked before its version is copied.
                 if (newID == null)
                 {
-                    throw new ViqException("ErrServerUnknown");
+                    throw new CyvitixException("ErrServerUnknown");
                 }
                 roi.ID.SetVersion(newID.GetVersion());
                 return newID;
@@ -1050,7 +1050,7 @@ namespace TelviTec.FusionView.UILogic
                 ServerLoi serverLoi = _wsProxy.getLoi(_sessionID, loiId);
                 if (serverLoi == null)
                 {
-                    throw new ViqException("ErrServerUnknown");
+                    throw new CyvitixException("ErrServerUnknown");
                 }
                 else
                 {
@@ -1077,7 +1077,7 @@ namespace TelviTec.FusionView.UILogic
                 ServerViqID newID = _wsProxy.addLoi(_sessionID, camera.ID, serverLoi.data);
                 if (newID == null || !newID.IsValid())
                 {
-                    throw new ViqException("ErrServerUnknown");
+                    throw new CyvitixException("ErrServerUnknown");
                 }
 
                 serverLoi.id = newID;
@@ -1106,7 +1106,7 @@ namespace TelviTec.FusionView.UILogic
                 // As with UpdateRoi, only a null reply is rejected.
                 if (newID == null)
                 {
-                    throw new ViqException("ErrServerUnknown");
+                    throw new CyvitixException("ErrServerUnknown");
                 }
                 loi.ID.SetVersion(newID.GetVersion());
                 return newID;
@@ -1205,7 +1205,7 @@ namespace TelviTec.FusionView.UILogic
 
                 if (viqResult == null || !viqResult.IsValid())
                 {
-                    throw new ViqException("ErrServerUnknown");
+                    throw new CyvitixException("ErrServerUnknown");
                 }
 
                 newcopyRoi.id = viqResult;

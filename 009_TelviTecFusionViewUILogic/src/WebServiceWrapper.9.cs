@@ -300,7 +300,7 @@ namespace TelviTec.FusionView.UILogic
             // Add-to-group notices pass only the IDs on, with no server lookup.
             if (notif.notificationType == NotificationTypeUserAddToGroup)
             {
-                EventsHelper.Fire(il, notif.objectId, parentCyvitix);
+                EventsHelper.Fire(EventUserDeleted, notif.objectId, parentCyvitix);
                 return;
             }
 
@@ -318,7 +318,7 @@ namespace TelviTec.FusionView.UILogic
                 {
                     group = GetUserGroup(user.groupId);
                 }
-                EventsHelper.Fire(ii, user, group, notif.notificationType);
+                EventsHelper.Fire(EventUserModified, user, group, notif.notificationType);
             }
             catch (CyvitixException)
             {
@@ -340,7 +340,7 @@ namespace TelviTec.FusionView.UILogic
             {
                 // Send updated rights to non administrator user
                 long rights = GetCurrentCameraUserRights(notif.parentId);
-                EventsHelper.Fire(ik, notif.objectId, rights);
+                EventsHelper.Fire(EventRightsModified, notif.objectId, rights);
                 return;
             }
 
@@ -350,7 +350,7 @@ namespace TelviTec.FusionView.UILogic
                 case NotificationTypeAdd:
                 case NotificationTypeUpdate:
                     ServerUserGroup ugroup = GetUserGroup(notif.objectId);
-                    EventsHelper.Fire(ij, ugroup, notif.notificationType);
+                    EventsHelper.Fire(EventUserGroupModified, ugroup, notif.notificationType);
                     return;
             }
         }
@@ -784,7 +784,7 @@ namespace TelviTec.FusionView.UILogic
             if (_reloadCounter == 0)
             {
                 _reloadCounter++;
-                EventsHelper.Fire(im, true);
+                EventsHelper.Fire(EventServerRestartRequest, true);
             }
             else
             {
@@ -800,7 +800,7 @@ namespace TelviTec.FusionView.UILogic
 
             // Marks the session disconnected and raises io before any message, so the UI stops
             // before the user is told why.
-            EventsHelper.Fire(io, 0, false);
+            EventsHelper.Fire(EventServerConnected, 0, false);
             if (!String.IsNullOrEmpty(msg))
             {
                 CyvitixMessageBox.DispatchMessage(msg, UIText.Get("FatalError"), false);

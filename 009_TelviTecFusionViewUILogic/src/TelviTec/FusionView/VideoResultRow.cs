@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Controls;
+using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;
 

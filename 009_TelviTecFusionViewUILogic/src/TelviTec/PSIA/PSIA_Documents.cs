@@ -242,13 +242,16 @@ public class StreamingChannelVideo {
     public int constantBitRate;
     [XmlIgnore]
     public bool constantBitRateSpecified;
+    public int fixedQuality;
+    [XmlIgnore]
+    public bool fixedQualitySpecified;
     public int vbrUpper;
     [XmlIgnore]
     public bool vbrUpperSpecified;
     public int vbrLower;
     [XmlIgnore]
     public bool vbrLowerSpecified;
-    public int maxFrameRate;
+    public float maxFrameRate;
     [XmlIgnore]
     public bool maxFrameRateSpecified;
     public int keyFrameInterval;
@@ -261,13 +264,19 @@ public class StreamingChannelVideo {
 [XmlType(Namespace="urn:psialliance-org")]
 public class StreamingChannelVideoExt {
     [XmlElement(Namespace="urn:telvitec-com")]
-    public ViqVideo ViqVideo;
+    public CyvitixVideo CyvitixVideo;
 }
 
 /// <remarks/>
 [XmlType(Namespace="urn:telvitec-com")]
-public class ViqVideo {
+public class CyvitixVideo {
     public int preRecordDuration;
+    public float minFrameRate;
+    [XmlIgnore]
+    public bool minFrameRateSpecified;
+    public ProfileType profile;
+    [XmlIgnore]
+    public bool profileSpecified;
 }
 
 /// <remarks/>
@@ -296,6 +305,15 @@ public class VideoInputChannel {
 [XmlType(Namespace="urn:psialliance-org")]
 public class VideoInputChannelDayNightFilter {
     public VideoInputDayNightFilterType dayNightFilterType;
+    public bool switchScheduleEnabled;
+    [XmlIgnore]
+    public bool switchScheduleEnabledSpecified;
+    public DateTime beginTime;
+    [XmlIgnore]
+    public bool beginTimeSpecified;
+    public DateTime endTime;
+    [XmlIgnore]
+    public bool endTimeSpecified;
 }
 
 /// <remarks/>
@@ -308,6 +326,12 @@ public class VideoInputChannelExt {
 /// <remarks/>
 [XmlType(Namespace="urn:telvitec-com")]
 public class CyvitixVideoInputChannel {
+    public CameraType cameraType;
+    [XmlIgnore]
+    public bool cameraTypeSpecified;
+    public VideoStandard standard;
+    [XmlIgnore]
+    public bool standardSpecified;
     public CyvitixIpVideoInputChannel ip;
 }
 
@@ -369,6 +393,9 @@ public class AudioChannel {
 public class AudioChannelExt {
     [XmlElement(Namespace="urn:telvitec-com")]
     public CyvitixAudioChannel CyvitixAudioChannel;
+    public bool speakerBoost;
+    [XmlIgnore]
+    public bool speakerBoostSpecified;
 }
 
 /// <remarks/>
@@ -580,6 +607,8 @@ public class CyvitixIOOutputPort {
     public string name;
     public IOOutputMode mode;
     public int duration;
+    [XmlAttribute]
+    public string version;
 }
 
 /// <remarks/>
@@ -648,6 +677,9 @@ public class IPAddressExt {
 [XmlType(Namespace="urn:telvitec-com")]
 public class CyvitixIPAddress {
     public IpAddressingType1 dnsAddressingType;
+    [XmlIgnore]
+    public bool dnsAddressingTypeSpecified;
+    public string hostname;
 }
 
 /// <remarks/>
@@ -1034,15 +1066,24 @@ public class CyvitixAnonymousWebAccess {
 /// <remarks/>
 [XmlType(Namespace="urn:telvitec-com")]
 public class CyvitixAudioChannel {
+    public bool speakerBoost;
+    [XmlIgnore]
+    public bool speakerBoostSpecified;
 }
 
 /// <remarks/>
 [XmlType(Namespace="urn:telvitec-com")]
 public class CyvitixIOInputPort {
+    public string name;
+    [XmlAttribute]
+    public string version;
 }
 
 /// <remarks/>
 [XmlType(Namespace="urn:telvitec-com")]
 public class CyvitixTime {
+    public bool ntpDhcp;
+    [XmlIgnore]
+    public bool ntpDhcpSpecified;
 }
 }
