@@ -66,4 +66,13 @@ namespace TelviTec.FusionView.UILogic
     {
         public const int DRIVE_GENERAL_FAILURE = DataManager.HARD_DISK_BOTH_IN_TROUBLE;
     }
+
+    /// <summary>The actions a rule takes; a new rule takes none.</summary>
+    public static class ActionTypesFlags
+    {
+        public enum ActionTypes
+        {
+            None = 0
+        }
+    }
 }

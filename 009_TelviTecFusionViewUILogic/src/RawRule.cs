@@ -8,6 +8,13 @@ namespace TelviTec.FusionView.UILogic
     /// </summary>
     public class RawRule
     {
+        /// <summary>An alarm of the rule ends when the activity ends (a negative duration).</summary>
+        public const int TERMINATE_ALARM_NEVER = -1;
+        /// <summary>Bounds of the time after which an alarm ends by itself: a minute to 12 hours.</summary>
+        public const int TERMINATE_ALARM_AUTO_MIN_TIME_SEC = 60;
+        public const int TERMINATE_ALARM_AUTO_MAX_TIME_SEC = 43200;
+        public const int SENSITIVITY_DEFAULT = 5;
+
         private ServerViqID _id;
         private string _name;
         private RawActions _actions;

@@ -12,6 +12,17 @@ namespace TelviTec.FusionView.UILogic
     {
         public static event GenericEventHandler<UISoi, string> EventPropertyChanged;
 
+        /// <summary>
+        /// Set while an edit has the SOI deleted but not yet saved.
+        /// </summary>
+        protected internal bool _markForDeletion;
+
+        public bool MarkForDeletion
+        {
+            get { return _markForDeletion; }
+            set { _markForDeletion = value; }
+        }
+
         public abstract ServerViqID CameraID { get; set; }
 
         /// <summary>
