@@ -1,5 +1,4 @@
 using System;
-using FusionWebService;
 using TelviTec.FusionView.Utilities;
 
 namespace TelviTec.FusionView.UILogic

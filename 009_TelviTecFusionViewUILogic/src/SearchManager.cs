@@ -105,13 +105,13 @@ namespace TelviTec.FusionView.UILogic
 
             _uniqueClips = new Dictionary<string, UIIncidentSearchResult>();
 
-            _wsw.EventIncidentSearchResults += new GenericEventHandler<List<UIIncidentSearchResult>, List<ViqError>, ServerCameraSearchStatus[], int, ViqError>(incidentSearchHandler);
-            _wsw.EventVideoSearchResults += new GenericEventHandler<List<ServerVideoSearchResult>, List<ViqError>, ServerCameraSearchStatus[], int, ViqError>(videoSearchHandler);
+            _wsw.EventIncidentSearchResults += new GenericEventHandler<List<UIIncidentSearchResult>, List<CyvitixError>, ServerCameraSearchStatus[], int, CyvitixError>(incidentSearchHandler);
+            _wsw.EventVideoSearchResults += new GenericEventHandler<List<ServerVideoSearchResult>, List<CyvitixError>, ServerCameraSearchStatus[], int, CyvitixError>(videoSearchHandler);
 
             // Archive results share videoSearchHandler with web service video results, so both
             // fill the same list and use the same progress logic.
             VideoArchiveManager.GetInstance().EventArchiveSearchResults += 
-                new GenericEventHandler<List<ServerVideoSearchResult>, List<ViqError>, ServerCameraSearchStatus[], int, ViqError>(videoSearchHandler);
+                new GenericEventHandler<List<ServerVideoSearchResult>, List<CyvitixError>, ServerCameraSearchStatus[], int, CyvitixError>(videoSearchHandler);
             VideoArchiveManager.GetInstance().EventForce100Percent += new GenericEventHandler(on_EventForce100Percent);
 
             _log.WriteInfo("Completed Search manager initialization");
@@ -775,7 +775,7 @@ namespace TelviTec.FusionView.UILogic
                 EventSearchProgress += on_GetIncidentByStartAndID_EventSearchProgress;
                 _getIncidentByStartAndIdComplete = false;
  
-                ViqError err;
+                CyvitixError err;
                 _log.WriteVerbose("GetIncidentByStartAndID: camera: {0}, cameraStartTime: {1}, incidentID: {2}",
                     camera.ID.ToStringShort(), 
                     cameraStartTime.ToString("G"),
@@ -852,11 +852,11 @@ namespace TelviTec.FusionView.UILogic
         /// <param name="maxTotalSize">Max size of the search results</param>
         /// <returns>If the search was started successfully or not</returns>
         public bool StartIncidentSearch(bool refreshingAlarms, 
-            UISearchCriteria searchCriteria, out ViqError err, int maxTotalSize = 0)
+            UISearchCriteria searchCriteria, out CyvitixError err, int maxTotalSize = 0)
         {
             // Lists are cleared before the server call, so a failed start still leaves the
             // previous incident results gone. The state fields below change only after the call
-            // succeeds. Exceptions other than ViqException propagate to the caller.
+            // succeeds. Exceptions other than CyvitixException propagate to the caller.
             LastSearchCanceled = LastSearchTruncated = LastSearchHadErrors = false;
             _incidentSearchResults.Clear();
             _incidentSearchResultsBuffer.Clear();
@@ -873,7 +873,7 @@ namespace TelviTec.FusionView.UILogic
                 InProgressStatus = true;
                 return true;
             }
-            catch (ViqException e)
+            catch (CyvitixException e)
             {
                 err = e.Error;
                 return false;
@@ -883,7 +883,7 @@ namespace TelviTec.FusionView.UILogic
         /// Search for incidents
         /// </summary>
         /// <param name="err">Error info, returned by web service wrapper for errors, can't be null</param>
-        public bool StartIncidentSearch(out ViqError err)
+        public bool StartIncidentSearch(out CyvitixError err)
         {
             // Only this overload clears the flat list and the paused-update list. Refresh and
             // lookup searches keep them.
@@ -896,7 +896,7 @@ namespace TelviTec.FusionView.UILogic
         /// Search for video clips
         /// </summary>
         /// <param name="err">Error info, returned by web service wrapper</param>
-        public bool StartVideoSearch(out ViqError err)
+        public bool StartVideoSearch(out CyvitixError err)
         {
             LastSearchCanceled = LastSearchTruncated = LastSearchHadErrors = false;
             _videoSearchResults.Clear();
@@ -912,7 +912,7 @@ namespace TelviTec.FusionView.UILogic
                 InProgressStatus = true;
                 return true;
             }
-            catch (ViqException e)
+            catch (CyvitixException e)
             {
                 err = e.Error;
                 return false;
@@ -940,7 +940,7 @@ namespace TelviTec.FusionView.UILogic
         /// </summary>
         public bool StartVideoSearch()
         {
-            ViqError err;
+            CyvitixError err;
             return StartVideoSearch(out err);
         }
 
@@ -950,7 +950,7 @@ namespace TelviTec.FusionView.UILogic
         /// <param name="searchingForEvents">Bool - TRUE if we're searching for events, FALSE if we're
         ///                                          searching for incidents</param>
         /// <param name="err">Error info, returned by web service wrapper</param>
-        public bool StartVideoArchiveSearch(bool searchingForEvents, out ViqError err)
+        public bool StartVideoArchiveSearch(bool searchingForEvents, out CyvitixError err)
         {
             LastSearchCanceled = LastSearchTruncated = LastSearchHadErrors = false;
             _videoSearchResults.Clear();
@@ -991,7 +991,7 @@ namespace TelviTec.FusionView.UILogic
         /// </summary>
         /// <param name="err">Error info, returned by web service wrapper</param>
         /// <returns>True if successful</returns>
-        public bool StopSearch(out ViqError err)
+        public bool StopSearch(out CyvitixError err)
         {
             try
             {
@@ -1004,7 +1004,7 @@ namespace TelviTec.FusionView.UILogic
                 LastSearchCanceled = true;
                 return true;
             }
-            catch (ViqException e)
+            catch (CyvitixException e)
             {
                 err = e.Error;
                 return false;
@@ -1017,7 +1017,7 @@ namespace TelviTec.FusionView.UILogic
         /// <returns>True if successful</returns>
         public bool StopSearch()
         {
-            ViqError err;
+            CyvitixError err;
             return StopSearch(out err);
         }
 
@@ -1096,8 +1096,8 @@ namespace TelviTec.FusionView.UILogic
         #endregion
         #region event handlers
 
-        private void incidentSearchHandler(List<UIIncidentSearchResult> results, List<ViqError> errors, 
-            ServerCameraSearchStatus[] progress, int numResultsLeft, ViqError error)
+        private void incidentSearchHandler(List<UIIncidentSearchResult> results, List<CyvitixError> errors, 
+            ServerCameraSearchStatus[] progress, int numResultsLeft, CyvitixError error)
         {
             // A server error ends handling of this callback before results or progress are
             // processed. No EventSearchProgress is sent for it.
@@ -1106,7 +1106,7 @@ namespace TelviTec.FusionView.UILogic
                 _log.WriteError("Incident Search Results: Error occurred.");
                 LastSearchHadErrors = true;
                 EventsHelper.Fire(EventIncidentSearchUpdate, false);
-                ViqMessageBox.Show(error, false);
+                CyvitixMessageBox.Show(error, false);
                 return;
             }
 
@@ -1212,7 +1212,7 @@ namespace TelviTec.FusionView.UILogic
             if (errors != null)
             {
                 _log.WriteError("Incident search errors:");
-                foreach (ViqError error1 in errors)
+                foreach (CyvitixError error1 in errors)
                 {                    
                     _log.WriteError(error1.FullErrorDescription);
                 }
@@ -1280,14 +1280,14 @@ namespace TelviTec.FusionView.UILogic
             }
         }
 
-        private void videoSearchHandler(List<ServerVideoSearchResult> results, List<ViqError> errors, 
-            ServerCameraSearchStatus[] progress, int numResultsLeft, ViqError error)
+        private void videoSearchHandler(List<ServerVideoSearchResult> results, List<CyvitixError> errors, 
+            ServerCameraSearchStatus[] progress, int numResultsLeft, CyvitixError error)
         {
             if (error != null)
             {
                 LastSearchHadErrors = true;
                 EventsHelper.Fire(EventVideoSearchUpdate, false);
-                ViqMessageBox.Show(error, false);
+                CyvitixMessageBox.Show(error, false);
                 return;
             }
 
@@ -1344,7 +1344,7 @@ namespace TelviTec.FusionView.UILogic
             if (errors != null)
             {
                 _log.WriteError("Video search errors:");
-                foreach (ViqError error1 in errors)
+                foreach (CyvitixError error1 in errors)
                 {
                     _log.WriteError(error1.FullErrorDescription);
                 }
@@ -1515,21 +1515,21 @@ namespace TelviTec.FusionView.UILogic
             return percDone;
         }
 
-        private void checkErrors(List<ViqError> errors, int numResults)
+        private void checkErrors(List<CyvitixError> errors, int numResults)
         {
             if (errors != null && errors.Count > 0)
             {
                 // Only the first error is reported. The message is the failed one when no results
                 // came back, and the partial one otherwise.
-                ViqError err = errors[0];
-                ViqError newError;
+                CyvitixError err = errors[0];
+                CyvitixError newError;
                 if (numResults == 0)
                 {
-                    newError = new ViqError("ErrSearchFailed");
+                    newError = new CyvitixError("ErrSearchFailed");
                 }
                 else
                 {
-                    newError = new ViqError("ErrSearchPartial");
+                    newError = new CyvitixError("ErrSearchPartial");
                 }
                 newError.InnerErrorDescription = err.ErrorDescription;
 
@@ -1559,7 +1559,7 @@ namespace TelviTec.FusionView.UILogic
                 }
 
                 LastSearchHadErrors = true;
-                ViqMessageBox.Show(newError, true);
+                CyvitixMessageBox.Show(newError, true);
             }
         }
         #endregion

@@ -40,7 +40,7 @@ namespace TelviTec.FusionView.UILogic
             }
             catch( Exception exc )
             {
-                ViqMessageBox.ShowErrorText( "TrainingUtil: Initialize: Exception: " + exc.Message );
+                CyvitixMessageBox.ShowErrorText( "TrainingUtil: Initialize: Exception: " + exc.Message );
             }
         }
 

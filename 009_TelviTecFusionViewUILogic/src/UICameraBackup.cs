@@ -202,7 +202,7 @@ namespace TelviTec.FusionView.UILogic
 
                 step = "getting settings";
                 _settingsMgr.OpenCamera(camera);
-                if (_settingsMgr.LoadAllSettingsFromCamera(out ViqError err))
+                if (_settingsMgr.LoadAllSettingsFromCamera(out CyvitixError err))
                 {
                     step = "getting email recipients";
                     _settingsMgr.LoadEmailRecipientsFromCamera(false);
@@ -560,7 +560,7 @@ namespace TelviTec.FusionView.UILogic
 
         private void mayImportROIsLOIsRules(UICamera camera, ViqDeviceConfigurationExport vi)
         {
-            ViqError error = null;
+            CyvitixError error = null;
             Dictionary<string, ServerViqID> mapSoiId = new Dictionary<string, ServerViqID>();
 
             if (_components.Contains(Components.ROIsLOIsRules))
