@@ -12,6 +12,7 @@ using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.ControlLib;
 using TelviTec.FusionView.UISupport;
 using System.Threading;
+using Progress = TelviTec.FusionView.Utilities.ProgressController;
 
 namespace TelviTec.FusionView.Controls
 {

@@ -20,6 +20,7 @@ namespace TelviTec.FusionView.Controls
 
     using CyvitixError = Utilities.CyvitixError;
     using CyvitixMessageBox = Utilities.CyvitixMessageBox;
+    using Progress = Utilities.ProgressController;
     using TelviTec.FusionView.Utilities;
 
     #endregion

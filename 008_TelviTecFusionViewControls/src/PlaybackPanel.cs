@@ -10,7 +10,7 @@ using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.UISupport;
 using TelviTec.FusionView.Utilities;
 using MyOOIData = TelviTec.FusionView.UILogic.DataManager;
-using Resources = TelviTec.FusionView.Resources;
+using TelviTec.FusionView.Resources;
 using TextBlock = System.Windows.Controls.TextBlock;
 using UserControl = System.Windows.Controls.UserControl;
 using TelviTec.FusionView.Audio;
@@ -254,16 +254,16 @@ namespace TelviTec.FusionView.Controls
 				{
 					// The label flips: an incident already marked false offers to mark it true.
 					if (incident.FalseAlarm)
-						markAsFalseAlarm.Content = Resources.UIText.Get("MarkAsTruePerson");
+						markAsFalseAlarm.Content = UIText.Get("MarkAsTruePerson");
 					else
-						markAsFalseAlarm.Content = Resources.UIText.Get("MarkAsNotPerson");
+						markAsFalseAlarm.Content = UIText.Get("MarkAsNotPerson");
 				}
 				else if (incident.ObjectType == OBJECT_TYPE_VEHICLE)
 				{
 					if (incident.FalseAlarm)
-						markAsFalseAlarm.Content = Resources.UIText.Get("MarkAsTrueVehicle");
+						markAsFalseAlarm.Content = UIText.Get("MarkAsTrueVehicle");
 					else
-						markAsFalseAlarm.Content = Resources.UIText.Get("MarkAsNotVehicle");
+						markAsFalseAlarm.Content = UIText.Get("MarkAsNotVehicle");
 				}
 			}
 		}
@@ -299,25 +299,25 @@ namespace TelviTec.FusionView.Controls
 				{
 					if (_trainIncident.IsTP == null && hasAckPri)
 					{
-						xAcknowledge.Content = Resources.UIText.Get("MarkAsTruePerson");
-						xMarkAsFalseAlarm.Content = Resources.UIText.Get("MarkAsNotPerson");
+						xAcknowledge.Content = UIText.Get("MarkAsTruePerson");
+						xMarkAsFalseAlarm.Content = UIText.Get("MarkAsNotPerson");
 					}
 					else if (_trainIncident.IsTP == false)
-						xMarkAsFalseAlarm.Content = Resources.UIText.Get("MarkAsTruePerson");
+						xMarkAsFalseAlarm.Content = UIText.Get("MarkAsTruePerson");
 					else
-						xMarkAsFalseAlarm.Content = Resources.UIText.Get("MarkAsNotPerson");
+						xMarkAsFalseAlarm.Content = UIText.Get("MarkAsNotPerson");
 				}
 				else if (_trainIncident.ObjectType == OBJECT_TYPE_VEHICLE)
 				{
 					if (_trainIncident.IsTP == null && hasAckPri)
 					{
-						xAcknowledge.Content = Resources.UIText.Get("MarkAsTrueVehicle");
-						xMarkAsFalseAlarm.Content = Resources.UIText.Get("MarkAsNotVehicle");
+						xAcknowledge.Content = UIText.Get("MarkAsTrueVehicle");
+						xMarkAsFalseAlarm.Content = UIText.Get("MarkAsNotVehicle");
 					}
 					else if (_trainIncident.IsTP == null || _trainIncident.IsTP == false)
-						xMarkAsFalseAlarm.Content = Resources.UIText.Get("MarkAsTrueVehicle");
+						xMarkAsFalseAlarm.Content = UIText.Get("MarkAsTrueVehicle");
 					else
-						xMarkAsFalseAlarm.Content = Resources.UIText.Get("MarkAsNotVehicle");
+						xMarkAsFalseAlarm.Content = UIText.Get("MarkAsNotVehicle");
 				}
 			}
 		}
@@ -375,13 +375,13 @@ namespace TelviTec.FusionView.Controls
 			Brush stripMask = new SolidColorBrush(Color.FromArgb(8, 255, 255, 255));
 			xArchiveVideo.InitIncidentDisplay(incident, incidentCamera.Name, 2, stripMask, EnableAppearanceHunt, _camera.ID);
 
-			xPlaybackTitle.Text = Resources.UIText.Get("AlarmClip").ToUpper() +
+			xPlaybackTitle.Text = UIText.Get("AlarmClip").ToUpper() +
 								  CameraName;
 			xLiveTitle.Text = xLiveTitleText.Text.ToUpper() +
 							  CameraName;
 			
 			if (!sameCamera)
-				xLiveCamera.DisableIndependentResize(_camera, Resources.UIText.Get("LiveView").ToUpper() +
+				xLiveCamera.DisableIndependentResize(_camera, UIText.Get("LiveView").ToUpper() +
 								  " - " + incidentCamera.Name, 2, stripMask);
 			xGoToPreset.Visibility = Visibility.Collapsed;
 			if (_camera != null && _camera.IsLoggedIn
@@ -441,7 +441,7 @@ namespace TelviTec.FusionView.Controls
 			Brush stripMask = new SolidColorBrush(Color.FromArgb(8, 255, 255, 255));
 			xArchiveVideo.InitIncidentDisplay(incident, incidentCamera.Name, 2, stripMask, false, _camera.ID);
 
-			xPlaybackTitle.Text = Resources.UIText.Get("AlarmClip").ToUpper() +
+			xPlaybackTitle.Text = UIText.Get("AlarmClip").ToUpper() +
 								  CameraName;
 			xLiveTitle.Text = xLiveTitleText.Text.ToUpper() +
 							  CameraName;
@@ -640,7 +640,7 @@ namespace TelviTec.FusionView.Controls
 				PlaybackLayoutData plData = PlaybackLayoutData.GetInstance();
 				ShowLiveVideo = plData.ShowLiveVideo;
 				xViewLiveVideo.IsChecked = ShowLiveVideo;
-				xDocked.Content = Resources.UIText.Get("Dock");
+				xDocked.Content = UIText.Get("Dock");
 				xClose.Visibility = Visibility.Collapsed;
 				if(!_fullScreen)
 					InitLayout();
@@ -832,7 +832,7 @@ namespace TelviTec.FusionView.Controls
 			xViewClip.Visibility = Visibility.Collapsed;
 			obtainHighlightID(_incident);
 			xArchiveVideo.PlayIncidentClip(_incident);
-			xPlaybackTitle.Text = Resources.UIText.Get("AlarmClip").ToUpper() +
+			xPlaybackTitle.Text = UIText.Get("AlarmClip").ToUpper() +
 								  CameraName;
 			fillIncidentDetail();
 		}
@@ -845,7 +845,7 @@ namespace TelviTec.FusionView.Controls
 			updateTrainingButtons();
 			obtainHighlightID(_trainIncident);
 			xArchiveVideo.PlayTrainingIncidentClip(_trainIncident);
-			xPlaybackTitle.Text = Resources.UIText.Get("AlarmClip").ToUpper() +
+			xPlaybackTitle.Text = UIText.Get("AlarmClip").ToUpper() +
 								  CameraName;
 			fillIncidentDetail();
 		}
@@ -858,7 +858,7 @@ namespace TelviTec.FusionView.Controls
 			xViewClip.Visibility = Visibility.Visible;
 			obtainHighlightID(_incident);
 			xArchiveVideo.PlayIncidentStream(_incident);
-			xPlaybackTitle.Text = Resources.UIText.Get("FullAlarmEvent").ToUpper() +
+			xPlaybackTitle.Text = UIText.Get("FullAlarmEvent").ToUpper() +
 								  CameraName;
 			fillIncidentDetail();
 		}
@@ -929,7 +929,7 @@ namespace TelviTec.FusionView.Controls
 			{
 				if (_camera.HasAudioOutput)
 				{
-					talkToolTip = Resources.UIText.Get("ToolTipForTalkButton");
+					talkToolTip = UIText.Get("ToolTipForTalkButton");
 					canTalk = true;
 				}
 				xTalk.ToolTip = talkToolTip;
@@ -937,7 +937,7 @@ namespace TelviTec.FusionView.Controls
 
 				if (_camera.HasAudioInput)
 				{
-					listenToolTip = Resources.UIText.Get("ToolTipForListenButton");
+					listenToolTip = UIText.Get("ToolTipForListenButton");
 					canListen = true;
 				}
 				xListenLive.ToolTip = listenToolTip;
@@ -945,15 +945,15 @@ namespace TelviTec.FusionView.Controls
 
 				if(!canTalk && !canListen)
 				{
-					xListenTalkWarning.Text = Resources.UIText.Get("AudioInputAndOutputNotEnabled");
+					xListenTalkWarning.Text = UIText.Get("AudioInputAndOutputNotEnabled");
 				}
 				else if(!canListen)
 				{
-					xListenTalkWarning.Text = Resources.UIText.Get("AudioInputNotEnabled");
+					xListenTalkWarning.Text = UIText.Get("AudioInputNotEnabled");
 				}
 				else if(!canTalk)
 				{
-					xListenTalkWarning.Text = Resources.UIText.Get("AudioOutputNotEnabled");
+					xListenTalkWarning.Text = UIText.Get("AudioOutputNotEnabled");
 				}
 
 				xManual.Visibility = Visibility.Hidden;
@@ -968,7 +968,7 @@ namespace TelviTec.FusionView.Controls
 					// A blank output name falls back to the default text.
 					string name = _camera.AlarmOutputName.Trim();
 					if (name == "")
-						name = Resources.UIText.Get("AlarmOutputDefaultName");
+						name = UIText.Get("AlarmOutputDefaultName");
 					xSignalText.Text = name;
 					xSignal.Visibility = Visibility.Visible;
 					Misc.Enable(xSignal, _sm.IsAllowed(SIGNAL, _camera.ID));
@@ -1102,7 +1102,7 @@ namespace TelviTec.FusionView.Controls
 				// Activity 11 uses a fixed "monitored object" text in place of the object type
 				// string.
 				if(_incident.Activity == ACTIVITY_MONITOR_OBJECT) //this is ItemMonitor and _incident.ObjectType is wrong
-					xPlaybackDetails.Text += Resources.UIText.Get("MonitoredObject");
+					xPlaybackDetails.Text += UIText.Get("MonitoredObject");
 				else
 					xPlaybackDetails.Text += ConstantToStringConverter.GetObjectTypeString(_incident.ObjectType);
 			}
@@ -1133,14 +1133,14 @@ namespace TelviTec.FusionView.Controls
 					if (string.IsNullOrEmpty( url ))
 					{
 						_log.WriteVerbose("playLiveVideo: camera {0} has no Low Res Stream URL", _camera.NameForLog);
-						xLiveCamera.Player.Status = Resources.UIText.Get("ErrLiveCameraCannotOpenStream");
+						xLiveCamera.Player.Status = UIText.Get("ErrLiveCameraCannotOpenStream");
 						return;
 					}
 					_log.WriteVerbose("playLiveVideo: {0}", _camera.LoResLiveStreamURL);
 					// "Loading" is shown only when nothing is playing yet, so a running stream
 					// does not flash.
 					if (!xLiveCamera.Player.IsPlaying)
-						xLiveCamera.Player.Status = Resources.UIText.Get("Loading") +"...";
+						xLiveCamera.Player.Status = UIText.Get("Loading") +"...";
 					xLiveCamera.PlayLive(_camera.LoResLiveStreamURL);
 				}
 				else
@@ -1185,7 +1185,7 @@ namespace TelviTec.FusionView.Controls
 		/// </summary>
 		void refreshPlaybackTitle()
 		{
-			string alarmClipString = Resources.UIText.Get("AlarmClip").ToUpper();
+			string alarmClipString = UIText.Get("AlarmClip").ToUpper();
 			// Any title that does not already contain the alarm clip text becomes the full alarm
 			// event title.
 			if (xPlaybackTitle.Text.Contains(alarmClipString))
@@ -1195,7 +1195,7 @@ namespace TelviTec.FusionView.Controls
 			else
 			{
 				xPlaybackTitle.Text =
-					Resources.UIText.Get("FullAlarmEvent").ToUpper();
+					UIText.Get("FullAlarmEvent").ToUpper();
 			}
 			xPlaybackTitle.Text += CameraName;
 			fillIncidentDetail();
@@ -1235,19 +1235,19 @@ namespace TelviTec.FusionView.Controls
 						if (!ok)
 						{
 							//error is written in AcknowledgeIncident
-							string m = Resources.UIText.Format(errorKey, _incident.ID.ToString()); 
+							string m = UIText.Format(errorKey, _incident.ID.ToString()); 
 							// The message adds the missing privilege: review rights for a false
 							// alarm, otherwise acknowledge rights.
 							if (errorKey == "ErrMarkAsFalseAlarm" && !_sm.IsAllowed(REVIEW_ALARM, _incident.CameraIDs[0]))
 							{ // 79048: Error message should make it clear to user that they can't make an acknowledgment that is false if they don't have the proper security privilege
-								m += "\r\n\r\n" + Resources.UIText.Get("ErrYouHaveNoPermissionToMarkAsFalse");
+								m += "\r\n\r\n" + UIText.Get("ErrYouHaveNoPermissionToMarkAsFalse");
 							}
 							else if (!_sm.IsAllowed(ACKNOWLEDGE_ALARM, _incident.CameraIDs[0]))
 							{
 								if (Config.Me.AutoAckAlarms)
-									m += "\r\n\r\n" + Resources.UIText.Get("ErrYouHaveAutoAcknowledgeButNoPermission");
+									m += "\r\n\r\n" + UIText.Get("ErrYouHaveAutoAcknowledgeButNoPermission");
 								else
-									m += "\r\n\r\n" + Resources.UIText.Get("ErrYouHaveNoPermissionToAcknowledge");
+									m += "\r\n\r\n" + UIText.Get("ErrYouHaveNoPermissionToAcknowledge");
 							}	
 							_log.WriteError(m);
 							CyvitixMessageBox.ShowErrorText(m);
@@ -1287,7 +1287,7 @@ namespace TelviTec.FusionView.Controls
 						if (!ok)
 						{
 							//error is written in AcknowledgeIncident
-							string m = Resources.UIText.Format(errorKey, incidentId.ToString()); 
+							string m = UIText.Format(errorKey, incidentId.ToString()); 
 							_log.WriteError(m);
 						}
 						else
@@ -1361,7 +1361,7 @@ namespace TelviTec.FusionView.Controls
 			else if (_trainIncident != null)
 				sourceFile = System.IO.Path.Combine(TrainingHelper.GetClipFolder(_trainIncident.CameraID), _trainIncident.ClipName);
 			if (sourceFile != "" && _cm.IsClipFileReady(sourceFile) )
-				Misc.SaveClipDialog(sourceFile, Resources.UIText.Get("TelviTecView"), MiscUtils.ApplicationWindow);
+				Misc.SaveClipDialog(sourceFile, UIText.Get("TelviTecView"), MiscUtils.ApplicationWindow);
 		}
 
 		private void on_xEmailIncident_Click(object sender, RoutedEventArgs e)
@@ -1406,7 +1406,7 @@ namespace TelviTec.FusionView.Controls
 					{
 						// The progress window is closed in the completion callback whether or not
 						// the search succeeded.
-						ProgressWindow progress = ProgressWindow.OpenSimpleAsymptotic(Window.GetWindow(this), Resources.UIText.Get("OperationInProgress"), false);
+						ProgressWindow progress = ProgressWindow.OpenSimpleAsymptotic(Window.GetWindow(this), UIText.Get("OperationInProgress"), false);
 						
 						MiscUtils.DoThread("GetIncidentByStartTimeAndID",
 							60000, // > web service timeout 20s
@@ -1420,13 +1420,13 @@ namespace TelviTec.FusionView.Controls
 									// A ThreadAbortException here is reported as a timeout, not as
 									// a failure.
 									if(ex is System.Threading.ThreadAbortException)
-										CyvitixMessageBox.ShowErrorText(Window.GetWindow(this), Resources.UIText.Get("OperationTimedOut"));
+										CyvitixMessageBox.ShowErrorText(Window.GetWindow(this), UIText.Get("OperationTimedOut"));
 									else
-										CyvitixMessageBox.ShowErrorText(Window.GetWindow(this), Resources.UIText.Get("OperationFailed") + "  " + ex.Message);
+										CyvitixMessageBox.ShowErrorText(Window.GetWindow(this), UIText.Get("OperationFailed") + "  " + ex.Message);
 								}
 								else if (incident == null)
 								{
-									CyvitixMessageBox.ShowErrorText(Window.GetWindow(this), Resources.UIText.Get("SorryEventNotOnCamera"));
+									CyvitixMessageBox.ShowErrorText(Window.GetWindow(this), UIText.Get("SorryEventNotOnCamera"));
 								}
 								else
 								{

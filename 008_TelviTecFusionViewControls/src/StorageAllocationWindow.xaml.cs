@@ -17,7 +17,7 @@ using TelviTec.FusionView.Utilities;
 using TelviTec.PSIA;
 using Utilities = TelviTec.FusionView.Utilities;
 using Misc = TelviTec.FusionView.UISupport.Misc;
-using Resources = TelviTec.FusionView.Resources;
+using TelviTec.FusionView.Resources;
 
 namespace TelviTec.FusionView.Controls
 {
@@ -48,7 +48,7 @@ namespace TelviTec.FusionView.Controls
             StorageAllocationWindow me = new StorageAllocationWindow(owner, foundation);
             me._whereToCallWhenDone = whereToCallWhenDone;
 
-            me._progressWindow = ProgressWindow.OpenSimpleAsymptotic(owner, TelviTec.FusionView.Resources.UIText.Get("OperationIsInProgress"), false);
+            me._progressWindow = ProgressWindow.OpenSimpleAsymptotic(owner, TelviTec.FusionView.UIText.Get("OperationIsInProgress"), false);
             MiscUtils.DoThread("LoadingAllocations", 60000, delegate
             {
                 me.obtainStorage();
@@ -62,16 +62,16 @@ namespace TelviTec.FusionView.Controls
                     // as a timeout and not as a general failure.
                     if (ex is System.Threading.ThreadAbortException)
                     {
-                        CyvitixMessageBox.ShowErrorText(owner, Resources.UIText.Get("OperationTimedOut"));
+                        CyvitixMessageBox.ShowErrorText(owner, UIText.Get("OperationTimedOut"));
                     }
                     else
                     {
-                        CyvitixMessageBox.ShowErrorText(owner, Resources.UIText.Get("OperationFailed") + "  " + ex.Message);
+                        CyvitixMessageBox.ShowErrorText(owner, UIText.Get("OperationFailed") + "  " + ex.Message);
                     }
                 }
                 else if (me._storage == null)
                 {
-                    CyvitixMessageBox.ShowErrorText(owner, Resources.UIText.Get("FailedToGetStorage"));
+                    CyvitixMessageBox.ShowErrorText(owner, UIText.Get("FailedToGetStorage"));
                 }
                 else
                 {
@@ -368,7 +368,7 @@ namespace TelviTec.FusionView.Controls
                 }
             }
 
-            _progressWindow = ProgressWindow.OpenSimpleAsymptotic(this, TelviTec.FusionView.Resources.UIText.Get("OperationIsInProgress"), false);
+            _progressWindow = ProgressWindow.OpenSimpleAsymptotic(this, TelviTec.FusionView.UIText.Get("OperationIsInProgress"), false);
             // The send may take up to 500 seconds; on failure the dialog stays open so the user
             // can retry or cancel.
             MiscUtils.DoThread("AllocateStorageForCameras", 500000, delegate
@@ -382,7 +382,7 @@ namespace TelviTec.FusionView.Controls
                 {
                     if (ex is System.Threading.ThreadAbortException)
                     {
-                        CyvitixMessageBox.ShowErrorText(this, Resources.UIText.Get("OperationTimedOut"));
+                        CyvitixMessageBox.ShowErrorText(this, UIText.Get("OperationTimedOut"));
                     }
                     else
                     {
