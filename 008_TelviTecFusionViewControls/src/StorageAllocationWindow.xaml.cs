@@ -48,7 +48,7 @@ namespace TelviTec.FusionView.Controls
             StorageAllocationWindow me = new StorageAllocationWindow(owner, foundation);
             me._whereToCallWhenDone = whereToCallWhenDone;
 
-            me._progressWindow = ProgressWindow.OpenSimpleAsymptotic(owner, TelviTec.FusionView.UIText.Get("OperationIsInProgress"), false);
+            me._progressWindow = ProgressWindow.OpenSimpleAsymptotic(owner, TelviTec.FusionView.Resources.UIText.Get("OperationIsInProgress"), false);
             MiscUtils.DoThread("LoadingAllocations", 60000, delegate
             {
                 me.obtainStorage();
@@ -368,7 +368,7 @@ namespace TelviTec.FusionView.Controls
                 }
             }
 
-            _progressWindow = ProgressWindow.OpenSimpleAsymptotic(this, TelviTec.FusionView.UIText.Get("OperationIsInProgress"), false);
+            _progressWindow = ProgressWindow.OpenSimpleAsymptotic(this, TelviTec.FusionView.Resources.UIText.Get("OperationIsInProgress"), false);
             // The send may take up to 500 seconds; on failure the dialog stays open so the user
             // can retry or cancel.
             MiscUtils.DoThread("AllocateStorageForCameras", 500000, delegate
