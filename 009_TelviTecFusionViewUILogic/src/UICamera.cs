@@ -37,14 +37,27 @@ namespace TelviTec.FusionView.UILogic
     }
 
     /// <summary>
-    /// What kind of scene of interest a name is made for.
+    /// Which scenes of interest a view shows or a name is made for; the controls know the region,
+    /// line and object kinds under more than one name (ROI, SoiModeRoi, ...), which mean the same.
     /// </summary>
     public enum SoiMode
     {
+        None,
+        Default,
         Roi,
         Loi,
         Ooi,
-        Camera
+        Camera,
+        CameraROI,
+        Image,
+        Alarm,
+        SoiModeAll,
+        SoiModeFullView,
+        ROI = Roi,
+        LOI = Loi,
+        SoiModeRoi = Roi,
+        SoiModeLoi = Loi,
+        SoiModeOoi = Ooi
     }
 
     /// <summary>
@@ -983,6 +996,29 @@ namespace TelviTec.FusionView.UILogic
         {
             get { return string.IsNullOrEmpty(_message) ? IPAddress : _message; }
             set { }
+        }
+
+        /// <summary>
+        /// A copy to edit (its regions and lines too), which leaves this camera unchanged.
+        /// </summary>
+        public object Clone()
+        {
+            UICamera copy = new UICamera(_camera.Clone());
+            copy._camera.UpdateFrom(_camera);
+            copy._name = _name;
+            copy._initialized = _initialized;
+            copy._isEnabled = _isEnabled;
+            copy._resolutionWidth = _resolutionWidth;
+            copy._resolutionHeight = _resolutionHeight;
+            foreach (UIRoi roi in _rois)
+            {
+                copy._rois.Add((UIRoi)roi.Clone());
+            }
+            foreach (UILoi loi in _lois)
+            {
+                copy._lois.Add((UILoi)loi.Clone());
+            }
+            return copy;
         }
 
         /// <summary>
