@@ -8,6 +8,7 @@ namespace TelviTec.FusionView
         public ImportFolder()
         {
             InitializeComponent();
+            ItemsList.Manager = UILogic.ExportedItemsManager.CurrentImportManager;
         }
 
         /// <summary>

@@ -1,18 +1,23 @@
-using System.Collections.ObjectModel;
+using System;
+using System.Collections.Generic;
 using System.Windows.Controls;
 using TelviTec.FusionView.Controls;
 using TelviTec.FusionView.UILogic;
+using TelviTec.WebServiceProxy;
 
 namespace TelviTec.FusionView
 {
     /// <summary>
-    /// The strip under the live-video wall: the incidents raised since the start, newest first.
-    /// While viewing alarming cameras is on, a new active incident opens its camera's live popup.
+    /// The timeline under the live-video wall (the lower row MainWindow sizes as the timeline
+    /// part): the incidents raised since the start, placed on a TimelinePanel that follows the
+    /// current time. Clicking an incident plays it; clicking a crowded spot opens SelectIncident
+    /// with its incidents. While viewing alarming cameras is on, a new active incident opens its
+    /// camera's live popup.
     /// </summary>
     public class LiveVideoIncidents : UserControl
     {
         private static LiveVideoIncidents _me;
-        private readonly ObservableCollection<IncidentRow> _incidents = new ObservableCollection<IncidentRow>();
+        private readonly TimelinePanel _timeline = new TimelinePanel();
         private bool _viewAlarmingCameras;
 
         public static LiveVideoIncidents Me { get { return _me; } }
@@ -20,14 +25,16 @@ namespace TelviTec.FusionView
         public LiveVideoIncidents()
         {
             _me = this;
-            Content = new ListBox { ItemsSource = _incidents, DisplayMemberPath = "RuleName" };
+            Content = _timeline;
+            _timeline.OnIncidentClick += on_IncidentClick;
+            _timeline.OnMultipleIncidentsClick += delegate(string cameraID, List<ServerViqID> incidentIDs) { new SelectIncident(incidentIDs).Show(); };
         }
 
         public void Initialize()
         {
             _viewAlarmingCameras = Utilities.Config.GetInstance().LivePopup;
+            _timeline.SetTime(DateTime.Now.AddHours(-1), DateTime.Now);
             IncidentManager.GetInstance().EventIncidentAdded += on_EventIncidentAdded;
-            SecurityManager.GetInstance().EventRequestCleanup += delegate { Dispatcher.BeginInvoke((System.Action)_incidents.Clear); };
         }
 
         public void SetViewAlarmingCameras(bool view)
@@ -37,11 +44,18 @@ namespace TelviTec.FusionView
                 LivePopup.ForceHide();
         }
 
+        private void on_IncidentClick(string cameraID, ServerViqID incidentId)
+        {
+            UIIncident incident = IncidentManager.GetInstance().GetIncidentFromID(incidentId);
+            if (incident != null && incident.IsReviewable)
+                PlaybackWindow.GetInstance().Open(incident, false, false);
+        }
+
         private void on_EventIncidentAdded(UIIncident incident)
         {
-            Dispatcher.BeginInvoke((System.Action)delegate
+            Dispatcher.BeginInvoke((Action)delegate
             {
-                _incidents.Insert(0, new IncidentRow(incident.PrimaryCameraID.ToString(), incident, 0));
+                _timeline.AddIncident(incident);
                 if (_viewAlarmingCameras && incident.Active == true)
                 {
                     UICamera camera = DataManager.GetInstance().FindCamera(incident.PrimaryCameraID);
