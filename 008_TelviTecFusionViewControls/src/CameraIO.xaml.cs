@@ -5,6 +5,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using TelviTec.FusionView.ControlLib;
 using TelviTec.FusionView.UILogic;
+using static TelviTec.FusionView.UILogic.PsiaSettingsProvider;
 using TelviTec.FusionView.UISupport;
 using TelviTec.FusionView.Resources;
 using TelviTec.FusionView.Utilities;

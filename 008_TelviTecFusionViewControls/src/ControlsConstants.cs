@@ -117,6 +117,29 @@ namespace TelviTec.FusionView.Controls
         LPRAlert
     }
 
+    /// <summary>
+    /// The object classes of the player's metadata (a mask of one bit each).
+    /// </summary>
+    public enum VisibleObjectType : ushort
+    {
+        PERSON = 1,
+        VEHICLE = 2,
+        BICYCLE = 4,
+        TRUCK = 8,
+        PERSON_OR_BICYCLE = PERSON | BICYCLE
+    }
+
+    /// <summary>
+    /// The server's target type (ObjectType) that a class of the player's metadata stands for.
+    /// </summary>
+    public enum TargetType : ushort
+    {
+        Person = ObjectType.PERSON,
+        Bicycle = ObjectType.VEHICLE,
+        Car = ObjectType.VEHICLE,
+        Truck = ObjectType.VEHICLE
+    }
+
     public static class ConstantConverter
     {
         /// <summary>
