@@ -255,15 +255,15 @@ namespace TelviTec.FusionView.ControlLib
             RaiseNodeSelectionChangedEvent();
         }
 
-        /// <summary>Brings the node of an object into view, expanding it or making it the selection if asked.</summary>
-        public void ShowTreeNode(object target, bool expand, bool makeCurrentNode = false)
+        /// <summary>Shows the node of an object in the tree (its branch expanded), expanding the node
+        /// itself if asked, and with makeVisible scrolls to it and makes it the selection.</summary>
+        public void ShowTreeNode(object target, bool expandCamera, bool makeVisible = false)
         {
-            TreeViewItem item = showNode(findNode(target), expand);
-            if (item == null)
+            TreeViewItem item = showNode(findNode(target), expandCamera);
+            if (item == null || !makeVisible)
                 return;
+            item.IsSelected = true;
             item.BringIntoView();
-            if (makeCurrentNode)
-                item.IsSelected = true;
         }
 
         public void ExpandBranch(TreeNode node)

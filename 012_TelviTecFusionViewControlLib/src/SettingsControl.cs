@@ -44,6 +44,11 @@ namespace TelviTec.FusionView.ControlLib
         protected bool _refreshedInternally;
         protected bool _weAreRefreshingBaseUI;
         protected bool _changed;
+        /// <summary>True: the first-showing work (LoadSpecific, RefreshUI, EventFirstVisible) runs once
+        /// for the page's life; false: again at the first showing after each new settings manager.</summary>
+        protected bool OnceIsGoodEnough;
+        /// <summary>Whether a text on the hider stands low on this page.</summary>
+        protected bool _showHiderTextLow;
 
         private List<string> _settingNames = new List<string>();
         private readonly Dictionary<FrameworkElement, string> _boundControls = new Dictionary<FrameworkElement, string>();
@@ -87,12 +92,15 @@ namespace TelviTec.FusionView.ControlLib
             {
                 _settingsMgr = value;
                 _currentCamera = value == null ? null : value.Camera;
+                if (!OnceIsGoodEnough)
+                    _wasVisible = false;
             }
         }
 
         public virtual List<string> SettingNames
         {
             get { return _settingNames; }
+            set { _settingNames = value ?? new List<string>(); }
         }
 
         public List<SettingsControl> SubPages
@@ -223,6 +231,13 @@ namespace TelviTec.FusionView.ControlLib
             _settingsMgr[name] = value;
             _changed = true;
             UpdateChangedStatus();
+        }
+
+        /// <summary>Logs a value of a setting that the page does not know.</summary>
+        protected void LogBadValue(string settingName)
+        {
+            _log.WriteError("{0}: unexpected value \"{1}\" of setting {2}", _pageName,
+                _settingsMgr == null ? "" : _settingsMgr[settingName], settingName);
         }
 
         protected void FireEventCommonSettingChanged(string name, string value)
