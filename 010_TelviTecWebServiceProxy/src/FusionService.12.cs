@@ -448,6 +448,37 @@ namespace TelviTec.WebServiceProxy {
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
+        [return: System.Xml.Serialization.SoapElementAttribute("addCameraReturn")]
+        public ServerViqID addCamera(string sessionId, ServerViqID parentGroupId, ServerCameraConnection connection) {
+            object[] results = this.Invoke("addCamera", new object[] {
+                        sessionId,
+                        parentGroupId,
+                        connection});
+            return ((ServerViqID)(results[0]));
+        }
+        
+        /// <remarks/>
+        [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
+        [return: System.Xml.Serialization.SoapElementAttribute("importCameraReturn")]
+        public ServerViqID importCamera(string sessionId, ServerViqID parentGroupId, ServerCamera camera) {
+            object[] results = this.Invoke("importCamera", new object[] {
+                        sessionId,
+                        parentGroupId,
+                        camera});
+            return ((ServerViqID)(results[0]));
+        }
+        
+        /// <remarks/>
+        [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
+        [return: System.Xml.Serialization.SoapElementAttribute("getVideoSearchResultsReturn")]
+        public ServerVideoSearchStatus getVideoSearchResults(string sessionId) {
+            object[] results = this.Invoke("getVideoSearchResults", new object[] {
+                        sessionId});
+            return ((ServerVideoSearchStatus)(results[0]));
+        }
+        
+        /// <remarks/>
+        [System.Web.Services.Protocols.SoapRpcMethodAttribute("", RequestNamespace="http://service.server.fusion.telvitec.com", ResponseNamespace="http://127.0.0.1:8080/services/FusionLiteService")]
         [return: System.Xml.Serialization.SoapElementAttribute("getIncidentSearchResultsReturn")]
         public ServerIncidentSearchStatus getIncidentSearchResults(string sessionId) {
             object[] results = this.Invoke("getIncidentSearchResults", new object[] {
