@@ -1168,7 +1168,7 @@ namespace TelviTec.FusionView.Controls
             // which panels are visible, then centers the window on the owner.
             Width = ActualWidth;
             Height = ActualHeight;
-            MiscUtils.PositionWindow(this, MiscUtils.WindowPosition.Middle, this.Owner);
+            MiscUtils.PositionWindow(this, MiscUtils.WindowPosition.Center, this.Owner);
             init();
         }
 

@@ -406,7 +406,7 @@ namespace TelviTec.FusionView.Controls
                     firstNtpServerFound = PsiaSettingsProvider.ExtractMainNtpServer(ntpServers);
                     // Blades in manual mode are listed with a text marker instead of a server, so
                     // a mix of manual and NTP blades is reported as a difference.
-                    if (timeRead.timeMode == TimeMode.Manual)
+                    if (timeRead.timeMode == TimeMode.manual)
                     {
                         firstNtpServerFound = UIText.Get("DateTimeSetManually");
                     }

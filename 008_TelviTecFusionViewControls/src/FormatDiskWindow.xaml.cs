@@ -130,7 +130,7 @@ namespace TelviTec.FusionView.Controls
             bool ok = false;
             var format = new CyvitixVideoStorageFormatType();
             // RAID 0 is used unless RAID 1 is checked.
-            format.type = (this.xRAID1.IsChecked == true) ? VolumeType.raid1 : VolumeType.raid0;
+            format.type = (this.xRAID1.IsChecked == true) ? VolumeType.RAID1 : VolumeType.RAID0;
 
             // The entered credentials apply to this host only until the completion callback
             // removes them.

@@ -116,9 +116,9 @@ namespace TelviTec.FusionView.Controls
 
 			switch (storage.type)
 			{
-				case VolumeType.Extended:
+				case VolumeType.RAID0:
 					return UIText.Get("ExtendedStorageRAID0");
-				case VolumeType.Redundant:
+				case VolumeType.RAID1:
 					return UIText.Get("RedundantStorageRAID1");
 			}
 

@@ -171,11 +171,11 @@ namespace TelviTec.FusionView.Controls
             HashSet<UICameraBackup.Components> comps = new HashSet<UICameraBackup.Components>();
             if (xIpAddressAndPorts.IsChecked == true)
             {
-                comps.Add(UICameraBackup.Components.IpAddress);
+                comps.Add(UICameraBackup.Components.IpAddressAndPorts);
             }
             if (xConnectionIpAddressAndPorts.IsChecked == true)
             {
-                comps.Add(UICameraBackup.Components.ConnectionAddress);
+                comps.Add(UICameraBackup.Components.ConnectionIpAddressAndPorts);
             }
             if (xStreamingProtocol.IsChecked == true)
             {

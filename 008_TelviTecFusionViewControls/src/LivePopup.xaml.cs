@@ -180,7 +180,7 @@ namespace TelviTec.FusionView.Controls
 			// soft zoom context.
 			if (_rect.Width <=0 || _rect.Height <= 0)
 				_rect = MiscUtils.PrepareRectToPositionWindow(
-					this, MiscUtils.WindowPosition.AlignTopRight, MiscUtils.ApplicationWindow);
+					this, MiscUtils.WindowPosition.TopRight, MiscUtils.ApplicationWindow);
 
 			else
 			{

@@ -1304,7 +1304,7 @@ namespace TelviTec.FusionView.Controls
                     {
                         case ROIGeometry.Inclination.Horizontal: _drawingPath.Cursor = System.Windows.Input.Cursors.SizeWE; break;
                         case ROIGeometry.Inclination.Vertical: _drawingPath.Cursor = System.Windows.Input.Cursors.SizeNS; break;
-                        case ROIGeometry.Inclination.DiagLeft: _drawingPath.Cursor = System.Windows.Input.Cursors.SizeNWSE; break;
+                        case ROIGeometry.Inclination.BackwardDiagonal: _drawingPath.Cursor = System.Windows.Input.Cursors.SizeNWSE; break;
                         default: _drawingPath.Cursor = System.Windows.Input.Cursors.SizeNESW; break;
                     }
                     if (e.LeftButton == System.Windows.Input.MouseButtonState.Pressed)
