@@ -135,11 +135,25 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// Starts a new tree with a fresh root group.
+        /// Starts a new tree with a fresh root group, then asks the server for the cameras of its
+        /// groups, which are placed in the tree as they arrive.
         /// </summary>
         public void InitTree()
         {
-            DataManager.GetInstance().CreateRootCameraGroup();
+            DataManager dm = DataManager.GetInstance();
+            dm.CreateRootCameraGroup();
+            UICameraGroup deviceRoot = dm.GetRootDeviceGroup();
+            if (deviceRoot == null)
+            {
+                return;
+            }
+            CyvitixError error;
+            List<UICameraGroup> subgroups = dm.GetAllSubgroups(deviceRoot, out error);
+            dm.GetCameraGroupContentAsync(this, deviceRoot);
+            foreach (UICameraGroup subgroup in subgroups ?? new List<UICameraGroup>())
+            {
+                dm.GetCameraGroupContentAsync(this, subgroup);
+            }
         }
 
         public void Cleanup()
