@@ -11,7 +11,16 @@ namespace TelviTec.FusionView.Utilities
     {
         public static void Serialize(T obj, string filePath)
         {
-            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            serialize(new XmlSerializer(typeof(T)), obj, filePath);
+        }
+
+        public static void Serialize(T obj, string rootName, string filePath)
+        {
+            serialize(new XmlSerializer(typeof(T), new XmlRootAttribute(rootName)), obj, filePath);
+        }
+
+        private static void serialize(XmlSerializer serializer, T obj, string filePath)
+        {
             using (StreamWriter writer = new StreamWriter(filePath))
                 serializer.Serialize(writer, obj);
         }
