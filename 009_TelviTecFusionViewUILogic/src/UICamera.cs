@@ -152,7 +152,6 @@ namespace TelviTec.FusionView.UILogic
             {
                 _camera.data = new ServerCameraData();
             }
-            _initialized = _camera.state != CAMERA_STATE.UNDEFINED;
             UpdateImageUri();
         }
 
@@ -1045,7 +1044,7 @@ namespace TelviTec.FusionView.UILogic
                 _camera = other._camera.Clone();
             }
             _rebooting = false;
-            _initialized = other._initialized;
+            _initialized = _initialized || other._initialized;
             NotifyPropertyChanged("Name");
             NotifyPropertyChanged("State");
             UpdateImageUri();

@@ -89,11 +89,15 @@ namespace TelviTec.FusionView.UILogic
             }
         }
 
+        /// <summary>
+        /// Cameras and groups may be dropped into a group unless the tree forbids it for now.
+        /// </summary>
         public override bool AllowDrop
         {
-            get { return true; }
-            set { }
+            get { return _allowDrop; }
+            set { _allowDrop = value; }
         }
+        private bool _allowDrop = true;
 
         /// <summary>
         /// Lists a camera or a subgroup in this group.
