@@ -21,7 +21,7 @@ namespace TelviTec.FusionView.UILogic
         private GenericEventHandler<UICamera> _eventCameraModified;
         private GenericEventHandler<UICamera> _eventCameraSettingsModified;
         private GenericEventHandler<UICamera> _eventCameraCreated;
-        private GenericEventHandler<string, UICamera, ViqError> _eventCameraNameChanged;
+        private GenericEventHandler<string, UICamera, CyvitixError> _eventCameraNameChanged;
         private GenericEventHandler<UICamera> _eventCameraStateChanged;
         private GenericEventHandler<UICameraGroup> _eventCameraGroupDeleted;
         private GenericEventHandler<UIRule> _eventRuleDeleted;
@@ -43,12 +43,12 @@ namespace TelviTec.FusionView.UILogic
         private GenericEventHandler<ServerViqID> _eventViqIdRemoved;
         private UICameraGroup _currentGroup2GetRulesFor;
         private Dictionary<string, Thread> _goodMorningThreads;
-        private GenericEventHandler<UICamera, AsynchTransactionData, ViqError> _eventCameraAddCompleted;
-        private GenericEventHandler<List<UIRule>, UICamera, AsynchTransactionData, ViqError> _eventCameraRulesReceived;
-        private GenericEventHandler<List<UIRule>, UICameraGroup, UICamera, AsynchTransactionData, ViqError> _eventGroupRulesReceived;
-        private GenericEventHandler<UICamera, AsynchTransactionData, ViqError> _eventCameraUpdateCompleted;
+        private GenericEventHandler<UICamera, AsynchTransactionData, CyvitixError> _eventCameraAddCompleted;
+        private GenericEventHandler<List<UIRule>, UICamera, AsynchTransactionData, CyvitixError> _eventCameraRulesReceived;
+        private GenericEventHandler<List<UIRule>, UICameraGroup, UICamera, AsynchTransactionData, CyvitixError> _eventGroupRulesReceived;
+        private GenericEventHandler<UICamera, AsynchTransactionData, CyvitixError> _eventCameraUpdateCompleted;
         private GenericEventHandler<UICamera> _eventCameraRefreshed;
-        private GenericEventHandler<UICamera, ImportCameraInfo, ViqError> _eventCameraImportCompleted;
+        private GenericEventHandler<UICamera, ImportCameraInfo, CyvitixError> _eventCameraImportCompleted;
         private GenericEventHandler<ServerViqID, List<ServerPtzPreset>> _eventPtzPresetsReceived;
 
         public event GenericEventHandler<List<UIIncident>> EventRecentIncidents
@@ -163,22 +163,22 @@ namespace TelviTec.FusionView.UILogic
                 while (genericEventHandler != genericEventHandler2); }
         }
 
-        public event GenericEventHandler<string, UICamera, ViqError> EventCameraNameChanged {
-            add { GenericEventHandler<string, UICamera, ViqError> genericEventHandler = _eventCameraNameChanged;
-                GenericEventHandler<string, UICamera, ViqError> genericEventHandler2;
+        public event GenericEventHandler<string, UICamera, CyvitixError> EventCameraNameChanged {
+            add { GenericEventHandler<string, UICamera, CyvitixError> genericEventHandler = _eventCameraNameChanged;
+                GenericEventHandler<string, UICamera, CyvitixError> genericEventHandler2;
                 do
                 {
                     genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<string, UICamera, ViqError> value2 = (GenericEventHandler<string, UICamera, ViqError>) Delegate.Combine(genericEventHandler2, value);
+                    GenericEventHandler<string, UICamera, CyvitixError> value2 = (GenericEventHandler<string, UICamera, CyvitixError>) Delegate.Combine(genericEventHandler2, value);
                     genericEventHandler = Interlocked.CompareExchange(ref _eventCameraNameChanged, value2, genericEventHandler2);
                 }
                 while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<string, UICamera, ViqError> genericEventHandler = _eventCameraNameChanged;
-                GenericEventHandler<string, UICamera, ViqError> genericEventHandler2;
+            remove { GenericEventHandler<string, UICamera, CyvitixError> genericEventHandler = _eventCameraNameChanged;
+                GenericEventHandler<string, UICamera, CyvitixError> genericEventHandler2;
                 do
                 {
                     genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<string, UICamera, ViqError> value2 = (GenericEventHandler<string, UICamera, ViqError>) Delegate.Remove(genericEventHandler2, value);
+                    GenericEventHandler<string, UICamera, CyvitixError> value2 = (GenericEventHandler<string, UICamera, CyvitixError>) Delegate.Remove(genericEventHandler2, value);
                     genericEventHandler = Interlocked.CompareExchange(ref _eventCameraNameChanged, value2, genericEventHandler2);
                 }
                 while (genericEventHandler != genericEventHandler2); }

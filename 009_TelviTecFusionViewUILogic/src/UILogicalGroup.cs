@@ -230,7 +230,7 @@ namespace TelviTec.FusionView.UILogic
 
         protected override List<UICameraGroup> getAllSubgroups()
         {
-            ViqError error;
+            CyvitixError error;
             List<UICameraGroup> groups = _dm.GetAllSubgroups(this, out error);
             if( groups == null || error != null )
             {

@@ -2,7 +2,6 @@ using System.Collections.Specialized;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using FusionWebService;
 using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;
 

@@ -115,7 +115,7 @@ namespace TelviTec.FusionView.UILogic {
 			}
 			catch ( Exception ex )
 			{
-				ViqError err = HandleServerExceptions( ex );
+				CyvitixError err = HandleServerExceptions( ex );
 				EventsHelper.Fire( ib, null, null, null, 0, err );
 				return null;
 			}
@@ -270,7 +270,7 @@ namespace TelviTec.FusionView.UILogic {
 			// Zero rights is treated as a failed rights call, not as a user with no rights.
 			// GetCurrentCameraUserRights returns 0 when the server call throws and is handled.
 			if ( rights == 0 )
-				throw new ViqException( "ErrCommunicationError" );
+				throw new CyvitixException( "ErrCommunicationError" );
 			// The group is built locally instead of read from the server. Only its ids, rights and
 			// name are filled.
 			rawGroup =
@@ -464,7 +464,7 @@ namespace TelviTec.FusionView.UILogic {
 				if ( !ServerViqID.IsValid( newUserId ) )
 				{
 					_log.WriteError("UpdateUser returned invalid id");
-					throw new ViqException( "ErrServerUnknown" );
+					throw new CyvitixException( "ErrServerUnknown" );
 				}
 				user.id.SetVersion( newUserId.GetVersion() );
 				_log.WriteSystem("<-- UpdateUser");
@@ -504,7 +504,7 @@ namespace TelviTec.FusionView.UILogic {
 				if ( !ServerViqID.IsValid( newUserId ) )
 				{
 					_log.WriteError("moveUserToGroup returned invalid id");
-					throw new ViqException( "ErrServerUnknown" );
+					throw new CyvitixException( "ErrServerUnknown" );
 				}
 				user.id.SetVersion( newUserId.GetVersion() );
 				return newUserId;
@@ -531,7 +531,7 @@ namespace TelviTec.FusionView.UILogic {
 				if ( !ServerViqID.IsValid( newUserId ) )
 				{
 					_log.WriteError("<-- ChangeUserPassword returned invalid id");
-					throw new ViqException( "ErrServerUnknown" );
+					throw new CyvitixException( "ErrServerUnknown" );
 				}
 				user.id.SetVersion( newUserId.GetVersion() );
 			}
@@ -808,7 +808,7 @@ namespace TelviTec.FusionView.UILogic {
 				// A null or invalid id is reported as ErrServerUnknown through the common handler,
 				// and the method returns null.
 				if ( null == id || !id.IsValid() )
-					throw new ViqException( "ErrServerUnknown" );
+					throw new CyvitixException( "ErrServerUnknown" );
 				raw.id = id;
 				Logger.Assert( id == recipient.getID() );
 				return id;
@@ -837,7 +837,7 @@ namespace TelviTec.FusionView.UILogic {
 				ServerViqID id = _wsProxy.updateRecipient( _sessionID, recipient.getID(), raw.data );
 				// if teh returned id is bad, pitch an exception.  Otherwise, update version inthe recipient that we passed in
 				if ( null == id )
-					throw new ViqException( "ErrServerUnknown" );
+					throw new CyvitixException( "ErrServerUnknown" );
 				recipient.getID().SetVersion( id.GetVersion() );
 				return id;
 			}
