@@ -185,14 +185,20 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// Reads the folder's list again; with force the counts are rebuilt from the items found.
+        /// Reads the folder's list when none is shown, or again with force; the counts are
+        /// rebuilt from the items found.
         /// </summary>
         public void Refresh(bool force)
         {
-            if (_items.Count > 0 && !force)
+            if (_items.Count == 0 || force)
             {
-                return;
+                ForceLoadCollection();
             }
+        }
+
+        /// <summary>Reads the folder's list into the shown collection.</summary>
+        public void ForceLoadCollection()
+        {
             ExportedItems saved = File.Exists(itemsFile)
                 ? Util.DeserializeObjectFromXmlString(File.ReadAllText(itemsFile), typeof(ExportedItems)) as ExportedItems
                 : null;
@@ -217,6 +223,20 @@ namespace TelviTec.FusionView.UILogic
                     _items.IncrementCompletedCount(size);
                 }
             });
+        }
+
+        /// <summary>Size is what the folder's media files take.</summary>
+        public void RefreshTotalSize()
+        {
+            long size = 0;
+            string media = Path.Combine(_items.Path, MediaFolderName);
+            if (Directory.Exists(media))
+            {
+                foreach (string file in Directory.GetFiles(media))
+                    size += new FileInfo(file).Length;
+            }
+            _items.ResetSize();
+            _items.AddIncompleteItemSize(size);
         }
 
         /// <summary>Drops every item and its media from the folder.</summary>
