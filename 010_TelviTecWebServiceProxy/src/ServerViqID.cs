@@ -6,7 +6,7 @@ namespace TelviTec.WebServiceProxy {
 	/// for a channel of a video server, its channel; objects held by a camera (rules, ROIs, ...) add
 	/// their own object id. The version changes on every update and is not part of the identity.
 	/// String forms: ToString() gives "containerId;objectId[;channelId]" with "null" for a missing
-	/// part (read back by CreateFromString), ToStringShort() gives "containerId[:channelId]" for a
+	/// part (read back by CreateFromString), ToStringShort() gives "containerId[-channelId]" (the form UIUnit writes for a channel) for a
 	/// camera (read back by CreateFromShortCameraIdString).
 	/// </summary>
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "2.0.50727.3038")]
@@ -68,7 +68,7 @@ namespace TelviTec.WebServiceProxy {
 		}
 
 		private const char PartSeparator = ';';
-		private const char ChannelSeparator = ':';
+		private const char ChannelSeparator = '-';
 		private const string NullPart = "null";
 
 		public int GetVersion() {

@@ -18,7 +18,7 @@ namespace FusionView.Tests.WebServiceProxy
         [Fact]
         public void IdsKeyDictionariesByValueNotVersion()
         {
-            ServerViqID camera = ServerViqID.CreateFromShortCameraIdString("001f9200020a:1");
+            ServerViqID camera = ServerViqID.CreateFromShortCameraIdString("001f9200020a-1");
             var names = new Dictionary<ServerViqID, string> { [camera] = "lobby" };
 
             ServerViqID updated = camera.Clone();
@@ -38,11 +38,11 @@ namespace FusionView.Tests.WebServiceProxy
         [Fact]
         public void StringFormsReadBackToTheSameId()
         {
-            ServerViqID rule = ServerViqID.CreateFromShortCameraIdString("001f9200020a:1");
+            ServerViqID rule = ServerViqID.CreateFromShortCameraIdString("001f9200020a-1");
             rule.objectId = "7";
             Assert.Equal(rule, ServerViqID.CreateFromString(rule.ToString()));
             Assert.Equal(rule, ServerViqID.CreateFromShortCameraIdString(rule.ToStringShort()));
-            Assert.Equal("001f9200020a:1", rule.DeviceIdShort);
+            Assert.Equal("001f9200020a-1", rule.DeviceIdShort);
 
             Assert.False(ServerViqID.IsValid(new ServerViqID()));
             Assert.False(ServerViqID.IsValid(null));
@@ -129,7 +129,7 @@ namespace FusionView.Tests.WebServiceProxy
         public void RequestRoundTripsThroughTheProxysSoapMapping()
         {
             var proxy = new CapturingProxy();
-            ServerViqID parent = ServerViqID.CreateFromShortCameraIdString("001f9200020a:1");
+            ServerViqID parent = ServerViqID.CreateFromShortCameraIdString("001f9200020a-1");
             var data = new ServerCameraGroupData { name = "Lobby", description = "ground floor" };
             Assert.Throws<WebException>(() => proxy.addCameraGroup("s1", parent, data));
 
