@@ -121,7 +121,7 @@ namespace TelviTec.FusionView
             }
             // Clears every missing-sound flag first so files that now exist drop off, then
             // re-flags each missing one. This runs even when the dialog stays open.
-            CyvitixStatus.RemoveItem(CyvitixStatus.ItemType.AlarmSoundDirectory, "");
+            CyvitixStatus.RemoveItem(CyvitixStatus.ItemType.AlarmSoundFileMissing, "");
             if (_config.AlarmSoundPreferences != null)
             {
                 foreach (AlarmSoundPreference pref in _config.AlarmSoundPreferences)
@@ -130,7 +130,7 @@ namespace TelviTec.FusionView
                     // set is flagged as missing.
                     if (!System.IO.File.Exists(pref.SoundFile))
                     {
-                        CyvitixStatus.AddItem(CyvitixStatus.ItemType.AlarmSoundDirectory, "", "", pref.SoundFile);
+                        CyvitixStatus.AddItem(CyvitixStatus.ItemType.AlarmSoundFileMissing, "", "", pref.SoundFile);
                     }
                 }
             }

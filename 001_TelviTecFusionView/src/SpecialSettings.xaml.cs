@@ -216,27 +216,27 @@ namespace TelviTec.FusionView
 		//*******************************************************************************
 		private bool validateDeviceType()
 		{
-			CameraFirmwareWindow.FirmwareType firmwareType = CameraFirmwareWindow.FirmwareType.ICVR_SD;
+			CameraFirmwareWindow.FirmwareType firmwareType = CameraFirmwareWindow.FirmwareType.SD;
 			string firmwareFileName = _imageFile.ToUpper();
 			// The device type is decided only by the file name suffix. A name matching none of the
 			// suffixes counts as iCVR-SD.
 			if ( firmwareFileName.EndsWith( ".MP.IMAGE" ) || firmwareFileName.EndsWith( "MP.BOOT" ) )
-				firmwareType = CameraFirmwareWindow.FirmwareType.ICVR_HD;
+				firmwareType = CameraFirmwareWindow.FirmwareType.HD;
 			else if ( firmwareFileName.EndsWith( ".VS.IMAGE" ) || firmwareFileName.EndsWith( "VS.BOOT" ) )
-				firmwareType = CameraFirmwareWindow.FirmwareType.VSCAM;
+				firmwareType = CameraFirmwareWindow.FirmwareType.VS;
 			else if ( firmwareFileName.EndsWith( ".RS.IMAGE" ) || firmwareFileName.EndsWith( "RS.BOOT" ) )
-				firmwareType = CameraFirmwareWindow.FirmwareType.RSERIES;
-			string firmwareTypeName = firmwareType == CameraFirmwareWindow.FirmwareType.RSERIES ? "R-Series" :
-				firmwareType == CameraFirmwareWindow.FirmwareType.VSCAM ? "Rialto" :
-				firmwareType == CameraFirmwareWindow.FirmwareType.ICVR_HD ? "iCVR-HD" :
+				firmwareType = CameraFirmwareWindow.FirmwareType.RS;
+			string firmwareTypeName = firmwareType == CameraFirmwareWindow.FirmwareType.RS ? "R-Series" :
+				firmwareType == CameraFirmwareWindow.FirmwareType.VS ? "Rialto" :
+				firmwareType == CameraFirmwareWindow.FirmwareType.HD ? "iCVR-HD" :
 				"iCVR-SD";
 
 			// Reject the upload when the image family does not match the selected device type, so
 			// firmware is never pushed to the wrong kind of device.
-			if ( ( firmwareType == CameraFirmwareWindow.FirmwareType.ICVR_SD && xDeviceType.SelectedItem != xDeviceTypeSD ) ||
-				( firmwareType == CameraFirmwareWindow.FirmwareType.ICVR_HD && xDeviceType.SelectedItem != xDeviceTypeHD ) ||
-				( firmwareType == CameraFirmwareWindow.FirmwareType.VSCAM && xDeviceType.SelectedItem != xDeviceTypeVS ) ||
-				( firmwareType == CameraFirmwareWindow.FirmwareType.RSERIES && xDeviceType.SelectedItem != xDeviceTypeRS ) )
+			if ( ( firmwareType == CameraFirmwareWindow.FirmwareType.SD && xDeviceType.SelectedItem != xDeviceTypeSD ) ||
+				( firmwareType == CameraFirmwareWindow.FirmwareType.HD && xDeviceType.SelectedItem != xDeviceTypeHD ) ||
+				( firmwareType == CameraFirmwareWindow.FirmwareType.VS && xDeviceType.SelectedItem != xDeviceTypeVS ) ||
+				( firmwareType == CameraFirmwareWindow.FirmwareType.RS && xDeviceType.SelectedItem != xDeviceTypeRS ) )
 			{
 				xResult.Text = UIText.Format( "ErrFirmwareOfWrongTypeInTilde", xDeviceType.Text, firmwareTypeName );
 				return false;

@@ -1848,7 +1848,7 @@ namespace TelviTec.FusionView
             catch (FileNotFoundException)
             {
                 _log.WriteError("Cannot play alarm sound: file '" + _soundPlayer.SoundLocation + "' is not found.");
-                CyvitixStatus.AddItem(CyvitixStatus.ItemType.UiAlarmSoundError, "", "", _soundPlayer.SoundLocation);
+                CyvitixStatus.AddItem(CyvitixStatus.ItemType.AlarmSoundFileMissing, "", "", _soundPlayer.SoundLocation);
             }
             catch (Exception x)
             {
