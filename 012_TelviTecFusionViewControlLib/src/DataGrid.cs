@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -33,6 +34,23 @@ namespace TelviTec.FusionView.ControlLib
                 ScrollIntoView(Items[index]);
         }
 
+        /// <summary>The index of the first row in view; -1 when there is none.</summary>
+        public int GetTopVisibleIndex()
+        {
+            if (Items.Count == 0)
+                return -1;
+            ScrollViewer viewer = findScrollViewer(this);
+            // Rows scroll one item at a time, so the offset counts items.
+            return viewer == null ? 0 : Math.Min((int)viewer.VerticalOffset, Items.Count - 1);
+        }
+
+        /// <summary>How many rows fit in view.</summary>
+        public double GetNumItemsPerPage()
+        {
+            ScrollViewer viewer = findScrollViewer(this);
+            return viewer == null ? 0 : viewer.ViewportHeight;
+        }
+
         /// <summary>Shades every other row of those shown.</summary>
         public void SetRowBackgrounds()
         {
@@ -42,6 +60,18 @@ namespace TelviTec.FusionView.ControlLib
                 if (row != null)
                     row.Background = i % 2 == 0 ? _evenRowBrush : _oddRowBrush;
             }
+        }
+
+        private static ScrollViewer findScrollViewer(DependencyObject element)
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(element, i);
+                ScrollViewer viewer = child as ScrollViewer ?? findScrollViewer(child);
+                if (viewer != null)
+                    return viewer;
+            }
+            return null;
         }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows.Controls;
 using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.Utilities;
@@ -17,6 +18,8 @@ namespace TelviTec.FusionView.ControlLib
         protected SecurityManager _sm = SecurityManager.GetInstance();
         protected bool _isAdministratorOnAllCameras;
         protected bool _isCurrentUserOnAtLeastOneCamera;
+        /// <summary>The cameras chosen in the window's camera list, which the page works on.</summary>
+        protected List<UICamera> _selectedCameras = new List<UICamera>();
 
         protected void showInfoMessage()
         {
