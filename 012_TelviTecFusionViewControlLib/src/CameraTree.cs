@@ -88,7 +88,7 @@ namespace TelviTec.FusionView.ControlLib
         public static readonly RoutedEvent CameraTreeDoubleClickEvent = EventManager.RegisterRoutedEvent(
             "CameraTreeDoubleClick", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(CameraTree));
 
-        private readonly List<TreeNode> _selectedNodes = new List<TreeNode>();
+        private readonly TreeNodesCollection _selectedNodes = new TreeNodesCollection();
         private readonly List<TreeViewItem> _markedItems = new List<TreeViewItem>();
         private List<UICamera> _greyCameras = new List<UICamera>();
         private readonly DeviceMenuHelper _menu;
@@ -147,7 +147,7 @@ namespace TelviTec.FusionView.ControlLib
             get { return _selectedNodes.Count == 0 ? null : _selectedNodes[_selectedNodes.Count - 1]; }
         }
 
-        public List<TreeNode> SelectedTreeNodes
+        public TreeNodesCollection SelectedTreeNodes
         {
             get { return _selectedNodes; }
         }
