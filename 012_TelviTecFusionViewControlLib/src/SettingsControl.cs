@@ -51,6 +51,7 @@ namespace TelviTec.FusionView.ControlLib
         protected bool _showHiderTextLow;
 
         private List<string> _settingNames = new List<string>();
+        private string _settingsGroups;
         private readonly Dictionary<FrameworkElement, string> _boundControls = new Dictionary<FrameworkElement, string>();
         private bool _wasLoaded;
         private bool _wasVisible;
@@ -108,27 +109,23 @@ namespace TelviTec.FusionView.ControlLib
             get { return _subPages; }
         }
 
-        public string PageName
-        {
-            get { return _pageName; }
-        }
-
         public bool RefreshedInternally
         {
             get { return _refreshedInternally; }
             set { _refreshedInternally = value; }
         }
 
-        /// <summary>The settings group of this page: the dotted prefix that all its setting names share.</summary>
+        /// <summary>The settings group(s) of this page (comma separated): as set, or else the dotted
+        /// prefix that all its setting names share.</summary>
         public string SettingsGroups
         {
-            get { return SettingNamePrefix.Common(SettingNames); }
+            get { return _settingsGroups ?? SettingNamePrefix.Common(SettingNames); }
+            set { _settingsGroups = value; }
         }
 
-        /// <summary>Lists and binds the tagged controls under ControlsRoot.</summary>
+        /// <summary>Adds the tagged controls under ControlsRoot to SettingNames and binds them.</summary>
         public virtual void Init()
         {
-            _settingNames = new List<string>();
             foreach (FrameworkElement element in _boundControls.Keys)
                 attach(element, false);
             _boundControls.Clear();
