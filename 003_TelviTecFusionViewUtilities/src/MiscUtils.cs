@@ -1258,7 +1258,7 @@ namespace TelviTec.FusionView.Utilities
 		{
 			return (key == Key.Enter || key == Key.Return);
 		}
-		public static bool IsCancelKey(System.Windows.Input.Key key)
+		public static bool IsCancelKey(this System.Windows.Input.Key key)
 		{
 			return (key == Key.Cancel || key == Key.Escape);
 		}

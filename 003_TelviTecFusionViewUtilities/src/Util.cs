@@ -84,7 +84,7 @@ namespace TelviTec.FusionView.Utilities
         /// <summary>
         /// Never null: null gives "".
         /// </summary>
-        public static string Good(string text)
+        public static string Good(this string text)
         {
             return text ?? "";
         }

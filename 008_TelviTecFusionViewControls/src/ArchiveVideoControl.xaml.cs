@@ -106,7 +106,7 @@ namespace TelviTec.FusionView.Controls
 
         public void InitIncidentDisplay(UITrainingIncident incident, string cameraName, int span, System.Windows.Media.Brush background, bool enableAppearanceHunt, ServerViqID cameraID)
         {
-            xVideoControl.StartTime = incident.CameraClipTimeElseStartTime;
+            xVideoControl.StartTime = incident.CameraTime;
 
             xTitle.Text = UIText.Get("AlarmClip").ToUpper() + " - " + cameraName;
             _player.Title = xTitle.Text;
@@ -205,7 +205,7 @@ namespace TelviTec.FusionView.Controls
                 _cameraID = ServerViqID.CreateFromShortCameraIdString(incident.CameraID);
 
                 Misc.Enable(xVideoControl.xPanel, true);
-                xVideoControl.StartTime = incident.CameraClipTimeElseStartTime;
+                xVideoControl.StartTime = incident.CameraTime;
 
                 UICamera camera = DataManager.GetInstance().FindCamera(_cameraID);
                 string name = "";

@@ -348,7 +348,7 @@ namespace TelviTec.FusionView.Controls
         { 
 	        if (camera != null)
 		    {
-		        _log.WriteInfo("CAMERA Name: {0}  ID: {1}", Util.Good (camera.Name), Util.Good (camera.ID));
+		        _log.WriteInfo("CAMERA Name: {0}  ID: {1}", Util.Good (camera.Name), camera.ID.Good());
 		    }
         }
 

@@ -345,7 +345,7 @@ namespace TelviTec.FusionView.Controls
 				ListBoxItem itm = createCameraListBoxItem(blade);
 				itm.Tag = blade;
 				this.xBlades.Items.Add(itm);
-				if (blade.State == UICamera.States.Good && _settingsMgr == null)
+				if (blade.State == UICamera.CONNECTED_LOGGED_IN && _settingsMgr == null)
 					_settingsMgr = csm;
 			}
 		}

@@ -76,6 +76,11 @@ namespace TelviTec.FusionView.UILogic
             _ruleManager.RemoveRulesForCamera(camera);
         }
 
+        public List<UIRule> FindRulesForCamera(UICamera camera)
+        {
+            return _ruleManager.FindRulesForCamera(camera);
+        }
+
         /// <summary>
         /// Saves a new rule of the camera on the server and keeps it; false, with err, when the
         /// server refuses it.

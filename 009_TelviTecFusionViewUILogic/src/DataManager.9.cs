@@ -127,6 +127,35 @@ namespace TelviTec.FusionView.UILogic
             return errors.Count == 0 ? null : errors;
         }
 
+        /// <summary>
+        /// Saves a new region of the camera on the server, which gives it its id (through its raw
+        /// object); the server's create notice then adds it to the camera. False, with err, when
+        /// the server refuses it.
+        /// </summary>
+        public bool AddRoi(UICamera camera, UIRoi roi, out CyvitixError err)
+        {
+            return addSoi(() => _wsw.AddRoi(camera, roi), out err);
+        }
+
+        public bool AddLoi(UICamera camera, UILoi loi, out CyvitixError err)
+        {
+            return addSoi(() => _wsw.AddLoi(camera, loi), out err);
+        }
+
+        private bool addSoi(Func<ServerViqID> add, out CyvitixError err)
+        {
+            err = null;
+            try
+            {
+                return add() != null;
+            }
+            catch (CyvitixException e)
+            {
+                err = e.Error;
+                return false;
+            }
+        }
+
         private void commitSoi(UICamera camera, UISoi soi)
         {
             UIRoi roi = soi as UIRoi;

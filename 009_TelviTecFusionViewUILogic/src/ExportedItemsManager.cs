@@ -88,9 +88,9 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>Exports a camera's recorded video between two UTC times.</summary>
-        public void Enqueue(string cameraId, DateTime startUtc, DateTime endUtc, int offsetMinutes, object callback)
+        public void Enqueue(ServerViqID cameraId, DateTime startUtc, DateTime endUtc, int offsetMinutes, object callback)
         {
-            enqueue(new ExportedItem(new NonEvent(cameraId, startUtc, endUtc, offsetMinutes, CameraStreamID.BestQ), callback));
+            enqueue(new ExportedItem(new NonEvent(cameraId.ToString(), startUtc, endUtc, offsetMinutes, CameraStreamID.BestQ), callback));
         }
 
         private static CameraEntity entityOf(UIIncident incident)

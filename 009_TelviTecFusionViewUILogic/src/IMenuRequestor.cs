@@ -10,7 +10,7 @@ namespace TelviTec.FusionView.UILogic
     public interface IMenuRequestor
     {
         ContextMenu ContextMenu { get; set; }
-        List<TreeNodeObject> MenuTargets { get; set; }
+        List<TreeNodeObject> MenuTargets { get; }
         void CreateContextMenu();
         void RemoveContextMenu();
         void AddContextMenuItem(MenuItem menuItem);

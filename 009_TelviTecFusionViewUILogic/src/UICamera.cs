@@ -409,6 +409,13 @@ namespace TelviTec.FusionView.UILogic
         public bool HasAudioOutput { get { return has(SvsCapabilities.AUDIO_OUT); } }
         public bool HasAlarmOutput { get { return has(SvsCapabilities.ALARM_OUT); } }
         public bool IsContinuousAudio { get { return has(SvsCapabilities.CONTINUOUS_AUDIO); } }
+        public bool HasMotorizedFocus { get { return has(ServerCameraCapability.HAS_MECHANICAL_FOCUS); } }
+        public bool HasMotorizedZoom { get { return has(ServerCameraCapability.HAS_MECHANICAL_ZOOM); } }
+
+        /// <summary>
+        /// The PSIA family's analytics can stop learning while keeping its calibration.
+        /// </summary>
+        public bool IsSupportingStopLearning { get { return IsPsia2; } }
 
         public bool IsVersion(string minVersion, string maxVersion = "")
         {
@@ -586,6 +593,12 @@ namespace TelviTec.FusionView.UILogic
         public bool Rebooting
         {
             get { return _rebooting; }
+            set
+            {
+                _rebooting = value;
+                NotifyPropertyChanged("Rebooting");
+                UpdateImageUri();
+            }
         }
 
         /// <summary>

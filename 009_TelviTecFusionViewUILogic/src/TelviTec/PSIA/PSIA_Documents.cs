@@ -957,7 +957,10 @@ public class CyvitixVideoStorageList {
 [XmlRoot(Namespace="urn:telvitec-com", IsNullable=false)]
 public class CyvitixVideoStorage {
     public string id;
-    public double capacity;
+    public VolumeType type;
+    [XmlIgnore]
+    public bool typeSpecified;
+    public int capacity;
     [XmlIgnore]
     public bool capacitySpecified;
     public int retentionDays;
@@ -966,6 +969,33 @@ public class CyvitixVideoStorage {
     public int failedSlotId;
     [XmlIgnore]
     public bool failedSlotIdSpecified;
+    public CyvitixAllocationList allocations;
+    [XmlAttribute]
+    public string version;
+}
+
+/// <remarks/>
+[XmlType(Namespace="urn:telvitec-com")]
+public class CyvitixAllocationList {
+    [XmlElement("CyvitixAllocation")]
+    public CyvitixAllocation[] CyvitixAllocation;
+}
+
+/// <remarks/>
+[XmlType(Namespace="urn:telvitec-com")]
+public class CyvitixAllocation {
+    public string deviceId;
+    public string channelId;
+    public int amount;
+    [XmlAttribute]
+    public string version;
+}
+
+/// <remarks/>
+[XmlType(Namespace="urn:telvitec-com")]
+[XmlRoot(Namespace="urn:telvitec-com", IsNullable=false)]
+public class CyvitixVideoStorageFormatType {
+    public VolumeType type;
     [XmlAttribute]
     public string version;
 }
