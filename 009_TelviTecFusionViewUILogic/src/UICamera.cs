@@ -14,17 +14,18 @@ namespace TelviTec.FusionView.UILogic
     /// </summary>
     public static class SvsCapabilities
     {
-        public const int ENCODER = 0x1;
-        public const int PTZ = 0x2;
-        public const int AUDIO_IN = 0x4;
-        public const int AUDIO_OUT = 0x8;
-        public const int ALARM_OUT = 0x10;
-        public const int MEGAPIXEL = 0x20;
-        public const int PTZ_PRESETS = 0x40;
-        public const int TBE = 0x100;
-        public const int CONTINUOUS_AUDIO = 0x200;
-        public const int FLIR = 0x400;
-        public const int PSIA = 0x2000;
+        public const int ENCODER = ServerCameraCapability.IS_ENCODER;
+        public const int PTZ = ServerCameraCapability.IS_PTZ;
+        public const int AUDIO_IN = ServerCameraCapability.HAS_AUDIO_INPUT;
+        public const int AUDIO_OUT = ServerCameraCapability.HAS_AUDIO_OUTPUT;
+        public const int ALARM_OUT = ServerCameraCapability.HAS_ALARM_OUTPUT;
+        public const int MEGAPIXEL = ServerCameraCapability.IS_MEGAPIXEL;
+        public const int FLIR = ServerCameraCapability.IS_FLIR;
+        public const int PSIA = ServerCameraCapability.IS_PSIA2;
+        // The server has no bits for these; the client keeps them above the server's.
+        public const int PTZ_PRESETS = 0x10000;
+        public const int TBE = 0x20000;
+        public const int CONTINUOUS_AUDIO = 0x40000;
     }
 
     /// <summary>
