@@ -20,4 +20,16 @@ namespace TelviTec.FusionView.Utilities
         {
         }
     }
+
+    /// <summary>
+    /// A CyvitixException the program can't go on after: the app shows only its message (no stack
+    /// trace) before it terminates.
+    /// </summary>
+    public class CyvitixAccessException : CyvitixException
+    {
+        public CyvitixAccessException(string errorId, params object[] args)
+            : base(errorId, args)
+        {
+        }
+    }
 }

@@ -35,6 +35,7 @@ namespace TelviTec.FusionView.Utilities
         public static bool PreservePlaylists;
         public static bool QuietAssert;
         public static bool SearchFeedback;
+        public static bool ShowExtendedCameraInfo;
         public static bool ShowPlayerDebug;
         public static bool ShowPolling;
         public static bool StartInSecondaryScreen;
