@@ -326,7 +326,7 @@ namespace TelviTec.FusionView.UILogic
             }
         }
 
-        private void reportMacAddressConflict(string macAddress, eCameraType knownType, string knownIpAddress,
+        private void reportMacAddressConflict(string macAddress, string knownType, string knownIpAddress,
             string newType, string newIpAddress)
         {
             _log.WriteError("MAC address {0} is used by a {1} at {2} and a {3} at {4}", macAddress, knownType, knownIpAddress, newType, newIpAddress);

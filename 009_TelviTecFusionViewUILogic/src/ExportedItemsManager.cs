@@ -214,6 +214,9 @@ namespace TelviTec.FusionView.UILogic
                     item.Status = ExportStatus.Completed;
                     _items.Add(item);
                     long size = 0;
+                    // the media folder isn't saved with the list: its files lie in this folder's
+                    if (item.Playlist != null)
+                        item.Playlist.MediaPath = Path.Combine(_items.Path, MediaFolderName);
                     if (item.Playlist != null && item.Playlist.Items != null)
                     {
                         foreach (MediaFile file in item.Playlist.Items)

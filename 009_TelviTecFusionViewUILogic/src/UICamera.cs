@@ -271,15 +271,13 @@ namespace TelviTec.FusionView.UILogic
             }
         }
 
-        public eCameraType CameraType
+        /// <summary>
+        /// The device's type as text (its model), as the information window and the MAC conflict
+        /// message show it.
+        /// </summary>
+        public string CameraType
         {
-            get
-            {
-                if (IsVideoServer) return eCameraType.eVideoServer;
-                if (IsFoundation) return eCameraType.eFoundation;
-                if (IsChannel) return eCameraType.eChannel;
-                return eCameraType.eCamera;
-            }
+            get { return Model; }
         }
 
         #endregion Names and identity

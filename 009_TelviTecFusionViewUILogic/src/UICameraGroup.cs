@@ -133,7 +133,10 @@ namespace TelviTec.FusionView.UILogic
             return _subgroupIDs.Count;
         }
 
-        public abstract UICameraGroup CreateNewSubGroup(string baseName);
+        /// <summary>
+        /// The explorer's New Group makes one under a placeholder name, which the user edits at once.
+        /// </summary>
+        public abstract UICameraGroup CreateNewSubGroup(string baseName = "New Group");
 
         /// <summary>
         /// This group's subgroups and theirs, or null when they can't be read.

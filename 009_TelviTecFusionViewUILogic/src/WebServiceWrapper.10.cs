@@ -41,6 +41,8 @@ namespace TelviTec.FusionView.UILogic
             SEARCH_FOR_ALERT = ServerNotificationObjectType.VIDEO_SEARCH_STATUS,
             CAMERA_SESSION = ServerNotificationObjectType.CAMERA_STATE,
             RECORDING = ServerNotificationObjectType.RECORDING,
+            ARCHIVER_CAMERA_HISTORY = ServerNotificationObjectType.ARCHIVER_CAMERA_HISTORY,
+            ARCHIVER_STATUS = ServerNotificationObjectType.ARCHIVER_STATUS,
             SET = 100,
             USER_SUBSCRIPTION,
             SNAPSHOT,

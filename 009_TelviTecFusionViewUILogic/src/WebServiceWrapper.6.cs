@@ -306,6 +306,15 @@ namespace TelviTec.FusionView.UILogic
 							EventsHelper.Fire(EventSubscriptionPinged);
 							break;
 
+						case (int)NotificationObjectType.ARCHIVER_STATUS:
+							EventsHelper.Fire(EventArchiverStatusChanged);
+							break;
+
+						// the entry, its camera, and how it changed (WebServiceEventHandler.ArchiverCameraHistoryInfoEventType)
+						case (int)NotificationObjectType.ARCHIVER_CAMERA_HISTORY:
+							EventsHelper.Fire(EventArchiverCameraHistoryChanged, notif.objectId, notif.parentId, notif.notificationType);
+							break;
+
 						case (int)NotificationObjectType.INVALID:
 							_log.WriteError("Invalid notification object type");
 							break;
