@@ -295,7 +295,7 @@ namespace TelviTec.FusionView {
                 } 
                 else if (camOrGroup is UICamera) {
                     UICamera cam = camOrGroup as UICamera;
-                    if (cam.IsDisconnected || cam.State == (int)CameraState.Reset) {
+                    if (cam.IsDisconnected || cam.State == (int)UICamera.DeviceState.Reset) {
                         loggedOut = true;
                         loggedIn = false;
                     }
@@ -444,7 +444,7 @@ namespace TelviTec.FusionView {
                     loginToCamera = true;
                     logOffFromCamera = true;
                 }
-                else if (camera.State == (int)CameraState.LoginFailed) {
+                else if (camera.State == (int)UICamera.DeviceState.LoginFailed) {
                     loginToCamera = true;
                 }
                 reconnect = camera.MayReconnect;
@@ -951,7 +951,7 @@ namespace TelviTec.FusionView {
                     _log.WriteVerbose("Ignoring reconnect to {0} because another reconnect is in progress", cam.ID.ToStringShort());
                 }
             }
-            else if (realCamera.State == (int)CameraState.Reset) {
+            else if (realCamera.State == (int)UICamera.DeviceState.Reset) {
                 _sm.StartGoodMorningCamera(realCamera.ID);
             }
         }

@@ -151,7 +151,7 @@ namespace TelviTec.FusionView
             }
 
             // Foundations never get the user list button, even for an administrator.
-            if (camera.State == FusionView.UILogic.CfnCameraState.Ready && camera.IsFoundation == false)
+            if (camera.State == FusionView.UILogic.UICamera.CONNECTED_LOGGED_IN && camera.IsFoundation == false)
             {
                 if (_sm.IsAdministratorOnCamera(camera.ID))
                 {

@@ -519,7 +519,7 @@ namespace TelviTec.FusionView
 				which = STYLE_MULTIPLE;
 			else if (incident.SystemAlarm) {
                 int activity = incident.Activity;
-                if (activity == (int)Activity.StreamingMediumOffline) {
+                if (activity == (int)ServerIncidentActivityType.CAMERA_DISCONNECTED) {
                     which = STYLE_DISCONNECTED;
                 }
                 else {
