@@ -272,12 +272,18 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// The device's type as text (its model), as the information window and the MAC conflict
-        /// message show it.
+        /// The device's family as the information window and the MAC conflict message show it,
+        /// classified as the firmware window matches images to devices.
         /// </summary>
         public string CameraType
         {
-            get { return Model; }
+            get
+            {
+                if (IsFoundation || IsSubFoundation) return "R-Series";
+                if (IsMegapixel) return "iCVR-HD";
+                if (IsVideoServer) return "Rialto";
+                return "iCVR-SD";
+            }
         }
 
         #endregion Names and identity
