@@ -81,13 +81,13 @@ namespace TelviTec.FusionView.WindowsFormsControls
 		public bool IsHovered { get; private set; }
 		public int FrameWidth { get { return _player.FrameWidth; } }
 		public bool EnableZoom { get { return _zoomHost != null && !_isPTZ; } }
-		public float Speed { get { return _player.Speed; } set { _player.Speed = value; } }
-		public uint HighlightID { get { return _player.HighlightID; } set { _player.HighlightID = value; } }
-		public ushort ImportantTargetTypes { get { return _player.ImportantTargetTypes; } set { _player.ImportantTargetTypes = value; } }
-		public string Username { get { return _player.Username; } set { _player.Username = value; } }
-		public string Password { get { return _player.Password; } set { _player.Password = value; } }
-		public bool EnableAudio { get { return _player.AudioEnabled; } set { _player.AudioEnabled = value; } }
-		public bool EnableBuffering { get { return _player.BufferingEnabled; } set { _player.BufferingEnabled = value; } }
+		public float Speed { set { _player.Speed = value; } }
+		public uint HighlightID { set { _player.HighlightID = value; } }
+		public ushort ImportantTargetTypes { set { _player.ImportantTargetTypes = value; } }
+		public string Username { set { _player.Username = value; } }
+		public string Password { set { _player.Password = value; } }
+		public bool EnableAudio { set { _player.AudioEnabled = value; } }
+		public bool EnableBuffering { set { _player.BufferingEnabled = value; } }
 		public bool EnableSelection { get { return _player.SelectionEnabled; } set { _player.SelectionEnabled = value; } }
 		public bool FlushCodecLog { set { _player.FlushLog = value; } }
 

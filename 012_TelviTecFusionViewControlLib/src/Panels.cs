@@ -48,7 +48,7 @@ namespace TelviTec.FusionView.ControlLib
 
         public AsymptoticProgressBar()
         {
-            _timer.Tick += (s, e) => Value = Asymptote.Next(Value, Minimum, Maximum);
+            _timer.Tick += (s, e) => Value += (Maximum - Value) / 50;
         }
 
         public void Start()
@@ -60,16 +60,6 @@ namespace TelviTec.FusionView.ControlLib
         public void Stop()
         {
             _timer.Stop();
-        }
-    }
-
-    /// <summary>The arithmetic of AsymptoticProgressBar.</summary>
-    public static class Asymptote
-    {
-        /// <summary>One step: a fiftieth of the way still left to max.</summary>
-        public static double Next(double value, double min, double max)
-        {
-            return Math.Max(min, value) + (max - Math.Max(min, value)) / 50;
         }
     }
 

@@ -1,6 +1,6 @@
 // STAND-IN: TelviTecMediaPlayerAXLib, the vendor's ActiveX video player (a renderer), which can't
 // be had here. This plain stand-in decodes and draws nothing: it keeps what it is told (source,
-// position, speed, crop, settings), runs a clock while playing and reports state, time and reel
+// position, speed, settings), runs a clock while playing and reports state, time and reel
 // edges through the events the host (011's WinFormsImage) relays. Frame events are never raised.
 using System;
 using System.Drawing;
@@ -46,15 +46,10 @@ namespace TelviTecMediaPlayerAXLib
         public event Action<int, RectangleF> MetadataChanged;
         public event Action<RectangleF> CropChanged;
 
-        public MovieState State { get; private set; }
-        public string Url { get { return _url; } }
         public double Position { get; private set; }
         public float Speed { get; set; } = 1.0f;
         public int FrameWidth { get; private set; }
-        public RectangleF Crop { get; private set; }
-        public int ZoomDirection { get; private set; }
         public bool IsAutoZooming { get; set; }
-        public bool IsContextWindowShown { get; private set; }
 
         public bool RtspOverTcp { get; set; }
         public bool RtspOverHttp { get; set; }
@@ -66,15 +61,14 @@ namespace TelviTecMediaPlayerAXLib
         public bool BufferingEnabled { get; set; }
         public bool SelectionEnabled { get; set; }
 
-        public string LogFolder { get; private set; }
-        public string LogPrefix { get; private set; }
         public string LogLevel { get; set; } = "Info";
         public bool FlushLog { get; set; }
 
+        /// <summary>
+        /// Nothing is decoded, so nothing is logged.
+        /// </summary>
         public void SetLogFile(string folder, string prefix)
         {
-            LogFolder = folder;
-            LogPrefix = prefix;
         }
 
         /// <summary>
@@ -147,7 +141,6 @@ namespace TelviTecMediaPlayerAXLib
         /// </summary>
         public void SetCrop(RectangleF crop)
         {
-            Crop = crop;
             CropChanged?.Invoke(crop);
         }
 
@@ -156,12 +149,13 @@ namespace TelviTecMediaPlayerAXLib
         /// </summary>
         public void Zoom(int direction)
         {
-            ZoomDirection = direction;
         }
 
+        /// <summary>
+        /// With no frames there is no context window to show.
+        /// </summary>
         public void ShowContextWindow(bool indeed, double width, double height)
         {
-            IsContextWindowShown = indeed;
         }
 
         /// <summary>
@@ -198,7 +192,6 @@ namespace TelviTecMediaPlayerAXLib
 
         void setState(MovieState state)
         {
-            State = state;
             StateChanged?.Invoke(state);
         }
 
