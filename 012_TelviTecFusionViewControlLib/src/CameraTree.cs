@@ -220,11 +220,7 @@ namespace TelviTec.FusionView.ControlLib
 
         public void UnselectAll()
         {
-            foreach (TreeViewItem item in _markedItems)
-                item.ClearValue(Control.BackgroundProperty);
-            _markedItems.Clear();
-            _selectedNodes.Clear();
-            _menu.MenuTargets = null;
+            clearSelection();
             TreeViewItem selected = SelectedItem == null ? null : showNode(SelectedItem as TreeNode, false);
             if (selected != null)
                 selected.IsSelected = false;
