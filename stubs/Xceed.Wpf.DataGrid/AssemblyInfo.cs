@@ -3,5 +3,4 @@ using System.Runtime.CompilerServices;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://schemas.xceed.com/wpf/xaml/datagrid", "Xceed.Wpf.DataGrid")]
-[assembly: XmlnsDefinition("http://schemas.xceed.com/wpf/xaml/datagrid", "Xceed.Wpf.DataGrid.Views")]
 [assembly: InternalsVisibleTo("FusionView.Tests")]

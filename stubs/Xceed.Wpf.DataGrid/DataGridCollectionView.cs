@@ -7,17 +7,9 @@ namespace Xceed.Wpf.DataGrid
 {
     public class DataGridCollectionView : ListCollectionView
     {
-        public DataGridCollectionView(IEnumerable source)
-            : base(source as IList ?? toList(source))
+        public DataGridCollectionView(IList source)
+            : base(source)
         {
-        }
-
-        private static IList toList(IEnumerable source)
-        {
-            ArrayList list = new ArrayList();
-            foreach (object item in source)
-                list.Add(item);
-            return list;
         }
     }
 }
