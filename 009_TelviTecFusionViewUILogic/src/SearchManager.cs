@@ -152,7 +152,7 @@ namespace TelviTec.FusionView.UILogic
                 // Fires with SearchNone, since a type change is not a single criterion.
                 _currentSearchCriteria.Type = value;
                 // inform all listeners of the change
-                EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchNone);
+                EventsHelper.Fire(EventCriterionChanged, SearchCriteria.None);
             }
         }
 
@@ -385,13 +385,13 @@ namespace TelviTec.FusionView.UILogic
         public void AddActivityType(int type)
         {
             _currentSearchCriteria.AddActivityType(type);
-            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchActivity);
+            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.Activity);
         }
 
         public void RemoveActivityType(int type)
         {
             _currentSearchCriteria.RemoveActivityType(type);
-            EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.SearchActivity);
+            EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.Activity);
         }
 
         public void SetAlarmInput(bool state, bool use)
@@ -402,11 +402,11 @@ namespace TelviTec.FusionView.UILogic
             // acknowledgement, dwell time and scene change setters follow the same rule.
             if (use)
             {
-                EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchAlarmInput);
+                EventsHelper.Fire(EventCriterionChanged, SearchCriteria.AlarmInput);
             }
             else
             {
-                EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.SearchAlarmInput);
+                EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.AlarmInput);
             }
         }
 
@@ -417,7 +417,7 @@ namespace TelviTec.FusionView.UILogic
         public void AddCamera(ServerViqID cameraId)
         {
             _currentSearchCriteria.AddCamera(cameraId);
-            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchCameras);
+            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.Camera);
         }
 
         public void RemoveCamera(UICamera camera)
@@ -428,7 +428,7 @@ namespace TelviTec.FusionView.UILogic
         public void RemoveCamera(ServerViqID cameraId)
         {
             _currentSearchCriteria.RemoveCamera(cameraId);
-            EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.SearchCameras);
+            EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.Camera);
         }
 
         public void SetAcknowledgement(int delayMin, bool use)
@@ -437,59 +437,59 @@ namespace TelviTec.FusionView.UILogic
 
             if (use)
             {
-                EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchAcknowledgementDelay);
+                EventsHelper.Fire(EventCriterionChanged, SearchCriteria.AcknowledgementDelay);
             }
             else
             {
-                EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.SearchAcknowledgementDelay);
+                EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.AcknowledgementDelay);
             }
         }
 
         public void SetTime(DateTime startTime, DateTime endTime, bool useLocalCameraTime)
         {
             _currentSearchCriteria.SetTime(startTime, endTime, useLocalCameraTime, false, 0);
-            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchTime);
+            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.Time);
         }
 
         public void SetTimeInterval(int numHours)
         {
             _currentSearchCriteria.SetTimeInterval(numHours);
-            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchDuration);
+            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.Time);
         }
 
         public void AddObjectType(int type)
         {
             _currentSearchCriteria.AddObjectType(type);
-            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchObjectType);
+            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.ObjectType);
         }
         
         public void RemoveObjectType(int type)
         {
             _currentSearchCriteria.RemoveObjectType(type);
-            EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.SearchObjectType);
+            EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.ObjectType);
         }
 
         public void AddRuleName(string name)
         {
             _currentSearchCriteria.AddRuleName(name);
-            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchRuleName);
+            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.RuleName);
         }
 
         public void RemoveRuleName(string name)
         {
             _currentSearchCriteria.RemoveRuleName(name);
-            EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.SearchRuleName);
+            EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.RuleName);
         }
         public void AddTargetObject(ServerSearchAppearanceTargetID id)
         {
             _currentSearchCriteria.AddTargetObject(id);
-            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchObjectAppearance);
+            EventsHelper.Fire(EventCriterionChanged, SearchCriteria.ObjectAppearance);
         }
 
         public void RemoveTargetObject(ServerSearchAppearanceTargetID id)
         {
             _currentSearchCriteria.RemoveTargetObject(id);
-            EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.SearchObjectAppearance);
+            EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.ObjectAppearance);
         }
 
         public void SetDwellTime(int nDwelltimeSec, bool use)
@@ -498,11 +498,11 @@ namespace TelviTec.FusionView.UILogic
 
             if (use)
             {
-                EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchDwellTime);
+                EventsHelper.Fire(EventCriterionChanged, SearchCriteria.DwellTime);
             }
             else
             {
-                EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.SearchDwellTime);
+                EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.DwellTime);
             }
         }
 
@@ -512,11 +512,11 @@ namespace TelviTec.FusionView.UILogic
 
             if (use)
             {
-                EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SearchSceneChange);
+                EventsHelper.Fire(EventCriterionChanged, SearchCriteria.SceneChange);
             }
             else
             {
-                EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.SearchSceneChange);
+                EventsHelper.Fire(EventCriterionRemoved, SearchCriteria.SceneChange);
             }
         }
 
@@ -960,7 +960,7 @@ namespace TelviTec.FusionView.UILogic
             // are only logged. Results come back through EventArchiveSearchResults to
             // videoSearchHandler.
             err = null;
-            _searchResultType = searchingForEvents ? SearchType.Events : SearchType.Archive;
+            _searchResultType = searchingForEvents ? SearchType.ARCHIVED_ALARMS : SearchType.ALL_ARCHIVED_VIDEO;
             _firstResultIndex = 0;
             _lastPercDone = 0;
             InProgressStatus = true;

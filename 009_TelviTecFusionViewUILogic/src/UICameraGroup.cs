@@ -143,11 +143,6 @@ namespace TelviTec.FusionView.UILogic
         /// </summary>
         protected abstract List<UICameraGroup> getAllSubgroups();
 
-        public List<UICameraGroup> AllSubgroups
-        {
-            get { return getAllSubgroups(); }
-        }
-
         protected void addCamera(UICamera camera)
         {
             if (!_cameraIDs.Contains(camera.ID))

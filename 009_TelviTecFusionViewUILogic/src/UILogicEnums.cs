@@ -28,17 +28,15 @@ namespace TelviTec.FusionView.UILogic
         Video = ALL_VIDEO,
         Videos = ALL_VIDEO,
         VideoArchive = ARCHIVED_ALARMS,
-        Events = ARCHIVED_ALARMS,
         VideoNotableEvent = ARCHIVED_ALARMS,
         ArchivedIncidents = ARCHIVED_ALARMS,
         Files = ALL_ARCHIVED_VIDEO,
-        Archive = ALL_ARCHIVED_VIDEO,
         VideoApproved = ALL_ARCHIVED_VIDEO,
     }
 
     /// <summary>
     /// One search criterion; SearchManager fires it when the criterion is changed or removed.
-    /// The Search* and short names are the same criterion.
+    /// The other names of each value are the same criterion as the controls name it.
     /// </summary>
     public enum SearchCriteria
     {
@@ -54,23 +52,11 @@ namespace TelviTec.FusionView.UILogic
         DwellTime,
         SceneChange,
 
-        SearchNone = None,
-        SearchActivity = Activity,
-        SearchTime = Time,
-        SearchDuration = Time,
-        SearchCameras = Camera,
-        SearchAcknowledgementDelay = AcknowledgementDelay,
         AcknowledgeDelay = AcknowledgementDelay,
         AckDelayRequired = AcknowledgementDelay,
-        SearchAlarmInput = AlarmInput,
-        SearchObjectType = ObjectType,
         Objects = ObjectType,
         SrchObjects = ObjectType,
-        SearchRuleName = RuleName,
-        SearchObjectAppearance = ObjectAppearance,
-        SearchDwellTime = DwellTime,
         filter_dwell_time = DwellTime,
-        SearchSceneChange = SceneChange,
     }
 
     public enum SearchPageMode

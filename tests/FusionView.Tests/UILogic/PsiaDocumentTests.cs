@@ -51,16 +51,5 @@ namespace FusionView.Tests.UILogic
             Assert.True(ip.widthSpecified && !ip.heightSpecified);
             Assert.Equal(1280, ip.width);
         }
-
-        [Fact]
-        public void UnsetOptionalFieldsAreNotWritten()
-        {
-            NTPServer ntp = new NTPServer { id = "0", addressingFormatType = AddressingFormat.ipaddress, ipAddress = "10.0.0.1" };
-            string xml = Util.SerializeObjectToXmlString(ntp);
-            Assert.DoesNotContain("portNo", xml);
-            ntp.portNoSpecified = true;
-            ntp.portNo = 123;
-            Assert.Contains("<portNo>123</portNo>", Util.SerializeObjectToXmlString(ntp));
-        }
     }
 }

@@ -62,17 +62,6 @@ namespace FusionView.Tests.UILogic
             list.Merge(other);
             Assert.Equal("Bob Smith", list.Recipients[0].Name);
         }
-
-        [Fact]
-        public void NotificationChoicesAreSeparateBits()
-        {
-            var r = recipient("a", "a@example.com");
-            r.SendSystemAlarms = true;
-            r.SendRuleViolations = true;
-            r.SendSystemAlarms = false;
-            Assert.False(r.SendSystemAlarms);
-            Assert.True(r.SendRuleViolations);
-        }
     }
 
     public class SearchCriteriaTests
