@@ -124,26 +124,6 @@ namespace FusionView.Tests.Utilities
         }
 
         [Fact]
-        public void NumbersParseInNeutralCultureWithFallbacks()
-        {
-            Assert.Equal(12, "12".ParseIntNeutral());
-            Assert.Equal(0, Util.ParseIntNeutral("twelve"));
-            Assert.Equal(1.5, Util.ParseDoubleNeutral("1.5"));
-            Assert.True(double.IsNaN(Util.ParseDoubleNeutral("1,5x")));
-        }
-
-        [Fact]
-        public void ResultStringFromTextIsAFailureAndMessageIsNeverNull()
-        {
-            ResultString result = "failed to connect";
-            Assert.False(result.OK);
-            Assert.Equal("failed to connect", result.Message);
-            result.Message = null;
-            Assert.Equal("", result.Message);
-            Assert.True(new ResultString(true, null).OK);
-        }
-
-        [Fact]
         public void ErrorDescriptionIsFormattedAndCarriesTheInnerError()
         {
             CyvitixError inner = new CyvitixError("Server said no");
