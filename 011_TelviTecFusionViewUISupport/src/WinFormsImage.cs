@@ -93,13 +93,11 @@ namespace TelviTec.FusionView.WindowsFormsControls
 
 		public bool IsPTZ
 		{
-			get { return _isPTZ; }
 			set { _isPTZ = value; showPanels(); }
 		}
 
 		public bool IsPtzOptionalAllowed
 		{
-			get { return _isPtzOptionalAllowed; }
 			set { _isPtzOptionalAllowed = value; showPanels(); }
 		}
 
