@@ -503,7 +503,7 @@ namespace TelviTec.FusionView.UILogic
                 return false;
             }
             ServerNotification notif = new ServerNotification();
-            notif.notificationType = (int)WebServiceWrapper.NotificationType.PEER_TO_PEER_MESSAGE;
+            notif.notificationType = (int)WebServiceWrapper.NotificationType.PEER_TO_PEER;
             notif.objectType = (int)command;
             notif.sessionId = _childIdToChildSessionID[childId];  // This is child session.
             String paramString = "";
@@ -555,7 +555,7 @@ namespace TelviTec.FusionView.UILogic
                 return false;
             }
             ServerNotification notif = new ServerNotification();
-            notif.notificationType = (int)WebServiceWrapper.NotificationType.PEER_TO_PEER_MESSAGE;
+            notif.notificationType = (int)WebServiceWrapper.NotificationType.PEER_TO_PEER;
             notif.objectType = (int)notice;
             notif.sessionId = MiscUtils.MasterSessionID;
             String paramString = MiscUtils.InstanceID.ToString();

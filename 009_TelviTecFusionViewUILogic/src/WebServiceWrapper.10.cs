@@ -25,9 +25,7 @@ namespace TelviTec.FusionView.UILogic
         {
             NOTIF_ADD = ServerNotificationType.OBJECT_CREATED,
             NOTIF_UPDATE = ServerNotificationType.OBJECT_UPDATED,
-            NOTIF_DELETE = ServerNotificationType.OBJECT_DELETED,
             PEER_TO_PEER = ServerNotificationType.PTP_MESSAGE,
-            PEER_TO_PEER_MESSAGE = ServerNotificationType.PTP_MESSAGE,
         }
 
         private enum NotificationObjectType
@@ -63,16 +61,6 @@ namespace TelviTec.FusionView.UILogic
         private GenericEventHandler<List<UIIncident>> ia;
         private GenericEventHandler<List<UIIncidentSearchResult>, List<CyvitixError>, ServerCameraSearchStatus[], int, CyvitixError> ib;
 
-        /// <summary>Completion of GetCameraAsync and GetVideoServerEssentialsAsync.</summary>
-        public event GenericEventHandler<ServerViqID, UICamera, AsynchTransactionData, CyvitixError> EventGetCameraCompleted;
-        /// <summary>Completion of reading a camera of a group whose content is being read.</summary>
-        public event GenericEventHandler<ServerViqID, UICamera, AsynchTransactionData, CyvitixError> EventGetCameraForGroupContentCompleted;
-        /// <summary>A camera read by GetCameraAsync is logged in.</summary>
-        public event GenericEventHandler<UICamera> EventGetCameraCompletedLoggedIn;
-        public event GenericEventHandler<UICamera, AsynchTransactionData, CyvitixError> EventAddCameraCompleted;
-        public event GenericEventHandler<UICamera, AsynchTransactionData, CyvitixError> EventUpdateCameraCompleted;
-        public event GenericEventHandler<Object, AsynchTransactionData, CyvitixError> EventGetRuleCompleted;
-        public event GenericEventHandler<UIRule, CyvitixError> EventUpdateRuleCompleted;
         public event GenericEventHandler EventSubscriptionPinged;
 
         /// <summary>
@@ -119,7 +107,7 @@ namespace TelviTec.FusionView.UILogic
             {
                 ServerViqID id = _wsProxy.addCamera(_sessionID, RootCameraGroup == null ? null : RootCameraGroup.ID, connectionInfo);
                 camera = GetCamera(id);
-            }, error => EventsHelper.Fire(EventAddCameraCompleted, camera, token, error));
+            }, error => EventsHelper.Fire(EventAddCamera, camera, token, error));
         }
 
         public void ImportCameraAsync(ImportCameraInfo info, ServerViqID groupId, List<string> channelNames)
@@ -153,19 +141,19 @@ namespace TelviTec.FusionView.UILogic
         public void UpdateCameraAsync(UICamera camera, AsynchTransactionData token)
         {
             doAsync("UpdateCameraAsync_" + camera.ID.ToStringShort(), () => UpdateCamera(camera),
-                error => EventsHelper.Fire(EventUpdateCameraCompleted, camera, token, error));
+                error => EventsHelper.Fire(EventUpdateCamera, camera, token, error));
         }
 
         public void RenameChannelAsync(UICamera camera, string newName, AsynchTransactionData token)
         {
             doAsync("RenameChannelAsync_" + camera.ID.ToStringShort(), () => RenameChannel(camera, newName),
-                error => EventsHelper.Fire(EventUpdateCameraCompleted, camera, token, error));
+                error => EventsHelper.Fire(EventUpdateCamera, camera, token, error));
         }
 
         public void RenameVideoServerAsync(UICamera camera, string newName, AsynchTransactionData token)
         {
             doAsync("RenameVideoServerAsync_" + camera.ID.ToStringShort(), () => RenameVideoServer(camera, newName),
-                error => EventsHelper.Fire(EventUpdateCameraCompleted, camera, token, error));
+                error => EventsHelper.Fire(EventUpdateCamera, camera, token, error));
         }
 
         public void GetCameraRulesAsync(UICamera camera, object token)
@@ -179,13 +167,13 @@ namespace TelviTec.FusionView.UILogic
         {
             UIRule rule = null;
             doAsync("GetRuleAsync_" + ruleId.ToStringShort(), () => rule = GetRule(ruleId),
-                error => EventsHelper.Fire(EventGetRuleCompleted, (Object)rule, token, error));
+                error => EventsHelper.Fire(EventGetUIObject, (Object)rule, token, error));
         }
 
         public void UpdateRuleAsync(UIRule rule)
         {
             doAsync("UpdateRuleAsync_" + rule.Name, () => UpdateRule(rule),
-                error => EventsHelper.Fire(EventUpdateRuleCompleted, rule, error));
+                error => EventsHelper.Fire(EventUpdateRule, rule, error));
         }
 
         public void PtzGetPresetsAsync(ServerViqID cameraId)

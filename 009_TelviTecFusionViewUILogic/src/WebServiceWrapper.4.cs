@@ -455,15 +455,15 @@ namespace TelviTec.FusionView.UILogic
                             {
                                 case AsyncTransactionType.GetCameraAsync:
                                     eventName = "GetCameraAsync";
-                                    evToFire = EventGetCameraCompleted;
+                                    evToFire = EventGetCamera;
                                     break;
                                 case AsyncTransactionType.GetVideoServerEssentialsAsync:
                                     eventName = "GetVideoServerWithNoSoisAsync";
-                                    evToFire = EventGetCameraCompleted;
+                                    evToFire = EventGetCamera;
                                     break;
                                 case AsyncTransactionType.GetCameraGroupContentAsync:
                                     eventName = "GetCameraFor_GetCameraGroupContent";
-                                    evToFire = EventGetCameraForGroupContentCompleted;
+                                    evToFire = EventGetCameraFor_GetCameraGroupContent;
                                     break;
                                 default:
                                     Logger.Fail("Invalid asynchronous transaction type");
@@ -497,7 +497,7 @@ namespace TelviTec.FusionView.UILogic
                             // user.
                             if (camera != null && camera.IsLoggedIn)
                             {
-                                EventGetCameraCompletedLoggedIn.Fire(camera);                                
+                                EventGetCameraCompleted_LoggedIn.Fire(camera);                                
                             }
                         },
                         System.Threading.ThreadPriority.BelowNormal);
