@@ -81,7 +81,8 @@ namespace TelviTec.FusionView.Controls
         {
             if (_settingsMgr != null && _held != null)
             {
-                _settingsMgr.SaveNotificationServers(_edited);
+                // The manager takes the saved servers out of the list it is handed; the page keeps its own.
+                _settingsMgr.SaveNotificationServers(new List<UINotificationServerConfig>(_edited));
             }
         }
     }
