@@ -35,6 +35,10 @@ namespace TelviTec.FusionView
             _viewAlarmingCameras = Utilities.Config.GetInstance().LivePopup;
             _timeline.SetTime(DateTime.Now.AddHours(-1), DateTime.Now);
             IncidentManager.GetInstance().EventIncidentAdded += on_EventIncidentAdded;
+            // The live popup's alarm buttons ask the live area to play its latest incident, or to
+            // switch to the incidents view.
+            LivePopup.EventLivePopupOpenSingleAlarm += id => Dispatcher.BeginInvoke((Action)(() => on_IncidentClick(null, id)));
+            LivePopup.EventLivePopupOpenAlarmList += camera => Dispatcher.BeginInvoke((Action)(() => ((MainWindow)App.Current.MainWindow).IncidentsToggle.IsChecked = true));
         }
 
         public void SetViewAlarmingCameras(bool view)

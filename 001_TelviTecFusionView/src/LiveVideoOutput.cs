@@ -32,6 +32,7 @@ namespace TelviTec.FusionView
         {
             _layout = LiveVideoCameraInfo.LoadLiveVideoOutputLayout();
             SecurityManager.GetInstance().EventUserLoggedOnToCamera += on_EventUserLoggedOnToCamera;
+            LivePopup.EventLivePopupAddToLive += camera => Dispatcher.BeginInvoke((System.Action)(() => addToLayout(camera)));
             EventBroadcaster.EventPauseLiveVideo += delegate(bool pause) { Dispatcher.BeginInvoke((System.Action)(() => HandleIsVisibleChanged(!pause))); };
         }
 
@@ -64,6 +65,28 @@ namespace TelviTec.FusionView
                 _layout.Add(new LiveVideoCameraInfo(camera.ID.ToString(), camera.Name, _layout.Count, 1));
                 addTile(camera);
             }
+            LiveVideoCameraInfo.RecordLiveVideoOutputLayout(_layout);
+        }
+
+        /// <summary>
+        /// The tiles close with the session; the layout stays for the next logon.
+        /// </summary>
+        public override void OnUserLoggedOff()
+        {
+            base.OnUserLoggedOff();
+            Dispatcher.BeginInvoke((System.Action)delegate
+            {
+                foreach (string id in new List<string>(_tiles.Keys))
+                    removeTile(id);
+            });
+        }
+
+        private void addToLayout(UICamera camera)
+        {
+            if (camera == null || _tiles.ContainsKey(camera.ID.ToString()))
+                return;
+            _layout.Add(new LiveVideoCameraInfo(camera.ID.ToString(), camera.Name, _layout.Count, 1));
+            addTile(camera);
             LiveVideoCameraInfo.RecordLiveVideoOutputLayout(_layout);
         }
 
