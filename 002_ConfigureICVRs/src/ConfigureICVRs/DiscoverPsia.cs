@@ -19,8 +19,7 @@ namespace ConfigureICVRs
 		private const int MILLISECONDS_TO_WAIT_FOR_RESPONSES = 5000;
 		private const byte TYPE_A = 1, TYPE_PTR = 12, TYPE_TXT = 16;
 
-		public delegate void PsiaCameraDiscoveredDelegate(string ip, string mac);
-		public event PsiaCameraDiscoveredDelegate EventPsiaCameraDiscovered;
+		public event DiscoverCyvitix.PsiaCameraDiscoveredDelegate EventPsiaCameraDiscovered;
 
 		TelviTec.FusionView.Utilities.Logger _log = TelviTec.FusionView.Utilities.Logger.GetInstance();
 
