@@ -231,8 +231,8 @@ namespace TelviTec.FusionView.UILogic
             {
                 // set the new value and send property changed event
                 origValue = newValue;
-                // Stored as Boolean.ToString(), that is "True" or "False".
-                _settingsMgr[valueName] = origValue.ToString();
+                // Stored as "true" or "false", the form the settings provider reads back.
+                _settingsMgr[valueName] = origValue ? "true" : "false";
                 NotifyPropertyChanged(propertyName);
             }
         }
