@@ -45,11 +45,6 @@ namespace TelviTec.FusionView.UILogic
             return root;
         }
 
-        public void Clear()
-        {
-            _root = null;
-        }
-
         /// <summary>
         /// Every node below the root, depth first, the root itself not included.
         /// </summary>
