@@ -328,52 +328,35 @@ namespace TelviTec.FusionView.UILogic
         /// <summary>
         /// Copies the export to the target folder: everything when selected is null, else the
         /// resources, the given media and folder files and the selected list as the evidence file.
-        /// progress is called per file; false from it stops the copy. Returns false if stopped.
+        /// progress is called per file, as MiscUtils.CopyDirectory calls it: true from it stops the
+        /// copy. Returns true if stopped, as the progress window takes it.
         /// </summary>
         public bool CopyTo(string targetFolder, ExportedItems selected, List<string> mediaFiles, List<string> folderFiles, MiscUtils.ProgressDelegate progress)
         {
             if (selected == null)
             {
-                return copyTree(_items.Path, targetFolder, progress);
+                return Directory.Exists(_items.Path) && MiscUtils.CopyDirectory(new DirectoryInfo(_items.Path), new DirectoryInfo(targetFolder), progress);
             }
-            if (!copyTree(Path.Combine(_items.Path, ResourcesFolderName), Path.Combine(targetFolder, ResourcesFolderName), progress))
-                return false;
+            DirectoryInfo resources = new DirectoryInfo(Path.Combine(_items.Path, ResourcesFolderName));
+            if (resources.Exists && MiscUtils.CopyDirectory(resources, new DirectoryInfo(Path.Combine(targetFolder, ResourcesFolderName)), progress))
+                return true;
             string targetMedia = Path.Combine(targetFolder, MediaFolderName);
             Directory.CreateDirectory(targetMedia);
             foreach (string file in mediaFiles)
             {
                 if (File.Exists(file))
                     File.Copy(file, Path.Combine(targetMedia, Path.GetFileName(file)), true);
-                if (progress != null && !progress())
-                    return false;
+                if (progress != null && progress())
+                    return true;
             }
             foreach (string file in folderFiles)
             {
                 File.Copy(file, Path.Combine(targetFolder, Path.GetFileName(file)), true);
-                if (progress != null && !progress())
-                    return false;
+                if (progress != null && progress())
+                    return true;
             }
             File.WriteAllText(Path.Combine(targetFolder, ItemsFileName), Util.SerializeObjectToXmlString(selected));
-            return progress == null || progress();
-        }
-
-        private static bool copyTree(string source, string target, MiscUtils.ProgressDelegate progress)
-        {
-            if (!Directory.Exists(source))
-                return true;
-            Directory.CreateDirectory(target);
-            foreach (string file in Directory.GetFiles(source))
-            {
-                File.Copy(file, Path.Combine(target, Path.GetFileName(file)), true);
-                if (progress != null && !progress())
-                    return false;
-            }
-            foreach (string dir in Directory.GetDirectories(source))
-            {
-                if (!copyTree(dir, Path.Combine(target, Path.GetFileName(dir)), progress))
-                    return false;
-            }
-            return true;
+            return progress != null && progress();
         }
 
         private void save()
