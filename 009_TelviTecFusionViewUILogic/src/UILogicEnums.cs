@@ -118,7 +118,6 @@ namespace TelviTec.FusionView.UILogic
     {
         Pending,
         Completed,
-        Failed,
         Unavailable,
     }
 
