@@ -239,7 +239,7 @@ namespace TelviTec.FusionView.Utilities
         /// Reads a time written in neutral culture, such as "2024/05/31 13:45:00". With isUtc the
         /// text is taken as UTC and the result has Kind Utc.
         /// </summary>
-        public static DateTime GetTimeFromString(string text, bool isUtc)
+        public static DateTime GetTimeFromString(string text, bool isUtc = false)
         {
             if (isUtc)
                 return DateTime.Parse(text, NeutralCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);

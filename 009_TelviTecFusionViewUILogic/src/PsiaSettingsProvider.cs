@@ -2754,7 +2754,7 @@ namespace TelviTec.FusionView.UILogic
             Time t = new Time();
             t.timeZone = getString(PREFIX_TIME + ".Timezone");
 
-            t.localTime = Util.GetTimeFromString(getString(PREFIX_TIME + ".DateTime"), false);
+            t.localTime = Util.GetTimeFromString(getString(PREFIX_TIME + ".DateTime"));
             t.timeMode = (getBool(PREFIX_TIME + ".EnableNTP") ? TimeMode.NTP : TimeMode.manual);
             t.CyvitixTime = new CyvitixTime();
             t.CyvitixTime.ntpDhcpSpecified = true;
