@@ -138,23 +138,6 @@ namespace TelviTec.FusionView.UILogic
         JpegFile = ServerNotificationServerDataTypeMask.Jpeg,
         CreateSubdirectories = 16,
     }
-
-    /// <summary>
-    /// The default shapes of a new region and a new line, in camera coordinates (the drawing
-    /// controls above this library use the same ones).
-    /// </summary>
-    internal static class SOIDraw
-    {
-        public static List<Point> GetFullDefaultROIInCameraCoordinates(double width, double height)
-        {
-            return new List<Point> { new Point(0, 0), new Point(width, 0), new Point(width, height), new Point(0, height) };
-        }
-
-        public static List<Point> GetDefaultLineInCameraCoordinates(double width, double height)
-        {
-            return new List<Point> { new Point(System.Math.Round(width / 4), System.Math.Round(height / 2)), new Point(System.Math.Round(width * 3 / 4), System.Math.Round(height / 2)) };
-        }
-    }
 }
 
 namespace TelviTec.FusionView.UILogic

@@ -5,9 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using TelviTec.FusionView.UILogic;
 
-namespace TelviTec.FusionView.Controls
+namespace TelviTec.FusionView.UILogic
 {
     /// <summary>
     /// The drawn shape of a scene-of-interest region (ROIPolygon, LOIDraw) on a drawing canvas.
