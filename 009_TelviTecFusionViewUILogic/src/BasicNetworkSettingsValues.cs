@@ -121,7 +121,7 @@ namespace TelviTec.FusionView.UILogic
             AuthenticationChanged = Authentication != original.Authentication;
         }
 
-        private static bool? yesNo(string text)
+        internal static bool? yesNo(string text)
         {
             if (text == UIText.Get("Yes"))
                 return true;
@@ -130,7 +130,7 @@ namespace TelviTec.FusionView.UILogic
             return null;
         }
 
-        private static string common(string mine, string theirs)
+        internal static string common(string mine, string theirs)
         {
             return mine == theirs ? mine : "";
         }

@@ -230,8 +230,8 @@ namespace TelviTec.FusionView.UILogic
         public void InitFromSettings(MaintenanceDateTimeSettings settings)
         {
             TimeZone = settings.TimeZone;
-            EnableNtp = yesNo(settings.EnableNtp);
-            UseDhcpForNtp = yesNo(settings.UseDhcpForNtp);
+            EnableNtp = BasicNetworkSettingsValues.yesNo(settings.EnableNtp);
+            UseDhcpForNtp = BasicNetworkSettingsValues.yesNo(settings.UseDhcpForNtp);
             NtpServer = settings.NtpServer;
             string time = settings.CameraTime;
             Date = Util.Rip(ref time, " ");
@@ -245,10 +245,10 @@ namespace TelviTec.FusionView.UILogic
         {
             if (EnableNtp != other.EnableNtp) EnableNtp = null;
             if (UseDhcpForNtp != other.UseDhcpForNtp) UseDhcpForNtp = null;
-            TimeZone = common(TimeZone, other.TimeZone);
-            NtpServer = common(NtpServer, other.NtpServer);
-            Date = common(Date, other.Date);
-            Time = common(Time, other.Time);
+            TimeZone = BasicNetworkSettingsValues.common(TimeZone, other.TimeZone);
+            NtpServer = BasicNetworkSettingsValues.common(NtpServer, other.NtpServer);
+            Date = BasicNetworkSettingsValues.common(Date, other.Date);
+            Time = BasicNetworkSettingsValues.common(Time, other.Time);
         }
 
         /// <summary>
@@ -271,20 +271,6 @@ namespace TelviTec.FusionView.UILogic
         public void CheckTimeZoneChanged(DateTimeSettingsValues original)
         {
             TimeZoneChanged = TimeZone != original.TimeZone;
-        }
-
-        private static bool? yesNo(string text)
-        {
-            if (text == UIText.Get("Yes"))
-                return true;
-            if (text == UIText.Get("No"))
-                return false;
-            return null;
-        }
-
-        private static string common(string mine, string theirs)
-        {
-            return mine == theirs ? mine : "";
         }
     }
 }
