@@ -1,7 +1,7 @@
 using TelviTec.FusionView.UILogic;
 using Xunit;
 
-namespace FusionView.Tests.Controls
+namespace FusionView.Tests.UILogic
 {
     // The maintenance page edits the date/time of several devices at once: it shows what they
     // share and applies only what the user changed.
