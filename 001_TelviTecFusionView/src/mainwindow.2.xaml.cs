@@ -604,9 +604,16 @@ namespace TelviTec.FusionView
                     _softZoomContextWindow.ContentRendered += on_softZoomContextWindowContentRendered;
                     _softZoomContextWindow.EventSoftZoomContextEnableChanged += on_EventSoftZoomContextEnableChanged;
                 }
+                // The master records this extension's session only when told, and sends it
+                // commands only then.
+                _evm.NotifyExtensionStarted(true.ToString());
             }
             
             SearchManager.GetInstance().EventCriterionChanged += on_EventSearchCriterionChanged;
+
+            // Notifications (incidents, camera states, search results, peer-to-peer messages)
+            // arrive only while polling runs; cleanupBeforeLogin stops it.
+            _wsw.StartPolling(Config.PollingPeriodSecs);
         }
 
         /// <summary>

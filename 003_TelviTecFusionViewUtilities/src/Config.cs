@@ -213,7 +213,17 @@ namespace TelviTec.FusionView.Utilities
 
         public string GetExtendedLiveViewPositionFile() { return Path.Combine(GetConfigFolder(), "ExtendedLiveViewPosition.xml"); }
 
-        public string GetLiveVideoLayoutFile() { return Path.Combine(GetConfigFolder(), "LiveVideoLayout.xml"); }
+        /// <summary>
+        /// Each view process keeps its own wall: an extension's file is named as its log is
+        /// ("Ext1-LiveVideoLayout.xml"), the master's stays LiveVideoLayout.xml.
+        /// </summary>
+        public string GetLiveVideoLayoutFile()
+        {
+            string name = "LiveVideoLayout.xml";
+            if (!MiscUtils.IsMasterProcess)
+                name = string.Format("Ext{0}-{1}", MiscUtils.InstanceID, name);
+            return Path.Combine(GetConfigFolder(), name);
+        }
 
         #endregion
 
