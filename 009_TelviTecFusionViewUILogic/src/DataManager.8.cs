@@ -435,6 +435,9 @@ namespace TelviTec.FusionView.UILogic
             if (notify)
             {
                 EventsHelper.Fire(_eventCameraCreated, camera);
+                // The state it came with is handled as a change would be: a Connected camera is
+                // logged in by the security manager.
+                EventsHelper.Fire(_eventCameraStateChanged, camera);
             }
             return camera;
         }
