@@ -21,6 +21,9 @@ namespace TelviTec.FusionView.ControlLib
     public class UserGrouppedCameraList : ListBox
     {
         private List<UICamera> _cameras = new List<UICamera>();
+        // The cameras of the selected items, kept as a plain list so that a worker thread can read
+        // it (an item's Tag can be read on the UI thread only).
+        private List<UICamera> _selectedCameras = new List<UICamera>();
 
         /// <summary>(item that left the selection, item that joined it); one of them is null.</summary>
         public event GenericEventHandler<ListBoxItem, ListBoxItem> EventSelectionChanged;
@@ -44,14 +47,7 @@ namespace TelviTec.FusionView.ControlLib
 
         public List<UICamera> SelectedCameras
         {
-            get
-            {
-                List<UICamera> cameras = new List<UICamera>();
-                foreach (ListBoxItem item in SelectedItems)
-                    if (item.Tag is UICamera)
-                        cameras.Add((UICamera)item.Tag);
-                return cameras;
-            }
+            get { return new List<UICamera>(_selectedCameras); }
         }
 
         public UICamera SelectedCamera
@@ -85,6 +81,11 @@ namespace TelviTec.FusionView.ControlLib
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
+            List<UICamera> cameras = new List<UICamera>();
+            foreach (ListBoxItem item in SelectedItems)
+                if (item.Tag is UICamera)
+                    cameras.Add((UICamera)item.Tag);
+            _selectedCameras = cameras;
             base.OnSelectionChanged(e);
             foreach (object removed in e.RemovedItems)
                 EventSelectionChanged?.Invoke(removed as ListBoxItem, null);
