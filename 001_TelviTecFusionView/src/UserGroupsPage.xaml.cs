@@ -131,6 +131,7 @@ namespace TelviTec.FusionView
                 // Supervisor permissions can't be edited, show the prompt
                 else if (this.xUserGroupList.SelectedIndex == INDEX_SUPERVISORS)
                 {
+                    xPrompt.Text = UIText.Get("SupervisorPermissionsCannotBeEdited");
                     xPrompt.Visibility = Visibility.Visible;
                 }
             }

@@ -1,14 +1,15 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
+using TelviTec.FusionView.Resources;
 using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.Utilities;
 
 namespace TelviTec.FusionView.ControlLib
 {
     /// <summary>
-    /// Base of a page of the user management window. A page tells the window when it shows or
-    /// closes its "operation in progress" message and when the camera list must be read again;
-    /// both events are static, so the window hears every page.
+    /// Base of a page of the user management window. A page shows and closes its "operation in
+    /// progress" message and tells the window when it does so and when the camera list must be
+    /// read again; both events are static, so the window hears every page.
     /// </summary>
     public class UserManagementPage : UserControl
     {
@@ -23,11 +24,13 @@ namespace TelviTec.FusionView.ControlLib
 
         protected void showInfoMessage()
         {
+            InfoMessageWindow.ShowMessageOnTop(UIText.Get("OperationIsInProgress") + "...");
             EventShowInfoMessageChanged?.Invoke(this, true);
         }
 
         protected void closeInfoMessage()
         {
+            InfoMessageWindow.CloseMessage();
             EventShowInfoMessageChanged?.Invoke(this, false);
         }
 
