@@ -47,6 +47,9 @@ namespace TelviTec.FusionView.UILogic
             _wsw.EventImportCameraCompleted += on_wsw_EventImportCameraCompleted;
             _wsw.EventUpdateCameraConnectionCompleted += on_wsw_EventUpdateCameraConnectionCompleted;
             _wsw.EventPtzGetPresetsCompleted += on_wsw_EventPtzGetPresetsCompleted;
+            // The rule manager takes the rules first, so the other listeners find them known.
+            EventGetCameraRules += _ruleManager.CameraRulesReceivedHandler;
+            EventGetCameraRulesFor_GetRulesForCameraGroup += _ruleManager.CameraRulesForGroupReceivedHandler;
         }
 
         #endregion Wrapper events
