@@ -154,6 +154,14 @@ namespace TelviTec.FusionView.UILogic
                 _camera.data = new ServerCameraData();
             }
             UpdateImageUri();
+            foreach (ServerRoi roi in _camera.rois ?? new ServerRoi[0])
+            {
+                _rois.Add(new UIRoi(roi));
+            }
+            foreach (ServerLoi loi in _camera.lois ?? new ServerLoi[0])
+            {
+                _lois.Add(new UILoi(loi));
+            }
         }
 
         private static DataManager dm
@@ -1027,13 +1035,19 @@ namespace TelviTec.FusionView.UILogic
             copy._isEnabled = _isEnabled;
             copy._resolutionWidth = _resolutionWidth;
             copy._resolutionHeight = _resolutionHeight;
+            // The copy holds this camera's regions and lines, not those its server object lists.
+            copy._rois.Clear();
+            copy._lois.Clear();
             foreach (UIRoi roi in _rois)
             {
                 copy._rois.Add((UIRoi)roi.Clone());
             }
             foreach (UILoi loi in _lois)
             {
-                copy._lois.Add((UILoi)loi.Clone());
+                // A cloned line has no id; it takes the original's, so the edit updates it.
+                UILoi loiCopy = (UILoi)loi.Clone();
+                loiCopy.UpdateFrom(loi);
+                copy._lois.Add(loiCopy);
             }
             return copy;
         }
@@ -1063,6 +1077,13 @@ namespace TelviTec.FusionView.UILogic
             }
             _rebooting = false;
             _initialized = _initialized || other._initialized;
+            // The regions and lines the server lists: known ones take its data, others are added.
+            foreach (UISoi soi in other.AllSois)
+            {
+                UISoi known = AllSois.FirstOrDefault(s => s.ID != null && s.ID.Equals(soi.ID));
+                if (known != null) known.UpdateFrom(soi);
+                else if (soi is UIRoi) AddRoi(soi as UIRoi); else AddLoi(soi as UILoi);
+            }
             NotifyPropertyChanged("Name");
             NotifyPropertyChanged("State");
             UpdateImageUri();
