@@ -48,9 +48,14 @@ namespace TelviTec.FusionView.UILogic
             return FindRule(ruleId) ?? GetRule(ruleId);
         }
 
+        /// <summary>
+        /// The rules that watch the SOI; null while the rules of its camera aren't known.
+        /// </summary>
         public List<UIRule> FindRulesForSoi(UISoi soi)
         {
-            return _ruleManager.AllKnownRules.Where(r => r != null && r.SoiId != null && r.SoiId.Equals(soi.ID)).ToList();
+            UICamera camera = FindCameraForSoi(soi);
+            List<UIRule> rules = camera == null ? null : FindRulesForCamera(camera);
+            return rules == null ? null : rules.Where(r => r != null && r.SoiId != null && r.SoiId.Equals(soi.ID)).ToList();
         }
 
         #endregion Rules
@@ -110,7 +115,8 @@ namespace TelviTec.FusionView.UILogic
             UICamera camera = FindCamera(editedCamera.ID);
             if (camera == null)
             {
-                return null;
+                errors.Add(new CyvitixError("ErrInvalidParameter", editedCamera.Name));
+                return errors;
             }
             foreach (UISoi soi in editedCamera.AllSois)
             {
