@@ -375,7 +375,7 @@ namespace TelviTec.FusionView.ControlLib
             base.OnPreviewMouseLeftButtonDown(e);
             TreeViewItem item = itemAt(e.OriginalSource as DependencyObject);
             TreeNode node = item == null ? null : item.DataContext as TreeNode;
-            if (node == null || !isAddingClick() || !CheckOperationsAllowed(node))
+            if (node == null || !isAddingClick() || !CheckOperationsAllowed(node) || onExpander(item))
                 return;
             if (_selectedNodes.Contains(node))
             {
@@ -428,6 +428,13 @@ namespace TelviTec.FusionView.ControlLib
             while (element != null && !(element is TreeViewItem))
                 element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
             return element as TreeViewItem;
+        }
+
+        /// <summary>True while the mouse is over the item's expander, whose click only opens or closes it.</summary>
+        private static bool onExpander(TreeViewItem item)
+        {
+            ToggleButton expander = item.Template == null ? null : item.Template.FindName("Expander", item) as ToggleButton;
+            return expander != null && expander.IsMouseOver;
         }
 
         private static void expandAll(TreeViewItem item)
