@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Controls.Primitives;
+using TelviTec.FusionView.ControlLib;
 using TelviTec.FusionView.Controls;
 using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.Utilities;
@@ -19,10 +21,12 @@ namespace TelviTec.FusionView
         private readonly DataManager _dm = DataManager.GetInstance();
         private List<LiveVideoCameraInfo> _layout = new List<LiveVideoCameraInfo>();
         private bool _isShown = true;
+        private bool _selectionChanged;
 
         public LiveVideoOutput()
         {
             Content = _wall;
+            EventSelectedCamerasChanged += cameras => _selectionChanged = true;
         }
 
         /// <summary>
@@ -51,10 +55,16 @@ namespace TelviTec.FusionView
             }
         }
 
+        /// <summary>
+        /// The wall is rebuilt from the selection only when the base reports the selected cameras
+        /// changed, so re-selecting the same nodes when the Live view comes back keeps the tiles
+        /// and their sizes.
+        /// </summary>
         public override void OnCameraNodesSelected(TreeNodesCollection selectedNodes)
         {
+            _selectionChanged = false;
             base.OnCameraNodesSelected(selectedNodes);
-            if (SelectedCameras.Count == 0)
+            if (!_selectionChanged || SelectedCameras.Count == 0)
                 return;
 
             foreach (string id in new List<string>(_tiles.Keys))
@@ -66,6 +76,24 @@ namespace TelviTec.FusionView
                 addTile(camera);
             }
             LiveVideoCameraInfo.RecordLiveVideoOutputLayout(_layout);
+        }
+
+        /// <summary>
+        /// A double-clicked camera, or each camera of a double-clicked group, joins the wall.
+        /// </summary>
+        public override void OnCameraTreeDoubleClick(object sender, RoutedEventArgs e)
+        {
+            CameraTree tree = sender as CameraTree;
+            if (tree == null)
+                return;
+            foreach (TreeNode node in tree.SelectedTreeNodes)
+            {
+                UICameraGroup group = node.Tag as UICameraGroup;
+                if (group != null)
+                    group.AllCameraIDs.ForEach(id => addToLayout(_dm.FindCamera(id)));
+                else
+                    addToLayout(node.Tag as UICamera);
+            }
         }
 
         /// <summary>
@@ -108,6 +136,21 @@ namespace TelviTec.FusionView
             LiveVideoCamera tile = new LiveVideoCamera(camera);
             _tiles[id] = tile;
             _wall.Children.Add(tile);
+            // The tile takes its span from the layout; the size buttons and X change the layout.
+            tile.Resize(_layout.Find(info => info.CameraID == id).Span);
+            tile.HasMenu = true;
+            tile.ResizeClicked += (sender, e) =>
+            {
+                tile.Resize(e.Span);
+                _layout.Find(info => info.CameraID == id).Span = e.Span;
+                LiveVideoCameraInfo.RecordLiveVideoOutputLayout(_layout);
+            };
+            tile.CloseClicked += delegate
+            {
+                removeTile(id);
+                _layout.RemoveAll(info => info.CameraID == id);
+                LiveVideoCameraInfo.RecordLiveVideoOutputLayout(_layout);
+            };
             tile.Loaded += delegate { if (_isShown) tile.Play(); };
         }
 
