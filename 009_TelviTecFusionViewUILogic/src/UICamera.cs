@@ -23,7 +23,6 @@ namespace TelviTec.FusionView.UILogic
         public const int FLIR = ServerCameraCapability.IS_FLIR;
         public const int PSIA = ServerCameraCapability.IS_PSIA2;
         // The server has no bits for these; the client keeps them above the server's.
-        public const int PTZ_PRESETS = 0x10000;
         public const int TBE = 0x20000;
         public const int CONTINUOUS_AUDIO = 0x40000;
     }
@@ -135,7 +134,6 @@ namespace TelviTec.FusionView.UILogic
         private bool _isMonitoringAlarms = true;
         private bool _rebooting;
         private bool? _isEnabled;
-        private int _failureCode;
         private int _resolutionWidth;
         private int _resolutionHeight;
         private string _message = "";
@@ -408,7 +406,7 @@ namespace TelviTec.FusionView.UILogic
         public bool IsIpCamera { get { return !IsChannel && !IsVideoServer && !IsFoundation && !IsEncoder; } }
         public bool IsSeawolf { get { return IsIpCamera && IsMegapixel && IsPsia2; } }
         public bool IsPtz { get { return has(SvsCapabilities.PTZ); } }
-        public bool IsSupportingPtzPresets { get { return has(SvsCapabilities.PTZ_PRESETS) || (IsVideoServer && SubCameras.Any(c => c.IsPtz)); } }
+        public bool IsSupportingPtzPresets { get { return IsPtz || (IsVideoServer && SubCameras.Any(c => c.IsPtz)); } }
         public bool IsSupportingTBE { get { return has(SvsCapabilities.TBE); } }
         public bool HasAudioInput { get { return has(SvsCapabilities.AUDIO_IN); } }
         public bool HasAudioOutput { get { return has(SvsCapabilities.AUDIO_OUT); } }
@@ -538,10 +536,13 @@ namespace TelviTec.FusionView.UILogic
             return IsPsia && !IsChannel;
         }
 
+        /// <summary>
+        /// The server's failure code for the camera (ServerCameraFailure).
+        /// </summary>
         public int FailureCode
         {
-            get { return _failureCode; }
-            set { _failureCode = value; }
+            get { return _camera.failure; }
+            set { _camera.failure = value; }
         }
 
         public bool Initialized
