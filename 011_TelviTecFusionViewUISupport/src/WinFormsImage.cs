@@ -222,9 +222,11 @@ namespace TelviTec.FusionView.WindowsFormsControls
 
 		void showPanels()
 		{
+			// The zoom panel shows on hover for every camera: on a PTZ camera it is the PTZ
+			// zoom/home control (EnableZoom, the crop, is off there).
 			if (_zoomHost != null)
 			{
-				_zoomHost.Visible = IsHovered && EnableZoom;
+				_zoomHost.Visible = IsHovered;
 			}
 			if (_ptzHost != null)
 			{
