@@ -206,7 +206,8 @@ namespace TelviTec.FusionView.UILogic
 
         /// <summary>
         /// A request for an output still in flight is postponed (mayPostponeManualAlarmRequest)
-        /// and sent once the current one completes. PSIA devices are asked directly.
+        /// and sent once the current one completes. An output with an IO id is asked of the PSIA
+        /// device directly; without one the server switches the camera's alarm output.
         /// </summary>
         private void setManualAlarmOutputAsync(ServerViqID cameraId, string ioid, int onOrOff)
         {
@@ -215,7 +216,7 @@ namespace TelviTec.FusionView.UILogic
                 return;
             }
             bool on = onOrOff == REQUEST_PENDING;
-            bool isPsia = !string.IsNullOrEmpty(ioid) || UIProxy.IsPsia2(cameraId);
+            bool isPsia = !string.IsNullOrEmpty(ioid);
             doAsync((on ? "" : "De") + "ActivateManualAlarmOutputAsync_" + cameraId.ToStringShort(), () =>
             {
                 if (isPsia && on) PsiaProxy.Me.ActivateManualAlarmOutput(cameraId, ioid);
