@@ -12,13 +12,17 @@ namespace TelviTec.FusionView
     /// part): the incidents raised since the start, placed on a TimelinePanel that follows the
     /// current time. Clicking an incident plays it; clicking a crowded spot opens SelectIncident
     /// with its incidents. While viewing alarming cameras is on, a new active incident opens its
-    /// camera's live popup.
+    /// camera's live popup, unless the popup is pinned, has shown a camera for less than the
+    /// minimum live popup time, or (with "no live popup for alarms in a row") the alarm follows
+    /// one of the same camera.
     /// </summary>
     public class LiveVideoIncidents : UserControl
     {
         private static LiveVideoIncidents _me;
         private readonly TimelinePanel _timeline = new TimelinePanel();
         private bool _viewAlarmingCameras;
+        private ServerViqID _lastAlarmCameraID;
+        private DateTime _popupOpenedAt;
 
         public static LiveVideoIncidents Me { get { return _me; } }
 
@@ -62,11 +66,16 @@ namespace TelviTec.FusionView
                 _timeline.AddIncident(incident);
                 if (_viewAlarmingCameras && incident.Active == true)
                 {
+                    Utilities.Config config = Utilities.Config.GetInstance();
+                    bool inRow = incident.PrimaryCameraID == _lastAlarmCameraID;
+                    _lastAlarmCameraID = incident.PrimaryCameraID;
                     UICamera camera = DataManager.GetInstance().FindCamera(incident.PrimaryCameraID);
-                    if (camera != null)
+                    if (camera != null && !LivePopup.IsPinned && !(inRow && config.LivePopupUnlessInRow)
+                        && (LivePopup.MyCamera == null || DateTime.Now >= _popupOpenedAt.AddSeconds(config.LivePopupMinimumTime)))
                     {
                         LivePopup.LatestIncident = incident;
                         LivePopup.OpenWithCamera(camera);
+                        _popupOpenedAt = DateTime.Now;
                     }
                 }
             });
