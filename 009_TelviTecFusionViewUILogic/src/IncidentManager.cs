@@ -299,19 +299,20 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// Records the operator's verdict on a teaching alarm and acknowledges the alarm itself
-        /// when the client still knows it.
+        /// Records the operator's verdict on a teaching alarm and acknowledges the alarm itself:
+        /// through the client's incident list when it still knows the alarm, else by its id.
         /// </summary>
         public bool AcknowledgeIncident(UITrainingIncident incident, bool isFalseAlarm)
         {
             incident.IsTP = !isFalseAlarm;
             TrainingHelper.RecordTrainingIncident(incident);
             UIIncident alarm = GetIncidentFromID(incident.AlarmID);
-            if (alarm == null || alarm.Acknowledged)
+            if (alarm != null)
             {
-                return true;
+                return alarm.Acknowledged || AcknowledgeIncident(alarm, "", isFalseAlarm);
             }
-            return AcknowledgeIncident(alarm, "", isFalseAlarm);
+            _wsw.AcknowledgeIncident(incident.AlarmID, "", isFalseAlarm);
+            return true;
         }
 
         public void BatchAcknowledgeIncidentsAsync(List<UIIncident> incidents, string text, bool isFalseAlarm)
