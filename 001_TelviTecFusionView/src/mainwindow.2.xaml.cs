@@ -1419,6 +1419,7 @@ namespace TelviTec.FusionView
             }
 
             _im.EventIncidentAdded += onNewIncident;
+            _im.TakeAlarmRefreshesFrom(SearchManager.GetInstance());
             _sm.EventUserLoggedOnToFirstCamera += onUserLogggedOnToFirstCamera;
             _sm.EventUserLoggedOnToCamera += on_CameraLoginStatusChanged;
             _sm.EventUserLoggedOffCamera += on_CameraLoginStatusChanged;

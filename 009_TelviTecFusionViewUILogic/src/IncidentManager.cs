@@ -201,6 +201,19 @@ namespace TelviTec.FusionView.UILogic
             }
         }
 
+        /// <summary>
+        /// The incidents that a refresh of the alarms list finds (SearchManager hands them out per
+        /// camera) join the list; the main window calls this once, when it sets up the managers.
+        /// </summary>
+        public void TakeAlarmRefreshesFrom(SearchManager searchManager)
+        {
+            searchManager.EventIncidentCameraSearchResults += (cameraId, incidents) =>
+            {
+                if (searchManager.RefreshAlarmsInProgress)
+                    on_EventReceivedRecentIncidents(incidents);
+            };
+        }
+
         /// <summary>Runs on the GUI thread, as the incident table is bound to the grids.</summary>
         private void addOrUpdate(List<UIIncident> incidents)
         {
