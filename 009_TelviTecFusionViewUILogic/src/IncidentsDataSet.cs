@@ -37,6 +37,7 @@ namespace TelviTec.FusionView.UILogic
                 Columns.Add("Acknowledged", typeof(bool));
                 Columns.Add("FalseAlarm", typeof(bool));
                 Columns.Add("Restored", typeof(bool));
+                Columns.Add("Active", typeof(bool));
                 Columns.Add("Incident", typeof(object));
                 PrimaryKey = new DataColumn[] { Columns["ID"] };
             }
@@ -89,6 +90,7 @@ namespace TelviTec.FusionView.UILogic
                 this["Acknowledged"] = incident.Acknowledged;
                 this["FalseAlarm"] = incident.FalseAlarm;
                 this["Restored"] = incident.Restored;
+                this["Active"] = incident.Active == true;
                 this["Incident"] = incident;
             }
         }
