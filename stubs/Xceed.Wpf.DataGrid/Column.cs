@@ -1,5 +1,5 @@
 // Stand-in for the Xceed DataGrid for WPF (see Xceed.Wpf.DataGrid.csproj): a grid column, shown
-// through a WPF GridViewColumn bound to the item property named by FieldName.
+// through a WPF GridViewColumn bound to the item property (or DataRow field) named by FieldName.
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
@@ -19,7 +19,8 @@ namespace Xceed.Wpf.DataGrid
             set
             {
                 _fieldName = value;
-                ViewColumn.DisplayMemberBinding = new Binding(value);
+                // a DataRow (the item over a DataView) has its fields behind its indexer
+                ViewColumn.DisplayMemberBinding = new PriorityBinding { Bindings = { new Binding(value), new Binding("[" + value + "]") } };
                 if (ViewColumn.Header == null)
                     ViewColumn.Header = value;
             }
