@@ -90,20 +90,24 @@ namespace TelviTec.FusionView.UILogic
         /// <summary>Exports a camera's recorded video between two UTC times.</summary>
         public void Enqueue(ServerViqID cameraId, DateTime startUtc, DateTime endUtc, int offsetMinutes, object callback)
         {
-            enqueue(new ExportedItem(new NonEvent(cameraId.ToString(), startUtc, endUtc, offsetMinutes, CameraStreamID.BestQ), callback));
+            enqueue(new ExportedItem(new NonEvent(cameraId.ToStringShort(), startUtc, endUtc, offsetMinutes, CameraStreamID.BestQ), callback));
         }
 
         private static CameraEntity entityOf(UIIncident incident)
         {
-            string cameraId = incident.PrimaryCameraIdString;
-            DateTime start = incident.CameraStartTime;
-            DateTime end = incident.CameraEndTime ?? start.AddSeconds(incident.Duration);
+            string cameraId = incident.PrimaryCameraIdStringShort;
+            // the server's UTC times with the camera's offset, as the downloader and the other exports take them
+            ServerDate serverStart = incident.ServerStartTime ?? new ServerDate();
+            DateTime start = DateTime.SpecifyKind(serverStart.utcDate.GetValueOrDefault(), DateTimeKind.Utc);
+            int offset = serverStart.offsetMinutes;
+            DateTime end = incident.ServerEndTime != null
+                ? DateTime.SpecifyKind(incident.ServerEndTime.utcDate.GetValueOrDefault(), DateTimeKind.Utc) : start.AddSeconds(incident.Duration);
             if (incident.SystemAlarm)
             {
-                return new SystemEvent(cameraId, incident.ID.ToString(), start, 0, end, incident.Duration,
+                return new SystemEvent(cameraId, incident.ID.ToString(), start, offset, end, incident.Duration,
                     incident.Activity, incident.Acknowledged, incident.AcknowledgementNotes);
             }
-            return new RuleViolation(cameraId, incident.ID.ToString(), start, 0, end, incident.Duration,
+            return new RuleViolation(cameraId, incident.ID.ToString(), start, offset, end, incident.Duration,
                 incident.RuleName, incident.ObjectType, incident.SoiName, incident.Activity,
                 incident.Acknowledged, incident.FalseAlarm, incident.AcknowledgementNotes);
         }
@@ -157,25 +161,13 @@ namespace TelviTec.FusionView.UILogic
                 finish(item, !item.Playlist.Incomplete);
         }
 
+        /// <summary>The item counts once as done; its files' sizes were counted as each arrived.</summary>
         private void finish(ExportedItem item, bool success)
         {
-            long size = 0;
-            if (item.Playlist != null)
-            {
-                foreach (MediaFile file in item.Playlist.Items)
-                {
-                    if (file != null)
-                        size += file.Size;
-                }
-            }
             MiscUtils.DoInGuiThread(delegate
             {
                 item.Status = success ? ExportStatus.Completed : ExportStatus.Unavailable;
                 item.Enabled = true;
-                if (success)
-                    _items.IncrementCompletedCount(size);
-                else
-                    _items.AddIncompleteItemSize(size);
                 _items.CompletePendingItem();
                 save();
                 GenericEventHandler<ExportedItem> callback = item.ExportCompletionCallback as GenericEventHandler<ExportedItem>;
@@ -185,12 +177,13 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// Reads the folder's list when none is shown, or again with force; the counts are
-        /// rebuilt from the items found.
+        /// Reads the folder's list when none is shown, or again with force while no export is
+        /// still pending (the saved copy would overwrite it); the counts are rebuilt from the
+        /// items found.
         /// </summary>
         public void Refresh(bool force)
         {
-            if (_items.Count == 0 || force)
+            if (_items.Count == 0 || force && !new List<ExportedItem>(_items).Exists(i => i.Status == ExportStatus.Pending))
             {
                 ForceLoadCollection();
             }
