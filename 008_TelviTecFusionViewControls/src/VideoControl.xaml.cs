@@ -64,11 +64,12 @@ namespace TelviTec.FusionView.Controls
         }
 
         /// <summary>
-        /// A movie can be played only from a camera the program knows.
+        /// A network movie can be played only from a camera the program knows; a local movie
+        /// (imported, or of a deleted camera) also without one.
         /// </summary>
         public bool CheckMovieCamera(Movie movie)
         {
-            if (movie != null && movie.CameraID != null && DataManager.GetInstance().FindCamera(movie.CameraID) != null)
+            if (movie != null && (!movie.IsNetworkMovie || movie.CameraID != null && DataManager.GetInstance().FindCamera(movie.CameraID) != null))
             {
                 return true;
             }
