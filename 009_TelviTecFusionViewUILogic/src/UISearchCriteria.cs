@@ -26,7 +26,8 @@ namespace TelviTec.FusionView.UILogic
         public bool UseTimeInterval { get; set; }
         public int IntervalHours { get; set; }
 
-        public List<ServerViqID> CameraIds { get { return _cameraIds; } }
+        /// <summary>Null while no camera is chosen: all cameras.</summary>
+        public List<ServerViqID> CameraIds { get { return _cameraIds.Count > 0 ? _cameraIds : null; } }
         public bool UseCameras { get { return _cameraIds.Count > 0; } }
 
         public int ActivityType { get; set; }
@@ -56,15 +57,16 @@ namespace TelviTec.FusionView.UILogic
         public bool UseSceneChange { get; set; }
 
         /// <summary>
-        /// Clears every criterion; the search type stays. The time is the last hour.
+        /// Clears every criterion; the search type stays. The time is the last hour before the
+        /// search starts.
         /// </summary>
         public void Initialize()
         {
             EndTime = DateTime.Now;
             StartTime = EndTime.AddHours(-1);
             UseLocalCameraTime = false;
-            UseTimeInterval = false;
-            IntervalHours = 0;
+            UseTimeInterval = true;
+            IntervalHours = 1;
             _cameraIds.Clear();
             _targetIds.Clear();
             ActivityType = 0;
