@@ -25,7 +25,7 @@ namespace TelviTec.FusionView.UILogic
     /// </summary>
     public partial class DataManager
     {
-        /// <summary>The file the logical camera tree is kept in, under Config.AppStorageRootFolder.</summary>
+        /// <summary>The file the logical camera tree is kept in, in the storage folder.</summary>
         public const string CAMERA_TREE_FILE = "Cameras.xml";
 
         #region Wrapper events
@@ -364,7 +364,7 @@ namespace TelviTec.FusionView.UILogic
         public TreeNodeObject FindParentObject(ServerViqID id, bool groupsOnly)
         {
             UICamera camera = FindCamera(id);
-            if (!groupsOnly && camera != null && camera.ParentID != null)
+            if (!groupsOnly && camera != null && (camera.IsChannel || camera.IsSubFoundation))
             {
                 TreeNodeObject parent = FindTreeNodeObject(camera.ParentID);
                 if (parent != null)
@@ -440,21 +440,22 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// Writes the logical camera tree to CAMERA_TREE_FILE; nothing is written while no storage
-        /// folder is set.
+        /// Writes the logical camera tree to CAMERA_TREE_FILE in the storage folder.
         /// </summary>
         public static void SaveCameraTreeToFile()
         {
             DataManager dm = GetInstance();
-            if (dm._rootGroup == null || string.IsNullOrEmpty(Config.AppStorageRootFolder))
+            if (dm._rootGroup == null)
             {
                 return;
             }
             try
             {
+                string folder = Config.GetInstance().GetAppStorageRootFolder();
+                Directory.CreateDirectory(folder);
                 UIGroup tree = new UIGroup(dm._rootGroup);
                 XmlSerializer serializer = new XmlSerializer(typeof(UIGroup));
-                using (StreamWriter writer = new StreamWriter(Path.Combine(Config.AppStorageRootFolder, CAMERA_TREE_FILE)))
+                using (StreamWriter writer = new StreamWriter(Path.Combine(folder, CAMERA_TREE_FILE)))
                 {
                     serializer.Serialize(writer, tree);
                 }
@@ -462,6 +463,65 @@ namespace TelviTec.FusionView.UILogic
             catch (Exception ex)
             {
                 dm._log.WriteError("SaveCameraTreeToFile: {0}", ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Lays out the root group's cameras and logical subgroups as CAMERA_TREE_FILE keeps them;
+        /// its cameras are known and shown until the server's data updates them. False when there
+        /// is no file to read.
+        /// </summary>
+        public bool LoadCameraTreeFromFile()
+        {
+            string path = Path.Combine(Config.GetInstance().GetAppStorageRootFolder(), CAMERA_TREE_FILE);
+            if (_rootGroup == null || !File.Exists(path))
+            {
+                return false;
+            }
+            UIGroup tree;
+            try
+            {
+                using (StreamReader reader = new StreamReader(path))
+                {
+                    tree = (UIGroup)new XmlSerializer(typeof(UIGroup)).Deserialize(reader);
+                }
+            }
+            catch (Exception ex)
+            {
+                _log.WriteError("LoadCameraTreeFromFile: {0}", ex.Message);
+                return false;
+            }
+            tree.Heal();
+            UICameraTree.IsTryingToTrustCamerasFile = true;
+            try
+            {
+                addSavedGroup(tree, _rootGroup);
+            }
+            finally
+            {
+                UICameraTree.IsTryingToTrustCamerasFile = false;
+            }
+            RememberCamerasFromTree();
+            return true;
+        }
+
+        /// <summary>
+        /// Shows the saved folder's cameras in group (a camera no folder lists goes to the root) and
+        /// its subfolders as logical groups under it.
+        /// </summary>
+        private void addSavedGroup(UIGroup saved, UILogicalGroup group)
+        {
+            foreach (UIUnit unit in saved.Kids)
+            {
+                UICamera camera = unit.CreateCamera();
+                AddTreeNodeObjectToCollection(camera);
+                _cameraGrove.AddNode(camera);
+            }
+            foreach (UIGroup sub in saved.Subs)
+            {
+                UILogicalGroup subgroup = new UILogicalGroup(sub);
+                AddCameraGroup(subgroup, group.ID);
+                addSavedGroup(sub, subgroup);
             }
         }
 

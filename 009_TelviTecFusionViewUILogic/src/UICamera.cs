@@ -678,7 +678,7 @@ namespace TelviTec.FusionView.UILogic
         #region Relations
 
         /// <summary>
-        /// A channel's video server, a blade's foundation; null for anything else.
+        /// A channel's video server, a blade's foundation; for any other device its own ID.
         /// </summary>
         public ServerViqID ParentID
         {
@@ -696,7 +696,7 @@ namespace TelviTec.FusionView.UILogic
                 {
                     return ServerViqID.CreateFromShortCameraIdString(ChassisID);
                 }
-                return null;
+                return ID;
             }
         }
 

@@ -130,13 +130,15 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// Starts a new tree with a fresh root group, then asks the server for the cameras of its
-        /// groups, which are placed in the tree as they arrive.
+        /// Starts a new tree with a fresh root group, laid out as the saved camera tree file has it,
+        /// then asks the server for the cameras of its groups, which are placed in the tree as they
+        /// arrive.
         /// </summary>
         public void InitTree()
         {
             DataManager dm = DataManager.GetInstance();
             dm.CreateRootCameraGroup();
+            dm.LoadCameraTreeFromFile();
             UICameraGroup deviceRoot = dm.GetRootDeviceGroup();
             if (deviceRoot == null)
             {
@@ -214,7 +216,9 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// Takes the node of id off the tree; with butLeaveInGroup the group still lists it.
+        /// Takes the node of id off the tree; with butLeaveInGroup the group still lists it. A
+        /// group's cameras and subgroups stay in the tree, under the group's parent, as
+        /// DeleteCameraGroup hands them over, and the tree is saved.
         /// </summary>
         public void DeleteNode(ServerViqID id, bool notify, bool butLeaveInGroup)
         {
@@ -227,8 +231,22 @@ namespace TelviTec.FusionView.UILogic
             {
                 return;
             }
-            node.ContainerNode.Remove(node, butLeaveInGroup);
+            TreeNode parent = node.ContainerNode;
+            bool isGroup = node.Tag is UICameraGroup;
+            if (isGroup)
+            {
+                foreach (TreeNode child in node.ToList())
+                {
+                    node.Remove(child);
+                    parent.Add(child, TreeNode.NameUniqueness.AllowDuplicates);
+                }
+            }
+            parent.Remove(node, butLeaveInGroup);
             node.NodeDeleted();
+            if (isGroup)
+            {
+                DataManager.SaveCameraTreeToFile();
+            }
         }
 
         /// <summary>

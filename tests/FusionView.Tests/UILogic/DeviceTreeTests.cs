@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using TelviTec.FusionView.UILogic;
+using TelviTec.FusionView.Utilities;
+using TelviTec.WebServiceProxy;
+using Xunit;
+
+namespace FusionView.Tests.UILogic
+{
+    public class DeviceParentTests
+    {
+        static UICamera device<T>(string shortId) where T : ServerCamera, new()
+        {
+            return new UICamera(new T { id = ServerViqID.CreateFromShortCameraIdString(shortId), data = new ServerCameraData { name = shortId } });
+        }
+
+        [Fact]
+        public void APlainDeviceIsItsOwnParentAChannelHasItsVideoServer()
+        {
+            foreach (UICamera camera in new[] { device<ServerCamera>("00408c000001"), device<RawVideoServer>("00408c000002"), device<RawFoundation>("00408c000003") })
+            {
+                Assert.Equal(camera.ID, camera.ParentID);
+            }
+            Assert.Equal(ServerViqID.CreateFromShortCameraIdString("00408c000002"), device<RawChannel>("00408c000002-1").ParentID);
+        }
+    }
+
+    /// <summary>
+    /// The device tree's groups and cameras, kept by the DataManager and the grove, and the saved
+    /// tree file. DataManager's constructor reaches SecurityManager, whose Window field Mono can't
+    /// load; the tree code needs only DataManager's map of tree objects, its grove and its log, so
+    /// the DataManager here is made without running its constructor.
+    /// </summary>
+    public class DeviceTreeTests
+    {
+        static readonly DataManager _dm = treeOnlyDataManager();
+
+        static DataManager treeOnlyDataManager()
+        {
+            Type type = typeof(DataManager);
+            DataManager dm = (DataManager)FormatterServices.GetUninitializedObject(type);
+            type.GetField("_allTreeNodeObjects", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dm, new Dictionary<ServerViqID, TreeNodeObject>());
+            type.GetField("_cameraGrove", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dm, UIGrove.GetInstance());
+            type.GetField("_log", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dm, Logger.GetInstance());
+            type.GetField("_dm", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, dm);
+            return dm;
+        }
+
+        static void useTempStorage()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "fv-tree-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Config.AppStorageRootFolder = folder;
+        }
+
+        /// <summary>A camera made known and shown in group, as the DataManager attaches one.</summary>
+        static UICamera addCamera(string shortId, string name, UICameraGroup group)
+        {
+            ServerCamera raw = new ServerCamera
+            {
+                id = ServerViqID.CreateFromShortCameraIdString(shortId),
+                data = new ServerCameraData { name = name },
+                capabilities = SvsCapabilities.PTZ,
+                firmwareVersion = "4.3.1",
+                cameraConnection = new ServerCameraConnection { address = "camera.local", webPort = 80 },
+            };
+            UICamera camera = new UICamera(raw);
+            _dm.AddTreeNodeObjectToCollection(camera);
+            group.CameraIds.Add(camera.ID);
+            UIGrove.GetInstance().AddNode(camera);
+            return camera;
+        }
+
+        static UILogicalGroup addGroup(string name, UICameraGroup parent)
+        {
+            UILogicalGroup group = new UILogicalGroup(name);
+            _dm.AddCameraGroup(group, parent.ID);
+            return group;
+        }
+
+        static TreeNode node(TreeNodeObject obj)
+        {
+            return UIGrove.GetInstance().FindNode(obj.ID);
+        }
+
+        [Fact]
+        public void TheSavedTreeIsReadBackIntoLogicalGroups()
+        {
+            useTempStorage();
+            UILogicalGroup root = _dm.CreateRootCameraGroup();
+            addCamera("00408c000001", "Gate", root);
+            UILogicalGroup lobby = addGroup("Lobby", root);
+            addCamera("00408c000002", "Door", lobby);
+            addGroup("Stairs", lobby);
+            DataManager.SaveCameraTreeToFile();
+
+            UILogicalGroup newRoot = _dm.CreateRootCameraGroup();
+            Assert.True(_dm.LoadCameraTreeFromFile());
+
+            TreeNode rootNode = UIGrove.GetInstance().Root;
+            Assert.Same(newRoot, rootNode.Tag);
+            Assert.Equal(new[] { "Lobby", "Gate" }, rootNode.Select(n => n.Name));
+            TreeNode lobbyNode = rootNode.First(n => n.Name == "Lobby");
+            UILogicalGroup lobbyBack = Assert.IsType<UILogicalGroup>(lobbyNode.Tag);
+            Assert.Same(lobbyBack, _dm.FindCameraGroup(lobbyBack.ID));
+            Assert.Equal(new[] { "Stairs", "Door" }, lobbyNode.Select(n => n.Name));
+            UICamera door = _dm.FindCamera(ServerViqID.CreateFromShortCameraIdString("00408c000002"));
+            Assert.Same(door, lobbyNode.Last().Tag);
+            Assert.Equal(new[] { door.ID }, lobbyBack.CameraIds);
+            Assert.Equal(2, _dm.CamerasFromCamerasXml.Count);
+            Assert.False(UICameraTree.IsTryingToTrustCamerasFile);
+        }
+
+        [Fact]
+        public void APlainCamerasParentObjectIsItsGroup()
+        {
+            useTempStorage();
+            UILogicalGroup lobby = addGroup("Lobby", _dm.CreateRootCameraGroup());
+            UICamera door = addCamera("00408c000002", "Door", lobby);
+            Assert.Same(lobby, _dm.FindParentObject(door.ID, false));
+        }
+
+        [Fact]
+        public void ADeletedGroupLeavesItsCamerasAndSubgroupsToItsParent()
+        {
+            useTempStorage();
+            UILogicalGroup root = _dm.CreateRootCameraGroup();
+            UILogicalGroup lobby = addGroup("Lobby", root);
+            UICamera door = addCamera("00408c000002", "Door", lobby);
+            UILogicalGroup stairs = addGroup("Stairs", lobby);
+
+            UIGrove.GetInstance().DeleteNode(lobby.ID, false, false);
+
+            Assert.Null(node(lobby));
+            Assert.Same(UIGrove.GetInstance().Root, node(door).ContainerNode);
+            Assert.Same(UIGrove.GetInstance().Root, node(stairs).ContainerNode);
+            UIGroup saved;
+            using (StreamReader reader = new StreamReader(Path.Combine(Config.GetInstance().GetAppStorageRootFolder(), DataManager.CAMERA_TREE_FILE)))
+            {
+                saved = (UIGroup)new System.Xml.Serialization.XmlSerializer(typeof(UIGroup)).Deserialize(reader);
+            }
+            Assert.Equal(new[] { "00408c000002" }, saved.Kids.Select(k => k.ID));
+            Assert.Equal(new[] { "Stairs" }, saved.Subs.Select(s => s.Name));
+        }
+    }
+}
