@@ -10,6 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.UISupport;
+using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;
 
 namespace TelviTec.FusionView.ControlLib
@@ -78,8 +79,9 @@ namespace TelviTec.FusionView.ControlLib
     /// <summary>
     /// The camera tree: the groups, cameras and sights under the root of the camera grove.
     /// Nodes can be selected several at once (Ctrl+click), only where CheckOperationsAllowed
-    /// lets them; groups and cameras can be renamed in place while AllowNodeEditing. It builds
-    /// the camera explorer's context menu for its selection (IMenuRequestor).
+    /// lets them; groups and cameras can be renamed in place, and dragged nodes dropped on a group
+    /// moved into it, while AllowNodeEditing. The selected nodes drag as a TreeNodesCollection. It
+    /// builds the camera explorer's context menu for its selection (IMenuRequestor).
     /// </summary>
     public class CameraTree : TreeView, IMenuRequestor
     {
@@ -94,11 +96,13 @@ namespace TelviTec.FusionView.ControlLib
         private readonly DeviceMenuHelper _menu;
         private SoiMode _soiMode = SoiMode.SoiModeAll;
         private TreeNode _root;
+        private Point? _dragStart;
 
         public CameraTree()
         {
             ItemTemplateSelector = new NodeTemplateSelector { Tree = this };
             _menu = new DeviceMenuHelper(this);
+            AllowDrop = true;
         }
 
         public event RoutedEventHandler NodeSelectionChanged
@@ -142,9 +146,10 @@ namespace TelviTec.FusionView.ControlLib
             }
         }
 
+        /// <summary>The selected node when exactly one is selected, else null.</summary>
         public TreeNode SelectedTreeNode
         {
-            get { return _selectedNodes.Count == 0 ? null : _selectedNodes[_selectedNodes.Count - 1]; }
+            get { return _selectedNodes.Count == 1 ? _selectedNodes[0] : null; }
         }
 
         public TreeNodesCollection SelectedTreeNodes
@@ -188,10 +193,11 @@ namespace TelviTec.FusionView.ControlLib
             }
         }
 
+        /// <summary>Sorts the nodes of every group, from the root down.</summary>
         public void Sort()
         {
             if (_root != null)
-                _root.Sort();
+                sort(_root);
         }
 
         public void ForceCamerasGrey(List<UICamera> cameras)
@@ -397,6 +403,77 @@ namespace TelviTec.FusionView.ControlLib
                 RaiseCameraTreeDoubleClickEvent();
         }
 
+        /// <summary>A right-click outside the selection selects the node under the mouse, so the
+        /// menu that opens acts on it.</summary>
+        protected override void OnPreviewMouseRightButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseRightButtonDown(e);
+            TreeViewItem item = itemAt(e.OriginalSource as DependencyObject);
+            TreeNode node = item == null ? null : item.DataContext as TreeNode;
+            if (node != null && !isAddingClick() && !_selectedNodes.Contains(node))
+                SelectTreeNodes(new[] { node });
+        }
+
+        /// <summary>Pressing on a node and moving the mouse drags the selected nodes.</summary>
+        protected override void OnPreviewMouseMove(MouseEventArgs e)
+        {
+            base.OnPreviewMouseMove(e);
+            Point at = e.GetPosition(this);
+            if (e.LeftButton != MouseButtonState.Pressed || _dragStart == null)
+            {
+                bool onNode = e.LeftButton == MouseButtonState.Pressed && itemAt(e.OriginalSource as DependencyObject) != null;
+                _dragStart = onNode ? at : (Point?)null;
+                return;
+            }
+            if (_selectedNodes.Count == 0 || (Math.Abs(at.X - _dragStart.Value.X) <= Constants.DragMovementThreshold
+                && Math.Abs(at.Y - _dragStart.Value.Y) <= Constants.DragMovementThreshold))
+                return;
+            _dragStart = null;
+            TreeNodesCollection dragged = new TreeNodesCollection();
+            dragged.AddRange(_selectedNodes);
+            DragDrop.DoDragDrop(this, new DataObject(typeof(TreeNodesCollection), dragged), DragDropEffects.Move);
+        }
+
+        protected override void OnDragOver(DragEventArgs e)
+        {
+            base.OnDragOver(e);
+            e.Effects = dropTarget(e) == null ? DragDropEffects.None : DragDropEffects.Move;
+            e.Handled = true;
+        }
+
+        /// <summary>Moves each dragged camera or group into the group dropped on.</summary>
+        protected override void OnDrop(DragEventArgs e)
+        {
+            base.OnDrop(e);
+            UICameraGroup group = dropTarget(e);
+            if (group == null)
+                return;
+            e.Handled = true;
+            DataManager dm = DataManager.GetInstance();
+            foreach (TreeNode node in (TreeNodesCollection)e.Data.GetData(typeof(TreeNodesCollection)))
+            {
+                if (node.Tag is UICamera)
+                    dm.MoveCamera((UICamera)node.Tag, group);
+                else if (node.Tag is UICameraGroup)
+                    dm.MoveCameraGroup((UICameraGroup)node.Tag, group);
+            }
+        }
+
+        /// <summary>The group of the node under a drag of tree nodes, when that node allows the drop
+        /// and is none of the dragged nodes nor below them; else null.</summary>
+        private UICameraGroup dropTarget(DragEventArgs e)
+        {
+            TreeViewItem item = itemAt(e.OriginalSource as DependencyObject);
+            TreeNode target = item == null ? null : item.DataContext as TreeNode;
+            TreeNodesCollection dragged = e.Data.GetData(typeof(TreeNodesCollection)) as TreeNodesCollection;
+            if (!AllowNodeEditing || target == null || dragged == null || !target.AllowDrop)
+                return null;
+            for (TreeNode n = target; n != null; n = n.ContainerNode)
+                if (dragged.Contains(n))
+                    return null;
+            return target.Tag as UICameraGroup;
+        }
+
         private void clearSelection()
         {
             foreach (TreeViewItem item in _markedItems)
@@ -414,13 +491,38 @@ namespace TelviTec.FusionView.ControlLib
             _markedItems.Add(item);
         }
 
+        /// <summary>Renames a group at once, a device through the server: the new name shows once
+        /// the server took it, else the error is told (as RenameDevice does).</summary>
         private void rename(TreeNode node, string name)
         {
             UICamera camera = node.Tag as UICamera;
-            if (camera != null)
-                DataManager.GetInstance().RenameCameraAsync(this, camera, name);
-            else
+            if (camera == null)
+            {
                 node.Name = name;
+                return;
+            }
+            DataManager dm = DataManager.GetInstance();
+            GenericEventHandler<string, UICamera, CyvitixError> renamed = null;
+            renamed = (oldName, renamedCamera, error) =>
+            {
+                if (renamedCamera == null || !camera.ID.Equals(renamedCamera.ID))
+                    return;
+                dm.EventCameraNameChanged -= renamed;
+                if (error != null)
+                    CyvitixMessageBox.ShowError("ErrRenameNodeFormat", camera.Name);
+                else
+                    camera.Name = name;
+            };
+            dm.EventCameraNameChanged += renamed;
+            dm.RenameCameraAsync(this, camera, name);
+        }
+
+        private static void sort(TreeNode node)
+        {
+            node.Sort();
+            foreach (TreeNode child in node)
+                if (child.Tag is UICameraGroup)
+                    sort(child);
         }
 
         private static TreeViewItem itemAt(DependencyObject element)
