@@ -687,7 +687,7 @@ namespace TelviTec.FusionView.UILogic
         #region Relations
 
         /// <summary>
-        /// A channel's video server, a blade's foundation; null for anything else.
+        /// A channel's video server, a blade's foundation; for any other device its own ID.
         /// </summary>
         public ServerViqID ParentID
         {
@@ -705,7 +705,7 @@ namespace TelviTec.FusionView.UILogic
                 {
                     return ServerViqID.CreateFromShortCameraIdString(ChassisID);
                 }
-                return null;
+                return ID;
             }
         }
 
