@@ -487,9 +487,12 @@ namespace TelviTec.FusionView.Utilities
             File.WriteAllText(fileName, text, Encoding.UTF8);
         }
 
+        /// <summary>
+        /// Reads a UTF-8 text file; "" when the file does not exist.
+        /// </summary>
         public static string LoadTextFile(string fileName)
         {
-            return File.ReadAllText(fileName, Encoding.UTF8);
+            return File.Exists(fileName) ? File.ReadAllText(fileName, Encoding.UTF8) : "";
         }
 
         /// <summary>
