@@ -6,11 +6,13 @@ namespace TelviTec.FusionView.UILogic
     /// <summary>
     /// The basic network values of one or more devices as the maintenance page edits them. A value
     /// that the devices don't share is null (yes/no values), "" (text) or -1 (Authentication);
-    /// CalculateChanges marks each value that differs from the shared one.
+    /// CalculateChanges marks each value that differs from the shared one. As the edit page reads
+    /// its controls, UseStaticIP stays false while DHCP is chosen, and Authentication -1 while
+    /// neither Basic nor Digest is.
     /// </summary>
     public class BasicNetworkSettingsValues
     {
-        public bool? UseStaticIP;
+        public bool? UseStaticIP = false;
         public string IPAddress;
         public string SubnetMask;
         public string DefaultRouter;
@@ -25,7 +27,7 @@ namespace TelviTec.FusionView.UILogic
         public string ControlPort;
         public string AudioPort;
         public bool? HttpsEnabled;
-        public int Authentication;
+        public int Authentication = -1;
 
         public bool UseStaticIPChanged;
         public bool IPAddressChanged;

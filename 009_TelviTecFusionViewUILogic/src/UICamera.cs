@@ -405,7 +405,9 @@ namespace TelviTec.FusionView.UILogic
         public bool IsEncoder { get { return has(SvsCapabilities.ENCODER); } }
         public bool IsMegapixel { get { return has(SvsCapabilities.MEGAPIXEL); } }
         public bool IsFLIR { get { return has(SvsCapabilities.FLIR); } }
-        public bool IsIpCamera { get { return !IsChannel && !IsVideoServer && !IsFoundation && !IsEncoder; } }
+        /// <summary>A camera on its own, or a channel whose PSIA input is fed by an IP camera (the
+        /// device reports that camera's size, zero when none is attached).</summary>
+        public bool IsIpCamera { get { return IsChannel ? ResolutionWidth > 0 : !IsVideoServer && !IsFoundation && !IsEncoder; } }
         public bool IsSeawolf { get { return IsIpCamera && IsMegapixel && IsPsia2; } }
         public bool IsPtz { get { return has(SvsCapabilities.PTZ); } }
         public bool IsSupportingPtzPresets { get { return has(SvsCapabilities.PTZ_PRESETS) || (IsVideoServer && SubCameras.Any(c => c.IsPtz)); } }
@@ -785,15 +787,11 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// A logged-in blade, or else any blade.
+        /// A logged-in blade, or null when no blade is.
         /// </summary>
         public UICamera AnyGoodBlade
         {
-            get
-            {
-                List<UICamera> blades = Blades;
-                return blades.FirstOrDefault(b => b.IsLoggedIn) ?? blades.FirstOrDefault();
-            }
+            get { return Blades.FirstOrDefault(b => b.IsLoggedIn); }
         }
 
         public List<UICamera> FoundationChannels
