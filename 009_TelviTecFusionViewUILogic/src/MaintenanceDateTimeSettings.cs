@@ -121,9 +121,11 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// Copies each value flagged as changed into the settings manager. A manual date or time
-        /// is taken in the camera's zone (the new zone if it changes too), a missing part from the
-        /// camera's own clock, and is written in UTC. Returns false when nothing differed.
+        /// Copies each value flagged as changed into the settings manager and pushes the changed
+        /// ones to the camera, as MaintenanceBasicNetworkSettings.ApplyChanges does. A manual date
+        /// or time is taken in the camera's zone (the new zone if it changes too), a missing part
+        /// from the camera's own clock, and is written in UTC. Returns false when nothing differed
+        /// or the camera did not take the values.
         /// </summary>
         public bool ApplyChanges(DateTimeSettingsValues newValues)
         {
@@ -178,6 +180,7 @@ namespace TelviTec.FusionView.UILogic
             if (changed)
             {
                 NotifyAllPropertiesChanged();
+                changed = _settingsMgr.ApplyChanges(_settingNames, false, false);
             }
             return changed;
         }
