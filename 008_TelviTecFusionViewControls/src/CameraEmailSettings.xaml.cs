@@ -79,9 +79,12 @@ namespace TelviTec.FusionView.Controls
 
         public void SaveChanges()
         {
-            if (_settingsMgr != null)
+            if (_settingsMgr != null && _settingsMgr.ServerEmailRecipients != null)
             {
                 _settingsMgr.SaveEmailRecipients(getRecipients());
+                // The camera's list, with the IDs of the recipients just added, is what the next Apply compares with.
+                _settingsMgr.LoadEmailRecipientsFromCamera(true);
+                RefreshUI();
             }
         }
 

@@ -83,6 +83,9 @@ namespace TelviTec.FusionView.Controls
             {
                 // The manager takes the saved servers out of the list it is handed; the page keeps its own.
                 _settingsMgr.SaveNotificationServers(new List<UINotificationServerConfig>(_edited));
+                // The camera's list, with the IDs of the servers just added, is what the next Apply compares with.
+                _settingsMgr.LoadNotificationServersFromCamera(true);
+                RefreshUI();
             }
         }
     }
