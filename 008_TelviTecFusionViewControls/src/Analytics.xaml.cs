@@ -54,6 +54,7 @@ namespace TelviTec.FusionView.Controls
 		{
 			InitializeComponent();
 			Background = Brushes.Transparent;
+			SettingsGroups = "Analytics, Streaming.Boxes";
 			_pageName = UIText.Get("AnalyticsPage");
 			if(DebugIni.AnalyticsDebug)
 			{

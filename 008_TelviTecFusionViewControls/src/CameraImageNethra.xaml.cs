@@ -58,6 +58,7 @@ namespace TelviTec.FusionView.Controls
             _initialized = false;
             InitializeComponent();
             _pageName = UIText.Get("VideoPage");
+            SettingsGroups = "Video.Icvrhd.Basic";
             this.Background = Brushes.Transparent;
             _initialized = true;
         }

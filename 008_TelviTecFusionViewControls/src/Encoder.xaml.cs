@@ -42,6 +42,7 @@ namespace TelviTec.FusionView.Controls
             xTimeNightEnd.Tag = "Video.Encoder.DayNight.DayTime";
 
             SettingNames.Add("Video.Encoder.Enabled");
+            SettingsGroups = "Video.Encoder, PTZ";
 
             _pageName = UIText.Get("EncoderPage");
 

@@ -58,6 +58,7 @@ namespace TelviTec.FusionView.Controls
             xPreviewResolution.SelectedIndex = 1;
             IsVisibleChanged += on_IsVisibleChanged;
             this._showHiderTextLow = true;
+            SettingsGroups = "DVR, Streaming";
             this._pageName = UIText.Get("StoragePage");
             _initialized = true;
         }
