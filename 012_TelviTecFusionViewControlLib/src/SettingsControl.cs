@@ -13,9 +13,9 @@ namespace TelviTec.FusionView.ControlLib
     /// Base of a camera settings page. A control under ControlsRoot whose Tag is a setting name
     /// ("!" before it for the radio button meaning the opposite) is bound to that setting:
     /// Init lists it in SettingNames, RefreshUI shows the setting's value in it, and a user change
-    /// of a text box, check box, combo box, slider or address box is written back through
-    /// setOneParameter. The static ApplyButton, Hider and ElementsToDisable are those of the
-    /// settings window now open.
+    /// of a text box, check box, radio button, slider or address box is written back (a combo box is
+    /// left to its page's own handler). The first showing loads the page's settings groups. The
+    /// static ApplyButton, Hider and ElementsToDisable are those of the settings window now open.
     /// </summary>
     public class SettingsControl : UserControl
     {
@@ -55,6 +55,18 @@ namespace TelviTec.FusionView.ControlLib
         private readonly Dictionary<FrameworkElement, string> _boundControls = new Dictionary<FrameworkElement, string>();
         private bool _wasLoaded;
         private bool _wasVisible;
+        /// <summary>The manager that this page's settings groups were last loaded into.</summary>
+        private CameraSettingsManager _loadedManager;
+        /// <summary>Loads still running under the hider, of any page.</summary>
+        private static int _loadsRunning;
+
+        static SettingsControl()
+        {
+            // Class handlers run before a radio button's own handlers, so where a page writes a
+            // radio button itself its handler has the last word.
+            EventManager.RegisterClassHandler(typeof(RadioButton), ToggleButton.CheckedEvent, new RoutedEventHandler(on_RadioButtonToggled));
+            EventManager.RegisterClassHandler(typeof(RadioButton), ToggleButton.UncheckedEvent, new RoutedEventHandler(on_RadioButtonToggled));
+        }
 
         public SettingsControl()
         {
@@ -95,6 +107,9 @@ namespace TelviTec.FusionView.ControlLib
                 _currentCamera = value == null ? null : value.Camera;
                 if (!OnceIsGoodEnough)
                     _wasVisible = false;
+                // A page shown while it changes camera reads the new one's settings.
+                if (IsVisible && value != null && value != _loadedManager)
+                    loadAndRefresh(false);
             }
         }
 
@@ -193,10 +208,10 @@ namespace TelviTec.FusionView.ControlLib
                 page.ImposeSettingsManagers(settingsManagers);
         }
 
-        /// <summary>Reads this page's settings group from the camera again.</summary>
-        public bool LoadSettingsGroupFromCamera()
+        /// <summary>Reads this page's settings group(s) from the camera again, but for the excluded settings.</summary>
+        public bool LoadSettingsGroupFromCamera(List<string> excluded = null)
         {
-            return _settingsMgr.LoadSettingsFromCamera(new string[] { SettingsGroups }, null, out var err);
+            return _settingsMgr.LoadSettingsFromCamera(System.Array.ConvertAll(SettingsGroups.Split(','), g => g.Trim()), excluded, out var err);
         }
 
         /// <summary>True when none of the page's settings differs from the camera's value.</summary>
@@ -285,16 +300,11 @@ namespace TelviTec.FusionView.ControlLib
                 ((TextBox)element).TextChanged -= on_BoundControlChanged;
                 if (indeed) ((TextBox)element).TextChanged += on_BoundControlChanged;
             }
-            else if (element is ToggleButton && !(element is RadioButton))
+            else if (element is ToggleButton && !(element is RadioButton))   // radio buttons: on_RadioButtonToggled
             {
                 ((ToggleButton)element).Checked -= on_BoundControlChanged;
                 ((ToggleButton)element).Unchecked -= on_BoundControlChanged;
                 if (indeed) { ((ToggleButton)element).Checked += on_BoundControlChanged; ((ToggleButton)element).Unchecked += on_BoundControlChanged; }
-            }
-            else if (element is Selector)
-            {
-                ((Selector)element).SelectionChanged -= on_BoundControlChanged;
-                if (indeed) ((Selector)element).SelectionChanged += on_BoundControlChanged;
             }
             else if (element is RangeBase)
             {
@@ -342,8 +352,6 @@ namespace TelviTec.FusionView.ControlLib
                 value = ((TextBox)element).Text;
             else if (element is ToggleButton)
                 value = ((ToggleButton)element).IsChecked == true ? "true" : "false";
-            else if (element is Selector)
-                value = ((Selector)element).SelectedIndex.ToString(CultureInfo.InvariantCulture);
             else
                 value = ((int)((RangeBase)element).Value).ToString(CultureInfo.InvariantCulture);
             setOneParameter(_boundControls[element].TrimStart('!'), value);
@@ -353,6 +361,36 @@ namespace TelviTec.FusionView.ControlLib
         {
             if (!_weAreRefreshingBaseUI && !_refreshedInternally)
                 setOneParameter(_boundControls[box].TrimStart('!'), box.Address);
+        }
+
+        /// <summary>A tagged radio button of the page above it was checked or unchecked.</summary>
+        private static void on_RadioButtonToggled(object sender, RoutedEventArgs e)
+        {
+            RadioButton radio = (RadioButton)sender;
+            for (DependencyObject o = LogicalTreeHelper.GetParent(radio); o != null; o = LogicalTreeHelper.GetParent(o))
+            {
+                SettingsControl page = o as SettingsControl;
+                if (page != null && page._boundControls.ContainsKey(radio))
+                {
+                    page.writeRadioButton(page._boundControls[radio], radio.IsChecked == true);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>Writes a tagged radio button's value in its setting's own type ("1"/"0" for an
+        /// integer setting, "true"/"false" for a yes/no one), as the pages' own handlers do.</summary>
+        private void writeRadioButton(string tag, bool isChecked)
+        {
+            if (_weAreRefreshingBaseUI || _refreshedInternally || !_initialized || _settingsMgr == null)
+                return;
+            string name = tag.TrimStart('!');
+            string before = _settingsMgr[name];
+            _settingsMgr.SetValueFromBoolean(name, BoundSetting.IsOn(tag, isChecked));
+            if (_settingsMgr[name] == before)
+                return;
+            _changed = true;
+            UpdateChangedStatus();
         }
 
         private void on_Loaded(object sender, RoutedEventArgs e)
@@ -365,17 +403,72 @@ namespace TelviTec.FusionView.ControlLib
 
         private void on_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (IsVisible && !_wasVisible && _settingsMgr != null)
-            {
-                _wasVisible = true;
-                LoadSpecific();
-                RefreshUI();
-                EventFirstVisible?.Invoke();
-            }
+            if (IsVisible && _settingsMgr != null && (!_wasVisible || _loadedManager != _settingsMgr))
+                loadAndRefresh(!_wasVisible);
+            else if (IsVisible && _settingsMgr != null && _loadsRunning == 0 && _hider != null)
+                _hider.Visibility = Visibility.Hidden;
             if (IsVisible)
                 AdjustOnVisible();
             if (!SuppressFireEventLeavingSettingsPage)
                 EventLeavingSettingsPage?.Invoke(this, IsVisible);
+        }
+
+        /// <summary>
+        /// Loads the page's settings groups into its manager unless this page did so already
+        /// (keeping the values the user changed there), and on a first showing runs LoadSpecific,
+        /// both off the GUI thread under the hider; then refreshes the page, on a first showing
+        /// raises EventFirstVisible, and lowers the hider once no load is left. A page without
+        /// settings groups does this at once.
+        /// </summary>
+        private void loadAndRefresh(bool first)
+        {
+            bool load = _loadedManager != _settingsMgr;
+            _loadedManager = _settingsMgr;
+            if (first)
+                _wasVisible = true;
+            GenericEventHandler<System.Exception> done = ex =>
+            {
+                _loadsRunning--;
+                if (ex != null)
+                    _log.WriteError("{0}: loading the settings failed: {1}", _pageName, ex.Message);
+                RefreshUI();
+                if (first)
+                    EventFirstVisible?.Invoke();
+                if (_loadsRunning == 0 && _hider != null)
+                    _hider.Visibility = Visibility.Hidden;
+            };
+            _loadsRunning++;
+            if (SettingsGroups == "")
+            {
+                if (first)
+                    LoadSpecific();
+                done(null);
+                return;
+            }
+            if (_hider != null)
+                _hider.Visibility = Visibility.Visible;
+            CameraSettingsManager settingsMgr = _settingsMgr;
+            MiscUtils.DoThread("LoadSettings_" + Name, 99000, () =>
+            {
+                lock (settingsMgr)
+                {
+                    if (load && !LoadSettingsGroupFromCamera(settingsMgr.GetListOfSettingNamesByPrefix("").FindAll(settingsMgr.IsChanged)))
+                        _log.WriteError("{0}: could not read the settings {1} from the camera", _pageName, SettingsGroups);
+                    if (first)
+                        LoadSpecific();
+                }
+            }, done);
+        }
+    }
+
+    /// <summary>Tag arithmetic of SettingsControl's bound radio buttons.</summary>
+    public static class BoundSetting
+    {
+        /// <summary>The yes/no value that a radio button tagged with tag stands for: its check, or
+        /// the opposite under a "!" tag.</summary>
+        public static bool IsOn(string tag, bool isChecked)
+        {
+            return isChecked != tag.StartsWith("!");
         }
     }
 
