@@ -329,7 +329,7 @@ namespace TelviTec.FusionView.ControlLib
             else if (element is TextBlock)
                 ((TextBlock)element).Text = value;
             else if (element is RadioButton)
-                ((RadioButton)element).IsChecked = tag.StartsWith("!") ? !truth : truth;
+                ((RadioButton)element).IsChecked = BoundSetting.IsOn(tag, truth);
             else if (element is ToggleButton)
                 ((ToggleButton)element).IsChecked = truth;
             else if (element is Selector)
@@ -464,8 +464,8 @@ namespace TelviTec.FusionView.ControlLib
     /// <summary>Tag arithmetic of SettingsControl's bound radio buttons.</summary>
     public static class BoundSetting
     {
-        /// <summary>The yes/no value that a radio button tagged with tag stands for: its check, or
-        /// the opposite under a "!" tag.</summary>
+        /// <summary>The check of a radio button tagged with tag for a yes/no value, and the value
+        /// that its check stands for: the same, or the opposite under a "!" tag.</summary>
         public static bool IsOn(string tag, bool isChecked)
         {
             return isChecked != tag.StartsWith("!");
