@@ -58,13 +58,15 @@ namespace TelviTec.FusionView
         /// <summary>
         /// The wall is rebuilt from the selection only when the base reports the selected cameras
         /// changed, so re-selecting the same nodes when the Live view comes back keeps the tiles
-        /// and their sizes.
+        /// and their sizes. The view's first selection, the tree root that the main window picks
+        /// for a view with none, keeps the saved layout too.
         /// </summary>
         public override void OnCameraNodesSelected(TreeNodesCollection selectedNodes)
         {
+            bool hadSelection = SelectedCameraTreeNodes.Count > 0;
             _selectionChanged = false;
             base.OnCameraNodesSelected(selectedNodes);
-            if (!_selectionChanged || SelectedCameras.Count == 0)
+            if (!hadSelection || !_selectionChanged || SelectedCameras.Count == 0)
                 return;
 
             foreach (string id in new List<string>(_tiles.Keys))

@@ -132,23 +132,30 @@ namespace TelviTec.FusionView
                 ClipName = Path.GetFileName(ClipManager.GetInstance().GetClipFileNameOnDisk(incident)),
                 TargetID = incident.PrincipalActorID,
                 CameraTime = incident.CameraClipTimeElseStartTime,
+                ObjectType = incident.ObjectType,
                 IsTP = incident.Acknowledged ? !incident.FalseAlarm : (bool?)null
             });
             load();
         }
 
         /// <summary>
-        /// A verdict given in the grid or the playback window (which works on a copy) shows on the
-        /// grid's row; IncidentManager.AcknowledgeIncident, called by both, records it.
+        /// A verdict given in the playback window (which works on a copy) shows on the grid's row;
+        /// the grid's own batch sets its rows itself, and a refresh then would clear the selection
+        /// the batch goes through. IncidentManager.AcknowledgeIncident, called by both, records it.
         /// </summary>
         private void on_TrainingIncidentAcknowledged(UITrainingIncident acknowledged)
         {
+            bool copied = false;
             foreach (UITrainingIncident incident in _incidents)
             {
-                if (TrainingHelper.GetUniqueID(incident) == TrainingHelper.GetUniqueID(acknowledged))
+                if (!ReferenceEquals(incident, acknowledged) && TrainingHelper.GetUniqueID(incident) == TrainingHelper.GetUniqueID(acknowledged))
+                {
                     incident.IsTP = acknowledged.IsTP;
+                    copied = true;
+                }
             }
-            _grid.ApplyFilter();
+            if (copied)
+                _grid.ApplyFilter();
         }
 
         private void train()

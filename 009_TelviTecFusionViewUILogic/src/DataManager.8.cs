@@ -400,6 +400,7 @@ namespace TelviTec.FusionView.UILogic
             UICamera known = FindCamera(camera.ID);
             if (known != null)
             {
+                int state = known.State;
                 if (!ReferenceEquals(known, camera))
                 {
                     known.UpdateFrom(camera);
@@ -412,6 +413,10 @@ namespace TelviTec.FusionView.UILogic
                 if (notify)
                 {
                     EventsHelper.Fire(_eventCameraModified, known);
+                    // A camera known before the server's data (from the saved tree) takes its
+                    // state as a change, as a new one does.
+                    if (known.State != state)
+                        EventsHelper.Fire(_eventCameraStateChanged, known);
                 }
                 return known;
             }

@@ -166,6 +166,9 @@ namespace TelviTec.FusionView.UILogic
         {
             UIRoi roi = soi as UIRoi;
             UILoi loi = soi as UILoi;
+            // The full field of view is the client's own region; the server doesn't hold it.
+            if (roi != null && roi.IsCameraFullFieldOfView)
+                return;
             bool isNew = !ServerViqID.IsValid(soi.ID);
             UISoi known = isNew ? null : FindSoi(soi.ID);
             if (soi.MarkForDeletion)

@@ -19,7 +19,7 @@ namespace Xceed.Wpf.DataGrid
     }
 
     /// <summary>
-    /// The rows a DataView shows, in its order, following the rows it adds, removes and filters;
+    /// The rows a DataView shows, in its order, following the rows it adds, changes, removes and filters;
     /// its item properties are the view's columns.
     /// </summary>
     internal class DataViewRows : ObservableCollection<object>, ITypedList
@@ -50,6 +50,10 @@ namespace Xceed.Wpf.DataGrid
                     break;
                 case ListChangedType.ItemDeleted:
                     RemoveAt(e.NewIndex);
+                    break;
+                case ListChangedType.ItemChanged:
+                    // a DataRow tells nobody of its changes: the row is set again, so its cells show them
+                    this[e.NewIndex] = _view[e.NewIndex].Row;
                     break;
                 case ListChangedType.ItemMoved:
                     Move(e.OldIndex, e.NewIndex);
