@@ -146,5 +146,30 @@ namespace FusionView.Tests.UILogic
             Assert.Equal(new[] { "00408c000002" }, saved.Kids.Select(k => k.ID));
             Assert.Equal(new[] { "Stairs" }, saved.Subs.Select(s => s.Name));
         }
+
+        /// <summary>The server's data for a camera already known (as from the saved tree) reaches
+        /// the state handling when it brings another state, as a new camera's does.</summary>
+        [Fact]
+        public void AKnownCameraTakesTheServersStateAsAChange()
+        {
+            UICamera gate = addCamera("00408c000009", "Gate", _dm.CreateRootCameraGroup());
+            MethodInfo attach = typeof(DataManager).GetMethod("attachCameraToTree", BindingFlags.NonPublic | BindingFlags.Instance);
+            List<UICamera> changed = new List<UICamera>();
+            GenericEventHandler<UICamera> handler = camera => changed.Add(camera);
+            _dm.EventCameraStateChanged += handler;
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    UICamera fromServer = new UICamera(new ServerCamera { id = gate.ID, data = new ServerCameraData { name = "Gate" }, state = (int)UICamera.DeviceState.Connected });
+                    attach.Invoke(_dm, new object[] { fromServer, null, false, true });
+                }
+            }
+            finally
+            {
+                _dm.EventCameraStateChanged -= handler;
+            }
+            Assert.Equal(new[] { gate }, changed);
+        }
     }
 }
