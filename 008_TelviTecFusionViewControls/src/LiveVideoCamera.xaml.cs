@@ -141,6 +141,8 @@ namespace TelviTec.FusionView.Controls
             xVideoPlayer.EventCanAutoZoom += new GenericEventHandler<bool>(on_VideoPlayerCanAutoZoom);
             xVideoPlayer.EventEndAutoZoom += new GenericEventHandler(on_VideoPlayerEndAutoZoom);
             xVideoPlayer.EventPlayerMouseRightButtonUp += new GenericEventHandler(on_EventPlayerMouseRightButtonUp);
+            xManual.EventDropDownButtonDown += on_xManual_ButtonDown;
+            xManual.EventDropDownButtonUp += on_xManual_ButtonUp;
             // Go to buffering mode when preparing to connect
             xVideoPlayer.Status = UIText.Get("WaitingForConnection") + "...";
         }

@@ -87,6 +87,8 @@ namespace TelviTec.FusionView.Controls
 			xLiveCamera.xVideoPlayer.Margin = new Thickness(0);
 			xLiveCamera.MinWidth = MIN_LIVE_VIDEO_WIDTH;
 			xArchiveVideo.MinWidth = MIN_PLAYBACK_VIDEO_WIDTH;
+			xManual.EventDropDownButtonDown += on_xManual_ButtonDown;
+			xManual.EventDropDownButtonUp += on_xManual_ButtonUp;
 		}
 
 		~PlaybackPanel() { ObjectCounter.Remove("PlaybackPanel"); }
