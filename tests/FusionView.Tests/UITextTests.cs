@@ -10,5 +10,14 @@ namespace FusionView.Tests
         {
             Assert.Equal("NoSuchKey", UIText.Get("NoSuchKey"));
         }
+
+        [Fact]
+        public void FormattedTextCarriesItsArgument()
+        {
+            string text = UIText.Format("ErrRuleNoCameraFormat", "Lobby");
+
+            Assert.NotEqual("ErrRuleNoCameraFormat", text);
+            Assert.Contains("Lobby", text);
+        }
     }
 }

@@ -144,5 +144,13 @@ namespace FusionView.Tests.Utilities
                 list.Remove(i);
             Assert.Equal(0, list.Count);
         }
+
+        [Fact]
+        public void MissingFileReadsAsEmptyText()
+        {
+            string missing = Path.Combine(Path.GetTempPath(), "fvtest" + Guid.NewGuid().ToString("N") + ".xml");
+
+            Assert.Equal("", Util.LoadTextFile(missing));
+        }
     }
 }
