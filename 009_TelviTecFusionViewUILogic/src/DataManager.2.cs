@@ -754,7 +754,6 @@ namespace TelviTec.FusionView.UILogic
         {
             get
             {
-                MiscUtils.CheckGUI();
                 List<UICamera> tn = new List<UICamera>();
                 Dictionary<ServerViqID, TreeNodeObject> obj;
                 Monitor.Enter(obj = this._allTreeNodeObjects);

@@ -27,6 +27,8 @@ namespace TelviTec.FusionView.UILogic
     {
         /// <summary>The file the logical camera tree is kept in, in the storage folder.</summary>
         public const string CAMERA_TREE_FILE = "Cameras.xml";
+        /// <summary>Only the master process writes CAMERA_TREE_FILE; an extension's tree may be stale.</summary>
+        private readonly bool _isExtensionProcess = !MiscUtils.IsMasterProcess;
 
         #region Wrapper events
 
@@ -384,7 +386,7 @@ namespace TelviTec.FusionView.UILogic
         private void arrangeSubgroups(UICameraGroup parentGroup, List<UICameraGroup> subgroups)
         {
             UIDeviceGroup deviceGroup = parentGroup as UIDeviceGroup;
-            if (_rootGroup != null && deviceGroup != null && deviceGroup.IsRoot && _rootGroup.SubgroupIds.Count == 0)
+            if (_rootGroup != null && deviceGroup != null && deviceGroup.IsRoot && _rootGroup.SubgroupIds.Count == 0 && _rootGroup.CameraIds.Count == 0)
             {
                 MiscUtils.DoInGuiThread(() => _rootGroup.InitializeFrom(deviceGroup, subgroups));
             }
@@ -410,6 +412,12 @@ namespace TelviTec.FusionView.UILogic
                     _cameraGrove.Move(known, parentGroup);
                 }
                 handleAttachingKnownVideoServer(known);
+                // Channels known before the server's data (saved tree) take its state, as new ones do.
+                foreach (UICamera channel in known.SubCameras.Where(c => c.IsChannel && !c.Initialized))
+                {
+                    channel.State = known.State;
+                    channel.Initialized = known.Initialized;
+                }
                 if (notify)
                 {
                     EventsHelper.Fire(_eventCameraModified, known);
@@ -456,7 +464,7 @@ namespace TelviTec.FusionView.UILogic
         public static void SaveCameraTreeToFile()
         {
             DataManager dm = GetInstance();
-            if (dm._rootGroup == null)
+            if (dm._rootGroup == null || dm._isExtensionProcess)
             {
                 return;
             }
@@ -526,6 +534,7 @@ namespace TelviTec.FusionView.UILogic
             {
                 UICamera camera = unit.CreateCamera();
                 AddTreeNodeObjectToCollection(camera);
+                EnsureUniqueCameraName(camera);
                 _cameraGrove.AddNode(camera);
             }
             foreach (UIGroup sub in saved.Subs)

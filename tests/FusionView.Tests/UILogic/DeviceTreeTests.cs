@@ -38,6 +38,7 @@ namespace FusionView.Tests.UILogic
     public class DeviceTreeTests
     {
         static readonly DataManager _dm = treeOnlyDataManager();
+        static readonly MethodInfo _attach = typeof(DataManager).GetMethod("attachCameraToTree", BindingFlags.NonPublic | BindingFlags.Instance);
 
         static DataManager treeOnlyDataManager()
         {
@@ -93,6 +94,7 @@ namespace FusionView.Tests.UILogic
             useTempStorage();
             UILogicalGroup root = _dm.CreateRootCameraGroup();
             addCamera("00408c000001", "Gate", root);
+            addCamera("00408c000003", "Gate", root); // one server name: shown names are made unique
             UILogicalGroup lobby = addGroup("Lobby", root);
             addCamera("00408c000002", "Door", lobby);
             addGroup("Stairs", lobby);
@@ -103,7 +105,7 @@ namespace FusionView.Tests.UILogic
 
             TreeNode rootNode = UIGrove.GetInstance().Root;
             Assert.Same(newRoot, rootNode.Tag);
-            Assert.Equal(new[] { "Lobby", "Gate" }, rootNode.Select(n => n.Name));
+            Assert.Equal(new[] { "Lobby", "Gate (0001)", "Gate (0003)" }, rootNode.Select(n => n.Name));
             TreeNode lobbyNode = rootNode.First(n => n.Name == "Lobby");
             UILogicalGroup lobbyBack = Assert.IsType<UILogicalGroup>(lobbyNode.Tag);
             Assert.Same(lobbyBack, _dm.FindCameraGroup(lobbyBack.ID));
@@ -111,7 +113,7 @@ namespace FusionView.Tests.UILogic
             UICamera door = _dm.FindCamera(ServerViqID.CreateFromShortCameraIdString("00408c000002"));
             Assert.Same(door, lobbyNode.Last().Tag);
             Assert.Equal(new[] { door.ID }, lobbyBack.CameraIds);
-            Assert.Equal(2, _dm.CamerasFromCamerasXml.Count);
+            Assert.Equal(3, _dm.CamerasFromCamerasXml.Count);
             Assert.False(UICameraTree.IsTryingToTrustCamerasFile);
         }
 
@@ -153,7 +155,6 @@ namespace FusionView.Tests.UILogic
         public void AKnownCameraTakesTheServersStateAsAChange()
         {
             UICamera gate = addCamera("00408c000009", "Gate", _dm.CreateRootCameraGroup());
-            MethodInfo attach = typeof(DataManager).GetMethod("attachCameraToTree", BindingFlags.NonPublic | BindingFlags.Instance);
             List<UICamera> changed = new List<UICamera>();
             GenericEventHandler<UICamera> handler = camera => changed.Add(camera);
             _dm.EventCameraStateChanged += handler;
@@ -162,7 +163,7 @@ namespace FusionView.Tests.UILogic
                 for (int i = 0; i < 2; i++)
                 {
                     UICamera fromServer = new UICamera(new ServerCamera { id = gate.ID, data = new ServerCameraData { name = "Gate" }, state = (int)UICamera.DeviceState.Connected });
-                    attach.Invoke(_dm, new object[] { fromServer, null, false, true });
+                    _attach.Invoke(_dm, new object[] { fromServer, null, false, true });
                 }
             }
             finally
@@ -170,6 +171,55 @@ namespace FusionView.Tests.UILogic
                 _dm.EventCameraStateChanged -= handler;
             }
             Assert.Equal(new[] { gate }, changed);
+        }
+
+        /// <summary>A channel known before its video server's data (from the saved tree) takes the
+        /// server's state and Initialized when that data comes, as a new channel does.</summary>
+        [Fact]
+        public void AKnownChannelTakesItsVideoServersState()
+        {
+            _dm.CreateRootCameraGroup();
+            Func<int, UICamera> videoServer = state => new UICamera(new RawVideoServer { id = ServerViqID.CreateFromShortCameraIdString("00408c00000a"), data = new ServerCameraData { name = "Hall" }, NumChannels = 1, state = state });
+            UICamera saved = videoServer(UICamera.NOT_CONNECTED);
+            UICamera channel = new UICamera(new RawChannel { id = saved.ChannelIDs[0], data = new ServerCameraData { name = "Hall-1" } });
+            _dm.AddTreeNodeObjectToCollection(saved);
+            _dm.AddTreeNodeObjectToCollection(channel);
+            UICamera fromServer = videoServer(UICamera.CONNECTED_LOGGED_IN);
+            fromServer.Initialized = true;
+            _attach.Invoke(_dm, new object[] { fromServer, null, false, false });
+            Assert.True(channel.Ready);
+        }
+
+        /// <summary>A saved tree with cameras at its root and no folders stays as it is when the
+        /// server's root group comes; only a tree that holds nothing yet mirrors the server's groups.</summary>
+        [Fact]
+        public void ASavedRootWithCamerasIsNotLaidOutLikeTheServersGroups()
+        {
+            useTempStorage();
+            UILogicalGroup root = _dm.CreateRootCameraGroup();
+            UICamera gate = addCamera("00408c000001", "Gate", root);
+            MethodInfo arrange = typeof(DataManager).GetMethod("arrangeSubgroups", BindingFlags.NonPublic | BindingFlags.Instance);
+            arrange.Invoke(_dm, new object[] { new UIDeviceGroup(null) { IsRoot = true }, new List<UICameraGroup>() });
+            Assert.Equal(new[] { gate.ID }, root.CameraIds);
+        }
+
+        /// <summary>An extension process leaves the saved tree to the master.</summary>
+        [Fact]
+        public void OnlyTheMasterProcessWritesTheSavedTree()
+        {
+            useTempStorage();
+            FieldInfo extension = typeof(DataManager).GetField("_isExtensionProcess", BindingFlags.NonPublic | BindingFlags.Instance);
+            extension.SetValue(_dm, true);
+            try
+            {
+                addCamera("00408c000001", "Gate", _dm.CreateRootCameraGroup());
+                DataManager.SaveCameraTreeToFile();
+            }
+            finally
+            {
+                extension.SetValue(_dm, false);
+            }
+            Assert.False(File.Exists(Path.Combine(Config.GetInstance().GetAppStorageRootFolder(), DataManager.CAMERA_TREE_FILE)));
         }
     }
 }
