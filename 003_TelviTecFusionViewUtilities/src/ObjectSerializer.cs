@@ -21,6 +21,7 @@ namespace TelviTec.FusionView.Utilities
 
         private static void serialize(XmlSerializer serializer, T obj, string filePath)
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
             using (StreamWriter writer = new StreamWriter(filePath))
                 serializer.Serialize(writer, obj);
         }

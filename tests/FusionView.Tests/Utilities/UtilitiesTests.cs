@@ -152,5 +152,14 @@ namespace FusionView.Tests.Utilities
 
             Assert.Equal("", Util.LoadTextFile(missing));
         }
+
+        [Fact]
+        public void SerializedFileMakesItsMissingFolder()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "fvtest" + Guid.NewGuid().ToString("N"), "Config", "LiveVideoLayout.xml");
+            ObjectSerializer<List<string>>.Serialize(new List<string> { "cam" }, file);
+
+            Assert.Equal(new List<string> { "cam" }, ObjectSerializer<List<string>>.DeSerialize(file));
+        }
     }
 }
