@@ -19,5 +19,12 @@ namespace FusionView.Tests
             Assert.NotEqual("ErrRuleNoCameraFormat", text);
             Assert.Contains("Lobby", text);
         }
+
+        [Fact]
+        public void AliasedLookupsFindTheirTexts()
+        {
+            Assert.Contains("Lobby", string.Format(UIText.Get("AlarmOnCamera"), "Lobby"));
+            Assert.Contains("3", UIText.Format("RefreshingUserInfo", 3));
+        }
     }
 }
