@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls.Primitives;
+using System.Windows.Media;
 using TelviTec.FusionView.ControlLib;
 using TelviTec.FusionView.Controls;
 using TelviTec.FusionView.UILogic;
@@ -22,11 +23,18 @@ namespace TelviTec.FusionView
         private List<LiveVideoCameraInfo> _layout = new List<LiveVideoCameraInfo>();
         private bool _isShown = true;
         private bool _selectionChanged;
+        private bool _hadSelection;
 
         public LiveVideoOutput()
         {
             Content = _wall;
             EventSelectedCamerasChanged += cameras => _selectionChanged = true;
+            // Dispatched so the tiles see the change too; a tile that got no stream while hidden plays.
+            IsVisibleChanged += delegate { Dispatcher.BeginInvoke((System.Action)(() => HandleIsVisibleChanged(IsVisible))); };
+            // A camera id dragged from a tile of this or the other view's wall joins the layout.
+            Background = Brushes.Transparent;
+            AllowDrop = true;
+            Drop += (sender, e) => addToLayout(_dm.FindCamera(ServerViqID.CreateFromString(e.Data.GetData(DataFormats.Text) as string)));
         }
 
         /// <summary>
@@ -38,6 +46,11 @@ namespace TelviTec.FusionView
             SecurityManager.GetInstance().EventUserLoggedOnToCamera += on_EventUserLoggedOnToCamera;
             LivePopup.EventLivePopupAddToLive += camera => Dispatcher.BeginInvoke((System.Action)(() => addToLayout(camera)));
             EventBroadcaster.EventPauseLiveVideo += delegate(bool pause) { Dispatcher.BeginInvoke((System.Action)(() => HandleIsVisibleChanged(!pause))); };
+            // The master's commands to its extension: only an extension's manager raises these.
+            ExtendedViewManager evm = ExtendedViewManager.GetInstance();
+            evm.EventAddCameraCommand += id => Dispatcher.BeginInvoke((System.Action)(() => addToLayout(_dm.FindCamera(id))));
+            evm.EventAddSeveralCamerasCommand += ids => Dispatcher.BeginInvoke((System.Action)(() => ids.ForEach(id => addToLayout(_dm.FindCamera(id)))));
+            evm.EventCloseCameraCommand += id => Dispatcher.BeginInvoke((System.Action)(() => closeTile(id.ToString())));
         }
 
         /// <summary>
@@ -58,12 +71,13 @@ namespace TelviTec.FusionView
         /// <summary>
         /// The wall is rebuilt from the selection only when the base reports the selected cameras
         /// changed, so re-selecting the same nodes when the Live view comes back keeps the tiles
-        /// and their sizes. The view's first selection, the tree root that the main window picks
-        /// for a view with none, keeps the saved layout too.
+        /// and their sizes. The view's first selection of a session, the tree root that the main
+        /// window picks for a view with none, keeps the saved layout too.
         /// </summary>
         public override void OnCameraNodesSelected(TreeNodesCollection selectedNodes)
         {
-            bool hadSelection = SelectedCameraTreeNodes.Count > 0;
+            bool hadSelection = _hadSelection;
+            _hadSelection = true;
             _selectionChanged = false;
             base.OnCameraNodesSelected(selectedNodes);
             if (!hadSelection || !_selectionChanged || SelectedCameras.Count == 0)
@@ -104,6 +118,7 @@ namespace TelviTec.FusionView
         public override void OnUserLoggedOff()
         {
             base.OnUserLoggedOff();
+            _hadSelection = false;
             Dispatcher.BeginInvoke((System.Action)delegate
             {
                 foreach (string id in new List<string>(_tiles.Keys))
@@ -147,13 +162,21 @@ namespace TelviTec.FusionView
                 _layout.Find(info => info.CameraID == id).Span = e.Span;
                 LiveVideoCameraInfo.RecordLiveVideoOutputLayout(_layout);
             };
-            tile.CloseClicked += delegate
-            {
-                removeTile(id);
-                _layout.RemoveAll(info => info.CameraID == id);
-                LiveVideoCameraInfo.RecordLiveVideoOutputLayout(_layout);
-            };
+            tile.CloseClicked += delegate { closeTile(id); };
             tile.Loaded += delegate { if (_isShown) tile.Play(); };
+            tile.MouseLeftButtonDown += delegate
+            {
+                if (tile.CanStartDrag())
+                    DragDrop.DoDragDrop(tile, new DataObject(DataFormats.Text, id), DragDropEffects.Copy);
+            };
+        }
+
+        private void closeTile(string id)
+        {
+            if (_tiles.ContainsKey(id))
+                removeTile(id);
+            _layout.RemoveAll(info => info.CameraID == id);
+            LiveVideoCameraInfo.RecordLiveVideoOutputLayout(_layout);
         }
 
         private void removeTile(string id)
