@@ -955,6 +955,7 @@ namespace TelviTec.FusionView.UILogic
             LastSearchCanceled = LastSearchTruncated = LastSearchHadErrors = false;
             _videoSearchResults.Clear();
             _videoSearchResultsBuffer.Clear();
+            adjustTimeInterval(_currentSearchCriteria);
             
             // The archive search always reports a successful start. Failures on the worker thread
             // are only logged. Results come back through EventArchiveSearchResults to
