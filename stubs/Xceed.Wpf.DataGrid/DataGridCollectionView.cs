@@ -52,8 +52,8 @@ namespace Xceed.Wpf.DataGrid
                     RemoveAt(e.NewIndex);
                     break;
                 case ListChangedType.ItemChanged:
-                    // a DataRow tells nobody of its changes: the row is set again, so its cells show them
-                    this[e.NewIndex] = _view[e.NewIndex].Row;
+                    // a DataRow tells nobody of its changes: the rows are shown again, keeping the selection a Replace drops
+                    OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
                     break;
                 case ListChangedType.ItemMoved:
                     Move(e.OldIndex, e.NewIndex);

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using TelviTec.FusionView.UILogic;
 using Xceed.Wpf.DataGrid;
@@ -37,6 +39,13 @@ namespace FusionView.Tests.ControlLib
             ds.Incidents.Rows.Remove(second);
             Assert.Empty(items);
             view.StaticFilter = "";
+            Assert.Same(first, Assert.Single(items));
+
+            // a row changed in place (acknowledged) shows through a Reset: a Replace would drop it from the selection
+            var shown = new List<NotifyCollectionChangedAction>();
+            items.CollectionChanged += (s, e) => shown.Add(e.Action);
+            first.Acknowledged = true;
+            Assert.Equal(NotifyCollectionChangedAction.Reset, Assert.Single(shown));
             Assert.Same(first, Assert.Single(items));
             // the grid's columns are still the view's
             Assert.NotNull(((ITypedList)items).GetItemProperties(null)["CameraID"]);
