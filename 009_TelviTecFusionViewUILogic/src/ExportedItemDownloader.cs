@@ -331,7 +331,7 @@ namespace TelviTec.FusionView.UILogic
 
                 string mediaName = item.Entity.CameraID + "_" + Path.GetFileName(mediaUrl);
                 // create the MediaFile item and stash it in the playlist
-                MediaFile mediaFile = new MediaFile(item.Entity.CameraID, mediaUrl, mediaName);
+                MediaFile mediaFile = MediaFile.Create(item.Entity.CameraID, mediaUrl, mediaName);
                 item.Playlist.Items[sequenceNo] = mediaFile;
                 // get the local filepath to copy the file to
                 string mediaPath = item.Playlist.MediaPath;

@@ -197,6 +197,8 @@ namespace TelviTec.FusionView.UILogic
                 : null;
             MiscUtils.DoInGuiThread(delegate
             {
+                foreach (ExportedItem item in _items)
+                    release(item, false);
                 _items.Clear();
                 _items.ResetSize();
                 _items.ResetCompletedCount();
@@ -212,9 +214,10 @@ namespace TelviTec.FusionView.UILogic
                         item.Playlist.MediaPath = Path.Combine(_items.Path, MediaFolderName);
                     if (item.Playlist != null && item.Playlist.Items != null)
                     {
-                        foreach (MediaFile file in item.Playlist.Items)
-                            if (file != null)
-                                size += file.Size;
+                        // the list holds each of its files (see release): one another item holds too is shared
+                        for (int i = 0; i < item.Playlist.Items.Length; i++)
+                            if (item.Playlist.Items[i] != null)
+                                size += (item.Playlist.Items[i] = MediaFile.Coalesce(item.Playlist.Items[i])).Size;
                     }
                     _items.IncrementCompletedCount(size);
                 }
@@ -241,7 +244,7 @@ namespace TelviTec.FusionView.UILogic
             removeItems(new List<ExportedItem>(_items));
         }
 
-        /// <summary>Drops the items the operator selected, with their media.</summary>
+        /// <summary>Drops the items the operator selected, with the media no other item holds.</summary>
         public void ClearSelected()
         {
             removeItems(new List<ExportedItem>(_items).FindAll(i => i.Selected));
@@ -250,7 +253,12 @@ namespace TelviTec.FusionView.UILogic
         /// <summary>Empties the shown list, leaving the folder as it is.</summary>
         public void ForceClearCollection()
         {
-            MiscUtils.DoInGuiThread(delegate { _items.Clear(); });
+            MiscUtils.DoInGuiThread(delegate
+            {
+                foreach (ExportedItem item in _items)
+                    release(item, false);
+                _items.Clear();
+            });
         }
 
         private void removeItems(List<ExportedItem> items)
@@ -258,18 +266,26 @@ namespace TelviTec.FusionView.UILogic
             foreach (ExportedItem item in items)
             {
                 ExportedItemDownloader.RemoveItemsFor(item, false);
-                if (item.Playlist != null && item.Playlist.Items != null)
-                {
-                    foreach (MediaFile file in item.Playlist.Items)
-                    {
-                        string path = file == null ? null : Path.Combine(item.Playlist.MediaPath, file.Path);
-                        if (path != null && MediaFile.Release(file.Path) && File.Exists(path))
-                            File.Delete(path);
-                    }
-                }
+                release(item, true);
                 _items.Remove(item);
             }
             save();
+        }
+
+        /// <summary>
+        /// The list lets go of the item's files, which MediaFile counts the holders of (the
+        /// downloader and the load register them); with delete, a file no item holds any more goes.
+        /// </summary>
+        private static void release(ExportedItem item, bool delete)
+        {
+            if (item.Playlist == null || item.Playlist.Items == null)
+                return;
+            foreach (MediaFile file in item.Playlist.Items)
+            {
+                string path = file == null ? null : Path.Combine(item.Playlist.MediaPath, file.Path);
+                if (path != null && MediaFile.Release(file.Path) && delete && File.Exists(path))
+                    File.Delete(path);
+            }
         }
 
         /// <summary>The selected items that exported fully, as a list for the target folder.</summary>

@@ -1,5 +1,9 @@
 using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using TelviTec.FusionView.UILogic;
+using TelviTec.FusionView.Utilities;
 using TelviTec.WebServiceProxy;
 using Xunit;
 
@@ -49,6 +53,33 @@ namespace FusionView.Tests.UILogic
             Assert.Null(c.CameraIds);
             c.AddCamera(ServerViqID.CreateFromString("7"));
             Assert.Single(c.CameraIds);
+        }
+
+        [Fact]
+        public void ClearingAnExportKeepsTheFilesAnotherExportStillHolds()
+        {
+            string media = Path.Combine(Path.GetTempPath(), "fv-export-" + Guid.NewGuid().ToString("N"), "media");
+            Directory.CreateDirectory(media);
+            var items = new ExportedItems(Path.GetDirectoryName(media));
+            // the constructor loads the list through MiscUtils, which Mono can't load
+            var manager = (ExportedItemsManager)FormatterServices.GetUninitializedObject(typeof(ExportedItemsManager));
+            typeof(ExportedItemsManager).GetField("_items", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, items);
+            typeof(ExportedItemsManager).GetField("_log", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, Logger.GetInstance());
+            // two overlapping exports of one camera (id "": no camera lookup), both given the same file by the downloader
+            string name = Guid.NewGuid().ToString("N") + ".mp4", file = Path.Combine(media, "_" + name);
+            File.WriteAllText(file, "");
+            foreach (int minute in new[] { 0, 1 })
+            {
+                var item = new ExportedItem(new NonEvent("", new DateTime(2020, 7, 1, 12, minute, 0), new DateTime(2020, 7, 1, 12, 5, 0), 0, CameraStreamID.BestQ), null);
+                item.Playlist = new Playlist("p", media, 1);
+                ExportedItemDownloader.Enqueue(item, 0, new Uri(Path.Combine(media, name)).AbsoluteUri, delegate { });
+                items.Add(item);
+            }
+            items[0].Selected = true;
+            manager.ClearSelected();
+            Assert.True(File.Exists(file));
+            manager.Clear();
+            Assert.False(File.Exists(file));
         }
     }
 }
