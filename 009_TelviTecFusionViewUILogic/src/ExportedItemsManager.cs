@@ -206,7 +206,8 @@ namespace TelviTec.FusionView.UILogic
                     return;
                 foreach (ExportedItem item in saved)
                 {
-                    item.Status = ExportStatus.Completed;
+                    // an item with no video, or with a file that failed, is back as it finished: unavailable
+                    item.Status = item.Playlist != null && !item.Playlist.Incomplete ? ExportStatus.Completed : ExportStatus.Unavailable;
                     _items.Add(item);
                     long size = 0;
                     // the media folder isn't saved with the list: its files lie in this folder's
