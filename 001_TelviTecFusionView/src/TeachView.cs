@@ -119,12 +119,14 @@ namespace TelviTec.FusionView
         }
 
         /// <summary>
-        /// Copies the clip to the teach folder, asks for its metadata and records the incident with
-        /// the verdict the alarm already has (none while it is unacknowledged).
+        /// Copies the clip to the teach folder, asks for its metadata and records the incident, among
+        /// its camera's records read afresh, with the verdict the alarm already has (none while it
+        /// is unacknowledged).
         /// </summary>
         private void learn(UIIncident incident)
         {
             TrainingDataExtractor.Me.LearnTruth(incident);
+            TrainingHelper.GetTrainingIncidents(incident.PrimaryCameraIdStringShort);
             TrainingHelper.RecordTrainingIncident(new UITrainingIncident
             {
                 AlarmID = incident.ID,

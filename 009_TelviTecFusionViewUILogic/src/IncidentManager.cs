@@ -312,12 +312,14 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// Records the operator's verdict on a teaching alarm and acknowledges the alarm itself:
+        /// Records the operator's verdict on a teaching alarm among its own camera's records (read
+        /// first, as the shared list may hold another camera's) and acknowledges the alarm itself:
         /// through the client's incident list when it still knows the alarm, else by its id.
         /// </summary>
         public bool AcknowledgeIncident(UITrainingIncident incident, bool isFalseAlarm)
         {
             incident.IsTP = !isFalseAlarm;
+            TrainingHelper.GetTrainingIncidents(incident.CameraID);
             TrainingHelper.RecordTrainingIncident(incident);
             UIIncident alarm = GetIncidentFromID(incident.AlarmID);
             if (alarm != null)
