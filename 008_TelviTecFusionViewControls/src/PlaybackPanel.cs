@@ -438,6 +438,7 @@ namespace TelviTec.FusionView.Controls
 			_trainIncident = new UITrainingIncident(incident);
 
 			_movie = null;
+			_incident = null;
 			_clip = null;
 
 			Brush stripMask = new SolidColorBrush(Color.FromArgb(8, 255, 255, 255));
