@@ -189,8 +189,11 @@ namespace TelviTec.FusionView
 
             string description = trainer.CreateFilterInfo(tpBefore, alarms.Count - tpBefore, results);
             // The history window stores the filter in the camera's Knowledge folder and sends it to
-            // the camera, where its list offers the earlier filters and the factory default.
+            // the camera, where its list offers the earlier filters and the factory default. It is
+            // hidden first, as it reads that list only on becoming visible: one still open on
+            // another camera would keep that camera's list.
             TBEUpdateHistory.Me.Camera = SelectedCameras[0];
+            TBEUpdateHistory.Me.Hide();
             TBEUpdateHistory.Me.Show();
             TBEUpdateHistory.Me.SaveAndUploadTrainingXml(trainer.GenerateMetadataFilterXML(description));
             _status.Text = description;
