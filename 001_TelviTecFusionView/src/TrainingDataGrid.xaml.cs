@@ -293,6 +293,25 @@ namespace TelviTec.FusionView
             {
                 ti.UseForIraining = select;
             }
+            saveUseForTraining();
+        }
+
+        /// <summary>
+        /// Saves the rows' use-for-training choice in their camera's records, which are read again
+        /// first: a verdict since the rows were loaded may have read them afresh, or another
+        /// camera's. The verdicts are the records'; only the choice is the rows'.
+        /// </summary>
+        void saveUseForTraining()
+        {
+            string cameraId = _trainingIncidents[0].CameraID;
+            foreach (UITrainingIncident record in TrainingHelper.GetTrainingIncidents(cameraId))
+            {
+                foreach (UITrainingIncident row in _trainingIncidents.Where(ti => TrainingHelper.GetUniqueID(ti) == TrainingHelper.GetUniqueID(record)))
+                {
+                    record.UseForIraining = row.UseForIraining;
+                }
+            }
+            TrainingHelper.UpdateTrainingIncidentRecords(cameraId);
         }
 
         void on_UseSelectedChanged(object sender, RoutedEventArgs e)
@@ -310,6 +329,7 @@ namespace TelviTec.FusionView
                     {
                         ti.UseForIraining = xUseSelected.IsChecked.Value;
                     }
+                    saveUseForTraining();
                 }
             }
             else
@@ -415,6 +435,7 @@ namespace TelviTec.FusionView
                     }
                 }
                 clickedIncident.UseForIraining = lastIncident.UseForIraining;
+                saveUseForTraining();
             });
         }
 
