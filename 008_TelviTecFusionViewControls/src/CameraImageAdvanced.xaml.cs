@@ -61,6 +61,7 @@ namespace TelviTec.FusionView.Controls
          InitializeComponent();
 
          _pageName = TelviTec.FusionView.Resources.UIText.Get("VideoPage");
+         SettingsGroups = "Video.Pixim.Advanced";
          
          Background = System.Windows.Media.Brushes.Transparent;
          _initialized = true;
