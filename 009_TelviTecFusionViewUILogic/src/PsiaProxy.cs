@@ -230,7 +230,8 @@ namespace TelviTec.FusionView.UILogic
 				CyvitixVirtualCamera[] psiaChannels = null;
 				StreamingChannel[] psiaStreamingChannels = null;
 				AudioChannel[] psiaAudios = null;
-				Size[] resolutions = getResolutions(baseuri);
+				bool[] ipInputs = new bool[4];
+				Size[] resolutions = getResolutions(baseuri, ipInputs);
 
 				ViqRoiList      psiaRoiList = read(baseuri, "PSIA/VIQ/Detection/rois", typeof(ViqRoiList)) as ViqRoiList;
 				ViqLoiList      psiaLoiList = read(baseuri, "PSIA/VIQ/Detection/lois", typeof(ViqLoiList)) as ViqLoiList;
@@ -293,6 +294,7 @@ namespace TelviTec.FusionView.UILogic
 					string channelName = psiaChannels[i].channelName;
 					bool isEnabled = psiaChannels[i].enabled;
 					answer.Channels[i] = makeChannel(camera, i, channelName, psiaRois, psiaLois, video, viqPTZs[i], isEnabled, resolutions);
+					answer.Channels[i].IsIpInput = ipInputs[i];
 					answer.Channels[i].capabilities = setAudioCapabilities(psiaChannels[i], psiaAudios, answer.Channels[i].capabilities);
 					_log.WriteDebugCamera("setAudioCapability: camera: {0}, capabilities: {1}", answer.Channels[i].id.ToStringShort(), answer.Channels[i].capabilities);
 				}
@@ -364,8 +366,9 @@ namespace TelviTec.FusionView.UILogic
 		/// Queries each channel to find out the resolution
 		/// </summary>
 		/// <param name="baseuri"></param>
+		/// <param name="ipInputs">Set true for each channel whose input is an IP input</param>
 		/// <returns></returns>
-		private Size[] getResolutions(string baseuri)
+		private Size[] getResolutions(string baseuri, bool[] ipInputs)
 		{
 			Size[] answer = new Size[4] { new Size(0, 0), new Size(0, 0), new Size(0, 0), new Size(0, 0) };
 			
@@ -379,6 +382,7 @@ namespace TelviTec.FusionView.UILogic
 						&& (info.Extensions.CyvitixVideoInputChannel.ip != null))
 					{
 						CyvitixIpVideoInputChannel ip = info.Extensions.CyvitixVideoInputChannel.ip;
+						ipInputs[channelNo] = true;
 						if (!string.IsNullOrWhiteSpace(ip.url))
 						{
 							answer[channelNo] = new Size((double)ip.width, (double)ip.height);

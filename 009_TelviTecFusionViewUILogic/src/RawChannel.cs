@@ -59,6 +59,9 @@ namespace TelviTec.FusionView.UILogic
         }
         private int _resolutionHeight = 0;
 
+        /// <summary>The device's PSIA input of this channel is an IP input, an IP camera attached or not.</summary>
+        public bool IsIpInput { get; set; }
+
         #endregion Properties
 
         #region Methods
@@ -84,6 +87,7 @@ namespace TelviTec.FusionView.UILogic
                 _isEnabled = otherChannel._isEnabled;
                 _resolutionWidth = otherChannel._resolutionWidth;
                 _resolutionHeight = otherChannel._resolutionHeight;
+                IsIpInput = otherChannel.IsIpInput;
             }
         }
 

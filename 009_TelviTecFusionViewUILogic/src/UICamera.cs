@@ -411,9 +411,9 @@ namespace TelviTec.FusionView.UILogic
         public bool IsEncoder { get { return has(SvsCapabilities.ENCODER); } }
         public bool IsMegapixel { get { return has(SvsCapabilities.MEGAPIXEL); } }
         public bool IsFLIR { get { return has(SvsCapabilities.FLIR); } }
-        /// <summary>A camera on its own, or a channel whose PSIA input is fed by an IP camera (the
-        /// device reports that camera's size, zero when none is attached).</summary>
-        public bool IsIpCamera { get { return IsChannel ? ResolutionWidth > 0 : !IsVideoServer && !IsFoundation && !IsEncoder; } }
+        /// <summary>A camera on its own, or a channel whose PSIA input is an IP input, an IP camera
+        /// attached to it or not.</summary>
+        public bool IsIpCamera { get { return IsChannel ? ((RawChannel)_camera).IsIpInput : !IsVideoServer && !IsFoundation && !IsEncoder; } }
         public bool IsSeawolf { get { return IsIpCamera && IsMegapixel && IsPsia2; } }
         public bool IsPtz { get { return has(SvsCapabilities.PTZ); } }
         public bool IsSupportingPtzPresets { get { return IsPtz || (IsVideoServer && SubCameras.Any(c => c.IsPtz)); } }

@@ -22,14 +22,14 @@ namespace FusionView.Tests.UILogic
         }
 
         [Fact]
-        public void ChannelIsAnIpCameraWhenItsInputReportsOne()
+        public void ChannelOfAnIpInputIsAnIpCameraWithOrWithoutOneAttached()
         {
-            RawChannel fed = new RawChannel { id = ServerViqID.CreateFromShortCameraIdString("00408c1a2b3c"), data = new ServerCameraData { name = "Gate" } };
-            fed.ResolutionWidth = 1280;
-            fed.ResolutionHeight = 720;
+            // An IP input with nothing attached (or detached) reports no size.
+            RawChannel empty = new RawChannel { id = ServerViqID.CreateFromShortCameraIdString("00408c1a2b3c"), data = new ServerCameraData { name = "Gate" }, IsIpInput = true };
             RawChannel analog = new RawChannel { id = ServerViqID.CreateFromShortCameraIdString("00408c1a2b3c"), data = new ServerCameraData { name = "Yard" } };
 
-            Assert.True(new UICamera(fed).IsIpCamera);
+            // The tree hatches a channel from a copy of its video server's.
+            Assert.True(new UICamera(empty.Clone()).IsIpCamera);
             Assert.False(new UICamera(analog).IsIpCamera);
         }
     }
