@@ -107,8 +107,9 @@ namespace TelviTec.FusionView.ControlLib
                 _currentCamera = value == null ? null : value.Camera;
                 if (!OnceIsGoodEnough)
                     _wasVisible = false;
-                // A page shown while it changes camera reads the new one's settings.
-                if (IsVisible && value != null && value != _loadedManager)
+                // A page shown while the user switches sub-camera (channel) reads the new one's
+                // settings; a rebinding to a device or blade for Apply does not.
+                if (IsVisible && value != null && value.Camera.IsChannel && value != _loadedManager)
                     loadAndRefresh(false);
             }
         }
