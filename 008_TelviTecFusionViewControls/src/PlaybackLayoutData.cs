@@ -55,7 +55,6 @@ namespace TelviTec.FusionView.Controls
             string file = getFile();
             try
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
                 ObjectSerializer<PlaybackLayoutData>.Serialize(GetInstance(), file);
             }
             catch (Exception ex)
