@@ -164,9 +164,9 @@ namespace TelviTec.FusionView.UILogic
                     // attached and cached.
                     channel.State = videoServer.State;
                     channel.Initialized = videoServer.Initialized;
-                    attachCameraToTree(channel, null, false, true);
+                    UICamera attached = attachCameraToTree(channel, null, false, true);
                     lock (_allTreeNodeObjects) {
-                        _allTreeNodeObjects[channel.ID] = channel;
+                        _allTreeNodeObjects[channel.ID] = attached;
                     }
                 }
             }

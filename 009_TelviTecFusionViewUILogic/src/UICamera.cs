@@ -875,7 +875,8 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// Builds a camera for each channel of the video server that the tree doesn't hold yet.
+        /// Builds a camera for each channel of the video server that the tree doesn't hold yet, or
+        /// holds from the saved tree only (not yet Initialized), so that one takes the server's data.
         /// </summary>
         public List<UICamera> HatchChannels()
         {
@@ -888,11 +889,11 @@ namespace TelviTec.FusionView.UILogic
             List<ServerViqID> ids = vs.ChannelIDs;
             for (int i = 0; i < ids.Count; i++)
             {
-                if (dm.FindCamera(ids[i]) != null)
+                if (dm.FindCamera(ids[i])?.Initialized == true)
                 {
                     continue;
                 }
-                RawChannel raw = (i < vs.Channels.Length && vs.Channels[i] != null) ? vs.Channels[i].Clone() as RawChannel : RawChannel.CreateFrom(vs);
+                RawChannel raw = (i < vs.Channels.Length && vs.Channels[i]?.data != null) ? vs.Channels[i].Clone() as RawChannel : RawChannel.CreateFrom(vs);
                 raw.id = ids[i];
                 raw.Channel = i;
                 if (raw.data == null || string.IsNullOrEmpty(raw.data.name))

@@ -190,6 +190,34 @@ namespace FusionView.Tests.UILogic
             Assert.True(channel.Ready);
         }
 
+        /// <summary>A channel read from Cameras.xml takes its video server's channel data (regions,
+        /// resolution) when that data comes, and stays the object the tree knows.</summary>
+        [Fact]
+        public void ASavedChannelTakesItsVideoServersChannelData()
+        {
+            useTempStorage();
+            _dm.CreateRootCameraGroup();
+            File.WriteAllText(Path.Combine(Config.GetInstance().GetAppStorageRootFolder(), DataManager.CAMERA_TREE_FILE),
+                "<UIGroup IsRoot='true' Name='All devices'><UIUnit ID='00408c00000b' Name='Yard' Type='eVideoServer' Caps='2' NumChannels='1' />" +
+                "<UIUnit ID='00408c00000b-0' Name='Yard-1' Type='eChannel' Caps='2' Channel='0' /></UIGroup>");
+            Assert.True(_dm.LoadCameraTreeFromFile());
+            ServerViqID channelId = ServerViqID.CreateFromShortCameraIdString("00408c00000b-0");
+            UICamera saved = _dm.FindCamera(channelId);
+
+            RawVideoServer fromServer = new RawVideoServer { id = ServerViqID.CreateFromShortCameraIdString("00408c00000b"), data = new ServerCameraData { name = "Yard" }, NumChannels = 1 };
+            ServerViqID roiId = channelId.Clone();
+            roiId.objectId = "5";
+            ServerPoint[] points = { new ServerPoint { x = 0, y = 0 }, new ServerPoint { x = 10, y = 0 }, new ServerPoint { x = 10, y = 10 } };
+            fromServer.Channels[0] = new RawChannel { id = channelId, data = new ServerCameraData { name = "Yard-1" }, ResolutionWidth = 640, ResolutionHeight = 480,
+                rois = new[] { new ServerRoi { id = roiId, cameraId = channelId, data = new ServerRoiData { name = "Door", region = new ServerPolygon { points = points } } } } };
+            _attach.Invoke(_dm, new object[] { new UICamera(fromServer) { Initialized = true }, null, false, false });
+
+            Assert.Same(saved, _dm.FindCamera(channelId));
+            Assert.Equal(new[] { roiId }, saved.Rois.Select(r => r.ID));
+            Assert.Equal(640, saved.ResolutionWidth);
+            Assert.Equal(480, saved.ResolutionHeight);
+        }
+
         /// <summary>A saved tree with cameras at its root and no folders stays as it is when the
         /// server's root group comes; only a tree that holds nothing yet mirrors the server's groups.</summary>
         [Fact]
