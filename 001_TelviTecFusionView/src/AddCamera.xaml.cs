@@ -334,7 +334,8 @@ namespace TelviTec.FusionView
 			if(!indeed)
 			{
                 // Port texts are cleared when disabling so hidden or read-only values are not sent
-                // with the camera. The control port is not cleared here.
+                // with the camera. The control port is cleared as well.
+                xControlPort.Text = "";
                 xHTTPSPort.Text = "";
                 xRTSPPort.Text = "";
                 xAudioOutputPort.Text = ""; // FusionWeb
