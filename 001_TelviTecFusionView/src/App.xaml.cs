@@ -263,6 +263,7 @@ namespace TelviTec.FusionView
                     MiscUtils.ConvertTextToInt32(e.Args[1], out instId);
                     MiscUtils.InstanceID = instId;
                     MiscUtils.MasterSessionID = e.Args[4];
+                    _loadServer = _appSettings.LoadServer && MiscUtils.IsMasterProcess;
                 }
             }
 
