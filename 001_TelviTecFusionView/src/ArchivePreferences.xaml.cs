@@ -33,12 +33,12 @@ namespace TelviTec.FusionView
                 xOK.IsEnabled = false;
             }
 
-            // storeUserPath is trimmed only when storePath is set, so a null storeUserPath
-            // alongside a non-null storePath would throw here.
+            // storeUserPath is trimmed only when storePath is set; a null storeUserPath
+            // alongside a non-null storePath is taken as empty.
             if (_config.storePath != null)
             {
                 path = _config.storePath.Trim();
-                userPath = _config.storeUserPath.Trim();
+                userPath = (_config.storeUserPath ?? "").Trim();
             }
 
             if (userPath != string.Empty)
