@@ -110,9 +110,19 @@ namespace TelviTec.FusionView
         {
             if( false == _cameras.Contains(camera) )
             {
-                // The camera's own ID is added even for a video server, and is not checked against
-                // duplicates here.
-                _cameraIDs.Add(camera.ID);
+                // A video server is tracked through its channel IDs, other cameras through their own
+                // ID; neither is checked against duplicates here.
+                if( camera.IsVideoServer )
+                {
+                    foreach( wph.ServerViqID id in camera.ChannelIDs )
+                    {
+                        _cameraIDs.Add(id);
+                    }
+                }
+                else
+                {
+                    _cameraIDs.Add(camera.ID);
+                }
                 wph.ArchiverCameraHistoryEntry[] entries = _wsw.GetArchiveCameraHistory(camera, new DateTime(0), DateTime.Now);
                 if( entries != null )
                 {
