@@ -428,6 +428,9 @@ namespace TelviTec.FusionView
      
         private void on_SetArchiverCameraConfigurationCompleted(ArchiverCameraConfiguration config, CyvitixError err)
         {            
+            // Completions for configs this dialog did not submit belong to other dialogs.
+            if (config == null || _configsToSave == null || !_configsToSave.Contains(config))
+                return;
             Logger.Assert(config != null);
             Logger.Assert(_configsToSave.Contains(config));
             if (err != null)
