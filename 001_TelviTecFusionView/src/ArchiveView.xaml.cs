@@ -153,7 +153,7 @@ namespace TelviTec.FusionView
             }
             else
             {
-                if (!_unknownCameraIDs.Contains(id))
+                if (_unknownCameraIDs.Contains(id))
                 {
                     _unknownCameraIDs.Remove(id);
 
