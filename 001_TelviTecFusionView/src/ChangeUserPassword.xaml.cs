@@ -133,6 +133,10 @@ namespace TelviTec.FusionView
                 return;
             }
 
+            string newPassword = xNewPassword.Password;
+            string oldPassword = xOldPassword.Password;
+            var selectedCameras = xCameraList.SelectedCameras;
+
             Close();
 
             InfoMessageWindow.ShowMessageOnTop(UIText.Get("OperationIsInProgress") + "...", null);
@@ -141,14 +145,18 @@ namespace TelviTec.FusionView
             MiscUtils.DoThread("ChangeUserPassword", 100000,
                 () => {
                     result = _sm.ChangeUserPassword(
-                                xNewPassword.Password, 
-                                xOldPassword.Password,
-                                xCameraList.SelectedCameras,
+                                newPassword, 
+                                oldPassword,
+                                selectedCameras,
                                 out err);
                 }, 
                 (ex) => {
                     InfoMessageWindow.CloseMessage();
-                    if (!result)
+                    if (ex != null)
+                    {
+                        CyvitixMessageBox.ShowErrorText(ex.Message);
+                    }
+                    else if (!result)
                     {
                         CyvitixMessageBox.Show(err, false);
                     }
