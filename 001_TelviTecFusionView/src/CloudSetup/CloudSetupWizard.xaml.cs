@@ -182,6 +182,7 @@ namespace TelviTec.FusionView.CloudSetup
             else if (_currentPage == xUserGroupsPage)
             {
                 updateOperatorPermissionsOnDevices();
+                changePage(newPage);
             }
             else if (_currentPage == xUsersPage)
             {
