@@ -284,6 +284,11 @@ namespace TelviTec.FusionView.CloudSetup
 						loginToCamera(device.ID, _userName, password);
 					}
 				}
+				else
+				{
+					foreach (UICamera device in devicesToLoginTo)
+						_processingDeviceIDs.Remove(device.ParentID);
+				}
 			}
 		}
 
