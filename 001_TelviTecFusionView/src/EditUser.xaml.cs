@@ -110,11 +110,10 @@ namespace TelviTec.FusionView
             if (firstUser.IsClearTextPassword)
             {
                 firstUser.RawUser.data.clearTextPassword = false;
-                firstUser.RawUser.data.password = MiscUtils.ComputeMD5Password(firstUser.RawUser.data.name, xPassword.Password.Trim());
+                firstUser.RawUser.data.password = MiscUtils.ComputeMD5Password(firstUser.RawUser.data.name, password.Trim());
             }
             xPassword.Password = password;
             xConfirmPassword.Password = password;
-            xPassword.PasswordChanged += new RoutedEventHandler(on_PasswordChanged);
 
             string firstRoleName = firstUser.RoleName.ToLower();
             if (string.Compare(firstRoleName, "Supervisors", /* ignoreCase */ true) == 0)
@@ -150,6 +149,8 @@ namespace TelviTec.FusionView
                     xRolesDiffer.Visibility = Visibility.Visible;
                 }
             }
+
+            xPassword.PasswordChanged += new RoutedEventHandler(on_PasswordChanged);
 
             if (_isSelfEditing)
             {
