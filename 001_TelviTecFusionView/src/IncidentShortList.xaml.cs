@@ -221,6 +221,12 @@ namespace TelviTec.FusionView
 
         void OnLoaded(object sender, RoutedEventArgs e)
         {
+            _sm.EventRequestCleanup -= onCleanupRequest;
+            _sm.EventRequestCleanup += onCleanupRequest;
+            _incidentMgr.EventIncidentAcknowledged -= onIncidentAcknowledged;
+            _incidentMgr.EventIncidentAcknowledged += onIncidentAcknowledged;
+            _incidentMgr.EventIncidentUpdated -= on_EventIncidentUpdated;
+            _incidentMgr.EventIncidentUpdated += on_EventIncidentUpdated;
         }
 
         void OnLayoutUpdated(object sender, EventArgs e)
@@ -307,8 +313,7 @@ namespace TelviTec.FusionView
 
         /// <summary>
         /// These handlers are detached here so the singleton managers stop holding this control
-        /// after it unloads. If the control is loaded again, they are not reattached, because only
-        /// the constructor subscribes them.
+        /// after it unloads. If the control is loaded again, OnLoaded reattaches them.
         /// </summary>
         private void onUnloaded(object sender, RoutedEventArgs e)
         {
