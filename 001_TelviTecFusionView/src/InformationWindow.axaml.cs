@@ -332,15 +332,15 @@ namespace TelviTec.FusionView
 
         private void fillExtendedInfo()
         {
-            // freshCamera is the object the DataManager holds now. The checkbox chooses it over
-            // the instance given to the constructor. If the camera is no longer found, freshCamera
+            // freshCamera is the object the DataManager holds now. The checkbox chooses it, when
+            // found, over the instance given to the constructor. If the camera is no longer found, freshCamera
             // is null.
             FusionView.UILogic.UICamera freshCamera = _dm.FindCamera(_camera.ID);
 
             // This shows whether the window still points to the same object the DataManager holds.
             xMatchDataManager.Text = "" + ReferenceEquals(freshCamera, _camera);
             FusionView.UILogic.UICamera camera = _camera;
-            if (xWellKnownData.IsChecked == true) camera = freshCamera;
+            if (xWellKnownData.IsChecked == true && freshCamera != null) camera = freshCamera;
 
             xState.Text = camera.StateText;
             xUniqueId.Text = "" + camera.MyUniqueID;
