@@ -123,7 +123,7 @@ namespace TelviTec.FusionView
                     if (c.IsChannel)
                     {
                         _cameras.RemoveAt(i);
-                        UICamera parentCamera = _dm.FindCamera(c.ParentID);
+                        UICamera parentCamera = _dm.FindCamera(c.ParentID) ?? c;
                         if (!_cameras.Contains(parentCamera))
                         {
                             _cameras.Add(parentCamera);
