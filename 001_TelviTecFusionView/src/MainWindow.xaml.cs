@@ -406,6 +406,7 @@ namespace TelviTec.FusionView {
                     _log.WriteVerbose("--- AddCameraAsync  event handler --- error");
                     if( cyvitixError.ErrorId == "SrvErrDuplicateCameraId" ) {
                         handleDuplicateCameraID(token, cyvitixError);
+                        return;     // the lookup completion sends the next request
                     } else if( cyvitixError.ErrorId == "SrvErrCanNotConnect") {
                         _errorMessage += "\n\n" + cyvitixError.ErrorDescription;
                     } else if( cyvitixError.ErrorId == "SrvErrIncompatibleVersion") {
