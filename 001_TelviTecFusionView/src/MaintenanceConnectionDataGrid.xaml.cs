@@ -246,8 +246,12 @@ namespace TelviTec.FusionView {
             }
             if (error != null) {
                 // revert to the current settings.
-                MaintenanceConnectionInfo info = (_deviceIdToDataMap[camera.ID]) as MaintenanceConnectionInfo;
-                info.NotifyCameraPropertiesChanged();
+                if (_deviceIdToDataMap.ContainsKey(camera.ID)) {
+                    MaintenanceConnectionInfo info = (_deviceIdToDataMap[camera.ID]) as MaintenanceConnectionInfo;
+                    if (info != null) {
+                        info.NotifyCameraPropertiesChanged();
+                    }
+                }
                 return;
             }
 
