@@ -170,7 +170,7 @@ namespace TelviTec.FusionView
                         IsReadable = IsEditable = false;
                         break;
                     }
-                    IsEditable |= group.IsEditable;
+                    IsEditable &= group.IsEditable;
                     IsReadable |= group.IsReadable;
                 }
             }
