@@ -22,6 +22,7 @@ namespace TelviTec.FusionView
     public partial class TimelineControl : System.Windows.Controls.UserControl
     {
         const double _barHeight = 8;
+        const int extraHeightAboveBaseline = 4;
         String _cameraID = "";
         String _cameraName = "";
         DateTime _startTime = DateTime.Now;
@@ -119,6 +120,11 @@ namespace TelviTec.FusionView
             // Line up the baseline so the bar and ball are centered
             // within the height of this control.
 		    System.Windows.Controls.Canvas.SetTop(baseline, this.Height/2);
+
+            // Ticks created by an earlier layout pass follow the baseline to its new top.
+            foreach (Line bar in _barlist) {
+                System.Windows.Controls.Canvas.SetTop(bar, System.Windows.Controls.Canvas.GetTop(baseline) - extraHeightAboveBaseline);
+            }
         }
 
         public string CameraID
@@ -647,7 +653,6 @@ namespace TelviTec.FusionView
 
         System.Windows.Shapes.Line createOneBar()
         {
-            const int extraHeightAboveBaseline = 4;
 		    Line bar = new System.Windows.Shapes.Line();
     
 		    bar.X1 = 0;
@@ -658,8 +663,8 @@ namespace TelviTec.FusionView
 		    bar.Stroke = baseline.Stroke;
 
 		    // Ticks reach extraHeightAboveBaseline pixels above the baseline and the rest of
-		    // _barHeight below it. This reads the baseline top, so it must run after OnLoaded has
-		    // positioned the baseline.
+		    // _barHeight below it. This reads the baseline top; OnLoaded moves existing ticks when
+		    // it positions the baseline.
 		    System.Windows.Controls.Canvas.SetTop(bar, System.Windows.Controls.Canvas.GetTop(baseline) - extraHeightAboveBaseline);
 
 		    TimelineCanvas.Children.Add(bar);
