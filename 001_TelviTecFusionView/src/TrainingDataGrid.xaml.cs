@@ -226,6 +226,7 @@ namespace TelviTec.FusionView
             {
                 return;
             }
+            trainIncidents = new ArrayList(trainIncidents);
             _log.WriteAction("@#@ Batch Acknowledging Training Incidents: Count: {0}, FalseAlarm: {1}", trainIncidents.Count, isFalseAlarm);
 
             ProgressWindow progress = new ProgressWindow();
@@ -380,6 +381,10 @@ namespace TelviTec.FusionView
                 // The shared checkbox event is subscribed each time the control becomes visible.
                 ViqCheckBox.EventPreviewMouseLeftButtonUp += new GenericEventHandler<ViqCheckBox>(ViqCheckBox_EventPreviewMouseLeftButtonUp);
             }
+            else
+            {
+                ViqCheckBox.EventPreviewMouseLeftButtonUp -= new GenericEventHandler<ViqCheckBox>(ViqCheckBox_EventPreviewMouseLeftButtonUp);
+            }
         }
 
         void ViqCheckBox_EventPreviewMouseLeftButtonUp(ViqCheckBox cb)
@@ -413,6 +418,10 @@ namespace TelviTec.FusionView
 
                 UITrainingIncident lastIncident = _oldLastSelected;
                 int lastIndex = xDataGrid.Items.IndexOf(lastIncident);
+                if (lastIndex < 0)
+                {
+                    return;
+                }
 
                 int step = 1;
                 if (lastIndex > clickedIndex)
