@@ -388,6 +388,7 @@ namespace TelviTec.FusionView
             // while the updates run.
             _editingPermissions = false;
             _operatorPermissionsChanged = false;
+            EventsHelper.Fire(this.EventEditingPermissionsChanged, _editingPermissions);
 
             // Do updates. We know for sure right now we're updating operators so just do it.
             string groupName = ("Operators").ToLower();
