@@ -279,6 +279,7 @@ namespace TelviTec.FusionView
                 if (error != null)
                 {
                     _log.WriteVerbose("--- UpdateCameraConnection  event handler --- error");
+                    Visibility = Visibility.Visible;
 
                     if (error.ErrorId == "SrvErrDuplicateCameraId")
                     {
