@@ -331,7 +331,7 @@ namespace TelviTec.FusionView
             }
             else if (xLocateBy.SelectedIndex == 3)
             {
-                matchingObjects = _dm.FindDevicesByIpAddress(xIpAddress.Address, true);
+                matchingObjects = _dm.FindDevicesByIpAddress(xUrl.Text, true);
             }
 
             if (matchingObjects == null || matchingObjects.Count == 0)
