@@ -2374,7 +2374,7 @@ namespace TelviTec.FusionView
              }
              else
              {
-                 xConnectedToCloudCheckMark.Visibility = Visibility.Collapsed;
+                 xConnectedToCloudCheckMark.Visibility = Visibility.Hidden;
                  xConnectToCloud.Text = xConnectToCloudText.Text;
                  xCloudPanel.Cursor = System.Windows.Input.Cursors.Hand;
              }          
