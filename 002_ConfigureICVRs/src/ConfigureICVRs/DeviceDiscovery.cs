@@ -576,15 +576,18 @@ namespace ConfigureICVRs
         //
         private uint findLocalIpRoutableToGivenIP(uint remoteIP, bool useHTTPS, string remotePortString)
         {
-            // The first local IP in the map that either shares the subnet or passes the connection
-            // test is returned. Its mask is then used in the URL.
+            // A local IP that shares the subnet is preferred; otherwise the first local IP in the map
+            // that passes the connection test is returned. Its mask is then used in the URL.
             foreach (uint LocalIP in _localIpToMask.Keys)
             {
                 uint mask = _localIpToMask[LocalIP];
 
                 if (NetworkUtils.AreIpAddressesInSubnetMask(LocalIP, remoteIP, mask))
                     return (LocalIP);
+            }
 
+            foreach (uint LocalIP in _localIpToMask.Keys)
+            {
                 // Even If we have no local ip in its subnet we might still be able to talk to it, so test.
                 //
                 string remoteIpString = NetworkUtils.FormatUintIP(remoteIP);
