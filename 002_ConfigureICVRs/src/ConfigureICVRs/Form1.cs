@@ -115,7 +115,6 @@ namespace ConfigureICVRs
                         {
                             ListViewItem item = AddCamera(ipMacData.Ip, ipMacData.Mac);
                             item.ForeColor = Color.Red;
-                            break;
                         }
                     }
                 }
