@@ -756,7 +756,10 @@ namespace TelviTec.FusionView.Utilities
                 {
                     lock (this)
                     {
-                        _fileWriter.WriteLine(msg);
+                        if (_fileWriter != null)
+                        {
+                            _fileWriter.WriteLine(msg);
+                        }
                     }
                 }
             }
@@ -1051,6 +1054,7 @@ namespace TelviTec.FusionView.Utilities
                 }
                 catch (Exception)
                 {
+                    _initialized = false;
                     return;
                 }
                 // Fields are swapped in only after the new stream and writer or listener exist. On
