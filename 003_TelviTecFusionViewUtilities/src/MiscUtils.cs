@@ -628,7 +628,7 @@ namespace TelviTec.FusionView.Utilities
 		/// <summary>
 		/// Called from DoRarely and from the timer tick. When the stored handler already ran, this
 		/// call stops the timer and removes the key, which ends the throttling for that id.
-		/// Otherwise it fires the handler outside the lock and then marks it as run.
+		/// Otherwise it marks the handler as run under the lock and then fires it outside the lock.
 		/// </summary>
 		private static void stopTimerAndExecuteHandler(string key)
 		{
@@ -657,6 +657,8 @@ namespace TelviTec.FusionView.Utilities
 						}
 						_rareDelegates.Remove(key);
 					}
+					else
+						_rareDelegates[key].Executed = true;
 				}
 				else
 					return;
@@ -667,10 +669,6 @@ namespace TelviTec.FusionView.Utilities
 				// Fired outside the lock so that a handler calling DoRarely again doesn't hold
 				// _rareDelegates while it runs.
 				EventsHelper.Fire(myHandler);
-				lock (_rareDelegates)
-				{
-					_rareDelegates[key].Executed = true;
-				}
 			}
 		}
 
