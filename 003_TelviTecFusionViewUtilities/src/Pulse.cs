@@ -125,8 +125,11 @@ namespace TelviTec.FusionView.Utilities
                     _timerOneMinute.Stop();
                 }
 
-                // Unlike the start path, this does not check ApplicationWindow for null.
-                MiscUtils.ApplicationWindow.Closing -= new CancelEventHandler(on_MainWindow_Closing);
+                // Like the start path, this checks ApplicationWindow for null.
+                if (MiscUtils.ApplicationWindow != null)
+                {
+                    MiscUtils.ApplicationWindow.Closing -= new CancelEventHandler(on_MainWindow_Closing);
+                }
             }
 
             _dispatcher = null;
