@@ -37,6 +37,7 @@ namespace ZenlaTia
             {
                 Module1.DestructJoystickController (m_pJC);
                 Module1.delete (m_pJC);
+                m_pJC = null;
             }
         }
         public static JoystickManager Instance
