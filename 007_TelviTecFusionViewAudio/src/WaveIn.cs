@@ -37,6 +37,8 @@ namespace TelviTec.FusionView.Audio
         // we jump on mikeThreadLoop when the buffer results
         waveInProc _waveInProc;
         AutoResetEvent _mikeFilledBuffer = new AutoResetEvent(false);
+        int _filledBufferCount;
+        readonly object _deviceLock = new object();
         Thread _mikeThread;
 
         bool _isDisposed;
@@ -120,7 +122,7 @@ namespace TelviTec.FusionView.Audio
         public void Dispose()
         {
             // let go of the mikeThread
-            _live = false;
+            lock (_deviceLock) { _live = false; }
             // Wakes the reader thread so WaitOne returns, sees _live false and leaves its loop;
             // this runs on every call, even a repeated one.
             _mikeFilledBuffer.Set();
@@ -198,7 +200,7 @@ namespace TelviTec.FusionView.Audio
         private void onWaveInProc(IntPtr hdrvr, int uMsg, int dwUser, int dwParam1, int dwParam2)
         {
             // Callbacks arriving after Dispose has cleared _live are ignored. Work inside the
-            // driver callback is kept to setting an event; the copying and requeueing happen on
+            // driver callback is kept to counting and setting an event; the copying and requeueing happen on
             // the reader thread.
             if (_live)
             {
@@ -207,6 +209,7 @@ namespace TelviTec.FusionView.Audio
                     // -> WIM_DATA described as: "Buffer filled. wParam = hwndWaveIn; lParam = lpWaveInHdr"
                     if (uMsg == WaveMethods.MM_WIM_DATA)
                     {
+                        Interlocked.Increment(ref _filledBufferCount);
                         _mikeFilledBuffer.Set();              
                     }
                 }
@@ -224,7 +227,7 @@ namespace TelviTec.FusionView.Audio
             while (_live)
             {
                 _mikeFilledBuffer.WaitOne();
-                if (_live)
+                while (_live && takeFilledBuffer())
                 {
                     try
                     {
@@ -271,11 +274,14 @@ namespace TelviTec.FusionView.Audio
                             }
                         }
 
-                        if (_live)
+                        lock (_deviceLock)
                         {
-                            // Buffers are requeued only while live, so none are handed to a device
-                            // that is being reset.
-                            advanceBuffer();
+                            if (_live)
+                            {
+                                // Buffers are requeued only while live, so none are handed to a device
+                                // that is being reset.
+                                advanceBuffer();
+                            }
                         }
                     }
                     catch (Exception e)
@@ -284,6 +290,17 @@ namespace TelviTec.FusionView.Audio
                     }
                 }
             }
+        }
+
+        // takes one pending filled buffer, if any (only the reader thread consumes)
+        private bool takeFilledBuffer()
+        {
+            if (Thread.VolatileRead(ref _filledBufferCount) <= 0)
+            {
+                return false;
+            }
+            Interlocked.Decrement(ref _filledBufferCount);
+            return true;
         }
 
         // creates buffer structures needed by waveInPrepareHeader
