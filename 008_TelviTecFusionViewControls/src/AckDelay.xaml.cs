@@ -30,9 +30,11 @@ namespace TelviTec.FusionView.Controls
         void AckDelayControl_Loaded(object sender, RoutedEventArgs e)
         {
             _searchMgr = SearchManager.GetInstance();
-            // Subscribed on Loaded, so each further Loaded adds another subscription.
+            // Removed before adding, so a further Loaded does not add another subscription.
+            _searchMgr.EventCriterionRemoved -= SearchMgr_EventCriterionRemoved;
             _searchMgr.EventCriterionRemoved += SearchMgr_EventCriterionRemoved;
 
+            AckDelayNumeric.ValueChanged -= on_AckDelayNumeric_ValueChanged;
             AckDelayNumeric.ValueChanged += on_AckDelayNumeric_ValueChanged;
         }
 
