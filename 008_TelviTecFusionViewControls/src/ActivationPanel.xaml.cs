@@ -243,6 +243,8 @@ namespace TelviTec.FusionView.Controls
 			string id = Util.Rip( ref xx, "|" );
 
 			string fileName = getFilePathById( camera, id );
+			if (fileName == "")
+				return "";
 
 			Util.StoreAnsiTextFile(fileName, xml);
 			return id;
