@@ -416,6 +416,14 @@ namespace TelviTec.FusionView.Controls
                             }
                         }
                     }
+                    else
+                    {
+                        _messlist.PreText = UIText.Get("OperationFailed") + ".";
+                        foreach (UICamera c in _failedToReboot)
+                        {
+                            c.Accessible = true;
+                        }
+                    }
 
                     if (_failedToReboot.Count > 0)
                     {
