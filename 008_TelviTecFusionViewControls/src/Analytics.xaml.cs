@@ -235,8 +235,10 @@ namespace TelviTec.FusionView.Controls
 				// setting.
 				if (analyticsMode == "4")
 				{
+					_analyticsModeRefreshedInternally = true;
 					rbOutdoorHighSensitivity.IsChecked = false;
 					rbOutdoor.IsChecked = true;
+					_analyticsModeRefreshedInternally = false;
 				}
 			}		
 		}
