@@ -125,6 +125,7 @@ namespace TelviTec.FusionView.Controls
             xVideoControl.xCurrentTimeTextBlock.Text = "";
 
             _incident = incident;
+            _expectedClip = "";
             xTitle.Text = UIText.Get("AlarmClip").ToUpper();
 
             if (_incident != null)
@@ -198,6 +199,7 @@ namespace TelviTec.FusionView.Controls
 
             xVideoControl.xCurrentTimeTextBlock.Text = "";
 
+            _expectedClip = "";
             xTitle.Text = UIText.Get("AlarmClip").ToUpper();
 
             if (incident != null)
@@ -302,6 +304,7 @@ namespace TelviTec.FusionView.Controls
 
         public void PlayHistoricalStream(Movie movie, int span, bool enableAppearanceHunt)
         {
+            _expectedClip = "";
             _player.StopPlaying();
             xVideoControl.StartTime = movie.CameraStartTime;
             // The timeline length is the movie span in seconds. Example: a span of 1 h 30 min
