@@ -107,15 +107,24 @@ namespace TelviTec.FusionView.Controls
         }
 
         /// <summary>
-        /// Dereferences _player, _container and _area, so it must only run after ToggleHunt has
-        /// stored non-null values for all three.
+        /// Skips whichever of _player, _container and _area is null, so it is safe even when
+        /// ToggleHunt was given a missing argument.
         /// </summary>
         public void ResetHuntingMode()
         {
             _hunting = false;
-            _player.IsHuntingForAppearance = false;
-            _container.Cursor = _savedContainerCursor;
-            _area.Children.Remove(_pickTargetRectangle);
+            if (_player != null)
+            {
+                _player.IsHuntingForAppearance = false;
+            }
+            if (_container != null)
+            {
+                _container.Cursor = _savedContainerCursor;
+            }
+            if (_area != null)
+            {
+                _area.Children.Remove(_pickTargetRectangle);
+            }
             enableKids(true);
 
             if (HuntPurpose == HuntFor.Appearance)
