@@ -79,8 +79,8 @@ namespace TelviTec.FusionView.Controls
                     {
                         SettingNames.Add(SuffixedName.Make("Audio.Input.Gain", "0"));
                         SettingNames.Add(SuffixedName.Make("Audio.Input.Gain", "1"));
-                        SettingNames.Add(SuffixedName.Make("Audio.Output.Gain", "2"));
-                        SettingNames.Add(SuffixedName.Make("Audio.Output.Gain", "3"));
+                        SettingNames.Add(SuffixedName.Make("Audio.Output.Gain", "0"));
+                        SettingNames.Add(SuffixedName.Make("Audio.Output.Gain", "1"));
                         SettingNames.Add("Audio.Enable");
                     }
                 }
@@ -180,8 +180,8 @@ namespace TelviTec.FusionView.Controls
             if (ids != null)
             {
                 // Items are added only while the combo is empty, so this runs once per control
-                // instance. A channel with no found camera adds no combo item, which shifts later
-                // combo indices away from the _kid slots.
+                // instance. A channel with no found camera adds no combo item, and _kid is filled
+                // by combo index.
                 TextBlock[] familyNameTBs = new TextBlock[] { xCamera0Name, xCamera1Name, xCamera2Name, xCamera3Name };
                 if (xLiveVideoName.Items.Count == 0)
                 {
@@ -190,7 +190,7 @@ namespace TelviTec.FusionView.Controls
                         UICamera kid = DataManager.GetInstance().FindCamera(ids[i]);
                         if (kid != null)
                         {
-                            _kid[i] = kid;
+                            _kid[xLiveVideoName.Items.Count] = kid;
                             familyNameTBs[i].Text = kid.Name;
 
                             ComboBoxItem item = new ComboBoxItem();
