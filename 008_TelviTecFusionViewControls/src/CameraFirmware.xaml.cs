@@ -22,11 +22,13 @@ namespace TelviTec.FusionView.Controls
             if (_camera.IsFoundation)
             {
                 xOneDeviceTable.Visibility = Visibility.Collapsed;
+                xFoundationTable.Visibility = Visibility.Visible;
                 fillFoundationTable();
             }
             else
             {
                 xFoundationTable.Visibility = Visibility.Collapsed;
+                xOneDeviceTable.Visibility = Visibility.Visible;
                 xCameraName.Text = _camera.Name;
                 xCameraID.Text = _camera.ID.ToStringShort();
                 try
