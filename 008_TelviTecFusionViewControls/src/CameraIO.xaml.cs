@@ -157,6 +157,7 @@ namespace TelviTec.FusionView.Controls
                 // Cleared here and set again only for mode "2", so the check box always reflects
                 // the stored mode after a refresh.
                 xUseAlarmOutputForHealthMonitoring.IsChecked = false;
+                Misc.Enable(xAlarmOutputModeLine, true);
                 string mode = _settingsMgr["Alarm.Output1.Mode"];
                 if (mode == "0")
                 {
