@@ -309,7 +309,7 @@ namespace TelviTec.FusionView.Controls
 			string mandatories = "";
 			foreach (string mandatory in _mandatoryAddresses.Keys)
 			{
-				if (addresses.Contains(mandatory) == false)
+				if (Array.Exists(addresses.Split(','), a => a.Trim() == mandatory) == false)
 				{
 					mandatories = mandatories + mandatory + ",";
 				}
