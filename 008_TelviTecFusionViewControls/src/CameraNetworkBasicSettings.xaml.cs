@@ -199,7 +199,7 @@ namespace TelviTec.FusionView.Controls
                     // Labels of letters and digits, joined inside by single hyphens and separated
                     // by single dots. Case is ignored. For example, "cam-01.site" passes, but
                     // "-cam", "cam-" and "cam..site" fail. An empty name is not checked at all.
-                    string valid = @"^([a-z0-9]+(-[a-z0-9]+)*)+([.]([a-z0-9]+(-[a-z0-9]+)*)+)*$";
+                    string valid = @"^[a-z0-9]+(-[a-z0-9]+)*([.][a-z0-9]+(-[a-z0-9]+)*)*$";
                     if (!System.Text.RegularExpressions.Regex.IsMatch(xHostName.Text, valid,
                         System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                     {
