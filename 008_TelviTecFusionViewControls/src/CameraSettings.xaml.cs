@@ -617,12 +617,12 @@ namespace TelviTec.FusionView.Controls
 							_allSettingsManagers.Add(mgr);
 
 							RadioButton r = createSubcameraRadioButton(subcamera);
-							r.Tag = i;
+							r.Tag = _allSettingsManagers.Count - 2;
 							xSubcameras.Children.Add(r);
 							_subCameras[i] = r;
 							if (subcamera.ID == camera.ID)	// this subcamera is the one that we have menu'ed from site.tree
 							{
-								SelectedSubcameraIndex = i;
+								SelectedSubcameraIndex = _allSettingsManagers.Count - 2;
 								r.IsChecked = true;
 								xCommonToDevice.Visibility = Visibility.Collapsed;
 								xSubcamerasPanel.Visibility = Visibility.Visible;
@@ -1348,6 +1348,7 @@ namespace TelviTec.FusionView.Controls
 		private void restoreSettingsThread(object param)
 		{
 			CyvitixError err = null;
+			bool aborted = false;
 			string name = _allSettingsManagers[0].Camera.Name;
 			try
 			{
@@ -1406,6 +1407,7 @@ namespace TelviTec.FusionView.Controls
 			{
 				if (ex is System.Threading.ThreadAbortException)
 				{
+					aborted = true;
 					return;
 				}
 				Logger.GetInstance().WriteError("Exception in restoreSettingsThread for {0}: {1}", name, ex.Message);
@@ -1415,7 +1417,7 @@ namespace TelviTec.FusionView.Controls
 			finally
 			{
 				completeOperationThread(err);
-				if (err == null)
+				if (err == null && !aborted)
 				{
 					CameraSettingsManager.UserChangesRequireReboot = true;
 					CameraSettingsManager.UserWantsToReboot = true;
@@ -1432,6 +1434,7 @@ namespace TelviTec.FusionView.Controls
 		private void backupSettingsThread(object param)
 		{
 			CyvitixError err = null;
+			bool aborted = false;
 			string name = _allSettingsManagers[0].Camera.Name;
 			try
 			{
@@ -1468,6 +1471,7 @@ namespace TelviTec.FusionView.Controls
 			{
 				if (ex is System.Threading.ThreadAbortException)
 				{
+					aborted = true;
 					return;
 				}
 				Logger.GetInstance().WriteError("Exception in backupSettingsThread for {0}: {1}", name, ex.Message);
@@ -1476,7 +1480,7 @@ namespace TelviTec.FusionView.Controls
 			}
 			finally
 			{
-				bool closeIfOk = true;
+				bool closeIfOk = !aborted;
 				completeOperationThread(err, closeIfOk);
 			}
 		}
