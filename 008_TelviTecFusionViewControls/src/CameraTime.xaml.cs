@@ -124,10 +124,11 @@ namespace TelviTec.FusionView.Controls
                         UICamera blade = _currentCamera.Blades[i];
                         _bladeNames[i].Text = blade.Name;
 
-                        // The count check guards only the dictionary size; the lookup by MAC
-                        // address still throws if a blade's MAC was not read into the dictionary.
-                        if (_foundationSpecificTimeZones != null && i < _foundationSpecificTimeZones.Count)
+                        // The zone is looked up only for blades whose MAC address was read into
+                        // the dictionary.
+                        if (_foundationSpecificTimeZones != null && _foundationSpecificTimeZones.ContainsKey(blade.MacAddress))
                         {
+                            _bladeCombos[i].Items.Clear();
                             fillTimeZoneCombo(_bladeCombos[i]);
                             string zoneStr = _foundationSpecificTimeZones[blade.MacAddress];
                             selectTimeZoneInCombo(_bladeCombos[i], zoneStr);
