@@ -266,7 +266,10 @@ namespace TelviTec.FusionView.Controls
 							   Logger.GetInstance().WriteError("RestoreImageDefault failed: " + ex.Message);
 							}
 
-							_hider.Visibility = Visibility.Hidden;
+							if (_hider != null)
+							{
+								_hider.Visibility = Visibility.Hidden;
+							}
 
 							if (_elementsToDisable != null)
 							{
