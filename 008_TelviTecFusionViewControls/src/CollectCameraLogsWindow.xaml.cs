@@ -262,11 +262,16 @@ namespace TelviTec.FusionView.Controls
 						ClipManager.GetInstance().PauseArchiver = true;
 					}
 
-					_downloader.DoDownload();
-
-					if (!paused)
+					try
 					{
-						ClipManager.GetInstance().PauseArchiver = false;
+						_downloader.DoDownload();
+					}
+					finally
+					{
+						if (!paused)
+						{
+							ClipManager.GetInstance().PauseArchiver = false;
+						}
 					}
 				},
 				delegate(Exception ex)
