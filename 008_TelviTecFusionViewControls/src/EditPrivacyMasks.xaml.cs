@@ -260,8 +260,11 @@ namespace TelviTec.FusionView.Controls
 
         private string makeUpSOIName(string prefix)
         {
-            // Example: with two masks present, the next one is named "MASK 3".
-            return prefix + " " + (_sois.Count + 1);
+            // Example: with two masks present, the next one is named "MASK 3", or the next free number.
+            int number = _sois.Count + 1;
+            while (_sois.ContainsKey((prefix + " " + number).ToUpper()))
+                number++;
+            return prefix + " " + number;
         }
 
         private void collapseAllSOIs()
