@@ -1525,11 +1525,12 @@ namespace TelviTec.FusionView.Controls
                             }
                             dealtWithRoi.Add(uiRoi.ID, true);
                         }
-                        else
+                        else if (_testDifficultROI || (uiRoi.IsCameraFullFieldOfView == false))
                         {
-                            // Any region on the cloned camera whose ID no drawing claims is marked
-                            // for deletion, and so is a repeat of an ID already filled. This is
-                            // how deletions made in the dialog reach the commit.
+                            // Any drawable region on the cloned camera whose ID no drawing claims
+                            // is marked for deletion, and so is a repeat of an ID already filled.
+                            // Full field-of-view regions are never drawn, so they are kept. This
+                            // is how deletions made in the dialog reach the commit.
                             uiRoi.MarkForDeletion = true;
                         }
                     }
