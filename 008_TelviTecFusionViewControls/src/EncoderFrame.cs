@@ -77,7 +77,7 @@ namespace TelviTec.FusionView.Controls
 			base.HandleCameraSelectionChanged();
 			xEncoderSettings.RefreshUI();
 			xPtzSettings.RefreshUI();
-			bool ptz = _settingsMgr["PTZ.Enabled"] == "true";
+			bool ptz = _settingsMgr["PTZ.Enabled"] == "true" && _currentCamera.IsIpCamera != true;
 			Misc.Enable(xPtzToggle, ptz);
 			// The flag marks this checkbox change as coming from a refresh, not from the user.
 			xEncoderSettings.RefreshedInternally = true;
@@ -104,6 +104,7 @@ namespace TelviTec.FusionView.Controls
 			Misc.Enable(xPtzToggle, on);
 			xEncoderSettings.RefreshedInternally = true;
 			xEncoderSettings.cbPtz.IsChecked = on;
+			xEncoderSettings.RefreshedInternally = false;
 			xEncoderSettings.RefreshUI();
 			xPtzSettings.RefreshUI();
 		}
