@@ -764,6 +764,17 @@ namespace TelviTec.FusionView.Controls
 					}
 				}
 			}
+			catch (Exception ex)
+			{
+				if (ex is ThreadAbortException)
+					err = new CyvitixError("OperationTimedOut");
+				else
+				{
+					_log.WriteError("Exception in backupSettingsThread for {0}: {1}", _foundation.Name, ex.Message);
+					err = new CyvitixError("ErrCameraSettingsRead", _foundation.Name);
+					err.InnerErrorDescription = ex.Message;
+				}
+			}
 			finally
 			{
 				completeOperationThread(err);
@@ -795,15 +806,22 @@ namespace TelviTec.FusionView.Controls
 								string channelPlusDeviceId;
 								foreach (CyvitixAllocation allocation in volume.allocations.CyvitixAllocation)
 								{
-									channelPlusDeviceId = allocation.deviceId + "-" + allocation.channelId;
+									channelPlusDeviceId = allocation.deviceId.ToLower().Replace(":", "") + "-" + allocation.channelId;
 									// SortedList uses the default string comparer, so channels
 									// "1", "2" and "10" of one device order as 1, 10, 2. A
 									// repeated key keeps only the last amount.
 									allocationsAlphabetical[channelPlusDeviceId] = allocation.amount;
 								}
 								// save allocations in the same order as blades in _foundation to avoid mismatch later
-								foreach (int value in allocationsAlphabetical.Values)
-									allocations.Add(value);
+								foreach (UICamera b in _foundation.Blades)
+								{
+									foreach (UICamera subCamera in b.SubCameras)
+									{
+										int value;
+										allocationsAlphabetical.TryGetValue(b.MacAddress + "-" + subCamera.Channel.ToString(), out value);
+										allocations.Add(value);
+									}
+								}
 								retentionDays = volume.retentionDays;
 								return volume.capacity;
 							}
@@ -833,9 +851,11 @@ namespace TelviTec.FusionView.Controls
 					cyvitixAllocation.deviceId = blade.MacAddress;
 					cyvitixAllocation.channelId = subCamera.Channel.ToString();
 					cyvitixAllocation.amount = allocations[k];
+					cyvitixAllocationList.CyvitixAllocation[k] = cyvitixAllocation;
 					k++;
 				}
 			}
+			volume.allocations = cyvitixAllocationList;
 			PsiaSettingsProvider.Send(_foundation.AnyGoodBlade, "PSIA/CYVITIX/System/Storage/volumes/0", volume);
 		}
 
@@ -862,11 +882,25 @@ namespace TelviTec.FusionView.Controls
 					foreach (UICamera blade in _foundation.Blades)
 					{
 						csm.OpenCamera(blade);
-						reboot = csm.ResetToDefault(out err);
-						// Stops at the first blade that reports an error or no reboot. Blades
-						// after it are not reset.
-						if ((reboot == false) || err != null)
-							break;
+						CyvitixError bladeErr;
+						reboot = csm.ResetToDefault(out bladeErr);
+						// A blade that reports an error or no reboot is shown as accessible
+						// again, and the blades after it are still reset.
+						if ((reboot == false) || bladeErr != null)
+						{
+							if (err == null)
+								err = bladeErr;
+							UICamera failedBlade = blade;
+							MiscUtils.DoInGuiThread(() =>
+							{
+								foreach (UICamera subCamera in failedBlade.SubCameras)
+								{
+									subCamera.Accessible = true;
+									subCamera.IsMonitoringAlarms = true;
+								}
+							});
+							continue;
+						}
 						rebootCameraSilently(blade);
 					}
 				},
@@ -886,9 +920,9 @@ namespace TelviTec.FusionView.Controls
 
 		private void Window_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
-			// Every time the window is shown, the pages are re-initialised, the lists on
-			// _settingsMgr are cleared, and the checked page is displayed again.
-			if (e.NewValue is bool && ((bool)e.NewValue == true))
+			// Every time the window is shown with a blade manager, the pages are re-initialised,
+			// the lists on _settingsMgr are cleared, and the checked page is displayed again.
+			if (e.NewValue is bool && ((bool)e.NewValue == true) && _settingsMgr != null)
 			{
 				xStorageSettings.Init();
 				xTimeSettings.Init();
