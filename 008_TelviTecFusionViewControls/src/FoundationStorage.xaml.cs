@@ -38,6 +38,7 @@ namespace TelviTec.FusionView.Controls
 		public const int MIN_ALLOCATION = 10;
 
 		private List<StackPanel> _panels = new List<StackPanel>();
+		private List<StackPanel> _rows = new List<StackPanel>();
 
 		#endregion Data Members
 
@@ -55,8 +56,8 @@ namespace TelviTec.FusionView.Controls
 
 		/// <summary>
 		/// Loads the storage volume on a worker thread with a 60 second limit, then fills the table
-		/// on completion. Each call clones new rows into xAllocationTable and _panels without
-		/// clearing the earlier ones.
+		/// on completion. Each call replaces the rows cloned into xAllocationTable and _panels by
+		/// the previous call.
 		/// </summary>
 		public void RefreshUI(UICamera foundation)
 		{
@@ -266,11 +267,21 @@ namespace TelviTec.FusionView.Controls
 			// foundation name
 			xFoundationName.Text = _foundation.Name;
 
+			// remove rows from an earlier fill
+			foreach (var row in _rows)
+			{
+				xAllocationTable.Children.Remove(row);
+			}
+			_rows.Clear();
+			_panels.Clear();
+
 			// go through all the blades
 			foreach (var blade in _foundation.Blades)
 			{
 				// add blade name
 				var copyBlade = MiscUtils.CloneXAML(xBladeEtalon) as StackPanel;
+				copyBlade.Visibility = Visibility.Visible;
+				_rows.Add(copyBlade);
 				xAllocationTable.Children.Add(copyBlade);
 
 				var bladeTextBlock = getTextBlockFromPanel(copyBlade);
@@ -280,6 +291,8 @@ namespace TelviTec.FusionView.Controls
 				foreach (var channel in blade.SubCameras)
 				{
 					var copyChannel = MiscUtils.CloneXAML(xEtalon) as StackPanel;
+					copyChannel.Visibility = Visibility.Visible;
+					_rows.Add(copyChannel);
 					// _panels holds only channel rows, in blade then channel order, and
 					// refillAllocationTable relies on this index order to match the amounts list.
 					_panels.Add(copyChannel);
