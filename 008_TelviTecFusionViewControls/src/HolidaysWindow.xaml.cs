@@ -869,6 +869,7 @@ namespace TelviTec.FusionView.Controls
             {
             EventHolidaysSaved -= on_EventHolidaysSaved;
             EventHolidaysSaved += on_EventHolidaysSaved;
+            _okClicked = false;
             saveHolidays(cameras);
             }
           else
