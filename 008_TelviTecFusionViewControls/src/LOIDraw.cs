@@ -244,6 +244,8 @@ namespace TelviTec.FusionView.Controls
             base.Close();
             _drawingArea.Children.Remove(_arrowsPath);
             _drawingArea.Children.Remove(_beamPath);
+            _drawingArea.Children.Remove(_shadowPath);
+            clearShadowCorners();
         }
 
         public UILoi CreateUILoi()
