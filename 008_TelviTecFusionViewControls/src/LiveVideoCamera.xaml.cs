@@ -1755,6 +1755,7 @@ namespace TelviTec.FusionView.Controls
             _sm.EventRequestCleanup -= onCleanupRequest;
             _sm.EventUserLoggedOnToCamera -= on_EventUserRightsChanged;
             _sm.EventUserRightsChanged -= on_EventUserRightsChanged;
+            _sm.EventUserLoggedOffCamera -= on_EventUserLoggedOffCamera;
             _dm.EventCameraModified -= onCameraModified;
             _dm.EventRuleEngineArmed -= onRuleEngineArmed;
             UICamera.EventCameraArmedStateChanged -= on_EventCameraArmedStateChanged;
@@ -1796,6 +1797,8 @@ namespace TelviTec.FusionView.Controls
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            _sm.EventUserLoggedOffCamera -= on_EventUserLoggedOffCamera;
+            _sm.EventUserLoggedOffCamera += on_EventUserLoggedOffCamera;
         }
 
         private void LiveVideoCamera_SizeChanged(object sender, SizeChangedEventArgs e)
