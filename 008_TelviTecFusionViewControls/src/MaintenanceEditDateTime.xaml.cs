@@ -265,7 +265,7 @@ namespace TelviTec.FusionView.Controls
 			// the first space and leaves only the time.
 			string timeString = xTime.Value.ToString("G", CultureInfo.CurrentCulture);
 			Util.Rip(ref timeString, " "); // Remove date.
-			_currentValues.Time = timeString;
+			_currentValues.Time = xTime.Value == _invalidTime ? "" : timeString;
 		}
 
 		private void handleChanges()
@@ -553,6 +553,9 @@ namespace TelviTec.FusionView.Controls
 
 					GenericEventHandler handler = delegate
 					{
+						if (_messageList == null)
+							return;
+
 						_messageList.ShowProgressBar = false;
 						_messageList.HideOKButton = false;
 
