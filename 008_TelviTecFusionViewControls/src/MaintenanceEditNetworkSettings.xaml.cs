@@ -467,7 +467,7 @@ namespace TelviTec.FusionView.Controls
             // between them, in any case. "cam-01.site" passes; "-cam", "cam-" and "a..b" fail.
             if (!string.IsNullOrEmpty(_currentValues.HostName) &&
                 !System.Text.RegularExpressions.Regex.IsMatch(_currentValues.HostName,
-                                                              @"^([a-z0-9]+(-[a-z0-9]+)*)+([.]([a-z0-9]+(-[a-z0-9]+)*)+)*$",
+                                                              @"^[a-z0-9]+(-[a-z0-9]+)*([.][a-z0-9]+(-[a-z0-9]+)*)*$",
                                                               System.Text.RegularExpressions.RegexOptions.IgnoreCase))
             {
                 CyvitixMessageBox.ShowError("ErrInvalidHostname");
@@ -541,7 +541,7 @@ namespace TelviTec.FusionView.Controls
         }
 
         /// <summary>
-        /// Duplicates are checked only when all four ports are known, meaning all were changed and
+        /// Duplicates are checked among the ports that are known, meaning they were changed and
         /// parsed. The first pair found is named in the message. Example: control 8000 and web 8000
         /// reports the control port and the web port.
         /// </summary>
@@ -556,7 +556,7 @@ namespace TelviTec.FusionView.Controls
             string[] portNames = new string[] { UIText.Get("ControlPort"), UIText.Get("RtspPort"), UIText.Get("WebPort"), UIText.Get("AudioOutputPort") };
 
             // any port numbers - including the duplicate one - smaller than one mean unknown
-            if (controlPort > 0 && rtspPort > 0 && webPort > 0 && audioPort > 0)
+            if (controlPort > 0 || rtspPort > 0 || webPort > 0 || audioPort > 0)
             {
                 for (int i = 0; i < ports.Length; i++)
                 {
@@ -641,6 +641,11 @@ namespace TelviTec.FusionView.Controls
 
                     GenericEventHandler a = () =>
                     {
+                        if (_messageList == null)
+                        {
+                            return;
+                        }
+
                         _messageList.ShowProgressBar = false;
                         _messageList.HideOKButton = false;
                         if (_messageList.SuccessCount > 0)
