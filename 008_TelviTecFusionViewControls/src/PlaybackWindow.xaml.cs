@@ -393,7 +393,7 @@ namespace TelviTec.FusionView.Controls
                 {
                     PlaybackLayoutData PlaybackLayoutData = PlaybackLayoutData.GetInstance();
 
-                    if (xPlaybackPanel.IsDockable)
+                    if (_playbackPanel.IsDockable)
                     {
                         // The holder's size comes from the saved size for the current mode,
                         // dockable or floating.
