@@ -136,7 +136,10 @@ namespace TelviTec.FusionView.Controls
                 NotifyPropertyChanged("ProgressIsIndeterminate");
                 // Indeterminate mode uses a maximum of 1, so the bar counts as running until
                 // ProgressValue reaches 1.
-                ProgressMaximum = 1;
+                if (value)
+                {
+                    ProgressMaximum = 1;
+                }
             }
         }
 
