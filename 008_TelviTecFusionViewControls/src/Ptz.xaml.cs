@@ -140,6 +140,7 @@ namespace TelviTec.FusionView.Controls
                 this.xStop.Visibility = Visibility.Hidden;  // "Hidden" instead of "Collapsed" so the grid format is not offset
                 this.xShowMenuForBosch.Visibility = Visibility.Hidden;
                 this.xMenuArrows.Visibility = Visibility.Hidden;
+                this.xSerialCommandPanel.Visibility = Visibility.Collapsed;
 
                 //
                 // IP Protocols
@@ -158,6 +159,9 @@ namespace TelviTec.FusionView.Controls
                 this.xIpProtocols.Visibility = Visibility.Collapsed;
                 this.xBaudRateBorder.Visibility = Visibility.Visible;
                 this.xSerialIdPanel.Visibility = Visibility.Visible;
+                this.xStop.Visibility = Visibility.Visible;
+                this.xShowMenuForBosch.Visibility = Visibility.Visible;
+                this.xMenuArrows.Visibility = Visibility.Visible;
 
                 // Channel cameras share one baud rate, so half duplex is hidden, the border is
                 // highlighted with the shared-rate note, and the raw serial command box is shown.
@@ -169,6 +173,13 @@ namespace TelviTec.FusionView.Controls
                     this.xBaudRateIsCommon.Visibility = Visibility.Visible;
 
                     this.xSerialCommandPanel.Visibility = Visibility.Visible;
+                }
+                else
+                {
+                    this.x_cbHalfDuplex.Visibility = Visibility.Visible;
+                    this.xBaudRateBorder.BorderBrush = System.Windows.Media.Brushes.Gray;
+                    this.xBaudRateIsCommon.Visibility = Visibility.Collapsed;
+                    this.xSerialCommandPanel.Visibility = Visibility.Collapsed;
                 }
 
                 //
@@ -224,7 +235,7 @@ namespace TelviTec.FusionView.Controls
             else
             {
                 // Find the settings' timeout in the list and select it
-                for (int i = 0; i < _validHomeTimeouts.Length - 2; i++)
+                for (int i = 0; i < _validHomeTimeouts.Length - 1; i++)
                 {
                     // The setting is stored in seconds and the list holds minutes, so integer
                     // division maps it back; 300 seconds gives 300 / 60 = 5, which selects index
