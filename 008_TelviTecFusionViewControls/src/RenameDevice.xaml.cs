@@ -36,7 +36,7 @@ namespace TelviTec.FusionView.Controls
 			string text = xNewName.Text.Trim();
 			// OK is enabled only when the trimmed name differs ignoring case, so a change of case
 			// alone cannot be submitted.
-			Misc.Enable(xOK, string.Compare(_device.Name,text,true) != 0);
+			Misc.Enable(xOK, text.Length > 0 && string.Compare(_device.Name,text,true) != 0);
 		}
 
 		private void on_OK(object sender, RoutedEventArgs e)
