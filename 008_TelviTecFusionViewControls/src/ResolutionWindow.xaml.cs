@@ -189,9 +189,10 @@ namespace TelviTec.FusionView.Controls
                     if ((_nativeWidth > 1920) || (_nativeHeigth > 1080)) // Nativ resolution greater than 1080 p. Not supported!
                     {
                         CyvitixMessageBox.ShowErrorText(this, UIText.Format("UnsupportedIpCameraResolution", _nativeWidth, _nativeHeigth));
-                        Close();
+                        Loaded += delegate { Close(); };
                     }
-                    else if ((_nativeWidth == 1280) && (_nativeHeigth == 1024)) // Nativ resolution 1280 x 1024
+
+                    if ((_nativeWidth == 1280) && (_nativeHeigth == 1024)) // Nativ resolution 1280 x 1024
                     {
                         initForRialtoIp1024p();
                     }
@@ -200,9 +201,9 @@ namespace TelviTec.FusionView.Controls
                         initForRialtoIp720p();
                     }
 
-                    // Second chain. Sizes strictly above 800 x 600 and up to 1920 x 1080 get the
+                    // Otherwise, sizes strictly above 800 x 600 and up to 1920 x 1080 get the
                     // generic halves-and-quarters tables.
-                    if ((_nativeWidth > 800) && (_nativeWidth <= 1920) && (_nativeHeigth > 600) && (_nativeHeigth <= 1080)) // Nativ resolution between 800 x 600 and 1920 x 1080
+                    else if ((_nativeWidth > 800) && (_nativeWidth <= 1920) && (_nativeHeigth > 600) && (_nativeHeigth <= 1080)) // Nativ resolution between 800 x 600 and 1920 x 1080
                     {
                         initForRialtoIpBig(_nativeWidth, _nativeHeigth);
                     }
