@@ -325,7 +325,7 @@ namespace TelviTec.FusionView.Controls
         {
             // Index i matches checkbox i in _alarmOutputs and the 0-based Tag used by
             // on_AlarmOutputSelectionChanged.
-            for (int i = 0; i < _videoServerOutputNames.Length; ++i)
+            for (int i = 0; i < _videoServerOutputNames.Length && i < _alarmOutputs.Count; ++i)
             {
                 ControlLib.ViqCheckBox cb = _alarmOutputs[i];
                 cb.Content = _videoServerOutputNames[i];
