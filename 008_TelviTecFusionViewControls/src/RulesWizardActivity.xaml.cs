@@ -258,8 +258,12 @@ namespace TelviTec.FusionView.Controls
             _ruleEditManager.ActivityFlags &= ~UIRule.ACTIVITY_FLAG_VIQBRAIN_GROUP_MATCHING;
 
             // Split total seconds into minutes and seconds, for example 125 s gives 2 min 5 s.
+            xMaxTimeMinutes.ValueChanged -= onMaxTimeMinutesChanged;
+            xMaxTimeSeconds.ValueChanged -= onMaxTimeSecondsChanged;
             xMaxTimeMinutes.Value = _ruleEditManager.ActivityTime1Sec / 60;
             xMaxTimeSeconds.Value = _ruleEditManager.ActivityTime1Sec % 60;
+            xMaxTimeMinutes.ValueChanged += onMaxTimeMinutesChanged;
+            xMaxTimeSeconds.ValueChanged += onMaxTimeSecondsChanged;
 
             switch (SelectedActivityType)
             {
