@@ -18,6 +18,11 @@ namespace TelviTec.FusionView.Controls
         public SearchCategory()
         {
             InitializeComponent();
+            // Rights changes that arrived while hidden are applied when the control is shown again.
+            IsVisibleChanged += delegate(object s, DependencyPropertyChangedEventArgs args)
+            {
+                if ((bool)args.NewValue) on_EventUserRightsChanged(null);
+            };
         }
 
         /// <summary>
