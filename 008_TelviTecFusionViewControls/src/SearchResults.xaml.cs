@@ -293,6 +293,11 @@ namespace TelviTec.FusionView.Controls
                 {
                     if (isShowThumbnails())
                     {
+                        if (_currentPageNum < 0)
+                        {
+                            _currentPageNum = 0;
+                        }
+
                         _currentPageVideoResults = _sm.GetVideoSearchPage(_currentPageNum);
 
                         if (_currentPageVideoResults != null)
