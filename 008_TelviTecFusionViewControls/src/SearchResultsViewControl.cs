@@ -244,7 +244,7 @@ namespace TelviTec.FusionView.Controls
 				allowanceForScrollBar - childWidth * 5) / 5;
 			// Floor of 4 keeps items apart when the width is too small for five. Example: width
 			// 1000, child 180 gives (1000-17-900)/5 = 16.6; width 900 gives negative, so 4.
-			margin = Math.Max(margin, 4);
+			margin = Double.IsInfinity(margin) ? 4 : Math.Max(margin, 4);
 			return margin;
 		}
 	}
