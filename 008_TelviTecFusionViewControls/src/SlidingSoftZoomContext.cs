@@ -155,6 +155,8 @@ namespace TelviTec.FusionView.Controls
 
         protected override void xExpand_Click( object sender, RoutedEventArgs e )
         {
+            if( _softZoomContext == null )
+                return;
             _softZoomContext.CanExpand = !_softZoomContext.CanExpand;
             updateExpandButton();
             if( _softZoomContext.CanExpand )
@@ -173,6 +175,8 @@ namespace TelviTec.FusionView.Controls
 
         protected override void xCollapse_Click( object sender, RoutedEventArgs e )
         {
+            if( _softZoomContext == null )
+                return;
             _softZoomContext.CanExpand = false;
             smoothClose();
         }
