@@ -156,7 +156,13 @@ namespace TelviTec.FusionView.Controls
 
 				if (false == _isZooming)
 				{
+					VideoPlayer previousPlayer = _monitoredPlayer;
 					_monitoredPlayer = null;
+
+					if (null != previousPlayer)
+					{
+						previousPlayer.EnableContextWindow(false, 0, 0);
+					}
 				}
 			}
 		}
