@@ -40,7 +40,7 @@ namespace TelviTec.FusionView.Controls
             set
             {
                 // The incoming list is copied first, because the loop below removes entries from
-                // the caller's list as it finds them already shown.
+                // the copy as it finds them already shown.
                 List<UISensor> sensorsToAdd = new List<UISensor>();
                 foreach (UISensor sensor in value)
                 {
@@ -57,9 +57,9 @@ namespace TelviTec.FusionView.Controls
                     {
                         // Views whose sensor is still wanted stay in place. Views whose sensor is
                         // not wanted are closed and dropped.
-                        if (value.Contains(soiView.Sensor))
+                        if (sensorsToAdd.Contains(soiView.Sensor))
                         {
-                            value.Remove(soiView.Sensor);
+                            sensorsToAdd.Remove(soiView.Sensor);
                         }
                         else
                         {
@@ -68,8 +68,8 @@ namespace TelviTec.FusionView.Controls
                         }
                     }
                 }
-                // The full copy is passed on here. Sensors already shown are skipped by the
-                // duplicate check in AddSensorWithoutNotification unless AllowsDuplicates is set.
+                // Only sensors not already shown are passed on here. Duplicates among them are
+                // skipped by the check in AddSensorWithoutNotification unless AllowsDuplicates is set.
                 AddSensors(sensorsToAdd);
             }
         }
@@ -131,7 +131,7 @@ namespace TelviTec.FusionView.Controls
                     SoiView soiView = ele as SoiView;
                     if (soiView != null)
                     {
-                        soiView.AllowChangeAlarmInput = value;
+                        soiView.AllowChangeAlarmInput = _allowChangeAlarmInput;
                     }
                 }
             }
@@ -248,7 +248,7 @@ namespace TelviTec.FusionView.Controls
                         {
                             sensor.AlarmInputRequired = true;
                         }
-                        sensor.AlarmInputAlways = true;
+                        sensor.AlarmInputAlways = value;
                     }
                     Sensors = sensors;
 
