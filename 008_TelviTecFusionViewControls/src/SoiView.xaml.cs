@@ -175,6 +175,10 @@ namespace TelviTec.FusionView.Controls {
                                             if (_alarmInputNames.Length > 0) {
                                                 xAlarmInputPanel.IsHitTestVisible = true;
                                                 
+                                                while (xAlarmInputCombo.Items.Count > 2) {
+                                                    xAlarmInputCombo.Items.RemoveAt(2);
+                                                }
+
                                                 // Names are appended after the two fixed XAML items;
                                                 // two names land at indices 2 and 3.
                                                 for (int i = 0; i < _alarmInputNames.Length; i++) {
@@ -236,6 +240,7 @@ namespace TelviTec.FusionView.Controls {
                     }
 
                 } else {
+                    _sensor = null;
                     xSoiImage.Soi = null;
                     xAlarmInput.IsChecked = false;
                 }
