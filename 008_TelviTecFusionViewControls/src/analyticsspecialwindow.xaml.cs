@@ -93,9 +93,18 @@ namespace TelviTec.FusionView.Controls
 		{
 			bool failed = false;
 
-			// All twelve values are written back before the check, even when some fail. A bad
-			// entry is stored as its parsed value, or as "0" if it will not parse, and the window
-			// stays open with the error shown.
+			// All twelve values are checked first. If any fails, nothing is written back and the
+			// window stays open with the error shown.
+			foreach( TextBox box in new TextBox[] { xPersonMinWidth, xPersonMinHeight, xPersonMaxWidth, xPersonMaxHeight,
+				xVehicleMinWidth, xVehicleMinHeight, xVehicleMaxWidth, xVehicleMaxHeight,
+				xSuspiciousMinWidth, xSuspiciousMinHeight, xSuspiciousMaxWidth, xSuspiciousMaxHeight } )
+				getValFromTextBox( box, ref failed );
+			if( failed )
+			{
+				xCry.Visibility = Visibility.Visible;
+				return;
+			}
+
 			_settingsMgr["Analytics.Filter.Minwidth.Person"]     = getValFromTextBox( xPersonMinWidth, ref failed );
 			_settingsMgr["Analytics.Filter.Minheight.Person"]    = getValFromTextBox( xPersonMinHeight, ref failed );
 			_settingsMgr["Analytics.Filter.Maxwidth.Person"]     = getValFromTextBox( xPersonMaxWidth, ref failed );
