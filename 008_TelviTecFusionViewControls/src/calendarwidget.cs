@@ -84,8 +84,11 @@ namespace TelviTec.FusionView.Controls
             // Value.
             if (xCalendar.SelectedDate == null)
             {
+                bool wasOpen = _isPopupOpen;
                 xCalendar.SelectedDate = DateTime.Now;
                 Value = DateTime.Now;
+                if (_isPopupOpen != wasOpen)
+                    return;
             }
 
             // Lets a click outside close the popup, which leaves _isPopupOpen true, so the next
