@@ -5,6 +5,7 @@ namespace TelviTec.FusionView.Controls
     using System.Windows.Controls;
     using System.Windows.Threading;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Windows.Media.Imaging;
     using System.Windows.Media;
     using System.Windows.Forms.Integration;
@@ -1111,8 +1112,8 @@ namespace TelviTec.FusionView.Controls
             // ",12.500,30.000;" to the URL.
             if (IsPlaylist)
             {
-                string startTime = startingSecond.ToString("F3");
-                string endTime = endingSecond.ToString("F3");
+                string startTime = startingSecond.ToString("F3", CultureInfo.InvariantCulture);
+                string endTime = endingSecond.ToString("F3", CultureInfo.InvariantCulture);
                 mediaSource = _sourceUrl + "," + startTime + "," + endTime + ";";
             }
             _winFormsImage.HighlightID = HighlightID;
@@ -1198,8 +1199,8 @@ namespace TelviTec.FusionView.Controls
                 useWinForm();
             }
 
-            string startTime = startingSecond.ToString("F3");
-            string endTime = endingSecond.ToString("F3");
+            string startTime = startingSecond.ToString("F3", CultureInfo.InvariantCulture);
+            string endTime = endingSecond.ToString("F3", CultureInfo.InvariantCulture);
             // Here the range is always appended, playlist or not.
             string mediaSource = sourceUrl + "," + startTime + "," + endTime + ";";
             _winFormsImage.PrepareUriSuffix(IsInterleavingRTSPOverTCP, IsTunnelingRTSPOverHTTP);
@@ -1231,8 +1232,8 @@ namespace TelviTec.FusionView.Controls
                 useWinForm();
             }
 
-            string startTime = startingSecond.ToString("F3");
-            string endTime = endingSecond.ToString("F3");
+            string startTime = startingSecond.ToString("F3", CultureInfo.InvariantCulture);
+            string endTime = endingSecond.ToString("F3", CultureInfo.InvariantCulture);
             string mediaSource = sourceUrl + "," + startTime + "," + endTime + ";";
             _winFormsImage.PrepareUriSuffix(IsInterleavingRTSPOverTCP, IsTunnelingRTSPOverHTTP);
 
@@ -1576,13 +1577,14 @@ namespace TelviTec.FusionView.Controls
                     StopPlaying();
                 }
 
-                // Handlers are removed before Close so no event from the closing form image
-                // reaches this player. In particular, its own Disposed event does not dispose its
-                // host.
+                // Handlers are removed before Close so no other event from the closing form image
+                // reaches this player. Only Disposed stays, to dispose an older queued host; its
+                // own host is queued after Close.
                 if (_winFormsImage != null)
                 {
                     unsubscribeFromBasicEvents(_winFormsImage);
                     unsubscribeFromMainEvents(_winFormsImage);
+                    _winFormsImage.EventFormPlayerDisposed += on_EventFormPlayerDisposed;
                     _winFormsImage.Close();
                     _winFormsImage = null;
                 }
