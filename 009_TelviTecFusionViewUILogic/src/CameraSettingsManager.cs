@@ -905,8 +905,18 @@ namespace TelviTec.FusionView.UILogic {
             string value = "";
             // A temporary manager is used, so a one-off read leaves the caller's working and
             // camera copies untouched.
+            bool changesRequireReboot = UserChangesRequireReboot;
+            bool absolutelyMustReboot = UserAbsolutelyMustReboot;
+            bool wantsToReboot = UserWantsToReboot;
+            bool wasAskedToReboot = UserWasAskedToReboot;
+            bool wasToldAboutReboot = UserWasToldAboutReboot;
             CameraSettingsManager csm = new CameraSettingsManager();
             csm.OpenCamera(camera);
+            UserChangesRequireReboot = changesRequireReboot;
+            UserAbsolutelyMustReboot = absolutelyMustReboot;
+            UserWantsToReboot = wantsToReboot;
+            UserWasAskedToReboot = wasAskedToReboot;
+            UserWasToldAboutReboot = wasToldAboutReboot;
             value = csm.ReadOneSettingFromCamera(settingName);
             return value;
         }
@@ -942,7 +952,7 @@ namespace TelviTec.FusionView.UILogic {
                 }
             }
 
-            if (updateStorage) {
+            if (updateStorage && settings != null) {
                 // Both copies get the same value, so the setting reads as unchanged afterwards.
                 // _serverSettings keeps the raw string, while a Bool working value is lower-cased.
                 this[settingName] = _serverSettings[settingName] = settingValue;
