@@ -65,7 +65,7 @@ namespace TelviTec.FusionView.UILogic
                 _me._clipAgingGigabytes = clipAgingGigabytes;
                 _me._cleanFullDisk = cleanFullDisk;
 
-                _me._untouchableFolders = new HashSet<string>();
+                _me._untouchableFolders = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 if (untouchableClips != null)
                 {
                     foreach (string file in untouchableClips)
