@@ -815,7 +815,7 @@ namespace TelviTec.FusionView.UILogic
                     return false;        // bad
                 }
 
-                string extraDescription = " - Incident at " + incident.ServerStartTime.utcDate.ToString()
+                string extraDescription = " - Incident at " + (incident.ServerStartTime != null ? incident.ServerStartTime.utcDate.ToString() : "")
                                           + " ignored.";
 
                 cameraId = incident.CameraIDs[0];
