@@ -709,8 +709,8 @@ namespace TelviTec.FusionView.UILogic
                 UICamera cameraToDelete = FindCamera(cameraId);
                 if (cameraToDelete != null)
                 {
-                    // For a channel, the code only logs which video server would be deleted.
-                    // Nothing is sent to the server and nothing is removed locally.
+                    // For a channel, its parent video server is deleted on the server instead.
+                    // If the video server is not found, nothing is deleted.
                     if (!cameraToDelete.IsChannel)
                     {
                         _wsw.DeleteCamera(cameraToDelete);
@@ -723,6 +723,7 @@ namespace TelviTec.FusionView.UILogic
                         if (parentVS != null)
                         {
                             _log.WriteDebugCamera("||| DeleteCameraByID: deleting video server {0} instead of channel {1}", parentVS.ID.ToStringShort(), cameraToDelete.ID.ToStringShort());
+                            _wsw.DeleteCamera(parentVS);
                         }
                         else
                         {
@@ -945,7 +946,7 @@ namespace TelviTec.FusionView.UILogic
                 if (ipAddress.Contains("*"))
                 {
                     isRegex = true;
-                    regex = ipAddress;
+                    regex = Regex.Escape(ipAddress).Replace(@"\*", ".*");
                 }
                 else
                 {
@@ -978,6 +979,10 @@ namespace TelviTec.FusionView.UILogic
                             // For example, "10..20" becomes "^10[.].*[.]20$", so an empty segment
                             // matches any text.
                             ipnums[i] = ".*";
+                        }
+                        else
+                        {
+                            ipnums[i] = ipnums[i].Replace("*", ".*");
                         }
                         // The first 'segment' does not have a '.' leading it
                         if (i != 0)
