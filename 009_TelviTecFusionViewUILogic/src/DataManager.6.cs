@@ -536,7 +536,7 @@ namespace TelviTec.FusionView.UILogic
 							
 							if (!remove) 
 							{
-								break;
+								continue;
 							}
                         }                        
 
@@ -1185,6 +1185,7 @@ namespace TelviTec.FusionView.UILogic
                     _log.WriteSystem("--> *** error in updateRuleCompleted");
                     viqError = error;
                 }
+                CyvitixMessageBox.Show(viqError, false);
                 return;
             }
 
