@@ -20,8 +20,8 @@ namespace TelviTec.FusionView.UILogic
         public DragAdorner(UIElement adornedElement, FrameworkElement dragElement) : base(adornedElement)
         {
             _dragRect.RadiusX = _dragRect.RadiusY = 2;
-            _dragRect.Width = dragElement.Width;
-            _dragRect.Height = dragElement.Height;
+            _dragRect.Width = double.IsNaN(dragElement.Width) ? dragElement.ActualWidth : dragElement.Width;
+            _dragRect.Height = double.IsNaN(dragElement.Height) ? dragElement.ActualHeight : dragElement.Height;
             // The VisualBrush draws the live element, so the preview follows the element's look
             // while it is dragged.
             _dragRect.Fill = new VisualBrush(dragElement);
