@@ -306,6 +306,7 @@ namespace TelviTec.FusionView.UILogic
 
             public override void Cancel()
             {
+                _callback.BeginInvoke(_item, 0, null, false, null, null);
             }
         }
 
@@ -476,8 +477,7 @@ namespace TelviTec.FusionView.UILogic
             // cancel all items in the queue
             public void Cancel()
             {
-                // Empties both queues and calls Cancel on each item. Only transfers report back;
-                // enumerations vanish silently.
+                // Empties both queues and calls Cancel on each item, which reports it as failed.
                 lock (this.hiQueue)
                 {
                     for (int i = this.hiQueue.Count; i > 0; i--)
@@ -519,7 +519,17 @@ namespace TelviTec.FusionView.UILogic
 
                     // dispatch the worker item.. otherwise, wait until there is work to do..
                     if (workItem != null)
-                        workItem.DoWork();
+                    {
+                        try
+                        {
+                            workItem.DoWork();
+                        }
+                        catch (Exception e)
+                        {
+                            _logger.WriteError(string.Format("ExportWorkQueue - Work item raised exception: {0}", e.Message));
+                            workItem.Cancel();
+                        }
+                    }
                     else
                         wake.WaitOne();
                 }
