@@ -10,10 +10,10 @@ namespace TelviTec.FusionView.UILogic
     {
         bool _filterChanged;
         /// <summary>
-        /// Starts as a single space, not empty, so with the default constructor a later dynamic
-        /// filter is joined as " AND (...)".
+        /// Starts empty, so with the default constructor a later dynamic
+        /// filter is used alone.
         /// </summary>
-        private string _staticFilter = " ";
+        private string _staticFilter = "";
         private string _dynamicFilter = "";
 
         public IncidentsDataView()
