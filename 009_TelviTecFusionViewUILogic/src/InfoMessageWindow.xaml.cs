@@ -290,12 +290,12 @@ namespace TelviTec.FusionView.UILogic
         }
 
         /// <summary>
-        /// Runs once per process however many notices are created; the static handler is attached
-        /// to the main window's Closing event.
+        /// Attaches the static handler to the main window's Closing event unless it is already
+        /// attached.
         /// </summary>
         private void ensureSubscriptionToMainWindowClosing()
         {
-            // do only once
+            // do only while not subscribed
             if (!_weSubscribedToMainWindowClosing)
             {
                 _weSubscribedToMainWindowClosing = true;
@@ -342,14 +342,14 @@ namespace TelviTec.FusionView.UILogic
 
         /// <summary>
         /// Ends the notice for every path: a button click, the close button or the end of the fade
-        /// out. Only the first call while _me is set closes the window and raises OnUserResponse.
+        /// out. Only the first call while _me is this window closes it and raises OnUserResponse.
         /// </summary>
         private void finish(bool yesno)
         {
             // use singleton _me pattern to track whether we're showing
 
             // double check just in case
-            if (_me != null)
+            if (_me == this)
             {
                 // stop timer
                 if (_activeTimer != null)
@@ -369,10 +369,13 @@ namespace TelviTec.FusionView.UILogic
             // give focus back to main window
             if (MiscUtils.ApplicationWindow != null)
             {
-                // Removing the handler means the next notice's
-                // ensureSubscriptionToMainWindowClosing does not add it back, because the
-                // once-only flag stays set.
-                MiscUtils.ApplicationWindow.Closing -= on_MainWindow_Closing;
+                // The handler is removed only when no notice is showing, and the flag is reset so
+                // the next notice's ensureSubscriptionToMainWindowClosing adds it back.
+                if (_me == null)
+                {
+                    MiscUtils.ApplicationWindow.Closing -= on_MainWindow_Closing;
+                    _weSubscribedToMainWindowClosing = false;
+                }
                 MiscUtils.ApplicationWindow.Focus();
             }
         }
