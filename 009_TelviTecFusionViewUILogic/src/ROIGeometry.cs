@@ -230,7 +230,7 @@ namespace TelviTec.FusionView.UILogic
             for (int i = 0; i < point.Count; ++i)
             {
                 if (i != previous && i != current && i != next && i != n2 &&
-                    Crosses(point[i], point[(i + 1) % point.Count], newPointB, point[next]))
+                    Crosses(point[i], point[(i + 1) % point.Count], newPointB, point[n2]))
                 {
                     return true;
                 }
