@@ -53,8 +53,10 @@ namespace TelviTec.FusionView.UILogic
             RawActions a = new RawActions();
 
             a._actionMask = this._actionMask;
-            // The parameterless constructor supplies an empty list, so ids are appended to it.
-            foreach (int i in this._alarmOutputs)
+            // The parameterless constructor supplies an empty list, so ids are appended to it;
+            // a null list stays null in the copy.
+            if (this._alarmOutputs == null) a._alarmOutputs = null;
+            else foreach (int i in this._alarmOutputs)
             {
                 a._alarmOutputs.Add(i);
             }
@@ -94,6 +96,7 @@ namespace TelviTec.FusionView.UILogic
             if (a._actionMask != b._actionMask) return false;
             // The order of alarm outputs is ignored: equal counts plus each id of a found in b
             // decide equality.
+            if( a._alarmOutputs == null || b._alarmOutputs == null ) return a._alarmOutputs == b._alarmOutputs;
             if( a._alarmOutputs.Count != b._alarmOutputs.Count ) return false;
             foreach( int i in a._alarmOutputs )
             {
