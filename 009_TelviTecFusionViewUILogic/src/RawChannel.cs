@@ -94,9 +94,16 @@ namespace TelviTec.FusionView.UILogic
         protected override bool isEqual(ServerCamera other)
         {
             RawChannel otherChannel = other as RawChannel;
-            // Only base fields take part in equality; channel number, enabled state and resolution
-            // are not compared. A non-RawChannel argument reaches the base as null.
+            // Base fields, channel number, enabled state and resolution take part in equality.
+            // A non-RawChannel argument reaches the base as null.
             bool isEqual = base.isEqual(otherChannel);
+            if (isEqual && otherChannel != null)
+            {
+                isEqual = _channel == otherChannel._channel
+                    && _isEnabled == otherChannel._isEnabled
+                    && _resolutionWidth == otherChannel._resolutionWidth
+                    && _resolutionHeight == otherChannel._resolutionHeight;
+            }
             return isEqual;
         }
 
