@@ -68,7 +68,7 @@ namespace TelviTec.FusionView.UILogic
                 newCam._channels = new RawChannel[_channels.Length];
                 for (int i = 0 ; i < _channels.Length ; i ++)
                 {
-                    newCam._channels[i] = _channels[i].Clone() as RawChannel;
+                    newCam._channels[i] = _channels[i] == null ? null : _channels[i].Clone() as RawChannel;
                 }
             }
 
@@ -155,7 +155,7 @@ namespace TelviTec.FusionView.UILogic
 
                 for (int i = 0; i < rvi.Channels.Length; i++)
                 {
-                    if (!this.Channels[i].IsEqual(rvi.Channels[i]))
+                    if (this.Channels[i] == null ? rvi.Channels[i] != null : !this.Channels[i].IsEqual(rvi.Channels[i]))
                     {
                         return false;
                     }
