@@ -310,10 +310,10 @@ namespace TelviTec.FusionView.UILogic
               if (!map.TryGetValue(rule.GroupID, out ruleGroup))
               {
                 ruleGroup = new UIRuleGroup();
-                ruleGroup.AddRule(rule);
                 map[rule.GroupID] = ruleGroup;
                 _ruleGroups.Add(ruleGroup);
               }
+              ruleGroup.AddRule(rule);
             }
             else if (rule.GroupID.Value == 0)
             {
@@ -479,8 +479,8 @@ namespace TelviTec.FusionView.UILogic
         }
 
         Dictionary<RuleGroupID, UIRuleGroup> map = new Dictionary<RuleGroupID, UIRuleGroup>();
-        // _ruleGroups was cleared above, so this map starts empty. Every rule with a positive
-        // GroupID adds a fresh UIRuleGroup.
+        // _ruleGroups was cleared above, so this map starts empty. Rules with the same positive
+        // GroupID share one UIRuleGroup.
         foreach (UIRuleGroup group in _ruleGroups)
         {
           if (group.GroupID.Value > 0)
@@ -497,8 +497,10 @@ namespace TelviTec.FusionView.UILogic
             if (!map.TryGetValue(rule.GroupID, out ruleGroup))
             {
               ruleGroup = new UIRuleGroup();
+              map[rule.GroupID] = ruleGroup;
+              _ruleGroups.Add(ruleGroup);
             }
-            _ruleGroups.Add(ruleGroup);
+            ruleGroup.AddRule(rule);
           }
         }
       }
