@@ -230,11 +230,11 @@ namespace TelviTec.FusionView.UILogic {
         /// </summary>
         private void init () {
             
-            _log.WriteInfo ("SecurityManager.init called");
-
             if (DebugIni.MiniView) {
                 return;
             }
+
+            _log.WriteInfo ("SecurityManager.init called");
 
             lock(_cameraIds) {
                 _log.WriteInfo("Clearing all user_info including _cameraIds");
@@ -486,8 +486,8 @@ namespace TelviTec.FusionView.UILogic {
                     Logger.Fail(string.Format("Cannot add user to camera {0}: not an administrator", cameraRawId));
                     continue;
                 }
-                error = AddUserToCamera(user, isAdministrator, camera);
-                if (error != null) {
+                CyvitixError cameraError = AddUserToCamera(user, isAdministrator, camera);
+                if (cameraError != null) {
                     numCamerasFailedToAddUser++;
                     // The first failure is reported as the user already existing, whatever error
                     // the camera gave.
@@ -563,6 +563,9 @@ namespace TelviTec.FusionView.UILogic {
 
                 // Find the current user to delete on this camera.
                 UICameraUser cameraUser = _userCollection.FindCameraUser(name, cameraRawId);
+                if (cameraUser == null) {
+                    continue;
+                }
 
                 // Send the delete user request
                 try {
@@ -698,7 +701,7 @@ namespace TelviTec.FusionView.UILogic {
             if (!IsAdministratorOnCamera(cameraId)) {
 
                 UICameraUser user = GetCurrentUserOnCamera(cameraId);
-                return new CyvitixError("ErrUserNotAuthorized", user.Name, UIText.Get("FeatureUserManagement"));
+                return new CyvitixError("ErrUserNotAuthorized", user != null ? user.Name : "", UIText.Get("FeatureUserManagement"));
             }
 
             try {
@@ -1156,7 +1159,11 @@ namespace TelviTec.FusionView.UILogic {
                     }
                     
                     foreach (UICameraUser updatedUser in usersToUpdate) {
-                        updateCameraUser(updatedUser);
+                        CyvitixError updateError = updateCameraUser(updatedUser);
+                        if (updateError != null) {
+                            err = updateError;
+                            return;
+                        }
                         // When the same account is logged in on both cameras, the target's stored
                         // credentials follow the source's, since the update just gave the target
                         // the source's password.
@@ -1168,7 +1175,9 @@ namespace TelviTec.FusionView.UILogic {
                     }
                     
                     foreach (UICameraUser userWithGroupMove in usersToMove.Keys) {
-                        _wsw.MoveUserToGroup(userWithGroupMove.RawUser, usersToMove[userWithGroupMove]);
+                        ServerUserGroup moveGroup = usersToMove[userWithGroupMove];
+                        userWithGroupMove.RawUser.id = _wsw.MoveUserToGroup(userWithGroupMove.RawUser, moveGroup);
+                        userWithGroupMove.RawUser.groupId = moveGroup.id;
                         updateKnownUser(userWithGroupMove.RawUser);
                     }
                 },
@@ -1279,7 +1288,7 @@ namespace TelviTec.FusionView.UILogic {
 
             List<UICameraUser> usersToDelete = new List<UICameraUser> ();
             foreach (UICameraUser toCameraUser in toCameraUsers) {
-                if (!names.Contains(toCameraUser.Name.ToLower())) {
+                if (toCameraUser.IsSelectable && !names.Contains(toCameraUser.Name.ToLower())) {
                     usersToDelete.Add(toCameraUser);
                 }
             }
@@ -1316,6 +1325,7 @@ namespace TelviTec.FusionView.UILogic {
             }
 
 
+            _wsw.DeleteUser(rawUser);
             _userCollection.RemoveUserForCamera(rawUser.data.name, cameraId);
 
             return true;
@@ -1781,7 +1791,7 @@ namespace TelviTec.FusionView.UILogic {
             }
 
             UICameraUser currentUser = GetCurrentUserOnCamera(cameraId);
-            if (userId == currentUser.ID) {
+            if (currentUser != null && userId == currentUser.ID) {
                 return; // Server has logged us off already
             }
 
@@ -1815,7 +1825,7 @@ namespace TelviTec.FusionView.UILogic {
                     rawGroup.data.rights = newRights;
 
                     UICameraUser user = GetCurrentUserOnCamera(rawGroup.cameraId);
-                    if (string.Compare(user.RoleName, rawGroup.data.name, true) == 0) {
+                    if (user != null && string.Compare(user.RoleName, rawGroup.data.name, true) == 0) {
                         EventsHelper.Fire(EventUserRightsChanged, rawGroup.cameraId);
                     }
                 }
