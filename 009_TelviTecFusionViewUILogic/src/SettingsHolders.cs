@@ -279,14 +279,18 @@ namespace TelviTec.FusionView.UILogic
             CyvitixError error = null;
 
             // we don't have point IDs until the videoServerSettings are deserialized
-            videoServerSettings.SetVideoServerID(videoServer.ID);
+            if (!videoServerSettings.SetVideoServerID(videoServer.ID))
+                return new CyvitixError("ErrCameraSettingsWrite", videoServer.Name);
 
-            // SettingsManagers is rebuilt on each access in this loop, reopening every camera for
-            // each read. Index i is also used to read SettingHolders[i], which assumes no holder
-            // was dropped for a missing camera.
-            for (int i = 0; i < videoServerSettings.SettingsManagers.Count; i++)
+            // SettingsManagers is rebuilt on each access, so it is read once here. Index i is also
+            // used to read SettingHolders[i], so nothing is pushed if a holder was dropped for a
+            // missing camera.
+            List<CameraSettingsManager> settingsManagers = videoServerSettings.SettingsManagers;
+            if (settingsManagers.Count != videoServerSettings.SettingHolders.Count)
+                return new CyvitixError("ErrCameraSettingsWrite", videoServer.Name);
+            for (int i = 0; i < settingsManagers.Count; i++)
             {
-                CameraSettingsManager settingManager = videoServerSettings.SettingsManagers[i];
+                CameraSettingsManager settingManager = settingsManagers[i];
                 // Copying into an array means the logging and the push see a fixed snapshot of the
                 // holder's settings.
                 CameraSetting[] settingList = new CameraSetting[videoServerSettings.SettingHolders[i].Settings.Count];
