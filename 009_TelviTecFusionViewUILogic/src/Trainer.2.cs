@@ -332,6 +332,9 @@ namespace TelviTec.FusionView.UILogic
             // Decides from the four set sizes whether the day and night filters are built at all.
             status.SetFlags(tp_day.Count(), fp_day.Count(), tp_night.Count(), fp_night.Count());
 
+            _processorParametersDay = null;
+            _processorParametersNight = null;
+
             // building trees for day and night
             if (status.IsDayFilter)
             {
@@ -351,7 +354,7 @@ namespace TelviTec.FusionView.UILogic
             }
 
             // When a filter is not enabled, its results list stays empty and its processor
-            // parameters keep whatever value the field already held.
+            // parameters stay null.
             trainingResults = new List<TrainingResult>();
             trainingResults.AddRange(dayTrainingResults);
             trainingResults.AddRange(nightTrainingResults);
