@@ -129,6 +129,7 @@ namespace TelviTec.FusionView.UILogic
                         }
                     }
                 }
+                tr.Close();
             }
             return confidence;
         }
@@ -172,6 +173,7 @@ namespace TelviTec.FusionView.UILogic
                         }
                     }
                 }
+                tr.Close();
             }
             return objectType;
         }
@@ -233,6 +235,7 @@ namespace TelviTec.FusionView.UILogic
                         }
                     }
                 }
+                tr.Close();
             }
         }
 
@@ -269,6 +272,7 @@ namespace TelviTec.FusionView.UILogic
                 if (line != null && line.Trim() != "1")
                 {
                     _log.WriteError("GetFrameMetadata: Incorrect first line {0} in {1}", line, metadataFile);
+                    tr.Close();
                     return;
                 }
 
@@ -280,6 +284,7 @@ namespace TelviTec.FusionView.UILogic
                     fd.ClipName = clipName;
                     frameMetadata.Add(fd);
                 }
+                tr.Close();
             }
         }
 
@@ -322,6 +327,7 @@ namespace TelviTec.FusionView.UILogic
                             clipSizes[clipFile] = size;
                         }
                     }
+                    tr.Close();
                 }
             }
             return clipSizes;
