@@ -90,7 +90,7 @@ namespace TelviTec.FusionView.UILogic
         public override string ToString()
         {
             var sb = new StringBuilder();
-            sb.AppendFormat("Camera: {0} ({1}); ", _camera.Name, _camera.ID);
+            sb.AppendFormat("Camera: {0} ({1}); ", CameraName, _camera != null ? _camera.ID : null);
             sb.Append("Period: ");
             sb.AppendFormat("start: {0}, end {1}; ", _archivePeriodStart, _archivePeriodEnd);
             sb.AppendFormat("Archiving started at: {0}; ", _startTime);
@@ -130,7 +130,7 @@ namespace TelviTec.FusionView.UILogic
             {
                 _archivePeriodStart = entry.startPeriod.Value.ToLocalTime();
                 foreach (var c in _configs)
-                    if (c.cameraId == _camera.ID)
+                    if (_camera != null && c.cameraId == _camera.ID)
                     {
                         // The period length is converted from minutes to ticks, e.g. 60 minutes is
                         // 36,000,000,000 ticks, one hour. If no configuration matches the camera,
@@ -205,7 +205,7 @@ namespace TelviTec.FusionView.UILogic
 
         private string initWorkTime(WebServiceProxy.ArchiverCameraHistoryEntry entry)
         {
-            if (entry.lastUpdated != null && entry.startPeriod != null)
+            if (entry.lastUpdated != null && entry.created != null)
             {
                 TimeSpan ts = entry.lastUpdated.Value - entry.created.Value;
                 // Hours come from TotalHours so runs longer than a day keep counting, e.g. 26 h 5
