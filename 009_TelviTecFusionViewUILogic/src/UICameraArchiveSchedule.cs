@@ -38,7 +38,7 @@ namespace TelviTec.FusionView.UILogic
 
             // Video servers and channels show the unsupported message in place of a start time,
             // but duration and video type are still filled from the configuration.
-            if ( camera.IsVideoServer || camera.IsChannel )
+            if ( camera != null && ( camera.IsVideoServer || camera.IsChannel ) )
                 _startTime = UIText.Get( "ArchivingNotSupported" );
             else
                 _startTime = initStartTime( workingCfg );
