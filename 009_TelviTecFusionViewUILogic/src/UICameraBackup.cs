@@ -213,6 +213,14 @@ namespace TelviTec.FusionView.UILogic
                     step = "serializing settings";
                     vi.Settings = _settingsMgr.MakeSerializedSettings();
                 }
+                else
+                {
+                    if (err != null)
+                    {
+                        err.LogError();
+                    }
+                    throw new Exception("LoadAllSettingsFromCamera failed");
+                }
             }
             catch (Exception ex)
             {
@@ -604,7 +612,7 @@ namespace TelviTec.FusionView.UILogic
                 });
 
                 _log.WriteVerbose("mayImportROIsLOIsRules: adding ROI on camera: {0}", camera.NameForLog);
-                foreach (ServerRoi raw in vi.ROIs)
+                foreach (ServerRoi raw in vi.ROIs ?? new ServerRoi[0])
                 {
                     string oldId = raw.id.objectId;
                     UIRoi roi = new UIRoi(raw);
@@ -632,7 +640,7 @@ namespace TelviTec.FusionView.UILogic
                 });
 
                 _log.WriteVerbose("mayImportROIsLOIsRules: adding LOI on camera: {0}", camera.NameForLog);
-                foreach (ServerLoi raw in vi.LOIs)
+                foreach (ServerLoi raw in vi.LOIs ?? new ServerLoi[0])
                 {
                     string oldId = raw.id.objectId;
                     UILoi loi = new UILoi(raw);
@@ -643,7 +651,7 @@ namespace TelviTec.FusionView.UILogic
                 }
 
                 _log.WriteVerbose("mayImportROIsLOIsRules: adding Rules on camera: {0}", camera.NameForLog);
-                foreach (RawRule rawRule in vi.Rules)
+                foreach (RawRule rawRule in vi.Rules ?? new List<RawRule>())
                 {
                     RawRule raw = makeNewRuleForNewSOI(rawRule, mapSoiId);
                     UIRule newRule = new UIRule(raw);
@@ -660,7 +668,7 @@ namespace TelviTec.FusionView.UILogic
         {
             bool ipAddr = _components.Contains(Components.IpAddressAndPorts);
             bool settings = _components.Contains(Components.Settings);
-            if (ipAddr || settings)
+            if ((ipAddr || settings) && vi.Settings != null)
             {
                 _log.WriteVerbose("mayImportSettings: camera: {0}", camera.NameForLog);
                 List<CameraSetting> importList = new List<CameraSetting>();
