@@ -278,7 +278,7 @@ namespace TelviTec.FusionView.UILogic
             sb.Append("\r\n");
             sb.Append("\tID : " + ID.ToStringWithVersion());
             sb.Append("\r\n");
-            sb.Append("\tGroup ID : " + RawUser.groupId.ToStringWithVersion());
+            sb.Append("\tGroup ID : " + (RawUser.groupId != null ? RawUser.groupId.ToStringWithVersion() : ""));
             sb.Append("\r\n");
             sb.Append("\tRole : " + RoleName);
             sb.Append("\r\n");
