@@ -137,12 +137,28 @@ namespace TelviTec.FusionView.UILogic
         {
             // Fill rialtos[]
             List<UIUnit> foundGhosts = new List<UIUnit>();
-            // A video server found after a ghost for the same ID replaces the family entry, and
-            // with it any channels already filed there.
+            // A video server found after a ghost for the same ID replaces the family entry, keeping
+            // any channels already filed there, and the ghost is dropped.
             foreach (UIUnit kid in Kids)
                 if (kid.Type == eCameraType.eVideoServer)
                 {
-                    rialtos[kid.ID] = new UIRialtoFamily(kid);
+                    UIRialtoFamily fam = new UIRialtoFamily(kid);
+                    UIRialtoFamily old;
+                    if (rialtos.TryGetValue(kid.ID, out old))
+                    {
+                        for (int i = 0; i < fam.Channel.Length; i++)
+                            if (fam.Channel[i] == null && old.Channel[i] != null)
+                            {
+                                fam.Channel[i] = old.Channel[i];
+                                fam.VideoServer.Caps |= (old.Channel[i].Caps & 2);
+                            }
+                        if (!Object.ReferenceEquals(old.VideoServer, kid))
+                        {
+                            foundGhosts.Remove(old.VideoServer);
+                            root.Kids.Remove(old.VideoServer);
+                        }
+                    }
+                    rialtos[kid.ID] = fam;
                 }
                 else if (kid.Type == eCameraType.eChannel)
                 {
