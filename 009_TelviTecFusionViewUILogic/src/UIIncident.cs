@@ -835,7 +835,7 @@ namespace TelviTec.FusionView.UILogic
             }
 
             output.Append(", " + TelviTec.FusionView.Resources.UIText.Get("Camera") + ": ");
-            if (this.CameraIDs.Length > 1)
+            if (this.CameraIDs != null && this.CameraIDs.Length > 1)
             {
                 output.Append(UIText.Get("MultipleCameras"));
             }
