@@ -432,9 +432,10 @@ namespace TelviTec.FusionView.UILogic
         }
         public void ConvertFromRaw(ServerNotificationServerConfiguration rawServer)
         {
-            // Only the wrapped object is replaced. _protocolType keeps its earlier value and is
-            // not derived again from the new Url.
+            // Only the wrapped object is replaced. _protocolType keeps an earlier valid value;
+            // while it is still invalid it is taken from the new Url.
             _rawServer = rawServer;
+            _protocolType = this.ProtocolType;
         }
         public ServerNotificationServerConfiguration ConvertToRaw()
         {
