@@ -483,8 +483,12 @@ namespace TelviTec.FusionView.UILogic {
             // but we do not do that anywhere (without channel at all that is required in PSIA2), we may need to fix this
             camera = _liteServer.getCamera(sessionId, cameraId);
 
-            // camera is dereferenced here and in mustBePsia2 before the null check below, so a
-            // null reply from the lite server throws rather than returning null.
+            // camera is dereferenced here and in mustBePsia2, so a null reply from the lite
+            // server returns null first.
+            if (null == camera) {
+                return null;
+            }
+
             if (null != camera.chassisId) {
                 _log.WriteInfo("G E T   C A M E R A : chassis: {0}, ID: {1}", camera.chassisId, camera.id.ToStringShort());
             }
@@ -519,6 +523,10 @@ namespace TelviTec.FusionView.UILogic {
             cameraId = clean(cameraId);
 
             camera = _liteServer.getCamera(sessionId, cameraId);
+
+            if (null == camera) {
+                return null;
+            }
 
             if ((!isLiteCamera(cameraId)) || (mustBePsia2(camera))) {
 
