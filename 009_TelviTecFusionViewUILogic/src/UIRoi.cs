@@ -342,9 +342,10 @@ namespace TelviTec.FusionView.UILogic {
 		private UIRoi createSimilar() {
 			UIRoi newroi = new UIRoi();
 			ServerRoi rawCopy = new ServerRoi();
-			// Only data is cloned. The id is left unset, so createSimilar yields an ROI without
-			// identity.
+			// Data is cloned and the camera is kept. The id is left unset, so createSimilar yields
+			// an ROI without identity.
 			rawCopy.data = this._rawRoi.data.Clone();
+			rawCopy.cameraId = this._rawRoi.cameraId;
 			// This Logger.Assert() won't hold for the full fov roi which shares the camera region
 			if (!IsCameraFullFieldOfView) {
 				Logger.Assert(!System.Object.ReferenceEquals(_rawRoi.data.region, rawCopy.data.region));
@@ -409,7 +410,7 @@ namespace TelviTec.FusionView.UILogic {
 			List<Point> defaultPolygon = SOIDraw.GetFullDefaultROIInCameraCoordinates(camera.ResolutionWidth, camera.ResolutionHeight);
 			// The default polygon is compared point by point in order. The same shape starting at
 			// a different vertex counts as different.
-			if (_polygon.Count != defaultPolygon.Count) {
+			if (_polygon == null || _polygon.Count != defaultPolygon.Count) {
 				return false;
 			}
 			for (int i = 0; i < _polygon.Count; i++) {
