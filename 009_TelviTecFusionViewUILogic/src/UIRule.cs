@@ -799,15 +799,22 @@ namespace TelviTec.FusionView.UILogic
 			}
 
 			// Compare alarm inputs
-			if (this.Sensor.AlarmInputs.Count != ruleOther.Sensor.AlarmInputs.Count)
+			if ((this.Sensor == null) != (ruleOther.Sensor == null))
 			{
 				return false;
 			}
-			foreach (int input in this.Sensor.AlarmInputs)
+			if (this.Sensor != null)
 			{
-				if (!ruleOther.Sensor.AlarmInputs.Contains(input))
+				if (this.Sensor.AlarmInputs.Count != ruleOther.Sensor.AlarmInputs.Count)
 				{
 					return false;
+				}
+				foreach (int input in this.Sensor.AlarmInputs)
+				{
+					if (!ruleOther.Sensor.AlarmInputs.Contains(input))
+					{
+						return false;
+					}
 				}
 			}
 
