@@ -120,7 +120,7 @@ namespace TelviTec.FusionView.UILogic
 		// override object.GetHashCode
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return unchecked(_startTime.GetHashCode() * 31 + _endTime.GetHashCode());
 		}
 	}
 }
