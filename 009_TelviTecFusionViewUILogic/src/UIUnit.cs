@@ -74,7 +74,7 @@ namespace TelviTec.FusionView.UILogic
             Channel = ungoodIfMinusOne(camera.ChannelNo);
             Chassis = ungood(camera.ChassisID);
             Enabled = ungoodIfTrue(camera.IsEnabled);
-            Type = camera.CameraType;
+            Type = UnifyCameraType(camera.CameraType);
         }
 
         public UIUnit(UIUnit other)
