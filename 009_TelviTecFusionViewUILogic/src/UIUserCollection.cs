@@ -233,9 +233,11 @@ namespace TelviTec.FusionView.UILogic {
             string lcaseUserName = userName.ToLower();
             UIUser uiUser = FindUiUser(userName);
             if (uiUser == null) {
-                uiUser = new UIUser();
                 lock (_allUsers) {
-                    _allUsers[lcaseUserName] = uiUser;
+                    if (!_allUsers.TryGetValue(lcaseUserName, out uiUser)) {
+                        uiUser = new UIUser();
+                        _allUsers[lcaseUserName] = uiUser;
+                    }
                 }
             }
             return uiUser;
