@@ -159,9 +159,12 @@ namespace TelviTec.FusionView.UILogic
                 // Goes back 30 seconds so a clip that started in the previous hour folder and
                 // overlaps startTime is still found.
                 string currentFolder = getFolderFromTime(cameraId, events, startTime.AddSeconds(-30));
+                if (!Directory.Exists(currentFolder))
+                {
+                    currentFolder = nextFolder(root, currentFolder);
+                }
                 string lastFolder = getFolderFromTime(cameraId, events, endTime);
-                // Stops at the first missing hour folder, so a gap in the archive cuts off later
-                // hours.
+                // Stops after the last hour folder, or when no later existing folder is found.
                 while (String.Compare(currentFolder, lastFolder) <= 0 && Directory.Exists(currentFolder))
                 {
                     List<string> tempFileNames = getFullFileNamesInFolder(currentFolder);
