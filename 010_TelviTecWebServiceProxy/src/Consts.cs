@@ -431,7 +431,7 @@ namespace TelviTec.WebServiceProxy {
         public const int ALARMIO = 27;
         public const int RECORDING = 28;
         public const int TIME = 29;
-        public const int MAX_VALUE = 28;
+        public const int MAX_VALUE = 29;
     }
 
     /// <summary>
