@@ -70,7 +70,7 @@ namespace TelviTec.WebServiceProxy
 			{
 				return true;
 			}
-			if (this.data.name != otherCameraGroup.data.name || this.data.description != otherCameraGroup.data.description)
+			if ((this.data == null) != (otherCameraGroup.data == null) || (this.data != null && (this.data.name != otherCameraGroup.data.name || this.data.description != otherCameraGroup.data.description)))
 			{
 				return false;
 			}
@@ -133,7 +133,7 @@ namespace TelviTec.WebServiceProxy
 			{
 				this.data = new ServerCameraGroupData();
 			}
-			this.data = groupSource.data.Clone();
+			this.data = groupSource.data == null ? null : groupSource.data.Clone();
 			base.id = groupSource.id;
 			if (groupSource.cameraIds == null)
 			{
