@@ -178,7 +178,7 @@ namespace TelviTec.WebServiceProxy {
 			if(this.data == null) {
 				this.data = new ServerCameraData();
 			}
-			this.data = cameraSource.data.Clone();
+			this.data = cameraSource.data == null ? null : cameraSource.data.Clone();
 			this.id = cameraSource.id;
 			this.chassisId = cameraSource.chassisId;
 			this.enableHttps = cameraSource.enableHttps;
@@ -262,7 +262,12 @@ namespace TelviTec.WebServiceProxy {
 				return true;
 			}
 
-			if(this.data.name != otherCamera.data.name || this.data.description != otherCamera.data.description) {
+			if(this.data == null || otherCamera.data == null) {
+				if(this.data != otherCamera.data) {
+					return false;
+				}
+			}
+			else if(this.data.name != otherCamera.data.name || this.data.description != otherCamera.data.description) {
 				return false;
 			}
 
