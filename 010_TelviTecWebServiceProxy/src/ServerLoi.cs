@@ -39,7 +39,7 @@ namespace TelviTec.WebServiceProxy {
         }
         
         public void UpdateFrom(ServerLoi loiSource) {
-            this.data = loiSource.data.Clone();
+            this.data = loiSource.data != null ? loiSource.data.Clone() : null;
             this.id = loiSource.id;
             this.cameraId = loiSource.cameraId;
         }
