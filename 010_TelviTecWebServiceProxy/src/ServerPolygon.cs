@@ -52,6 +52,9 @@ namespace TelviTec.WebServiceProxy {
             
             ServerPolygon polyobj2 = poly2 as ServerPolygon;
             
+            if (points == null || polyobj2.points == null) {
+                return points == polyobj2.points;
+            }
             int loopCount = points.Length;
             //compare number of points
             if (polyobj2.points.Length != loopCount) {
