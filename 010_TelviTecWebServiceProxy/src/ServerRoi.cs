@@ -46,10 +46,14 @@ namespace TelviTec.WebServiceProxy {
         }
 
         public void UpdateFrom(ServerRoi roiSource) {
-            if (data == null) {
-                data = new ServerRoiData();
+            if (roiSource.data == null) {
+                data = null;
+            } else {
+                if (data == null) {
+                    data = new ServerRoiData();
+                }
+                data.UpdateFrom(roiSource.data);
             }
-            data.UpdateFrom(roiSource.data);
             id = roiSource.id;
             cameraId = roiSource.cameraId;
         }
