@@ -103,13 +103,13 @@ namespace TelviTec.WebServiceProxy {
                 return false;
             }
             
-            if (hasDot && otherRoiData.dotAngle != dotAngle) {
+            if (hasDot && (otherRoiData.dotAngle != dotAngle || otherRoiData.dotToleranceAngle != dotToleranceAngle)) {
                 return false;
             }
             
             //validate region
-            if (region != null) {
-                if (otherRoiData.region == null) {
+            if (region != null || otherRoiData.region != null) {
+                if (region == null || otherRoiData.region == null) {
                     return false;
                 }
                 if (!region.Equals(otherRoiData.region)) {
@@ -147,6 +147,7 @@ namespace TelviTec.WebServiceProxy {
             description = roiDataSource.description;
             type = roiDataSource.type;
             dotAngle = roiDataSource.dotAngle;
+            dotToleranceAngle = roiDataSource.dotToleranceAngle;
             hasDot = roiDataSource.hasDot;
 
             if (roiDataSource.region == null) {
