@@ -187,10 +187,22 @@ namespace TelviTec.WebServiceProxy {
 			this.description = ruleDataSource.description;
 			this.actions = ruleDataSource.actions;
 
-			this.activity = ruleDataSource.activity.Clone();
+			if(ruleDataSource.activity != null) {
+				this.activity = ruleDataSource.activity.Clone();
+			}
+			else {
+				this.activity = null;
+			}
 			this.enabled = ruleDataSource.enabled;
 			this.objectTypes = ruleDataSource.objectTypes;
 			this.priority = ruleDataSource.priority;
+
+			if(ruleDataSource.recipients != null) {
+				this.recipients = (ServerRuleRecipient[])ruleDataSource.recipients.Clone();
+			}
+			else {
+				this.recipients = null;
+			}
 
 			if(ruleDataSource.schedule != null) {
 				this.schedule = ruleDataSource.schedule.Clone();
@@ -211,6 +223,7 @@ namespace TelviTec.WebServiceProxy {
 					ServerRuleSensor sensorNew = new ServerRuleSensor();
 					sensorNew.alarmInputUsage = sensorOriginal.alarmInputUsage;
 					sensorNew.soiId = sensorOriginal.soiId;
+					sensorNew.alarmInputIds = (sensorOriginal.alarmInputIds != null) ? (int[])sensorOriginal.alarmInputIds.Clone() : null;
 
 					this.sensors[index++] = sensorNew;
 				}
