@@ -87,6 +87,7 @@ namespace TelviTec.WebServiceProxy {
 			}
 
 			scheduleTarget.holidayScheduleUsage = this.holidayScheduleUsage;
+			scheduleTarget.intervalType = this.intervalType;
 			return scheduleTarget;
 		}
 	}
