@@ -57,6 +57,7 @@ namespace TelviTec.WebServiceProxy {
 				newsi.soiId = null;
 			}
 			newsi.alarmInputUsage = this.alarmInputUsage;
+			newsi.alarmInputIds = (this.alarmInputIds != null) ? (int[])this.alarmInputIds.Clone() : null;
 			return newsi;
 		}
 
