@@ -53,7 +53,7 @@ namespace TelviTec.WebServiceProxy {
         }
 
         public override string ToString() {
-            return data.ToString() + ", camera " + cameraId.ToString();
+            return data.ToString() + ", camera " + cameraId;
         }
 
         public override bool Equals(object usr) {
@@ -65,7 +65,7 @@ namespace TelviTec.WebServiceProxy {
             if (Object.ReferenceEquals(this, user)) {
                 return true;
             }
-            return data.IsEqual(user.data);
+            return data == null ? user.data == null : data.IsEqual(user.data);
         }
 
         public override int GetHashCode() {
