@@ -22,7 +22,7 @@ namespace TelviTec.FusionView.UISupport
 				}
 
 				// A missing server start time becomes MinValue. The pre-alarm shift below then
-				// subtracts from MinValue.
+				// leaves it at MinValue.
 				DateTime startTime = incident.ServerStartTime.utcDate ?? DateTime.MinValue;
 				DateTime endTime = DateTime.MaxValue;
 				DateTime cameraStartTime = incident.CameraStartTime;
@@ -33,9 +33,10 @@ namespace TelviTec.FusionView.UISupport
 					double preTime = uiCam.PreAlarmTime;
 					if (preTime > 0)
 					{
-						// PreAlarmTime is used as milliseconds. Both the server and camera start
+						// PreAlarmTime is used as milliseconds. Both the server (when known) and camera start
 						// times move earlier by the same amount.
-						startTime = startTime.AddMilliseconds(-preTime);
+						if (startTime != DateTime.MinValue)
+							startTime = startTime.AddMilliseconds(-preTime);
 						cameraStartTime = cameraStartTime.AddMilliseconds(-preTime);
 					}
 				}
