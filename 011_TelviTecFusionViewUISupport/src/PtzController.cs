@@ -278,6 +278,16 @@ namespace TelviTec.FusionView.UISupport
 					else
 						insertPtzCommand(new PtzCommand( _lastCommand.CameraID, PtzCommandType.StopXYZ, null, false));
 				}
+
+				// The worker may have exited while idle; start it so the queued stop is sent.
+				if (_cmdThread == null)
+				{
+					_cmdThread = new Thread(executePtzCommandTask);
+					_cmdThread.IsBackground = true;
+					_cmdThread.Name = "PtzCommandThread";
+					_cmdThread.Priority = ThreadPriority.AboveNormal;
+					_cmdThread.Start();
+				}
 			}
 		}
 
