@@ -749,8 +749,8 @@ namespace TelviTec.FusionView.UISupport
                     {
                         result += ";";
                     }
-                    result += (reel.Url + "," + startingSecond.ToString("F3") + "," +
-                                endingSecond.ToString("F3"));
+                    result += (reel.Url + "," + startingSecond.ToString("F3", System.Globalization.CultureInfo.InvariantCulture) + "," +
+                                endingSecond.ToString("F3", System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             return result;
