@@ -867,6 +867,11 @@ namespace TelviTec.FusionView.Audio
                         {
                             waveInBuffer = WaveIn.WaveInResultQueue[0];
                             WaveIn.WaveInResultQueue.RemoveAt(0);                            
+                            // Signals for buffers queued together merge into one; wake again for the rest.
+                            if (WaveIn.WaveInResultQueue.Count > 0)
+                            {
+                                WaveIn.WaveInResultReady.Set();
+                            }
                         }
                     }
                 }
