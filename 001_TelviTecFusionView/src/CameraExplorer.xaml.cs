@@ -1829,7 +1829,7 @@ namespace TelviTec.FusionView {
                 UICamera cameraOrChannel = selectedCameras[i];
                 if (cameraOrChannel.IsChannel) {
                     selectedCameras.RemoveAt(i);
-                    UICamera camera = _dm.FindCamera(cameraOrChannel.ParentID);
+                    UICamera camera = _dm.FindCamera(cameraOrChannel.ParentID) ?? cameraOrChannel;
                     if (!selectedCameras.Contains(camera)) {
                         selectedCameras.Add(camera);
                     }
