@@ -174,7 +174,11 @@ namespace TelviTec.FusionView
                 {
                     closeInfoMessage();
 
-                    if (null != error)
+                    if (null != ex)
+                    {
+                        CyvitixMessageBox.ShowErrorText(ex.Message);
+                    }
+                    else if (null != error)
                     {
                         CyvitixMessageBox.Show(error, true);
                     }
@@ -237,7 +241,11 @@ namespace TelviTec.FusionView
                 {
                     closeInfoMessage();
 
-                    if (null != error)
+                    if (null != ex)
+                    {
+                        CyvitixMessageBox.ShowErrorText(ex.Message);
+                    }
+                    else if (null != error)
                     {
                         CyvitixMessageBox.Show(error, false);
                     }
@@ -277,7 +285,11 @@ namespace TelviTec.FusionView
                 {
                     closeInfoMessage();
 
-                    if (null != error)
+                    if (null != ex)
+                    {
+                        CyvitixMessageBox.ShowErrorText(ex.Message);
+                    }
+                    else if (null != error)
                     {
                         CyvitixMessageBox.Show(error, false);
                     }
