@@ -79,10 +79,11 @@ namespace FusionView.Tests.Discovery
         }
 
         [Fact]
-        public void DiscoverDevices_ListsEachDevice_AndTwoMacsAtOneIpAsConflict()
+        public void DiscoverDevices_ListsEachDevice_AndMacsSharingAnIpAsConflicts()
         {
             using (var camera = new StandIn())
             using (var second = new StandIn("--mac 001F92ABCDEF"))
+            using (var third = new StandIn("--mac 001F92ABCDF0"))
             using (var form = new Form1())
             {
                 form.Show();
@@ -92,9 +93,9 @@ namespace FusionView.Tests.Discovery
                 bar.Value = bar.Maximum;
                 Call(form, "timer1_Tick", null, EventArgs.Empty);
 
-                Assert.Equal("Found 2 devices", Get<Label>(form, "xFoundSoManyCameras").Text);
+                Assert.Equal("Found 3 devices", Get<Label>(form, "xFoundSoManyCameras").Text);
                 var rows = Get<ListView>(form, "xListView").Items.Cast<ListViewItem>().Select(i => i.Text + " " + i.SubItems[1].Text + " " + i.ForeColor.Name);
-                Assert.Equal(new[] { camera.Ip + " " + Util.FormatMac(camera.Mac) + " Red", camera.Ip + " 00-1F-92-AB-CD-EF Red" }, rows.OrderBy(r => r));
+                Assert.Equal(new[] { camera.Ip + " " + Util.FormatMac(camera.Mac) + " Red", camera.Ip + " 00-1F-92-AB-CD-EF Red", camera.Ip + " 00-1F-92-AB-CD-F0 Red" }, rows.OrderBy(r => r));
             }
         }
 

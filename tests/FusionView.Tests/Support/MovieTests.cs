@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.UISupport;
 using TelviTec.WebServiceProxy;
@@ -53,8 +55,18 @@ namespace FusionView.Tests.Support
             Assert.Equal(150.0, movie.ClockSecondsTillEdgeOfReel, 3);
             movie.SpeedScale = -1;
             Assert.Equal(299.0, movie.ClockSecondsTillEdgeOfReel, 3);
-            // The player's reel list: offsets from the first reel, the last one to the movie's end.
-            Assert.Equal("a,0.000,600.000;b,601.000,1200.000;c,1500.000,3600.000", movie.GetReelString());
+            // The player's reel list: offsets from the first reel, the last one to the movie's end,
+            // written with a decimal point whatever the user's culture.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("a,0.000,600.000;b,601.000,1200.000;c,1500.000,3600.000", movie.GetReelString());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -49,6 +49,8 @@ namespace FusionView.Tests.UILogic
             Assert.True(back.IsVideoServer && back.IsEnabled);
             Assert.Equal(4, back.NumChannels);
             Assert.Equal(7070, back.ControlPort);
+            // A copy to edit is made while the channel slots are still empty.
+            Assert.True(((UICamera)back.Clone()).IsVideoServer);
 
             UIUnit kid = unit.MakeKidForVideoServer(1);
             Assert.Equal(eCameraType.eChannel, kid.Type);
@@ -57,6 +59,16 @@ namespace FusionView.Tests.UILogic
             Assert.Equal("00408c1a2b3c", kid.MakeDadForChannel().ID);
             Assert.Equal(eCameraType.eVideoServer, UIUnit.UnifyCameraType(eCameraType.eBlade_IP));
             Assert.Equal(eCameraType.eCamera, UIUnit.UnifyCameraType(eCameraType.eHD));
+        }
+
+        /// <summary>The server's HD camera in a logical group is filed and rebuilt as a plain camera.</summary>
+        [Fact]
+        public void AServersHdCameraIsRebuiltAsAPlainCamera()
+        {
+            var info = new CameraInfo { CameraId = ServerViqID.CreateFromShortCameraIdString("00408c000004"), CameraName = "Dock", CameraType = eCameraType.eHD, IsEnabled = true };
+            UICamera camera = new UIUnit(info).CreateCamera();
+            Assert.False(camera.IsVideoServer || camera.IsChannel || camera.IsFoundation);
+            Assert.Equal("Dock", camera.Name);
         }
 
         [Fact]

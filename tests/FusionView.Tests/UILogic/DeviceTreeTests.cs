@@ -218,6 +218,17 @@ namespace FusionView.Tests.UILogic
             Assert.Equal(480, saved.ResolutionHeight);
         }
 
+        /// <summary>Locating by URL takes a star as any text, also at the start.</summary>
+        [Fact]
+        public void LocatingByUrlTakesAStarAsAnyText()
+        {
+            UILogicalGroup root = _dm.CreateRootCameraGroup();
+            UICamera yard = addCamera("00408c00000c", "Yard", root);
+            yard.ReplaceServerCameraConnection(new ServerCameraConnection { address = "10.0.0.192" });
+            addCamera("00408c00000d", "Dock", root).ReplaceServerCameraConnection(new ServerCameraConnection { address = "10.0.1.92" });
+            Assert.Equal(new TreeNodeObject[] { yard }, _dm.FindDevicesByIpAddress("*.192", true));
+        }
+
         /// <summary>A saved tree with cameras at its root and no folders stays as it is when the
         /// server's root group comes; only a tree that holds nothing yet mirrors the server's groups.</summary>
         [Fact]

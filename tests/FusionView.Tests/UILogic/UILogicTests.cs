@@ -34,6 +34,19 @@ namespace FusionView.Tests.UILogic
             var square = new List<Point> { new Point(0, 0), new Point(10, 0), new Point(10, 10), new Point(0, 10) };
             Assert.False(ROIGeometry.SelfCrossingIfOneMoved(square, 2, new Point(12, 12)));
             Assert.True(ROIGeometry.SelfCrossingIfOneMoved(square, 2, new Point(-5, 5)));
+            // Moving an edge: the edge from its new end to the next vertex crosses another edge.
+            var house = new List<Point> { new Point(0, 0), new Point(10, 0), new Point(10, 10), new Point(5, 15), new Point(0, 10) };
+            Assert.True(ROIGeometry.SelfCrossingIfTwoMoved(house, 0, new Point(0, 0), new Point(-5, 14)));
+        }
+    }
+
+    public class RawRuleTests
+    {
+        [Fact]
+        public void ACopiedRuleKeepsItsScheduleIntervalType()
+        {
+            var rule = new RawRule { Actions = new RawActions(), Activity = new ServerActivity(), Schedule = new ServerRuleSchedule { daysOfWeek = new bool[7], intervalType = 2 } };
+            Assert.Equal(2, rule.Clone().Schedule.intervalType);
         }
     }
 
