@@ -585,24 +585,24 @@ namespace TelviTec.FusionView.Audio
 
             TimeSpan timeSinceOtherEpoch = DateTime.Now - otherEpoch;
 
-            // timestamp the number of seconds passed in the least significant 32 bits
+            // timestamp the number of seconds passed in the most significant 32 bits
 
-            Int64 leastSignificantWord = (Int64)timeSinceOtherEpoch.TotalSeconds;
-            double remainingSeconds = timeSinceOtherEpoch.TotalSeconds - leastSignificantWord;
+            Int64 ntpSeconds = (Int64)timeSinceOtherEpoch.TotalSeconds;
+            double remainingSeconds = timeSinceOtherEpoch.TotalSeconds - ntpSeconds;
 
             // timestamp the number of microseconds passed, shifted 12 bits
-            Int64 mostSignificantWord = (Int64)(remainingSeconds * 1000000);
+            Int64 ntpFraction = (Int64)(remainingSeconds * 1000000);
             // Microseconds << 12 multiplies by 4096, which is close to 2^32 / 1e6 (about 4295).
             // This turns microseconds into an NTP fraction of a second.
-            mostSignificantWord <<= 12;
+            ntpFraction <<= 12;
 
-            byte[] lowBytes = BitConverter.GetBytes((Int64)leastSignificantWord);
-            byte[] highBytes = BitConverter.GetBytes((Int64)mostSignificantWord);
-            byte[] temp1 = Utilities.Util.Subarray(lowBytes, 0, 4);
-            byte[] temp2 = Utilities.Util.Subarray(highBytes, 0, 4);
-            Array.Reverse(temp1);
-            Array.Reverse(temp2);
-            byte[] bytes = Utilities.Util.AppendBytes(temp1, temp2);
+            byte[] secondsBytes = BitConverter.GetBytes((Int64)ntpSeconds);
+            byte[] fractionBytes = BitConverter.GetBytes((Int64)ntpFraction);
+            byte[] secondsWord = Utilities.Util.Subarray(secondsBytes, 0, 4);
+            byte[] fractionWord = Utilities.Util.Subarray(fractionBytes, 0, 4);
+            Array.Reverse(secondsWord);
+            Array.Reverse(fractionWord);
+            byte[] bytes = Utilities.Util.AppendBytes(secondsWord, fractionWord);
             return bytes;
         }
 
