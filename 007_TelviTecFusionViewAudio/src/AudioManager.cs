@@ -596,8 +596,8 @@ namespace TelviTec.FusionView.Audio
             // This turns microseconds into an NTP fraction of a second.
             ntpFraction <<= 12;
 
-            byte[] secondsBytes = BitConverter.GetBytes((Int64)ntpSeconds);
-            byte[] fractionBytes = BitConverter.GetBytes((Int64)ntpFraction);
+            byte[] secondsBytes = BitConverter.GetBytes(ntpSeconds);
+            byte[] fractionBytes = BitConverter.GetBytes(ntpFraction);
             byte[] secondsWord = Utilities.Util.Subarray(secondsBytes, 0, 4);
             byte[] fractionWord = Utilities.Util.Subarray(fractionBytes, 0, 4);
             Array.Reverse(secondsWord);
