@@ -73,7 +73,7 @@ namespace ZenlaTia
             // before are set. 0 means no direction.
             if (pJoyInfo->dwButtonNumber != 0)
             {
-                uint direction = (uint) pJoyInfo->dwButtons;
+                uint direction = pJoyInfo->dwButtons;
                 if ((direction & Module1.JOY_POVFORWARD) != 0) directionCode = 1; // N
                 else if ((direction & Module1.JOY_POVBACKWARD) != 0) directionCode = 2; // S
                 else if ((direction & Module1.JOY_POVRIGHT) != 0) directionCode = 3; // E
