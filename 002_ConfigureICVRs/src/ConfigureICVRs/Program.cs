@@ -176,10 +176,10 @@ namespace ConfigureICVRs
 			Array.Reverse(v);
 			packet = TelviTec.FusionView.Utilities.Util.AppendBytes(packet, v);
 
-			string odt = NetworkUtils.FormatUintIP(_firstLocalIP);
+			string localIp = NetworkUtils.FormatUintIP(_firstLocalIP);
 			NetworkUtils.AppendString(ref packet, @"TELVITEC");
 			NetworkUtils.AppendString(ref packet, @"com.telvitec.fusion.cameraapi.remote.ICameraNotificationApi",1);
-			NetworkUtils.AppendString(ref packet, odt);
+			NetworkUtils.AppendString(ref packet, localIp);
 			NetworkUtils.AppendString(ref packet, CLIENT_UUID);
 			// The same UUID is written twice.
 			NetworkUtils.AppendString(ref packet, CLIENT_UUID);
