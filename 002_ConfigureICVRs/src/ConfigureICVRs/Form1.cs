@@ -61,7 +61,7 @@ namespace ConfigureICVRs
             string productVersion = "Discovery Tool";
 
             {
-                string currentProductVersion = Application.ProductVersion.ToString();
+                string currentProductVersion = Application.ProductVersion;
 
                 productVersion += "  (Version " + currentProductVersion + ")";
 
