@@ -1392,7 +1392,7 @@ namespace TelviTec.FusionView.Utilities
 
 		// Returns a rectangle with same height/width ratio as the input rectangle but which fits
 		// within the window at the three lengths indicated.  When the return value has the same
-		// aspect ratio, then all the lines of the hher will grow at the same rate.  The result
+		// aspect ratio, then all the lines of the rect will grow at the same rate.  The result
 		// is centered within the given width and height.
 		public static Rect KeepAspectWithinSize(Rect rect, double width, double height)
 		{
@@ -1400,28 +1400,28 @@ namespace TelviTec.FusionView.Utilities
 			if (width <= 0 || height <= 0)
 				return new Rect(0, 0, 0, 0);
 
-			// Do an aspect ratio calculation comparing the hher box with the whole view rectangle
+			// Do an aspect ratio calculation comparing the rect box with the whole view rectangle
 			// to find the one with lowest aspect ratio.
 			// Higher aspect ratio means wider.  Wider means limited by width, so we can stretch
 			// that dimension: increase the height until the aspect ratio matches the larger
-			// hher aspect ratio.  Conversely, Tall means limited by the height, so we can stretch
-			// that dimension: increase the width until the aspect ratio matches the larger hher
+			// rect aspect ratio.  Conversely, Tall means limited by the height, so we can stretch
+			// that dimension: increase the width until the aspect ratio matches the larger rect
 			// aspect ratio.
-			double rectangleAspectRatio = width / height;
+			double areaAspectRatio = width / height;
 			// Example: a 16x9 rect in 100x100 is wider than the area, so W=100, H=56.25 and
 			// Y=21.875.
-			double yrAspectRatio = rect.Width / rect.Height;
+			double rectAspectRatio = rect.Width / rect.Height;
 
-			if (yrAspectRatio > rectangleAspectRatio)
+			if (rectAspectRatio > areaAspectRatio)
 			{
 				// Wide: scale up until width is limiting factor.
 				rect.Width = width;
-				rect.Height = rect.Width / yrAspectRatio;
+				rect.Height = rect.Width / rectAspectRatio;
 			}
 			else // taller than rectangle shape: scale up until height is limiting factor.
 			{
 				rect.Height = height;
-				rect.Width = rect.Height * yrAspectRatio;
+				rect.Width = rect.Height * rectAspectRatio;
 			}
 			// Center the rectangle within the given size.
 			rect.X = (width - rect.Width) / 2;
