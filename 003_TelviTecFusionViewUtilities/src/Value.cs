@@ -35,9 +35,7 @@ namespace TelviTec.FusionView.Utilities
         /// </summary>
         static public implicit operator ResultString(string text)
         {
-            ResultString value = new ResultString(text);
-
-            return value;
+            return new ResultString(text);
         }
 
     }
