@@ -56,7 +56,7 @@ namespace TelviTec.FusionView.UISupport
             else
             {
                 element.IsHitTestVisible = false;
-                element.Opacity = 0.6;
+                element.Opacity = Constants.OpacityDisabled;
 
                 // Swallows key presses, because hit-test blocking alone still lets a focused
                 // element react to the keyboard.

@@ -53,7 +53,7 @@ namespace TelviTec.FusionView.UISupport
 				{
 					// For in-progress incidents, allow a minimum of five minutes
 					// before the movie is told to update itself with new media.
-					endTime = startTime.AddSeconds(300);
+					endTime = startTime.AddSeconds(Movie.UNENDED_ALARM_DURATION_SECONDS);
 
 					// Don't artificially allow for a longer video
 					// length if there is one that we know of.
@@ -65,9 +65,9 @@ namespace TelviTec.FusionView.UISupport
 					// For very new incidents, always allow for three
 					// video chunks even if we haven't reached the end of
 					// the first one yet.
-					if ((startTime.AddSeconds(9) > endTime))
+					if ((startTime.AddSeconds(Movie.NORMAL_CLIP_DURATION_SECONDS) > endTime))
 					{
-						endTime = startTime.AddSeconds(9);
+						endTime = startTime.AddSeconds(Movie.NORMAL_CLIP_DURATION_SECONDS);
 					}
 				}
 
