@@ -1971,7 +1971,7 @@ namespace TelviTec.FusionView {
             _messageList = null;
         }
         /// <summary>
-        /// Selecting the root is deferred through DoRarely with 1000 ms and discardOld. Several
+        /// Selecting the root is deferred through DoRarely with 1000 ms and delayFirstExecution. Several
         /// deletes in a row then lead to a single selection change after the tree has removed its
         /// nodes.
         /// </summary>
@@ -1981,12 +1981,12 @@ namespace TelviTec.FusionView {
             // This may happen sometime later then on_NodeSelectionChanged() returns.
 
             // Update tree selection after the sync work of WCF service is done. Fire the event immediately can cause unexpected selection changing
-            bool discardOld = true;
+            bool delayFirstExecution = true;
             GenericEventHandler g = delegate() {
                 xCameraTree.SelectNode(xCameraTree.Root.Tag, true);
                 xCameraTree.RaiseNodeSelectionChangedEvent();
             };
-            MiscUtils.DoRarely(1000, "CameraExplorer_on_EventCameraDeleted", g, discardOld);         
+            MiscUtils.DoRarely(1000, "CameraExplorer_on_EventCameraDeleted", g, delayFirstExecution);         
         }
 
         /// <summary>

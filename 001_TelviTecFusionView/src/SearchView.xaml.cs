@@ -188,8 +188,8 @@ namespace TelviTec.FusionView
             if (_searchMgr.InProgress)
                 return;
 
-            CameraTree btn = sender as CameraTree;
-            if (btn == null)
+            CameraTree tree = sender as CameraTree;
+            if (tree == null)
             {
                 Logger.Fail("Received DoubleClick event not from CameraTree");
                 return;
@@ -197,7 +197,7 @@ namespace TelviTec.FusionView
 
             try
             {
-                foreach (TreeNode treeViewItem in btn.SelectedTreeNodes)
+                foreach (TreeNode treeViewItem in tree.SelectedTreeNodes)
                 {
                     if (treeViewItem == null)
                     {
