@@ -72,10 +72,6 @@ namespace TelviTec.FusionView
         private const int MIN_VERT_RES = 768;
         private const int HALF_DISTANCE_DURATION_MILLISECONDS = 10000;
         private const int INITIALLY_HIDDEN_MILLISECONDS = 500;
-        /// <summary>
-        /// The progress code also uses this value as the 100 % end of the bar. Changing it moves
-        /// both the minimum timeline height and the point where progress stops.
-        /// </summary>
         private const double MIN_DEFAULT_TIMELINE_PANEL_HEIGHT = 100.0;
         private const int PROGRESS_TIMEOUT_IN_SECONDS = 120;
         private const int REFRESH_DEVICE_STATE_INTERVAL = 3; //minutes
@@ -820,7 +816,7 @@ namespace TelviTec.FusionView
 
             // Animates from 100 to 101 in 500 ms. The first value at or above 100 reaches
             // xProgressBar_ValueChanged, which schedules stopProgress.
-            startProgressAnimation(MIN_DEFAULT_TIMELINE_PANEL_HEIGHT, 101, 500);
+            startProgressAnimation(100, 101, 500);
         }
 
         private void startProgressTimer()
@@ -1986,7 +1982,7 @@ namespace TelviTec.FusionView
         {
             // Progress code treats 100 as the end of the bar. Once the value gets there, whether
             // by animation or by an explicit update, the bar is hidden 500 ms later.
-            if (xProgressBar.Value >= MIN_DEFAULT_TIMELINE_PANEL_HEIGHT)
+            if (xProgressBar.Value >= 100)
             {
                 MiscUtils.DoAfterMilliseconds(INITIALLY_HIDDEN_MILLISECONDS, () => stopProgress());
             }
@@ -2004,7 +2000,7 @@ namespace TelviTec.FusionView
                     // Each step covers half of what is left to 100, over 10 s. Starting at 50 the
                     // milestones are 75, 87.5, 93.75, 96.875, 98.4375 and 99.21875, so chaining
                     // ends about 70 s after the start, short of 100.
-                    double nextMilestone = (MIN_DEFAULT_TIMELINE_PANEL_HEIGHT + _progressMilestone) / 2;
+                    double nextMilestone = (100 + _progressMilestone) / 2;
                     startProgressAnimation(_progressMilestone, nextMilestone, HALF_DISTANCE_DURATION_MILLISECONDS);
                 }
             }
