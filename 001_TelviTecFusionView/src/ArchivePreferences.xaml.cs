@@ -63,14 +63,14 @@ namespace TelviTec.FusionView
             xNonEventsAgingDays.Value = _config.keepNoneventDays;
             // cleanupType 0 is age-based, 1 is size-based, 2 is never; any other value leaves all
             // three radio buttons unchecked, which validateConfig then rejects.
-            if (_config.cleanupType == 0)
+            if (_config.cleanupType == ArchiverCleanupType.FIXED_PERIOD)
             {
                 xRadioAgingDays.IsChecked = true;
             }
             else
             {
-                xRadioAgingSize.IsChecked = _config.cleanupType == 1;
-                xRadioAgingNever.IsChecked = _config.cleanupType == 2;
+                xRadioAgingSize.IsChecked = _config.cleanupType == ArchiverCleanupType.DISK_FULL;
+                xRadioAgingNever.IsChecked = _config.cleanupType == ArchiverCleanupType.STOP_ARCHIVING;
             }
         }
 
@@ -180,15 +180,15 @@ namespace TelviTec.FusionView
 
                 if (xRadioAgingDays.IsChecked == true)
                 {
-                    _config.cleanupType = 0;
+                    _config.cleanupType = ArchiverCleanupType.FIXED_PERIOD;
                 }
                 else if (xRadioAgingSize.IsChecked == true)
                 {
-                    _config.cleanupType = 1;
+                    _config.cleanupType = ArchiverCleanupType.DISK_FULL;
                 }
                 else
                 {
-                    _config.cleanupType = 2;
+                    _config.cleanupType = ArchiverCleanupType.STOP_ARCHIVING;
                 }
 
                 try

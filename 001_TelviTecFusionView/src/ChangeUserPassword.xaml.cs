@@ -119,9 +119,9 @@ namespace TelviTec.FusionView
                 }
             }
 
-            if (xNewPassword.Password.Length < 4)
+            if (xNewPassword.Password.Length < Constants.MinPasswordLength)
             {
-                CyvitixMessageBox.ShowError("ErrPasswordTooShortFormat", 4.ToString());
+                CyvitixMessageBox.ShowError("ErrPasswordTooShortFormat", Constants.MinPasswordLength.ToString());
                 initControls();
                 return;
             }

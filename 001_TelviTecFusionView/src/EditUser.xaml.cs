@@ -176,10 +176,9 @@ namespace TelviTec.FusionView
                 return;
             }
 
-            int minPasswordChars = 4;
-            if (xPasswordsDiffer.Visibility != Visibility.Visible && xPassword.Password.Length < minPasswordChars)
+            if (xPasswordsDiffer.Visibility != Visibility.Visible && xPassword.Password.Length < Constants.MinPasswordLength)
             {
-                CyvitixMessageBox.ShowError("ErrPasswordTooShortFormat", minPasswordChars.ToString());
+                CyvitixMessageBox.ShowError("ErrPasswordTooShortFormat", Constants.MinPasswordLength.ToString());
                 xPassword.Password = "";
                 xConfirmPassword.Password = "";
                 xPassword.Focus();

@@ -167,7 +167,7 @@ namespace TelviTec.FusionView
             else
             {
                 // Gives the chain of " OR ..." terms below a first term to attach to.
-                dynamicFilter = "Activity = " + (-100);
+                dynamicFilter = "Activity = " + UIIncident.USER_LOGGED_OFF_ACTIVITY;
 
                 List<UICamera> parentVSOfSelectedChannels = new List<UICamera>();
 
@@ -208,8 +208,8 @@ namespace TelviTec.FusionView
                     // AND binds tighter than OR in the filter, so each term reads OR (camera AND
                     // activity). A parent server then only adds its incidents with these two
                     // activities.
-                    dynamicFilter += string.Format(" OR CameraID LIKE '%,{0},%' AND Activity = {1}", vs.ID, 104);
-                    dynamicFilter += string.Format(" OR CameraID LIKE '%,{0},%' AND Activity = {1}", vs.ID, 106);
+                    dynamicFilter += string.Format(" OR CameraID LIKE '%,{0},%' AND Activity = {1}", vs.ID, ServerIncidentActivityType.REBOOT_AFTER_ABRUPT_SHUTDOWN);
+                    dynamicFilter += string.Format(" OR CameraID LIKE '%,{0},%' AND Activity = {1}", vs.ID, ServerIncidentActivityType.CAMERA_DISCONNECTED);
                 }
             }
 

@@ -100,7 +100,7 @@ namespace TelviTec.FusionView
                             // made unclickable, overriding the editing-state value set above.
                             if (network.CanModify != UIText.Get("Yes"))
                             {
-                                row.Opacity = 0.6;
+                                row.Opacity = Constants.OpacityDisabled;
                                 row.IsHitTestVisible = false;
                             }
 

@@ -100,7 +100,7 @@ namespace TelviTec.FusionView {
                             // device.
                             row.Opacity = 1.0;
                             if (!info.Camera.IsLoggedIn) {
-                                row.Opacity = 0.6;
+                                row.Opacity = Constants.OpacityDisabled;
                             }
                             handleChannelRow(row);
                         }

@@ -156,7 +156,7 @@ namespace TelviTec.FusionView
 								row.Opacity = 1.00;
 
 								if (!device.IsLoggedIn)
-									row.Opacity = 0.6;
+									row.Opacity = Constants.OpacityDisabled;
 
 								if (device.IsChannel)
 									row.FontStyle = FontStyles.Italic;

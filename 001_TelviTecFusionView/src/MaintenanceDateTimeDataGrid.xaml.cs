@@ -94,7 +94,7 @@ namespace TelviTec.FusionView
                     row.IsHitTestVisible = !_editingDevices;
                     if (settings.CanModify != UIText.Get("Yes"))
                     {
-                        row.Opacity = 0.6;
+                        row.Opacity = Constants.OpacityDisabled;
                         row.IsHitTestVisible = false;
                     }
 

@@ -368,7 +368,7 @@ namespace TelviTec.FusionView
                 }
                 else
                 {
-                    xUseSelected.Opacity = 0.6;
+                    xUseSelected.Opacity = Constants.OpacityDisabled;
                     xUseSelected.IsChecked = false;
                 }
             }, false);

@@ -708,7 +708,7 @@ namespace TelviTec.FusionView
 
             // Only archiver statusCode 3 produces a message. A store path with no root, such as a
             // relative one, gives no warning.
-            if (a != null && a.statusCode == 3)
+            if (a != null && a.statusCode == ArchiverStatusCode.DISK_FULL)
             {
                 ArchiverConfiguration c = _wsw.GetArchiverConfiguration();
                 if(c!=null && c.storePath!=null)
@@ -1259,7 +1259,7 @@ namespace TelviTec.FusionView
             viewWidth = Math.Max(viewWidth, CurrentViewColumn.ActualWidth);
             // Keeps the explorer column at most 320 px. With a 1280 px total the view column gets
             // at least 960.
-            viewWidth = Math.Max(viewWidth, sumWidth - (320)); // don't let the explorer get wider than 320
+            viewWidth = Math.Max(viewWidth, sumWidth - CameraExplorer.OPTIMAL_WIDTH); // don't let the explorer get wider than 320
             
             // If the view would take the whole width, the explorer keeps its MinWidth, 200 px.
             if (viewWidth >= sumWidth)
@@ -1826,11 +1826,11 @@ namespace TelviTec.FusionView
                 {
                     if (alarmSoundPref.ActivityType == incident.Activity && alarmSoundPref.Enabled)
                     {
-                        // 200 * 10000 ticks of 100 ns is 200 ms. The timer is not restarted while
-                        // running, so incidents within that time give one sound.
+                        // The timer is not restarted while running, so incidents within the
+                        // 200 ms delay give one sound.
                         if (!_startSoundTimer.IsEnabled)
                         {
-                            _startSoundTimer.Interval = new TimeSpan(200*10000); // 200 milliseconds delay
+                            _startSoundTimer.Interval = TimeSpan.FromMilliseconds(Constants.StartSoundDelayMilliseconds); // 200 milliseconds delay
                             _startSoundTimer.Start();
                         }
                         _soundPlayer.SoundLocation = alarmSoundPref.SoundFile;
@@ -2319,7 +2319,7 @@ namespace TelviTec.FusionView
 
             _log.WriteVerbose("Refreshing connected devices");
 
-            var connectedDevices = cameras.Where(device => !device.IsChannel && device.State == 2 && !device.IsBusy);
+            var connectedDevices = cameras.Where(device => !device.IsChannel && device.State == UICamera.CONNECTED_LOGGED_IN && !device.IsBusy);
             if (connectedDevices != null)
             {
                 foreach (UICamera device in connectedDevices)

@@ -136,7 +136,7 @@ namespace TelviTec.FusionView.CloudSetup
 				var lbi = new ListBoxItem();
 				lbi.Tag = device;
 				lbi.Content = device.DeviceName;
-				lbi.Opacity = device.IsChannel ? 0.6 : 1.0;
+				lbi.Opacity = device.IsChannel ? Constants.OpacityDisabled : 1.0;
 				// Channels follow their video server and are shown dimmed; because they can't be
 				// hit, only the parent can be selected and acted on.
 				lbi.IsHitTestVisible = device.IsChannel ? false : true;
