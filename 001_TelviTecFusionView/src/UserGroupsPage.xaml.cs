@@ -276,7 +276,7 @@ namespace TelviTec.FusionView
         // when we're completely done updating permissions on the selected cameras.
         private void updatePermissionsOnCamera(UICamera camera, RefInt numErrors, RefInt numIncomplete)
         {
-            string groupName = ("Operators").ToLower();
+            string groupName = Constants.UserGroupOperators.ToLower();
             UIUserGroup operatorGroup = _sm.FindUserGroup(groupName);
             long oldRights = operatorGroup.GetUserRights(camera.ID);
             // Captured on the UI thread, since the worker delegate must not read the control.
@@ -391,7 +391,7 @@ namespace TelviTec.FusionView
             EventsHelper.Fire(this.EventEditingPermissionsChanged, _editingPermissions);
 
             // Do updates. We know for sure right now we're updating operators so just do it.
-            string groupName = ("Operators").ToLower();
+            string groupName = Constants.UserGroupOperators.ToLower();
             UIUserGroup operatorGroup = _sm.FindUserGroup(groupName);
             // Checked here, as updatePermissionsOnCamera dereferences the group without a check.
             if (null == operatorGroup)
