@@ -181,13 +181,13 @@ namespace TelviTec.FusionView
             // Entries with a nonzero error are always kept, whatever their state.
             if (_showFailuresOnly && entry.error == 0)
             {
-                if (entry.state == (int)wph.ArchiverCameraHistoryState.STARTING ||
-                    entry.state == (int)wph.ArchiverCameraHistoryState.WORKING)
+                if (entry.state == wph.ArchiverCameraHistoryState.STARTING ||
+                    entry.state == wph.ArchiverCameraHistoryState.WORKING)
                 {
                     keep = false;
                     _log.WriteVerbose("Starting or working: do not show archive entry.");
                 }
-                else if (entry.state == (int)wph.ArchiverCameraHistoryState.FINISHED &&
+                else if (entry.state == wph.ArchiverCameraHistoryState.FINISHED &&
                     entry.totalEventFiles + entry.totalNonEventFiles == entry.archivedEventFiles + entry.archivedNonEventFiles)
                 {
                     keep = false;

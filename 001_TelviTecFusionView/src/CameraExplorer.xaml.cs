@@ -1878,7 +1878,7 @@ namespace TelviTec.FusionView {
         }
 
         public void LayoutRoot_SizeChanged(object sender, SizeChangedEventArgs e) {
-            xSoftZoomContextPanel.Width = (double)LayoutRoot.ActualWidth;
+            xSoftZoomContextPanel.Width = LayoutRoot.ActualWidth;
         }
 
         void on_AddToSearch(object sender, RoutedEventArgs e) {

@@ -502,8 +502,8 @@ namespace TelviTec.FusionView
               // One acknowledgeable incident is enough. Both view rights are checked on its first
               // camera, and the length test guards the index.
               if (uiIncident.IsAcknowledgeable && uiIncident.CameraIDs.Length > 0 &&
-                  sm.IsAllowed((long)ServerUserGroupData.RIGHTS_VIEW_HISTORIC_VIDEO,  uiIncident.CameraIDs[0]) &&
-                  sm.IsAllowed((long)ServerUserGroupData.RIGHTS_ACK_ALARM, uiIncident.CameraIDs[0]))
+                  sm.IsAllowed(ServerUserGroupData.RIGHTS_VIEW_HISTORIC_VIDEO,  uiIncident.CameraIDs[0]) &&
+                  sm.IsAllowed(ServerUserGroupData.RIGHTS_ACK_ALARM, uiIncident.CameraIDs[0]))
               {
                 xAcknowledge.IsEnabled = true;
                 break;

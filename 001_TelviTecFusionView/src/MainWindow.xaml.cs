@@ -461,12 +461,12 @@ namespace TelviTec.FusionView {
 
                     Misc.Enable(_rtspPort[col], false); // disable entry for any protocol
                     // then enable it again unless the protocol is HTTP
-                    if (xUseFirewall.IsChecked==true && (senderBox as ComboBox).SelectedIndex != HTTP_INDEX ) {
+                    if (xUseFirewall.IsChecked==true && senderBox.SelectedIndex != HTTP_INDEX ) {
                         Misc.Enable(_rtspPort[col], true);
                     }
 
                     // show the selected protocol's tool tip
-                    string toolTip = ((senderBox as ComboBox).SelectedItem as ComboBoxItem).ToolTip as string;
+                    string toolTip = (senderBox.SelectedItem as ComboBoxItem).ToolTip as string;
                     senderBox.ToolTip = toolTip;
                 }
             }

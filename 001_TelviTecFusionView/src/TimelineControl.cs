@@ -525,7 +525,7 @@ namespace TelviTec.FusionView
 				which = STYLE_MULTIPLE;
 			else if (incident.SystemAlarm) {
                 int activity = incident.Activity;
-                if (activity == (int)ServerIncidentActivityType.CAMERA_DISCONNECTED) {
+                if (activity == ServerIncidentActivityType.CAMERA_DISCONNECTED) {
                     which = STYLE_DISCONNECTED;
                 }
                 else {

@@ -269,7 +269,7 @@ namespace TelviTec.FusionView
                 // callback below.
                 Hide();
                 MessageList messageList = new MessageList();
-                messageList.PreText = (string) UIText.Get("ErrViewWillRestart");
+                messageList.PreText = UIText.Get("ErrViewWillRestart");
                 messageList.Image = MessageBoxImage.Error;
                 messageList.ShowProgressBar = true;
                 messageList.TotalCount = 60;
@@ -509,7 +509,7 @@ namespace TelviTec.FusionView
 
                                     // The timeout text is shown unless the worker reported an
                                     // exception. Then the exception message is shown instead.
-                                    String err = (string)UIText.Get("ErrServerStartTimeout");
+                                    String err = UIText.Get("ErrServerStartTimeout");
                                     if (ex != null)
                                     {
                                         _log.WriteError("Login thread: Exception: " + ex.Message);
@@ -521,7 +521,7 @@ namespace TelviTec.FusionView
                                     if ( !isConnected)
                                     {
                                         _log.WriteWarning("Login thread: Could not connect. About to stop View...");
-                                        CyvitixMessageBox.ShowErrorText((string)UIText.Format("ErrServerLiteStart", err));
+                                        CyvitixMessageBox.ShowErrorText(UIText.Format("ErrServerLiteStart", err));
                                         // Without a connection the application stops; there is no
                                         // retry from the UI.
                                         App.StopApp();
@@ -681,7 +681,7 @@ namespace TelviTec.FusionView
 
         private void checkArchiverStatusAsync()
         {
-            ResultString res = (ResultString)"";
+            ResultString res = "";
             // Runs on a worker thread for up to 60 000 ms. On any exception it only logs and shows
             // nothing.
             MiscUtils.DoThread("getArchiverStatusThread", 60000, () => res = checkArchiverStatus(),
@@ -701,7 +701,7 @@ namespace TelviTec.FusionView
         // return OK==false to indicate fatal error
         private ResultString checkArchiverStatus()
         {
-            ResultString res = (ResultString)"";
+            ResultString res = "";
             res.OK = true;
 
             ArchiverStatus a = _wsw.GetArchiverStatus();
