@@ -547,21 +547,18 @@ namespace TelviTec.FusionView {
                     // device helper they are added as plain items.
                     if (_menuRequestor is CameraTree) {
                         xCameraTree.EnableContextFeature(this.DeleteButton, _deleteMenuItem, deletable);
-                        var deviceSettingMenuItemL = Resources["DeviceSettingsMenuItem"] as MenuItem;
-                        xCameraTree.EnableContextFeature(CameraSettingsButton, deviceSettingMenuItemL, settingsForCapture);
+                        xCameraTree.EnableContextFeature(CameraSettingsButton, Resources["DeviceSettingsMenuItem"] as MenuItem, settingsForCapture);
                     }
                     else if (_menuRequestor is Fusion.UISupport.DeviceMenuHelper) {
                         if (deletable) {
                             Misc.AddMenuItem(items, _deleteMenuItem);
                         }
                         if (settingsForCapture) {
-                            var deviceSettingMenuItemL = Resources["DeviceSettingsMenuItem"] as MenuItem;
-                            Misc.AddMenuItem(items, deviceSettingMenuItemL);
+                            Misc.AddMenuItem(items, Resources["DeviceSettingsMenuItem"] as MenuItem);
                         }
                     }
                     else if (settingsForCapture) {
-                        var deviceSettingMenuItemL = (Resources["DeviceSettingsMenuItem"] as MenuItem);
-                        Misc.AddMenuItem(items, deviceSettingMenuItemL);
+                        Misc.AddMenuItem(items, Resources["DeviceSettingsMenuItem"] as MenuItem);
 
                     }
                     if (reconnect) {
@@ -605,8 +602,7 @@ namespace TelviTec.FusionView {
 
                     {
                         if (addCamera) {
-                            var addDeviceMenuItem = Resources["AddDeviceMenuItem"] as MenuItem;
-                            Misc.AddMenuItem(items, addDeviceMenuItem);
+                            Misc.AddMenuItem(items, Resources["AddDeviceMenuItem"] as MenuItem);
                         }
 
                         if (editConnection) {
@@ -619,13 +615,11 @@ namespace TelviTec.FusionView {
                         }
 
                         if (exportCameraTree) {
-                            var exportDeviceTreeMenuItem = Resources["ExportDeviceTreeMenuItem"] as MenuItem;
-                            Misc.AddMenuItem(items, exportDeviceTreeMenuItem);
+                            Misc.AddMenuItem(items, Resources["ExportDeviceTreeMenuItem"] as MenuItem);
                         }
 
                         if (importCameraTree) {
-                            var importDeviceTreeMenuItem = Resources["ImportDeviceTreeMenuItem"] as MenuItem;
-                            Misc.AddMenuItem(items, importDeviceTreeMenuItem);
+                            Misc.AddMenuItem(items, Resources["ImportDeviceTreeMenuItem"] as MenuItem);
                         }
 
                         if (reviewConnections) {
@@ -633,13 +627,11 @@ namespace TelviTec.FusionView {
                         }
 
                         if (loginToCamera) {
-                            var loginToDeviceMenuItem = Resources["LoginToDeviceMenuItem"] as MenuItem;
-                            Misc.AddMenuItem(items, loginToDeviceMenuItem);
+                            Misc.AddMenuItem(items, Resources["LoginToDeviceMenuItem"] as MenuItem);
                         }
 
                         if (logOffFromCamera) {
-                            var logOffDeviceMenuItem = Resources["LogOffDeviceMenuItem"] as MenuItem;
-                            Misc.AddMenuItem(items, logOffDeviceMenuItem);
+                            Misc.AddMenuItem(items, Resources["LogOffDeviceMenuItem"] as MenuItem);
                         }
 
                         // Advanced options always comes last and is set apart by its own
