@@ -59,13 +59,13 @@ namespace TelviTec.WebServiceProxy {
         /// is raised or thrown.
         /// </summary>
         private void OnptzFocusOperationCompleted(object arg) {
-            if ((this.dy != null)) {
+            if ((this.ptzFocusCompletedField != null)) {
                 // InvokeAsync always hands in InvokeCompletedEventArgs. Results are not passed on
                 // because this operation returns nothing.
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // Failures reach the handler through Error instead of being thrown, and Cancelled
                 // is true after CancelAsync with this call's user state.
-                this.dy(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ptzFocusCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -116,9 +116,9 @@ namespace TelviTec.WebServiceProxy {
         /// With no subscriber, the completion and its error are discarded.
         /// </summary>
         private void OnptzStopOperationCompleted(object arg) {
-            if ((this.dz != null)) {
+            if ((this.ptzStopCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.dz(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ptzStopCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -171,11 +171,11 @@ namespace TelviTec.WebServiceProxy {
         /// With no subscriber, the fetched presets and any error are dropped.
         /// </summary>
         private void OnptzGetPresetsOperationCompleted(object arg) {
-            if ((this.ea != null)) {
+            if ((this.ptzGetPresetsCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // Unlike the void operations, the typed arguments keep Results so the handler can
                 // read the preset array.
-                this.ea(this, new ptzGetPresetsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ptzGetPresetsCompletedField(this, new ptzGetPresetsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -226,9 +226,9 @@ namespace TelviTec.WebServiceProxy {
         /// The outcome is discarded when no handler is attached.
         /// </summary>
         private void OnptzSetPresetOperationCompleted(object arg) {
-            if ((this.eb != null)) {
+            if ((this.ptzSetPresetCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eb(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ptzSetPresetCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -279,9 +279,9 @@ namespace TelviTec.WebServiceProxy {
         /// Without a subscriber, the update result and any error are lost.
         /// </summary>
         private void OnptzUpdatePresetOperationCompleted(object arg) {
-            if ((this.ec != null)) {
+            if ((this.ptzUpdatePresetCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ec(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ptzUpdatePresetCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -330,9 +330,9 @@ namespace TelviTec.WebServiceProxy {
         /// Nothing is raised when no handler is subscribed.
         /// </summary>
         private void OnptzClearPresetOperationCompleted(object arg) {
-            if ((this.ed != null)) {
+            if ((this.ptzClearPresetCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ed(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ptzClearPresetCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -382,9 +382,9 @@ namespace TelviTec.WebServiceProxy {
         /// A dropped completion also drops any error from this request.
         /// </summary>
         private void OnptzGoToPresetOperationCompleted(object arg) {
-            if ((this.ee != null)) {
+            if ((this.ptzGoToPresetCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ee(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ptzGoToPresetCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -434,10 +434,10 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnptzIsHomeOperationCompleted(object arg) {
-            if ((this.ef != null)) {
+            if ((this.ptzIsHomeCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // The typed arguments keep Results so the handler can read the bool.
-                this.ef(this, new ptzIsHomeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ptzIsHomeCompletedField(this, new ptzIsHomeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -486,9 +486,9 @@ namespace TelviTec.WebServiceProxy {
         /// With no subscriber, the completion and its error are dropped.
         /// </summary>
         private void OnptzSetIrisOpenOperationCompleted(object arg) {
-            if ((this.eg != null)) {
+            if ((this.ptzSetIrisOpenCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eg(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ptzSetIrisOpenCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -535,9 +535,9 @@ namespace TelviTec.WebServiceProxy {
         /// Nothing is raised when no handler is subscribed.
         /// </summary>
         private void OnptzResetOperationCompleted(object arg) {
-            if ((this.eh != null)) {
+            if ((this.ptzResetCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eh(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ptzResetCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -586,9 +586,9 @@ namespace TelviTec.WebServiceProxy {
         /// The outcome and any error are discarded without a subscriber.
         /// </summary>
         private void OnpauseAnalyticsOperationCompleted(object arg) {
-            if ((this.ei != null)) {
+            if ((this.pauseAnalyticsCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ei(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.pauseAnalyticsCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -635,9 +635,9 @@ namespace TelviTec.WebServiceProxy {
         /// Without a handler, the completion is dropped.
         /// </summary>
         private void OnlearnAndOptimizeAnalyticsOperationCompleted(object arg) {
-            if ((this.ej != null)) {
+            if ((this.learnAndOptimizeAnalyticsCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ej(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.learnAndOptimizeAnalyticsCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -686,10 +686,10 @@ namespace TelviTec.WebServiceProxy {
         /// With no subscriber, the status and any error are dropped.
         /// </summary>
         private void OngetArchiverStatusOperationCompleted(object arg) {
-            if ((this.ek != null)) {
+            if ((this.getArchiverStatusCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // The typed arguments keep Results so the handler can read the status.
-                this.ek(this, new getArchiverStatusCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getArchiverStatusCompletedField(this, new getArchiverStatusCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -736,9 +736,9 @@ namespace TelviTec.WebServiceProxy {
         /// Nothing is raised when no handler is subscribed.
         /// </summary>
         private void OnsetArchiverConfigurationOperationCompleted(object arg) {
-            if ((this.el != null)) {
+            if ((this.setArchiverConfigurationCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.el(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.setArchiverConfigurationCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

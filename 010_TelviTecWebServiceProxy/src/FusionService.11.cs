@@ -14,9 +14,9 @@ namespace TelviTec.WebServiceProxy {
         /// error.
         /// </summary>
         private void OnsetArchiverCameraConfigurationOperationCompleted(object arg) {
-            if ((this.em != null)) {
+            if ((this.setArchiverCameraConfigurationCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.em(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.setArchiverCameraConfigurationCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -87,11 +87,11 @@ namespace TelviTec.WebServiceProxy {
         private void OngetArchiveHistoryOperationCompleted(object arg) {
             // The result is read only when a handler is attached. Otherwise the reply and any
             // error are discarded.
-            if ((this.en != null)) {
+            if ((this.getArchiveHistoryCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // Error and Cancelled are passed along so handlers can tell a failed or cancelled
                 // call from one that returned data.
-                this.en(this, new getArchiveHistoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getArchiveHistoryCompletedField(this, new getArchiveHistoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -145,9 +145,9 @@ namespace TelviTec.WebServiceProxy {
         
         private void OngetArchiveCameraHistoryOperationCompleted(object arg) {
             // With no handler attached, the reply is discarded.
-            if ((this.eo != null)) {
+            if ((this.getArchiveCameraHistoryCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eo(this, new getArchiveCameraHistoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getArchiveCameraHistoryCompletedField(this, new getArchiveCameraHistoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -192,9 +192,9 @@ namespace TelviTec.WebServiceProxy {
         /// Without a handler, the result is dropped.
         /// </summary>
         private void OngetArchiveHistoryEntryOperationCompleted(object arg) {
-            if ((this.ep != null)) {
+            if ((this.getArchiveHistoryEntryCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ep(this, new getArchiveHistoryEntryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getArchiveHistoryEntryCompletedField(this, new getArchiveHistoryEntryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -245,9 +245,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetOldestAvailableVideoTimeOperationCompleted(object arg) {
-            if ((this.eq != null)) {
+            if ((this.getOldestAvailableVideoTimeCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eq(this, new getOldestAvailableVideoTimeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getOldestAvailableVideoTimeCompletedField(this, new getOldestAvailableVideoTimeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -302,9 +302,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetVideoFilesOperationCompleted(object arg) {
-            if ((this.er != null)) {
+            if ((this.getVideoFilesCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.er(this, new getVideoFilesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getVideoFilesCompletedField(this, new getVideoFilesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -351,9 +351,9 @@ namespace TelviTec.WebServiceProxy {
         
         private void OnactivateManualAlarmOutputOperationCompleted(object arg) {
             // No result to forward, only the error, cancel flag and state.
-            if ((this.es != null)) {
+            if ((this.activateManualAlarmOutputCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.es(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.activateManualAlarmOutputCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -397,9 +397,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OndeactivateManualAlarmOutputOperationCompleted(object arg) {
-            if ((this.et != null)) {
+            if ((this.deactivateManualAlarmOutputCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.et(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.deactivateManualAlarmOutputCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -450,9 +450,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnstartAudioTestToneOperationCompleted(object arg) {
-            if ((this.eu != null)) {
+            if ((this.startAudioTestToneCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eu(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.startAudioTestToneCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -496,9 +496,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnstopAudioTestToneOperationCompleted(object arg) {
-            if ((this.ev != null)) {
+            if ((this.stopAudioTestToneCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ev(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.stopAudioTestToneCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -547,9 +547,9 @@ namespace TelviTec.WebServiceProxy {
         
         private void OngetAnalyticsFilterOperationCompleted(object arg) {
             // The filter string reaches handlers only through the typed event args.
-            if ((this.ew != null)) {
+            if ((this.getAnalyticsFilterCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ew(this, new getAnalyticsFilterCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getAnalyticsFilterCompletedField(this, new getAnalyticsFilterCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -598,9 +598,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnsetAnalyticsFilterOperationCompleted(object arg) {
-            if ((this.ex != null)) {
+            if ((this.setAnalyticsFilterCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ex(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.setAnalyticsFilterCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

@@ -12,11 +12,11 @@ namespace TelviTec.WebServiceProxy {
         /// per completion.
         /// </summary>
         public event deleteUserCompletedEventHandler deleteUserCompleted {
-            add { cw += value; }
+            add { deleteUserCompletedField += value; }
             // Removing a handler takes out its last matching entry. Removing one that was never
             // added leaves the list as it was and throws nothing, because delegate removal ignores
             // a missing target.
-            remove { cw -= value; }
+            remove { deleteUserCompletedField -= value; }
         }
         
         /// <summary>
@@ -24,23 +24,23 @@ namespace TelviTec.WebServiceProxy {
         /// from it must handle a null list.
         /// </summary>
         public event getAllUserGroupsCompletedEventHandler getAllUserGroupsCompleted {
-            add { cx += value; }
-            remove { cx -= value; }
+            add { getAllUserGroupsCompletedField += value; }
+            remove { getAllUserGroupsCompletedField -= value; }
         }
         
         public event getCameraUserGroupsCompletedEventHandler getCameraUserGroupsCompleted {
-            add { cy += value; }
-            remove { cy -= value; }
+            add { getCameraUserGroupsCompletedField += value; }
+            remove { getCameraUserGroupsCompletedField -= value; }
         }
         
         public event getUserGroupCompletedEventHandler getUserGroupCompleted {
-            add { cz += value; }
-            remove { cz -= value; }
+            add { getUserGroupCompletedField += value; }
+            remove { getUserGroupCompletedField -= value; }
         }
         
         public event updateUserGroupCompletedEventHandler updateUserGroupCompleted {
-            add { da += value; }
-            remove { da -= value; }
+            add { updateUserGroupCompletedField += value; }
+            remove { updateUserGroupCompletedField -= value; }
         }
         
         /// <summary>
@@ -49,63 +49,63 @@ namespace TelviTec.WebServiceProxy {
         /// completes.
         /// </summary>
         public event getAllCameraSettingsCompletedEventHandler getAllCameraSettingsCompleted {
-            add { db += value; }
-            remove { db -= value; }
+            add { getAllCameraSettingsCompletedField += value; }
+            remove { getAllCameraSettingsCompletedField -= value; }
         }
         
         public event getCameraSettingsCompletedEventHandler getCameraSettingsCompleted {
-            add { dc += value; }
-            remove { dc -= value; }
+            add { getCameraSettingsCompletedField += value; }
+            remove { getCameraSettingsCompletedField -= value; }
         }
         
         public event setCameraSettingsCompletedEventHandler setCameraSettingsCompleted {
-            add { dd += value; }
-            remove { dd -= value; }
+            add { setCameraSettingsCompletedField += value; }
+            remove { setCameraSettingsCompletedField -= value; }
         }
         
         public event restoreFactoryCameraSettingsCompletedEventHandler restoreFactoryCameraSettingsCompleted {
-            add { de += value; }
-            remove { de -= value; }
+            add { restoreFactoryCameraSettingsCompletedField += value; }
+            remove { restoreFactoryCameraSettingsCompletedField -= value; }
         }
         
         public event restoreCameraSettingsCompletedEventHandler restoreCameraSettingsCompleted {
-            add { df += value; }
-            remove { df -= value; }
+            add { restoreCameraSettingsCompletedField += value; }
+            remove { restoreCameraSettingsCompletedField -= value; }
         }
         
         public event saveCameraSettingsCompletedEventHandler saveCameraSettingsCompleted {
-            add { dg += value; }
-            remove { dg -= value; }
+            add { saveCameraSettingsCompletedField += value; }
+            remove { saveCameraSettingsCompletedField -= value; }
         }
         
         public event restoreFactoryCameraImagerSettingsCompletedEventHandler restoreFactoryCameraImagerSettingsCompleted {
-            add { dh += value; }
-            remove { dh -= value; }
+            add { restoreFactoryCameraImagerSettingsCompletedField += value; }
+            remove { restoreFactoryCameraImagerSettingsCompletedField -= value; }
         }
         
         public event restoreCameraImagerSettingsCompletedEventHandler restoreCameraImagerSettingsCompleted {
-            add { di += value; }
-            remove { di -= value; }
+            add { restoreCameraImagerSettingsCompletedField += value; }
+            remove { restoreCameraImagerSettingsCompletedField -= value; }
         }
         
         public event saveCameraImagerSettingsCompletedEventHandler saveCameraImagerSettingsCompleted {
-            add { dj += value; }
-            remove { dj -= value; }
+            add { saveCameraImagerSettingsCompletedField += value; }
+            remove { saveCameraImagerSettingsCompletedField -= value; }
         }
         
         public event getCameraFirmwareUpgradeURLCompletedEventHandler getCameraFirmwareUpgradeURLCompleted {
-            add { dk += value; }
-            remove { dk -= value; }
+            add { getCameraFirmwareUpgradeURLCompletedField += value; }
+            remove { getCameraFirmwareUpgradeURLCompletedField -= value; }
         }
         
         public event getCameraRebootURLCompletedEventHandler getCameraRebootURLCompleted {
-            add { dl += value; }
-            remove { dl -= value; }
+            add { getCameraRebootURLCompletedField += value; }
+            remove { getCameraRebootURLCompletedField -= value; }
         }
         
         public event getCameraFirmwareVersionCompletedEventHandler getCameraFirmwareVersionCompleted {
-            add { dm += value; }
-            remove { dm -= value; }
+            add { getCameraFirmwareVersionCompletedField += value; }
+            remove { getCameraFirmwareVersionCompletedField -= value; }
         }
         
         /// <summary>
@@ -113,8 +113,8 @@ namespace TelviTec.WebServiceProxy {
         /// settings and control events.
         /// </summary>
         public event discoverCamerasCompletedEventHandler discoverCamerasCompleted {
-            add { dn += value; }
-            remove { dn -= value; }
+            add { discoverCamerasCompletedField += value; }
+            remove { discoverCamerasCompletedField -= value; }
         }
         
         /// <summary>
@@ -122,38 +122,38 @@ namespace TelviTec.WebServiceProxy {
         /// report completions of the other.
         /// </summary>
         public event setCameraArmedStateCompletedEventHandler setCameraArmedStateCompleted {
-            add { dp += value; }
-            remove { dp -= value; }
+            add { setCameraArmedStateCompletedField += value; }
+            remove { setCameraArmedStateCompletedField -= value; }
         }
         
         public event getCameraArmedStateCompletedEventHandler getCameraArmedStateCompleted {
-            add { dq += value; }
-            remove { dq -= value; }
+            add { getCameraArmedStateCompletedField += value; }
+            remove { getCameraArmedStateCompletedField -= value; }
         }
         
         public event rebootCameraCompletedEventHandler rebootCameraCompleted {
-            add { dr += value; }
-            remove { dr -= value; }
+            add { rebootCameraCompletedField += value; }
+            remove { rebootCameraCompletedField -= value; }
         }
         
         public event eraseCameraStorageCompletedEventHandler eraseCameraStorageCompleted {
-            add { ds += value; }
-            remove { ds -= value; }
+            add { eraseCameraStorageCompletedField += value; }
+            remove { eraseCameraStorageCompletedField -= value; }
         }
         
         public event setCameraZoomCompletedEventHandler setCameraZoomCompleted {
-            add { dt += value; }
-            remove { dt -= value; }
+            add { setCameraZoomCompletedField += value; }
+            remove { setCameraZoomCompletedField -= value; }
         }
         
         public event setCameraFocusCompletedEventHandler setCameraFocusCompleted {
-            add { du += value; }
-            remove { du -= value; }
+            add { setCameraFocusCompletedField += value; }
+            remove { setCameraFocusCompletedField -= value; }
         }
         
         public event autoFocusCompletedEventHandler autoFocusCompleted {
-            add { dv += value; }
-            remove { dv -= value; }
+            add { autoFocusCompletedField += value; }
+            remove { autoFocusCompletedField -= value; }
         }
         
         /// <summary>
@@ -161,13 +161,13 @@ namespace TelviTec.WebServiceProxy {
         /// focus events above.
         /// </summary>
         public event ptzMoveCompletedEventHandler ptzMoveCompleted {
-            add { dw += value; }
-            remove { dw -= value; }
+            add { ptzMoveCompletedField += value; }
+            remove { ptzMoveCompletedField -= value; }
         }
         
         public event ptzZoomCompletedEventHandler ptzZoomCompleted {
-            add { dx += value; }
-            remove { dx -= value; }
+            add { ptzZoomCompletedField += value; }
+            remove { ptzZoomCompletedField -= value; }
         }
     }
 }

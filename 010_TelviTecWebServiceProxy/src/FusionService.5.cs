@@ -49,9 +49,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnaddCameraGroupOperationCompleted(object arg) {
-        if ((this.k != null)) {
+        if ((this.addCameraGroupCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.k(this, new addCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.addCameraGroupCompletedField(this, new addCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -92,9 +92,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnmoveCameraOperationCompleted(object arg) {
-        if ((this.l != null)) {
+        if ((this.moveCameraCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.l(this, new moveCameraCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.moveCameraCompletedField(this, new moveCameraCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -135,9 +135,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnmoveCameraGroupOperationCompleted(object arg) {
-        if ((this.m != null)) {
+        if ((this.moveCameraGroupCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.m(this, new moveCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.moveCameraGroupCompletedField(this, new moveCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -178,9 +178,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnupdateCameraGroupOperationCompleted(object arg) {
-        if ((this.n != null)) {
+        if ((this.updateCameraGroupCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.n(this, new updateCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.updateCameraGroupCompletedField(this, new updateCameraGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -221,9 +221,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OngetArchiverConfigurationOperationCompleted(object arg) {
-        if ((this.o != null)) {
+        if ((this.getArchiverConfigurationCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.o(this, new getArchiverConfigurationCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.getArchiverConfigurationCompletedField(this, new getArchiverConfigurationCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -258,9 +258,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OngetArchiverCameraConfigurationsOperationCompleted(object arg) {
-        if ((this.p != null)) {
+        if ((this.getArchiverCameraConfigurationsCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.p(this, new getArchiverCameraConfigurationsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.getArchiverCameraConfigurationsCompletedField(this, new getArchiverCameraConfigurationsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -295,9 +295,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OngetArchiverCameraConfigurationOperationCompleted(object arg) {
-        if ((this.q != null)) {
+        if ((this.getArchiverCameraConfigurationCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.q(this, new getArchiverCameraConfigurationCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.getArchiverCameraConfigurationCompletedField(this, new getArchiverCameraConfigurationCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -335,9 +335,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OndeleteArchiverCameraConfigurationOperationCompleted(object arg) {
-        if ((this.r != null)) {
+        if ((this.deleteArchiverCameraConfigurationCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.r(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.deleteArchiverCameraConfigurationCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -372,9 +372,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OngetCamerasOperationCompleted(object arg) {
-        if ((this.s != null)) {
+        if ((this.getCamerasCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.s(this, new getCamerasCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.getCamerasCompletedField(this, new getCamerasCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -412,9 +412,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnlogoffOperationCompleted(object arg) {
-        if ((this.t != null)) {
+        if ((this.logoffCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.t(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.logoffCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -446,9 +446,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnremoveMessageOperationCompleted(object arg) {
-        if ((this.u != null)) {
+        if ((this.removeMessageCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.u(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.removeMessageCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -486,9 +486,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OnreconnectCameraOperationCompleted(object arg) {
-        if ((this.v != null)) {
+        if ((this.reconnectCameraCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.v(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.reconnectCameraCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 
@@ -523,9 +523,9 @@ public partial class FusionService : System.Web.Services.Protocols.SoapHttpClien
     }
 
     private void OngetAllCameraIdsOperationCompleted(object arg) {
-        if ((this.w != null)) {
+        if ((this.getAllCameraIdsCompletedField != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.w(this, new getAllCameraIdsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.getAllCameraIdsCompletedField(this, new getAllCameraIdsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 

@@ -158,11 +158,11 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OndeleteUserOperationCompleted(object arg) {
-            if ((this.cw != null)) {
+            if ((this.deleteUserCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
                 // deleteUser has no result, so plain AsyncCompletedEventArgs is used. Handlers get
                 // only Error, Cancelled and UserState.
-                this.cw(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.deleteUserCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -206,9 +206,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetAllUserGroupsOperationCompleted(object arg) {
-            if ((this.cx != null)) {
+            if ((this.getAllUserGroupsCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.cx(this, new getAllUserGroupsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getAllUserGroupsCompletedField(this, new getAllUserGroupsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -253,9 +253,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetCameraUserGroupsOperationCompleted(object arg) {
-            if ((this.cy != null)) {
+            if ((this.getCameraUserGroupsCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.cy(this, new getCameraUserGroupsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getCameraUserGroupsCompletedField(this, new getCameraUserGroupsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -300,9 +300,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetUserGroupOperationCompleted(object arg) {
-            if ((this.cz != null)) {
+            if ((this.getUserGroupCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.cz(this, new getUserGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getUserGroupCompletedField(this, new getUserGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -352,9 +352,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnupdateUserGroupOperationCompleted(object arg) {
-            if ((this.da != null)) {
+            if ((this.updateUserGroupCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.da(this, new updateUserGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.updateUserGroupCompletedField(this, new updateUserGroupCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -399,9 +399,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetAllCameraSettingsOperationCompleted(object arg) {
-            if ((this.db != null)) {
+            if ((this.getAllCameraSettingsCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.db(this, new getAllCameraSettingsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getAllCameraSettingsCompletedField(this, new getAllCameraSettingsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -451,9 +451,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OngetCameraSettingsOperationCompleted(object arg) {
-            if ((this.dc != null)) {
+            if ((this.getCameraSettingsCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.dc(this, new getCameraSettingsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getCameraSettingsCompletedField(this, new getCameraSettingsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -500,11 +500,11 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnsetCameraSettingsOperationCompleted(object arg) {
-            if ((this.dd != null)) {
+            if ((this.setCameraSettingsCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
                 // No result, so plain AsyncCompletedEventArgs is used, as for the other operations
                 // that return nothing.
-                this.dd(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.setCameraSettingsCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -546,9 +546,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnrestoreFactoryCameraSettingsOperationCompleted(object arg) {
-            if ((this.de != null)) {
+            if ((this.restoreFactoryCameraSettingsCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.de(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.restoreFactoryCameraSettingsCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -590,9 +590,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnrestoreCameraSettingsOperationCompleted(object arg) {
-            if ((this.df != null)) {
+            if ((this.restoreCameraSettingsCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.df(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.restoreCameraSettingsCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -634,9 +634,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnsaveCameraSettingsOperationCompleted(object arg) {
-            if ((this.dg != null)) {
+            if ((this.saveCameraSettingsCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.dg(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.saveCameraSettingsCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -678,9 +678,9 @@ namespace TelviTec.WebServiceProxy {
         }
         
         private void OnrestoreFactoryCameraImagerSettingsOperationCompleted(object arg) {
-            if ((this.dh != null)) {
+            if ((this.restoreFactoryCameraImagerSettingsCompletedField != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.dh(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.restoreFactoryCameraImagerSettingsCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

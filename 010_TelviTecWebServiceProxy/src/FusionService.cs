@@ -49,170 +49,170 @@ namespace TelviTec.WebServiceProxy {
         public event addCameraGroupCompletedEventHandler addCameraGroupCompleted {
             // Every event accessor below goes through these helpers, so concurrent subscribe and
             // unsubscribe calls on the same event cannot overwrite each other's change.
-            add { CombineHandler(ref k, value); }
-            remove { RemoveHandler(ref k, value); }
+            add { CombineHandler(ref addCameraGroupCompletedField, value); }
+            remove { RemoveHandler(ref addCameraGroupCompletedField, value); }
         }
         
         /// <remarks/>
         public event moveCameraCompletedEventHandler moveCameraCompleted {
-            add { CombineHandler(ref l, value); }
-            remove { RemoveHandler(ref l, value); }
+            add { CombineHandler(ref moveCameraCompletedField, value); }
+            remove { RemoveHandler(ref moveCameraCompletedField, value); }
         }
         
         /// <remarks/>
         public event moveCameraGroupCompletedEventHandler moveCameraGroupCompleted {
-            add { CombineHandler(ref m, value); }
-            remove { RemoveHandler(ref m, value); }
+            add { CombineHandler(ref moveCameraGroupCompletedField, value); }
+            remove { RemoveHandler(ref moveCameraGroupCompletedField, value); }
         }
         
         /// <remarks/>
         public event updateCameraGroupCompletedEventHandler updateCameraGroupCompleted {
-            add { CombineHandler(ref n, value); }
-            remove { RemoveHandler(ref n, value); }
+            add { CombineHandler(ref updateCameraGroupCompletedField, value); }
+            remove { RemoveHandler(ref updateCameraGroupCompletedField, value); }
         }
         
         /// <remarks/>
         public event getArchiverConfigurationCompletedEventHandler getArchiverConfigurationCompleted {
-            add { CombineHandler(ref o, value); }
-            remove { RemoveHandler(ref o, value); }
+            add { CombineHandler(ref getArchiverConfigurationCompletedField, value); }
+            remove { RemoveHandler(ref getArchiverConfigurationCompletedField, value); }
         }
         
         /// <remarks/>
         public event getArchiverCameraConfigurationsCompletedEventHandler getArchiverCameraConfigurationsCompleted {
-            add { CombineHandler(ref p, value); }
-            remove { RemoveHandler(ref p, value); }
+            add { CombineHandler(ref getArchiverCameraConfigurationsCompletedField, value); }
+            remove { RemoveHandler(ref getArchiverCameraConfigurationsCompletedField, value); }
         }
         
         /// <remarks/>
         public event getArchiverCameraConfigurationCompletedEventHandler getArchiverCameraConfigurationCompleted {
-            add { CombineHandler(ref q, value); }
-            remove { RemoveHandler(ref q, value); }
+            add { CombineHandler(ref getArchiverCameraConfigurationCompletedField, value); }
+            remove { RemoveHandler(ref getArchiverCameraConfigurationCompletedField, value); }
         }
         
         /// <remarks/>
         public event deleteArchiverCameraConfigurationCompletedEventHandler deleteArchiverCameraConfigurationCompleted {
-            add { CombineHandler(ref r, value); }
-            remove { RemoveHandler(ref r, value); }
+            add { CombineHandler(ref deleteArchiverCameraConfigurationCompletedField, value); }
+            remove { RemoveHandler(ref deleteArchiverCameraConfigurationCompletedField, value); }
         }
         
         /// <remarks/>
         public event getCamerasCompletedEventHandler getCamerasCompleted {
-            add { CombineHandler(ref s, value); }
-            remove { RemoveHandler(ref s, value); }
+            add { CombineHandler(ref getCamerasCompletedField, value); }
+            remove { RemoveHandler(ref getCamerasCompletedField, value); }
         }
         
         /// <remarks/>
         public event logoffCompletedEventHandler logoffCompleted {
-            add { CombineHandler(ref t, value); }
-            remove { RemoveHandler(ref t, value); }
+            add { CombineHandler(ref logoffCompletedField, value); }
+            remove { RemoveHandler(ref logoffCompletedField, value); }
         }
         
         /// <remarks/>
         public event removeMessageCompletedEventHandler removeMessageCompleted {
-            add { CombineHandler(ref u, value); }
-            remove { RemoveHandler(ref u, value); }
+            add { CombineHandler(ref removeMessageCompletedField, value); }
+            remove { RemoveHandler(ref removeMessageCompletedField, value); }
         }
         
         /// <remarks/>
         public event reconnectCameraCompletedEventHandler reconnectCameraCompleted {
-            add { CombineHandler(ref v, value); }
-            remove { RemoveHandler(ref v, value); }
+            add { CombineHandler(ref reconnectCameraCompletedField, value); }
+            remove { RemoveHandler(ref reconnectCameraCompletedField, value); }
         }
         
         /// <remarks/>
         public event getAllCameraIdsCompletedEventHandler getAllCameraIdsCompleted {
-            add { CombineHandler(ref w, value); }
-            remove { RemoveHandler(ref w, value); }
+            add { CombineHandler(ref getAllCameraIdsCompletedField, value); }
+            remove { RemoveHandler(ref getAllCameraIdsCompletedField, value); }
         }
         
         /// <remarks/>
         public event acknowledgeIncidentCompletedEventHandler acknowledgeIncidentCompleted {
-            add { CombineHandler(ref z, value); }
-            remove { RemoveHandler(ref z, value); }
+            add { CombineHandler(ref acknowledgeIncidentCompletedField, value); }
+            remove { RemoveHandler(ref acknowledgeIncidentCompletedField, value); }
         }
         
         /// <remarks/>
         public event acknowledgeIncidentsCompletedEventHandler acknowledgeIncidentsCompleted {
-            add { CombineHandler(ref aa, value); }
-            remove { RemoveHandler(ref aa, value); }
+            add { CombineHandler(ref acknowledgeIncidentsCompletedField, value); }
+            remove { RemoveHandler(ref acknowledgeIncidentsCompletedField, value); }
         }
         
         /// <remarks/>
         public event importCameraCompletedEventHandler importCameraCompleted {
-            add { CombineHandler(ref ab, value); }
-            remove { RemoveHandler(ref ab, value); }
+            add { CombineHandler(ref importCameraCompletedField, value); }
+            remove { RemoveHandler(ref importCameraCompletedField, value); }
         }
         
         /// <remarks/>
         public event addCameraCompletedEventHandler addCameraCompleted {
-            add { CombineHandler(ref ac, value); }
-            remove { RemoveHandler(ref ac, value); }
+            add { CombineHandler(ref addCameraCompletedField, value); }
+            remove { RemoveHandler(ref addCameraCompletedField, value); }
         }
         
         /// <remarks/>
         public event updateCameraConnectionCompletedEventHandler updateCameraConnectionCompleted {
-            add { CombineHandler(ref ad, value); }
-            remove { RemoveHandler(ref ad, value); }
+            add { CombineHandler(ref updateCameraConnectionCompletedField, value); }
+            remove { RemoveHandler(ref updateCameraConnectionCompletedField, value); }
         }
         
         /// <remarks/>
         public event addLoiCompletedEventHandler addLoiCompleted {
-            add { CombineHandler(ref ae, value); }
-            remove { RemoveHandler(ref ae, value); }
+            add { CombineHandler(ref addLoiCompletedField, value); }
+            remove { RemoveHandler(ref addLoiCompletedField, value); }
         }
         
         /// <remarks/>
         public event addRoiCompletedEventHandler addRoiCompleted {
-            add { CombineHandler(ref af, value); }
-            remove { RemoveHandler(ref af, value); }
+            add { CombineHandler(ref addRoiCompletedField, value); }
+            remove { RemoveHandler(ref addRoiCompletedField, value); }
         }
         
         /// <remarks/>
         public event addRuleCompletedEventHandler addRuleCompleted {
-            add { CombineHandler(ref ag, value); }
-            remove { RemoveHandler(ref ag, value); }
+            add { CombineHandler(ref addRuleCompletedField, value); }
+            remove { RemoveHandler(ref addRuleCompletedField, value); }
         }
         
         /// <remarks/>
         public event sendNotificationCompletedEventHandler sendNotificationCompleted {
-            add { CombineHandler(ref ah, value); }
-            remove { RemoveHandler(ref ah, value); }
+            add { CombineHandler(ref sendNotificationCompletedField, value); }
+            remove { RemoveHandler(ref sendNotificationCompletedField, value); }
         }
         
         /// <remarks/>
         public event deleteLoiCompletedEventHandler deleteLoiCompleted {
-            add { CombineHandler(ref ai, value); }
-            remove { RemoveHandler(ref ai, value); }
+            add { CombineHandler(ref deleteLoiCompletedField, value); }
+            remove { RemoveHandler(ref deleteLoiCompletedField, value); }
         }
         
         /// <remarks/>
         public event deleteRoiCompletedEventHandler deleteRoiCompleted {
-            add { CombineHandler(ref aj, value); }
-            remove { RemoveHandler(ref aj, value); }
+            add { CombineHandler(ref deleteRoiCompletedField, value); }
+            remove { RemoveHandler(ref deleteRoiCompletedField, value); }
         }
         
         /// <remarks/>
         public event deleteRuleCompletedEventHandler deleteRuleCompleted {
-            add { CombineHandler(ref ak, value); }
-            remove { RemoveHandler(ref ak, value); }
+            add { CombineHandler(ref deleteRuleCompletedField, value); }
+            remove { RemoveHandler(ref deleteRuleCompletedField, value); }
         }
         
         /// <remarks/>
         public event getActiveCameraIncidentsCompletedEventHandler getActiveCameraIncidentsCompleted {
-            add { CombineHandler(ref al, value); }
-            remove { RemoveHandler(ref al, value); }
+            add { CombineHandler(ref getActiveCameraIncidentsCompletedField, value); }
+            remove { RemoveHandler(ref getActiveCameraIncidentsCompletedField, value); }
         }
         
         /// <remarks/>
         public event getActiveIncidentsCompletedEventHandler getActiveIncidentsCompleted {
-            add { CombineHandler(ref am, value); }
-            remove { RemoveHandler(ref am, value); }
+            add { CombineHandler(ref getActiveIncidentsCompletedField, value); }
+            remove { RemoveHandler(ref getActiveIncidentsCompletedField, value); }
         }
         
         /// <remarks/>
         public event getAllRulesCompletedEventHandler getAllRulesCompleted {
-            add { CombineHandler(ref an, value); }
-            remove { RemoveHandler(ref an, value); }
+            add { CombineHandler(ref getAllRulesCompletedField, value); }
+            remove { RemoveHandler(ref getAllRulesCompletedField, value); }
         }
     }
 }
