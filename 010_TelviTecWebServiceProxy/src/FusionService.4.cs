@@ -17,40 +17,40 @@ namespace TelviTec.WebServiceProxy {
             add {
                 // The snapshot is taken before the loop. Each retry instead takes its snapshot
                 // from what CompareExchange returned, so the field is not read twice per attempt.
-                ptzFocusCompletedEventHandler ptzFocusCompleted1 = this.ptzFocusCompletedField;
-                ptzFocusCompletedEventHandler ptzFocusCompleted2;
+                ptzFocusCompletedEventHandler current = this.ptzFocusCompletedField;
+                ptzFocusCompletedEventHandler previous;
                 do {
                     // Remember which list this attempt is based on. It is both the comparand for
                     // the swap and the value the loop checks against afterwards.
-                    ptzFocusCompleted2 = ptzFocusCompleted1;
-                    ptzFocusCompletedEventHandler ptzFocusCompleted3 = 
-                            ((ptzFocusCompletedEventHandler)(System.Delegate.Combine(ptzFocusCompleted2, value)));
+                    previous = current;
+                    ptzFocusCompletedEventHandler updated = 
+                            ((ptzFocusCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // The field is replaced only if it still equals the snapshot, and the call
                     // returns whatever the field held. If another thread subscribed or
                     // unsubscribed in between, this attempt is dropped rather than overwriting
                     // that change, and the loop rebuilds from the newer list.
-                    ptzFocusCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzFocusCompletedField, ptzFocusCompleted3, ptzFocusCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzFocusCompletedField, updated, previous);
                 }
-                while (((object)ptzFocusCompleted1 != (object)ptzFocusCompleted2));
+                while (((object)current != (object)previous));
             }
             // Lock-free unsubscribe, the mirror of the add accessor. The same snapshot, rebuild
             // and compare-and-swap cycle keeps concurrent add and remove calls from losing each
             // other's updates.
             remove {
-                ptzFocusCompletedEventHandler ptzFocusCompleted1 = this.ptzFocusCompletedField;
-                ptzFocusCompletedEventHandler ptzFocusCompleted2;
+                ptzFocusCompletedEventHandler current = this.ptzFocusCompletedField;
+                ptzFocusCompletedEventHandler previous;
                 do {
-                    ptzFocusCompleted2 = ptzFocusCompleted1;
-                    ptzFocusCompletedEventHandler ptzFocusCompleted3 = 
-                            ((ptzFocusCompletedEventHandler)(System.Delegate.Remove(ptzFocusCompleted2, value)));
+                    previous = current;
+                    ptzFocusCompletedEventHandler updated = 
+                            ((ptzFocusCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // A failed swap means the field changed after the snapshot. Retrying on the
                     // returned value keeps a concurrent subscription from being discarded by this
                     // removal.
-                    ptzFocusCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzFocusCompletedField, ptzFocusCompleted3, ptzFocusCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzFocusCompletedField, updated, previous);
                 }
-                while (((object)ptzFocusCompleted1 != (object)ptzFocusCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -60,32 +60,32 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event ptzStopCompletedEventHandler ptzStopCompleted {
             add {
-                ptzStopCompletedEventHandler ptzStopCompleted1 = this.ptzStopCompletedField;
-                ptzStopCompletedEventHandler ptzStopCompleted2;
+                ptzStopCompletedEventHandler current = this.ptzStopCompletedField;
+                ptzStopCompletedEventHandler previous;
                 do {
-                    ptzStopCompleted2 = ptzStopCompleted1;
-                    ptzStopCompletedEventHandler ptzStopCompleted3 = 
-                            ((ptzStopCompletedEventHandler)(System.Delegate.Combine(ptzStopCompleted2, value)));
+                    previous = current;
+                    ptzStopCompletedEventHandler updated = 
+                            ((ptzStopCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Publishes only if no other thread changed the list since the snapshot;
                     // otherwise it retries with the list returned here.
-                    ptzStopCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzStopCompletedField, ptzStopCompleted3, ptzStopCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzStopCompletedField, updated, previous);
                 }
-                while (((object)ptzStopCompleted1 != (object)ptzStopCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                ptzStopCompletedEventHandler ptzStopCompleted1 = this.ptzStopCompletedField;
-                ptzStopCompletedEventHandler ptzStopCompleted2;
+                ptzStopCompletedEventHandler current = this.ptzStopCompletedField;
+                ptzStopCompletedEventHandler previous;
                 do {
-                    ptzStopCompleted2 = ptzStopCompleted1;
-                    ptzStopCompletedEventHandler ptzStopCompleted3 = 
-                            ((ptzStopCompletedEventHandler)(System.Delegate.Remove(ptzStopCompleted2, value)));
+                    previous = current;
+                    ptzStopCompletedEventHandler updated = 
+                            ((ptzStopCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // A retry is based on the freshly returned list, so concurrent subscriptions
                     // survive this removal.
-                    ptzStopCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzStopCompletedField, ptzStopCompleted3, ptzStopCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzStopCompletedField, updated, previous);
                 }
-                while (((object)ptzStopCompleted1 != (object)ptzStopCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -95,32 +95,32 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event ptzGetPresetsCompletedEventHandler ptzGetPresetsCompleted {
             add {
-                ptzGetPresetsCompletedEventHandler ptzGetPresetsCompleted1 = this.ptzGetPresetsCompletedField;
-                ptzGetPresetsCompletedEventHandler ptzGetPresetsCompleted2;
+                ptzGetPresetsCompletedEventHandler current = this.ptzGetPresetsCompletedField;
+                ptzGetPresetsCompletedEventHandler previous;
                 do {
-                    ptzGetPresetsCompleted2 = ptzGetPresetsCompleted1;
-                    ptzGetPresetsCompletedEventHandler ptzGetPresetsCompleted3 = 
-                            ((ptzGetPresetsCompletedEventHandler)(System.Delegate.Combine(ptzGetPresetsCompleted2, value)));
+                    previous = current;
+                    ptzGetPresetsCompletedEventHandler updated = 
+                            ((ptzGetPresetsCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Swap succeeds only against the unchanged snapshot; a concurrent change
                     // forces another pass.
-                    ptzGetPresetsCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzGetPresetsCompletedField, ptzGetPresetsCompleted3, ptzGetPresetsCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzGetPresetsCompletedField, updated, previous);
                 }
-                while (((object)ptzGetPresetsCompleted1 != (object)ptzGetPresetsCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                ptzGetPresetsCompletedEventHandler ptzGetPresetsCompleted1 = this.ptzGetPresetsCompletedField;
-                ptzGetPresetsCompletedEventHandler ptzGetPresetsCompleted2;
+                ptzGetPresetsCompletedEventHandler current = this.ptzGetPresetsCompletedField;
+                ptzGetPresetsCompletedEventHandler previous;
                 do {
-                    ptzGetPresetsCompleted2 = ptzGetPresetsCompleted1;
-                    ptzGetPresetsCompletedEventHandler ptzGetPresetsCompleted3 = 
-                            ((ptzGetPresetsCompletedEventHandler)(System.Delegate.Remove(ptzGetPresetsCompleted2, value)));
+                    previous = current;
+                    ptzGetPresetsCompletedEventHandler updated = 
+                            ((ptzGetPresetsCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing a handler that was never added leaves the list unchanged, and the
                     // loop still ends after one swap.
-                    ptzGetPresetsCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzGetPresetsCompletedField, ptzGetPresetsCompleted3, ptzGetPresetsCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzGetPresetsCompletedField, updated, previous);
                 }
-                while (((object)ptzGetPresetsCompleted1 != (object)ptzGetPresetsCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -129,32 +129,32 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event ptzSetPresetCompletedEventHandler ptzSetPresetCompleted {
             add {
-                ptzSetPresetCompletedEventHandler ptzSetPresetCompleted1 = this.ptzSetPresetCompletedField;
-                ptzSetPresetCompletedEventHandler ptzSetPresetCompleted2;
+                ptzSetPresetCompletedEventHandler current = this.ptzSetPresetCompletedField;
+                ptzSetPresetCompletedEventHandler previous;
                 do {
-                    ptzSetPresetCompleted2 = ptzSetPresetCompleted1;
-                    ptzSetPresetCompletedEventHandler ptzSetPresetCompleted3 = 
-                            ((ptzSetPresetCompletedEventHandler)(System.Delegate.Combine(ptzSetPresetCompleted2, value)));
+                    previous = current;
+                    ptzSetPresetCompletedEventHandler updated = 
+                            ((ptzSetPresetCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // On a lost race the returned list becomes the next snapshot, so no update
                     // from another thread is overwritten.
-                    ptzSetPresetCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzSetPresetCompletedField, ptzSetPresetCompleted3, ptzSetPresetCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzSetPresetCompletedField, updated, previous);
                 }
-                while (((object)ptzSetPresetCompleted1 != (object)ptzSetPresetCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                ptzSetPresetCompletedEventHandler ptzSetPresetCompleted1 = this.ptzSetPresetCompletedField;
-                ptzSetPresetCompletedEventHandler ptzSetPresetCompleted2;
+                ptzSetPresetCompletedEventHandler current = this.ptzSetPresetCompletedField;
+                ptzSetPresetCompletedEventHandler previous;
                 do {
-                    ptzSetPresetCompleted2 = ptzSetPresetCompleted1;
-                    ptzSetPresetCompletedEventHandler ptzSetPresetCompleted3 = 
-                            ((ptzSetPresetCompletedEventHandler)(System.Delegate.Remove(ptzSetPresetCompleted2, value)));
+                    previous = current;
+                    ptzSetPresetCompletedEventHandler updated = 
+                            ((ptzSetPresetCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing the last remaining handler stores null, so the event then has no
                     // subscribers.
-                    ptzSetPresetCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzSetPresetCompletedField, ptzSetPresetCompleted3, ptzSetPresetCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzSetPresetCompletedField, updated, previous);
                 }
-                while (((object)ptzSetPresetCompleted1 != (object)ptzSetPresetCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -163,32 +163,32 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event ptzUpdatePresetCompletedEventHandler ptzUpdatePresetCompleted {
             add {
-                ptzUpdatePresetCompletedEventHandler ptzUpdatePresetCompleted1 = this.ptzUpdatePresetCompletedField;
-                ptzUpdatePresetCompletedEventHandler ptzUpdatePresetCompleted2;
+                ptzUpdatePresetCompletedEventHandler current = this.ptzUpdatePresetCompletedField;
+                ptzUpdatePresetCompletedEventHandler previous;
                 do {
-                    ptzUpdatePresetCompleted2 = ptzUpdatePresetCompleted1;
-                    ptzUpdatePresetCompletedEventHandler ptzUpdatePresetCompleted3 = 
-                            ((ptzUpdatePresetCompletedEventHandler)(System.Delegate.Combine(ptzUpdatePresetCompleted2, value)));
+                    previous = current;
+                    ptzUpdatePresetCompletedEventHandler updated = 
+                            ((ptzUpdatePresetCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Retries until the combined list is built from the list that is actually
                     // stored.
-                    ptzUpdatePresetCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzUpdatePresetCompletedField, ptzUpdatePresetCompleted3, ptzUpdatePresetCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzUpdatePresetCompletedField, updated, previous);
                 }
-                while (((object)ptzUpdatePresetCompleted1 != (object)ptzUpdatePresetCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                ptzUpdatePresetCompletedEventHandler ptzUpdatePresetCompleted1 = this.ptzUpdatePresetCompletedField;
-                ptzUpdatePresetCompletedEventHandler ptzUpdatePresetCompleted2;
+                ptzUpdatePresetCompletedEventHandler current = this.ptzUpdatePresetCompletedField;
+                ptzUpdatePresetCompletedEventHandler previous;
                 do {
-                    ptzUpdatePresetCompleted2 = ptzUpdatePresetCompleted1;
-                    ptzUpdatePresetCompletedEventHandler ptzUpdatePresetCompleted3 = 
-                            ((ptzUpdatePresetCompletedEventHandler)(System.Delegate.Remove(ptzUpdatePresetCompleted2, value)));
+                    previous = current;
+                    ptzUpdatePresetCompletedEventHandler updated = 
+                            ((ptzUpdatePresetCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Remove drops only the most recent occurrence of a handler that was added
                     // more than once.
-                    ptzUpdatePresetCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzUpdatePresetCompletedField, ptzUpdatePresetCompleted3, ptzUpdatePresetCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzUpdatePresetCompletedField, updated, previous);
                 }
-                while (((object)ptzUpdatePresetCompleted1 != (object)ptzUpdatePresetCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -197,31 +197,31 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event ptzClearPresetCompletedEventHandler ptzClearPresetCompleted {
             add {
-                ptzClearPresetCompletedEventHandler ptzClearPresetCompleted1 = this.ptzClearPresetCompletedField;
-                ptzClearPresetCompletedEventHandler ptzClearPresetCompleted2;
+                ptzClearPresetCompletedEventHandler current = this.ptzClearPresetCompletedField;
+                ptzClearPresetCompletedEventHandler previous;
                 do {
-                    ptzClearPresetCompleted2 = ptzClearPresetCompleted1;
-                    ptzClearPresetCompletedEventHandler ptzClearPresetCompleted3 = 
-                            ((ptzClearPresetCompletedEventHandler)(System.Delegate.Combine(ptzClearPresetCompleted2, value)));
+                    previous = current;
+                    ptzClearPresetCompletedEventHandler updated = 
+                            ((ptzClearPresetCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // A concurrent subscribe or unsubscribe makes this swap fail, and the loop
                     // recombines from the newer list.
-                    ptzClearPresetCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzClearPresetCompletedField, ptzClearPresetCompleted3, ptzClearPresetCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzClearPresetCompletedField, updated, previous);
                 }
-                while (((object)ptzClearPresetCompleted1 != (object)ptzClearPresetCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                ptzClearPresetCompletedEventHandler ptzClearPresetCompleted1 = this.ptzClearPresetCompletedField;
-                ptzClearPresetCompletedEventHandler ptzClearPresetCompleted2;
+                ptzClearPresetCompletedEventHandler current = this.ptzClearPresetCompletedField;
+                ptzClearPresetCompletedEventHandler previous;
                 do {
-                    ptzClearPresetCompleted2 = ptzClearPresetCompleted1;
-                    ptzClearPresetCompletedEventHandler ptzClearPresetCompleted3 = 
-                            ((ptzClearPresetCompletedEventHandler)(System.Delegate.Remove(ptzClearPresetCompleted2, value)));
+                    previous = current;
+                    ptzClearPresetCompletedEventHandler updated = 
+                            ((ptzClearPresetCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Retry keeps another thread's concurrent change to this list intact.
-                    ptzClearPresetCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzClearPresetCompletedField, ptzClearPresetCompleted3, ptzClearPresetCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzClearPresetCompletedField, updated, previous);
                 }
-                while (((object)ptzClearPresetCompleted1 != (object)ptzClearPresetCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -230,31 +230,31 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event ptzGoToPresetCompletedEventHandler ptzGoToPresetCompleted {
             add {
-                ptzGoToPresetCompletedEventHandler ptzGoToPresetCompleted1 = this.ptzGoToPresetCompletedField;
-                ptzGoToPresetCompletedEventHandler ptzGoToPresetCompleted2;
+                ptzGoToPresetCompletedEventHandler current = this.ptzGoToPresetCompletedField;
+                ptzGoToPresetCompletedEventHandler previous;
                 do {
-                    ptzGoToPresetCompleted2 = ptzGoToPresetCompleted1;
-                    ptzGoToPresetCompletedEventHandler ptzGoToPresetCompleted3 = 
-                            ((ptzGoToPresetCompletedEventHandler)(System.Delegate.Combine(ptzGoToPresetCompleted2, value)));
+                    previous = current;
+                    ptzGoToPresetCompletedEventHandler updated = 
+                            ((ptzGoToPresetCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Publishes only over the snapshot the new list was built from.
-                    ptzGoToPresetCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzGoToPresetCompletedField, ptzGoToPresetCompleted3, ptzGoToPresetCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzGoToPresetCompletedField, updated, previous);
                 }
-                while (((object)ptzGoToPresetCompleted1 != (object)ptzGoToPresetCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                ptzGoToPresetCompletedEventHandler ptzGoToPresetCompleted1 = this.ptzGoToPresetCompletedField;
-                ptzGoToPresetCompletedEventHandler ptzGoToPresetCompleted2;
+                ptzGoToPresetCompletedEventHandler current = this.ptzGoToPresetCompletedField;
+                ptzGoToPresetCompletedEventHandler previous;
                 do {
-                    ptzGoToPresetCompleted2 = ptzGoToPresetCompleted1;
-                    ptzGoToPresetCompletedEventHandler ptzGoToPresetCompleted3 = 
-                            ((ptzGoToPresetCompletedEventHandler)(System.Delegate.Remove(ptzGoToPresetCompleted2, value)));
+                    previous = current;
+                    ptzGoToPresetCompletedEventHandler updated = 
+                            ((ptzGoToPresetCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing an absent handler stores the same list back and ends after one
                     // pass.
-                    ptzGoToPresetCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzGoToPresetCompletedField, ptzGoToPresetCompleted3, ptzGoToPresetCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzGoToPresetCompletedField, updated, previous);
                 }
-                while (((object)ptzGoToPresetCompleted1 != (object)ptzGoToPresetCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -263,31 +263,31 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event ptzIsHomeCompletedEventHandler ptzIsHomeCompleted {
             add {
-                ptzIsHomeCompletedEventHandler ptzIsHomeCompleted1 = this.ptzIsHomeCompletedField;
-                ptzIsHomeCompletedEventHandler ptzIsHomeCompleted2;
+                ptzIsHomeCompletedEventHandler current = this.ptzIsHomeCompletedField;
+                ptzIsHomeCompletedEventHandler previous;
                 do {
-                    ptzIsHomeCompleted2 = ptzIsHomeCompleted1;
-                    ptzIsHomeCompletedEventHandler ptzIsHomeCompleted3 = 
-                            ((ptzIsHomeCompletedEventHandler)(System.Delegate.Combine(ptzIsHomeCompleted2, value)));
+                    previous = current;
+                    ptzIsHomeCompletedEventHandler updated = 
+                            ((ptzIsHomeCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // A failed swap returns the newer list, which becomes the base for the next
                     // attempt.
-                    ptzIsHomeCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzIsHomeCompletedField, ptzIsHomeCompleted3, ptzIsHomeCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzIsHomeCompletedField, updated, previous);
                 }
-                while (((object)ptzIsHomeCompleted1 != (object)ptzIsHomeCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                ptzIsHomeCompletedEventHandler ptzIsHomeCompleted1 = this.ptzIsHomeCompletedField;
-                ptzIsHomeCompletedEventHandler ptzIsHomeCompleted2;
+                ptzIsHomeCompletedEventHandler current = this.ptzIsHomeCompletedField;
+                ptzIsHomeCompletedEventHandler previous;
                 do {
-                    ptzIsHomeCompleted2 = ptzIsHomeCompleted1;
-                    ptzIsHomeCompletedEventHandler ptzIsHomeCompleted3 = 
-                            ((ptzIsHomeCompletedEventHandler)(System.Delegate.Remove(ptzIsHomeCompleted2, value)));
+                    previous = current;
+                    ptzIsHomeCompletedEventHandler updated = 
+                            ((ptzIsHomeCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing the sole handler leaves null in the field.
-                    ptzIsHomeCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzIsHomeCompletedField, ptzIsHomeCompleted3, ptzIsHomeCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzIsHomeCompletedField, updated, previous);
                 }
-                while (((object)ptzIsHomeCompleted1 != (object)ptzIsHomeCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -296,31 +296,31 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event ptzSetIrisOpenCompletedEventHandler ptzSetIrisOpenCompleted {
             add {
-                ptzSetIrisOpenCompletedEventHandler ptzSetIrisOpenCompleted1 = this.ptzSetIrisOpenCompletedField;
-                ptzSetIrisOpenCompletedEventHandler ptzSetIrisOpenCompleted2;
+                ptzSetIrisOpenCompletedEventHandler current = this.ptzSetIrisOpenCompletedField;
+                ptzSetIrisOpenCompletedEventHandler previous;
                 do {
-                    ptzSetIrisOpenCompleted2 = ptzSetIrisOpenCompleted1;
-                    ptzSetIrisOpenCompletedEventHandler ptzSetIrisOpenCompleted3 = 
-                            ((ptzSetIrisOpenCompletedEventHandler)(System.Delegate.Combine(ptzSetIrisOpenCompleted2, value)));
+                    previous = current;
+                    ptzSetIrisOpenCompletedEventHandler updated = 
+                            ((ptzSetIrisOpenCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Swap succeeds only if no other thread changed the list after the snapshot.
-                    ptzSetIrisOpenCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzSetIrisOpenCompletedField, ptzSetIrisOpenCompleted3, ptzSetIrisOpenCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzSetIrisOpenCompletedField, updated, previous);
                 }
-                while (((object)ptzSetIrisOpenCompleted1 != (object)ptzSetIrisOpenCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                ptzSetIrisOpenCompletedEventHandler ptzSetIrisOpenCompleted1 = this.ptzSetIrisOpenCompletedField;
-                ptzSetIrisOpenCompletedEventHandler ptzSetIrisOpenCompleted2;
+                ptzSetIrisOpenCompletedEventHandler current = this.ptzSetIrisOpenCompletedField;
+                ptzSetIrisOpenCompletedEventHandler previous;
                 do {
-                    ptzSetIrisOpenCompleted2 = ptzSetIrisOpenCompleted1;
-                    ptzSetIrisOpenCompletedEventHandler ptzSetIrisOpenCompleted3 = 
-                            ((ptzSetIrisOpenCompletedEventHandler)(System.Delegate.Remove(ptzSetIrisOpenCompleted2, value)));
+                    previous = current;
+                    ptzSetIrisOpenCompletedEventHandler updated = 
+                            ((ptzSetIrisOpenCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Each retry removes from the latest stored list, so concurrent additions are
                     // kept.
-                    ptzSetIrisOpenCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzSetIrisOpenCompletedField, ptzSetIrisOpenCompleted3, ptzSetIrisOpenCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzSetIrisOpenCompletedField, updated, previous);
                 }
-                while (((object)ptzSetIrisOpenCompleted1 != (object)ptzSetIrisOpenCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -329,32 +329,32 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event ptzResetCompletedEventHandler ptzResetCompleted {
             add {
-                ptzResetCompletedEventHandler ptzResetCompleted1 = this.ptzResetCompletedField;
-                ptzResetCompletedEventHandler ptzResetCompleted2;
+                ptzResetCompletedEventHandler current = this.ptzResetCompletedField;
+                ptzResetCompletedEventHandler previous;
                 do {
-                    ptzResetCompleted2 = ptzResetCompleted1;
-                    ptzResetCompletedEventHandler ptzResetCompleted3 = 
-                            ((ptzResetCompletedEventHandler)(System.Delegate.Combine(ptzResetCompleted2, value)));
+                    previous = current;
+                    ptzResetCompletedEventHandler updated = 
+                            ((ptzResetCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // On contention the loop repeats with the list returned here instead of
                     // re-reading the field.
-                    ptzResetCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzResetCompletedField, ptzResetCompleted3, ptzResetCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzResetCompletedField, updated, previous);
                 }
-                while (((object)ptzResetCompleted1 != (object)ptzResetCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                ptzResetCompletedEventHandler ptzResetCompleted1 = this.ptzResetCompletedField;
-                ptzResetCompletedEventHandler ptzResetCompleted2;
+                ptzResetCompletedEventHandler current = this.ptzResetCompletedField;
+                ptzResetCompletedEventHandler previous;
                 do {
-                    ptzResetCompleted2 = ptzResetCompleted1;
-                    ptzResetCompletedEventHandler ptzResetCompleted3 = 
-                            ((ptzResetCompletedEventHandler)(System.Delegate.Remove(ptzResetCompleted2, value)));
+                    previous = current;
+                    ptzResetCompletedEventHandler updated = 
+                            ((ptzResetCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Remove takes out one occurrence; a handler added twice still runs once
                     // afterwards.
-                    ptzResetCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.ptzResetCompletedField, ptzResetCompleted3, ptzResetCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.ptzResetCompletedField, updated, previous);
                 }
-                while (((object)ptzResetCompleted1 != (object)ptzResetCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -363,30 +363,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event pauseAnalyticsCompletedEventHandler pauseAnalyticsCompleted {
             add {
-                pauseAnalyticsCompletedEventHandler pauseAnalyticsCompleted1 = this.pauseAnalyticsCompletedField;
-                pauseAnalyticsCompletedEventHandler pauseAnalyticsCompleted2;
+                pauseAnalyticsCompletedEventHandler current = this.pauseAnalyticsCompletedField;
+                pauseAnalyticsCompletedEventHandler previous;
                 do {
-                    pauseAnalyticsCompleted2 = pauseAnalyticsCompleted1;
-                    pauseAnalyticsCompletedEventHandler pauseAnalyticsCompleted3 = 
-                            ((pauseAnalyticsCompletedEventHandler)(System.Delegate.Combine(pauseAnalyticsCompleted2, value)));
+                    previous = current;
+                    pauseAnalyticsCompletedEventHandler updated = 
+                            ((pauseAnalyticsCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Publishes the combined list only over the unchanged snapshot.
-                    pauseAnalyticsCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.pauseAnalyticsCompletedField, pauseAnalyticsCompleted3, pauseAnalyticsCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.pauseAnalyticsCompletedField, updated, previous);
                 }
-                while (((object)pauseAnalyticsCompleted1 != (object)pauseAnalyticsCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                pauseAnalyticsCompletedEventHandler pauseAnalyticsCompleted1 = this.pauseAnalyticsCompletedField;
-                pauseAnalyticsCompletedEventHandler pauseAnalyticsCompleted2;
+                pauseAnalyticsCompletedEventHandler current = this.pauseAnalyticsCompletedField;
+                pauseAnalyticsCompletedEventHandler previous;
                 do {
-                    pauseAnalyticsCompleted2 = pauseAnalyticsCompleted1;
-                    pauseAnalyticsCompletedEventHandler pauseAnalyticsCompleted3 = 
-                            ((pauseAnalyticsCompletedEventHandler)(System.Delegate.Remove(pauseAnalyticsCompleted2, value)));
+                    previous = current;
+                    pauseAnalyticsCompletedEventHandler updated = 
+                            ((pauseAnalyticsCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Retry on a lost race so that another thread's change is not undone.
-                    pauseAnalyticsCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.pauseAnalyticsCompletedField, pauseAnalyticsCompleted3, pauseAnalyticsCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.pauseAnalyticsCompletedField, updated, previous);
                 }
-                while (((object)pauseAnalyticsCompleted1 != (object)pauseAnalyticsCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -395,31 +395,31 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event learnAndOptimizeAnalyticsCompletedEventHandler learnAndOptimizeAnalyticsCompleted {
             add {
-                learnAndOptimizeAnalyticsCompletedEventHandler learnAndOptimizeAnalyticsCompleted1 = this.learnAndOptimizeAnalyticsCompletedField;
-                learnAndOptimizeAnalyticsCompletedEventHandler learnAndOptimizeAnalyticsCompleted2;
+                learnAndOptimizeAnalyticsCompletedEventHandler current = this.learnAndOptimizeAnalyticsCompletedField;
+                learnAndOptimizeAnalyticsCompletedEventHandler previous;
                 do {
-                    learnAndOptimizeAnalyticsCompleted2 = learnAndOptimizeAnalyticsCompleted1;
-                    learnAndOptimizeAnalyticsCompletedEventHandler learnAndOptimizeAnalyticsCompleted3 = 
-                            ((learnAndOptimizeAnalyticsCompletedEventHandler)(System.Delegate.Combine(learnAndOptimizeAnalyticsCompleted2, value)));
+                    previous = current;
+                    learnAndOptimizeAnalyticsCompletedEventHandler updated = 
+                            ((learnAndOptimizeAnalyticsCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // A concurrent change makes the swap fail, and the combination is redone from
                     // the returned list.
-                    learnAndOptimizeAnalyticsCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.learnAndOptimizeAnalyticsCompletedField, learnAndOptimizeAnalyticsCompleted3, learnAndOptimizeAnalyticsCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.learnAndOptimizeAnalyticsCompletedField, updated, previous);
                 }
-                while (((object)learnAndOptimizeAnalyticsCompleted1 != (object)learnAndOptimizeAnalyticsCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                learnAndOptimizeAnalyticsCompletedEventHandler learnAndOptimizeAnalyticsCompleted1 = this.learnAndOptimizeAnalyticsCompletedField;
-                learnAndOptimizeAnalyticsCompletedEventHandler learnAndOptimizeAnalyticsCompleted2;
+                learnAndOptimizeAnalyticsCompletedEventHandler current = this.learnAndOptimizeAnalyticsCompletedField;
+                learnAndOptimizeAnalyticsCompletedEventHandler previous;
                 do {
-                    learnAndOptimizeAnalyticsCompleted2 = learnAndOptimizeAnalyticsCompleted1;
-                    learnAndOptimizeAnalyticsCompletedEventHandler learnAndOptimizeAnalyticsCompleted3 = 
-                            ((learnAndOptimizeAnalyticsCompletedEventHandler)(System.Delegate.Remove(learnAndOptimizeAnalyticsCompleted2, value)));
+                    previous = current;
+                    learnAndOptimizeAnalyticsCompletedEventHandler updated = 
+                            ((learnAndOptimizeAnalyticsCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing a handler that is not present leaves the list as it was.
-                    learnAndOptimizeAnalyticsCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.learnAndOptimizeAnalyticsCompletedField, learnAndOptimizeAnalyticsCompleted3, learnAndOptimizeAnalyticsCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.learnAndOptimizeAnalyticsCompletedField, updated, previous);
                 }
-                while (((object)learnAndOptimizeAnalyticsCompleted1 != (object)learnAndOptimizeAnalyticsCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -428,30 +428,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event getArchiverStatusCompletedEventHandler getArchiverStatusCompleted {
             add {
-                getArchiverStatusCompletedEventHandler getArchiverStatusCompleted1 = this.getArchiverStatusCompletedField;
-                getArchiverStatusCompletedEventHandler getArchiverStatusCompleted2;
+                getArchiverStatusCompletedEventHandler current = this.getArchiverStatusCompletedField;
+                getArchiverStatusCompletedEventHandler previous;
                 do {
-                    getArchiverStatusCompleted2 = getArchiverStatusCompleted1;
-                    getArchiverStatusCompletedEventHandler getArchiverStatusCompleted3 = 
-                            ((getArchiverStatusCompletedEventHandler)(System.Delegate.Combine(getArchiverStatusCompleted2, value)));
+                    previous = current;
+                    getArchiverStatusCompletedEventHandler updated = 
+                            ((getArchiverStatusCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Swap only against the snapshot the new list came from; otherwise retry.
-                    getArchiverStatusCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getArchiverStatusCompletedField, getArchiverStatusCompleted3, getArchiverStatusCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getArchiverStatusCompletedField, updated, previous);
                 }
-                while (((object)getArchiverStatusCompleted1 != (object)getArchiverStatusCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                getArchiverStatusCompletedEventHandler getArchiverStatusCompleted1 = this.getArchiverStatusCompletedField;
-                getArchiverStatusCompletedEventHandler getArchiverStatusCompleted2;
+                getArchiverStatusCompletedEventHandler current = this.getArchiverStatusCompletedField;
+                getArchiverStatusCompletedEventHandler previous;
                 do {
-                    getArchiverStatusCompleted2 = getArchiverStatusCompleted1;
-                    getArchiverStatusCompletedEventHandler getArchiverStatusCompleted3 = 
-                            ((getArchiverStatusCompletedEventHandler)(System.Delegate.Remove(getArchiverStatusCompleted2, value)));
+                    previous = current;
+                    getArchiverStatusCompletedEventHandler updated = 
+                            ((getArchiverStatusCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing the final handler stores null.
-                    getArchiverStatusCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getArchiverStatusCompletedField, getArchiverStatusCompleted3, getArchiverStatusCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getArchiverStatusCompletedField, updated, previous);
                 }
-                while (((object)getArchiverStatusCompleted1 != (object)getArchiverStatusCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -460,31 +460,31 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event setArchiverConfigurationCompletedEventHandler setArchiverConfigurationCompleted {
             add {
-                setArchiverConfigurationCompletedEventHandler setArchiverConfigurationCompleted1 = this.setArchiverConfigurationCompletedField;
-                setArchiverConfigurationCompletedEventHandler setArchiverConfigurationCompleted2;
+                setArchiverConfigurationCompletedEventHandler current = this.setArchiverConfigurationCompletedField;
+                setArchiverConfigurationCompletedEventHandler previous;
                 do {
-                    setArchiverConfigurationCompleted2 = setArchiverConfigurationCompleted1;
-                    setArchiverConfigurationCompletedEventHandler setArchiverConfigurationCompleted3 = 
-                            ((setArchiverConfigurationCompletedEventHandler)(System.Delegate.Combine(setArchiverConfigurationCompleted2, value)));
+                    previous = current;
+                    setArchiverConfigurationCompletedEventHandler updated = 
+                            ((setArchiverConfigurationCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // A lost race returns the newer list for the next attempt, so no subscription
                     // is dropped.
-                    setArchiverConfigurationCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.setArchiverConfigurationCompletedField, setArchiverConfigurationCompleted3, setArchiverConfigurationCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.setArchiverConfigurationCompletedField, updated, previous);
                 }
-                while (((object)setArchiverConfigurationCompleted1 != (object)setArchiverConfigurationCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                setArchiverConfigurationCompletedEventHandler setArchiverConfigurationCompleted1 = this.setArchiverConfigurationCompletedField;
-                setArchiverConfigurationCompletedEventHandler setArchiverConfigurationCompleted2;
+                setArchiverConfigurationCompletedEventHandler current = this.setArchiverConfigurationCompletedField;
+                setArchiverConfigurationCompletedEventHandler previous;
                 do {
-                    setArchiverConfigurationCompleted2 = setArchiverConfigurationCompleted1;
-                    setArchiverConfigurationCompletedEventHandler setArchiverConfigurationCompleted3 = 
-                            ((setArchiverConfigurationCompletedEventHandler)(System.Delegate.Remove(setArchiverConfigurationCompleted2, value)));
+                    previous = current;
+                    setArchiverConfigurationCompletedEventHandler updated = 
+                            ((setArchiverConfigurationCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Each retry removes from the latest list, not from a stale one.
-                    setArchiverConfigurationCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.setArchiverConfigurationCompletedField, setArchiverConfigurationCompleted3, setArchiverConfigurationCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.setArchiverConfigurationCompletedField, updated, previous);
                 }
-                while (((object)setArchiverConfigurationCompleted1 != (object)setArchiverConfigurationCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -493,31 +493,31 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event setArchiverCameraConfigurationCompletedEventHandler setArchiverCameraConfigurationCompleted {
             add {
-                setArchiverCameraConfigurationCompletedEventHandler setArchiverCameraConfigurationCompleted1 = this.setArchiverCameraConfigurationCompletedField;
-                setArchiverCameraConfigurationCompletedEventHandler setArchiverCameraConfigurationCompleted2;
+                setArchiverCameraConfigurationCompletedEventHandler current = this.setArchiverCameraConfigurationCompletedField;
+                setArchiverCameraConfigurationCompletedEventHandler previous;
                 do {
-                    setArchiverCameraConfigurationCompleted2 = setArchiverCameraConfigurationCompleted1;
-                    setArchiverCameraConfigurationCompletedEventHandler setArchiverCameraConfigurationCompleted3 = 
-                            ((setArchiverCameraConfigurationCompletedEventHandler)(System.Delegate.Combine(setArchiverCameraConfigurationCompleted2, value)));
+                    previous = current;
+                    setArchiverCameraConfigurationCompletedEventHandler updated = 
+                            ((setArchiverCameraConfigurationCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Publishes only if the field still holds the snapshot.
-                    setArchiverCameraConfigurationCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.setArchiverCameraConfigurationCompletedField, setArchiverCameraConfigurationCompleted3, setArchiverCameraConfigurationCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.setArchiverCameraConfigurationCompletedField, updated, previous);
                 }
-                while (((object)setArchiverCameraConfigurationCompleted1 != (object)setArchiverCameraConfigurationCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                setArchiverCameraConfigurationCompletedEventHandler setArchiverCameraConfigurationCompleted1 = this.setArchiverCameraConfigurationCompletedField;
-                setArchiverCameraConfigurationCompletedEventHandler setArchiverCameraConfigurationCompleted2;
+                setArchiverCameraConfigurationCompletedEventHandler current = this.setArchiverCameraConfigurationCompletedField;
+                setArchiverCameraConfigurationCompletedEventHandler previous;
                 do {
-                    setArchiverCameraConfigurationCompleted2 = setArchiverCameraConfigurationCompleted1;
-                    setArchiverCameraConfigurationCompletedEventHandler setArchiverCameraConfigurationCompleted3 = 
-                            ((setArchiverCameraConfigurationCompletedEventHandler)(System.Delegate.Remove(setArchiverCameraConfigurationCompleted2, value)));
+                    previous = current;
+                    setArchiverCameraConfigurationCompletedEventHandler updated = 
+                            ((setArchiverCameraConfigurationCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Remove drops the last occurrence only when a handler was added more than
                     // once.
-                    setArchiverCameraConfigurationCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.setArchiverCameraConfigurationCompletedField, setArchiverCameraConfigurationCompleted3, setArchiverCameraConfigurationCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.setArchiverCameraConfigurationCompletedField, updated, previous);
                 }
-                while (((object)setArchiverCameraConfigurationCompleted1 != (object)setArchiverCameraConfigurationCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -526,31 +526,31 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event getArchiveHistoryCompletedEventHandler getArchiveHistoryCompleted {
             add {
-                getArchiveHistoryCompletedEventHandler getArchiveHistoryCompleted1 = this.getArchiveHistoryCompletedField;
-                getArchiveHistoryCompletedEventHandler getArchiveHistoryCompleted2;
+                getArchiveHistoryCompletedEventHandler current = this.getArchiveHistoryCompletedField;
+                getArchiveHistoryCompletedEventHandler previous;
                 do {
-                    getArchiveHistoryCompleted2 = getArchiveHistoryCompleted1;
-                    getArchiveHistoryCompletedEventHandler getArchiveHistoryCompleted3 = 
-                            ((getArchiveHistoryCompletedEventHandler)(System.Delegate.Combine(getArchiveHistoryCompleted2, value)));
+                    previous = current;
+                    getArchiveHistoryCompletedEventHandler updated = 
+                            ((getArchiveHistoryCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Retries until no other thread changed the list between the read and the
                     // swap.
-                    getArchiveHistoryCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveHistoryCompletedField, getArchiveHistoryCompleted3, getArchiveHistoryCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveHistoryCompletedField, updated, previous);
                 }
-                while (((object)getArchiveHistoryCompleted1 != (object)getArchiveHistoryCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                getArchiveHistoryCompletedEventHandler getArchiveHistoryCompleted1 = this.getArchiveHistoryCompletedField;
-                getArchiveHistoryCompletedEventHandler getArchiveHistoryCompleted2;
+                getArchiveHistoryCompletedEventHandler current = this.getArchiveHistoryCompletedField;
+                getArchiveHistoryCompletedEventHandler previous;
                 do {
-                    getArchiveHistoryCompleted2 = getArchiveHistoryCompleted1;
-                    getArchiveHistoryCompletedEventHandler getArchiveHistoryCompleted3 = 
-                            ((getArchiveHistoryCompletedEventHandler)(System.Delegate.Remove(getArchiveHistoryCompleted2, value)));
+                    previous = current;
+                    getArchiveHistoryCompletedEventHandler updated = 
+                            ((getArchiveHistoryCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing an absent handler stores the same list back.
-                    getArchiveHistoryCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveHistoryCompletedField, getArchiveHistoryCompleted3, getArchiveHistoryCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveHistoryCompletedField, updated, previous);
                 }
-                while (((object)getArchiveHistoryCompleted1 != (object)getArchiveHistoryCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -559,30 +559,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event getArchiveCameraHistoryCompletedEventHandler getArchiveCameraHistoryCompleted {
             add {
-                getArchiveCameraHistoryCompletedEventHandler getArchiveCameraHistoryCompleted1 = this.getArchiveCameraHistoryCompletedField;
-                getArchiveCameraHistoryCompletedEventHandler getArchiveCameraHistoryCompleted2;
+                getArchiveCameraHistoryCompletedEventHandler current = this.getArchiveCameraHistoryCompletedField;
+                getArchiveCameraHistoryCompletedEventHandler previous;
                 do {
-                    getArchiveCameraHistoryCompleted2 = getArchiveCameraHistoryCompleted1;
-                    getArchiveCameraHistoryCompletedEventHandler getArchiveCameraHistoryCompleted3 = 
-                            ((getArchiveCameraHistoryCompletedEventHandler)(System.Delegate.Combine(getArchiveCameraHistoryCompleted2, value)));
+                    previous = current;
+                    getArchiveCameraHistoryCompletedEventHandler updated = 
+                            ((getArchiveCameraHistoryCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // A failed swap rebuilds from the returned list so concurrent updates survive.
-                    getArchiveCameraHistoryCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveCameraHistoryCompletedField, getArchiveCameraHistoryCompleted3, getArchiveCameraHistoryCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveCameraHistoryCompletedField, updated, previous);
                 }
-                while (((object)getArchiveCameraHistoryCompleted1 != (object)getArchiveCameraHistoryCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                getArchiveCameraHistoryCompletedEventHandler getArchiveCameraHistoryCompleted1 = this.getArchiveCameraHistoryCompletedField;
-                getArchiveCameraHistoryCompletedEventHandler getArchiveCameraHistoryCompleted2;
+                getArchiveCameraHistoryCompletedEventHandler current = this.getArchiveCameraHistoryCompletedField;
+                getArchiveCameraHistoryCompletedEventHandler previous;
                 do {
-                    getArchiveCameraHistoryCompleted2 = getArchiveCameraHistoryCompleted1;
-                    getArchiveCameraHistoryCompletedEventHandler getArchiveCameraHistoryCompleted3 = 
-                            ((getArchiveCameraHistoryCompletedEventHandler)(System.Delegate.Remove(getArchiveCameraHistoryCompleted2, value)));
+                    previous = current;
+                    getArchiveCameraHistoryCompletedEventHandler updated = 
+                            ((getArchiveCameraHistoryCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing the only handler leaves null in the field.
-                    getArchiveCameraHistoryCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveCameraHistoryCompletedField, getArchiveCameraHistoryCompleted3, getArchiveCameraHistoryCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveCameraHistoryCompletedField, updated, previous);
                 }
-                while (((object)getArchiveCameraHistoryCompleted1 != (object)getArchiveCameraHistoryCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -591,30 +591,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event getArchiveHistoryEntryCompletedEventHandler getArchiveHistoryEntryCompleted {
             add {
-                getArchiveHistoryEntryCompletedEventHandler getArchiveHistoryEntryCompleted1 = this.getArchiveHistoryEntryCompletedField;
-                getArchiveHistoryEntryCompletedEventHandler getArchiveHistoryEntryCompleted2;
+                getArchiveHistoryEntryCompletedEventHandler current = this.getArchiveHistoryEntryCompletedField;
+                getArchiveHistoryEntryCompletedEventHandler previous;
                 do {
-                    getArchiveHistoryEntryCompleted2 = getArchiveHistoryEntryCompleted1;
-                    getArchiveHistoryEntryCompletedEventHandler getArchiveHistoryEntryCompleted3 = 
-                            ((getArchiveHistoryEntryCompletedEventHandler)(System.Delegate.Combine(getArchiveHistoryEntryCompleted2, value)));
+                    previous = current;
+                    getArchiveHistoryEntryCompletedEventHandler updated = 
+                            ((getArchiveHistoryEntryCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Swap succeeds only over the unchanged snapshot.
-                    getArchiveHistoryEntryCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveHistoryEntryCompletedField, getArchiveHistoryEntryCompleted3, getArchiveHistoryEntryCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveHistoryEntryCompletedField, updated, previous);
                 }
-                while (((object)getArchiveHistoryEntryCompleted1 != (object)getArchiveHistoryEntryCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                getArchiveHistoryEntryCompletedEventHandler getArchiveHistoryEntryCompleted1 = this.getArchiveHistoryEntryCompletedField;
-                getArchiveHistoryEntryCompletedEventHandler getArchiveHistoryEntryCompleted2;
+                getArchiveHistoryEntryCompletedEventHandler current = this.getArchiveHistoryEntryCompletedField;
+                getArchiveHistoryEntryCompletedEventHandler previous;
                 do {
-                    getArchiveHistoryEntryCompleted2 = getArchiveHistoryEntryCompleted1;
-                    getArchiveHistoryEntryCompletedEventHandler getArchiveHistoryEntryCompleted3 = 
-                            ((getArchiveHistoryEntryCompletedEventHandler)(System.Delegate.Remove(getArchiveHistoryEntryCompleted2, value)));
+                    previous = current;
+                    getArchiveHistoryEntryCompletedEventHandler updated = 
+                            ((getArchiveHistoryEntryCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Retry keeps a concurrent subscription from being lost by this removal.
-                    getArchiveHistoryEntryCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveHistoryEntryCompletedField, getArchiveHistoryEntryCompleted3, getArchiveHistoryEntryCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getArchiveHistoryEntryCompletedField, updated, previous);
                 }
-                while (((object)getArchiveHistoryEntryCompleted1 != (object)getArchiveHistoryEntryCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -623,30 +623,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event getOldestAvailableVideoTimeCompletedEventHandler getOldestAvailableVideoTimeCompleted {
             add {
-                getOldestAvailableVideoTimeCompletedEventHandler getOldestAvailableVideoTimeCompleted1 = this.getOldestAvailableVideoTimeCompletedField;
-                getOldestAvailableVideoTimeCompletedEventHandler getOldestAvailableVideoTimeCompleted2;
+                getOldestAvailableVideoTimeCompletedEventHandler current = this.getOldestAvailableVideoTimeCompletedField;
+                getOldestAvailableVideoTimeCompletedEventHandler previous;
                 do {
-                    getOldestAvailableVideoTimeCompleted2 = getOldestAvailableVideoTimeCompleted1;
-                    getOldestAvailableVideoTimeCompletedEventHandler getOldestAvailableVideoTimeCompleted3 = 
-                            ((getOldestAvailableVideoTimeCompletedEventHandler)(System.Delegate.Combine(getOldestAvailableVideoTimeCompleted2, value)));
+                    previous = current;
+                    getOldestAvailableVideoTimeCompletedEventHandler updated = 
+                            ((getOldestAvailableVideoTimeCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // On contention the returned list becomes the base for the next attempt.
-                    getOldestAvailableVideoTimeCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getOldestAvailableVideoTimeCompletedField, getOldestAvailableVideoTimeCompleted3, getOldestAvailableVideoTimeCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getOldestAvailableVideoTimeCompletedField, updated, previous);
                 }
-                while (((object)getOldestAvailableVideoTimeCompleted1 != (object)getOldestAvailableVideoTimeCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                getOldestAvailableVideoTimeCompletedEventHandler getOldestAvailableVideoTimeCompleted1 = this.getOldestAvailableVideoTimeCompletedField;
-                getOldestAvailableVideoTimeCompletedEventHandler getOldestAvailableVideoTimeCompleted2;
+                getOldestAvailableVideoTimeCompletedEventHandler current = this.getOldestAvailableVideoTimeCompletedField;
+                getOldestAvailableVideoTimeCompletedEventHandler previous;
                 do {
-                    getOldestAvailableVideoTimeCompleted2 = getOldestAvailableVideoTimeCompleted1;
-                    getOldestAvailableVideoTimeCompletedEventHandler getOldestAvailableVideoTimeCompleted3 = 
-                            ((getOldestAvailableVideoTimeCompletedEventHandler)(System.Delegate.Remove(getOldestAvailableVideoTimeCompleted2, value)));
+                    previous = current;
+                    getOldestAvailableVideoTimeCompletedEventHandler updated = 
+                            ((getOldestAvailableVideoTimeCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Remove takes out one occurrence per call.
-                    getOldestAvailableVideoTimeCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getOldestAvailableVideoTimeCompletedField, getOldestAvailableVideoTimeCompleted3, getOldestAvailableVideoTimeCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getOldestAvailableVideoTimeCompletedField, updated, previous);
                 }
-                while (((object)getOldestAvailableVideoTimeCompleted1 != (object)getOldestAvailableVideoTimeCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -655,30 +655,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event getVideoFilesCompletedEventHandler getVideoFilesCompleted {
             add {
-                getVideoFilesCompletedEventHandler getVideoFilesCompleted1 = this.getVideoFilesCompletedField;
-                getVideoFilesCompletedEventHandler getVideoFilesCompleted2;
+                getVideoFilesCompletedEventHandler current = this.getVideoFilesCompletedField;
+                getVideoFilesCompletedEventHandler previous;
                 do {
-                    getVideoFilesCompleted2 = getVideoFilesCompleted1;
-                    getVideoFilesCompletedEventHandler getVideoFilesCompleted3 = 
-                            ((getVideoFilesCompletedEventHandler)(System.Delegate.Combine(getVideoFilesCompleted2, value)));
+                    previous = current;
+                    getVideoFilesCompletedEventHandler updated = 
+                            ((getVideoFilesCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Publishes only if no other thread changed the list since it was read.
-                    getVideoFilesCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getVideoFilesCompletedField, getVideoFilesCompleted3, getVideoFilesCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getVideoFilesCompletedField, updated, previous);
                 }
-                while (((object)getVideoFilesCompleted1 != (object)getVideoFilesCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                getVideoFilesCompletedEventHandler getVideoFilesCompleted1 = this.getVideoFilesCompletedField;
-                getVideoFilesCompletedEventHandler getVideoFilesCompleted2;
+                getVideoFilesCompletedEventHandler current = this.getVideoFilesCompletedField;
+                getVideoFilesCompletedEventHandler previous;
                 do {
-                    getVideoFilesCompleted2 = getVideoFilesCompleted1;
-                    getVideoFilesCompletedEventHandler getVideoFilesCompleted3 = 
-                            ((getVideoFilesCompletedEventHandler)(System.Delegate.Remove(getVideoFilesCompleted2, value)));
+                    previous = current;
+                    getVideoFilesCompletedEventHandler updated = 
+                            ((getVideoFilesCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing the last handler stores null.
-                    getVideoFilesCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getVideoFilesCompletedField, getVideoFilesCompleted3, getVideoFilesCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getVideoFilesCompletedField, updated, previous);
                 }
-                while (((object)getVideoFilesCompleted1 != (object)getVideoFilesCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -687,30 +687,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event activateManualAlarmOutputCompletedEventHandler activateManualAlarmOutputCompleted {
             add {
-                activateManualAlarmOutputCompletedEventHandler activateManualAlarmOutputCompleted1 = this.activateManualAlarmOutputCompletedField;
-                activateManualAlarmOutputCompletedEventHandler activateManualAlarmOutputCompleted2;
+                activateManualAlarmOutputCompletedEventHandler current = this.activateManualAlarmOutputCompletedField;
+                activateManualAlarmOutputCompletedEventHandler previous;
                 do {
-                    activateManualAlarmOutputCompleted2 = activateManualAlarmOutputCompleted1;
-                    activateManualAlarmOutputCompletedEventHandler activateManualAlarmOutputCompleted3 = 
-                            ((activateManualAlarmOutputCompletedEventHandler)(System.Delegate.Combine(activateManualAlarmOutputCompleted2, value)));
+                    previous = current;
+                    activateManualAlarmOutputCompletedEventHandler updated = 
+                            ((activateManualAlarmOutputCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // A lost race repeats the combine on the newer list instead of overwriting it.
-                    activateManualAlarmOutputCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.activateManualAlarmOutputCompletedField, activateManualAlarmOutputCompleted3, activateManualAlarmOutputCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.activateManualAlarmOutputCompletedField, updated, previous);
                 }
-                while (((object)activateManualAlarmOutputCompleted1 != (object)activateManualAlarmOutputCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                activateManualAlarmOutputCompletedEventHandler activateManualAlarmOutputCompleted1 = this.activateManualAlarmOutputCompletedField;
-                activateManualAlarmOutputCompletedEventHandler activateManualAlarmOutputCompleted2;
+                activateManualAlarmOutputCompletedEventHandler current = this.activateManualAlarmOutputCompletedField;
+                activateManualAlarmOutputCompletedEventHandler previous;
                 do {
-                    activateManualAlarmOutputCompleted2 = activateManualAlarmOutputCompleted1;
-                    activateManualAlarmOutputCompletedEventHandler activateManualAlarmOutputCompleted3 = 
-                            ((activateManualAlarmOutputCompletedEventHandler)(System.Delegate.Remove(activateManualAlarmOutputCompleted2, value)));
+                    previous = current;
+                    activateManualAlarmOutputCompletedEventHandler updated = 
+                            ((activateManualAlarmOutputCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing a handler never added leaves the list unchanged.
-                    activateManualAlarmOutputCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.activateManualAlarmOutputCompletedField, activateManualAlarmOutputCompleted3, activateManualAlarmOutputCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.activateManualAlarmOutputCompletedField, updated, previous);
                 }
-                while (((object)activateManualAlarmOutputCompleted1 != (object)activateManualAlarmOutputCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -719,30 +719,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event deactivateManualAlarmOutputCompletedEventHandler deactivateManualAlarmOutputCompleted {
             add {
-                deactivateManualAlarmOutputCompletedEventHandler deactivateManualAlarmOutputCompleted1 = this.deactivateManualAlarmOutputCompletedField;
-                deactivateManualAlarmOutputCompletedEventHandler deactivateManualAlarmOutputCompleted2;
+                deactivateManualAlarmOutputCompletedEventHandler current = this.deactivateManualAlarmOutputCompletedField;
+                deactivateManualAlarmOutputCompletedEventHandler previous;
                 do {
-                    deactivateManualAlarmOutputCompleted2 = deactivateManualAlarmOutputCompleted1;
-                    deactivateManualAlarmOutputCompletedEventHandler deactivateManualAlarmOutputCompleted3 = 
-                            ((deactivateManualAlarmOutputCompletedEventHandler)(System.Delegate.Combine(deactivateManualAlarmOutputCompleted2, value)));
+                    previous = current;
+                    deactivateManualAlarmOutputCompletedEventHandler updated = 
+                            ((deactivateManualAlarmOutputCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Swap only against the snapshot; otherwise loop with the returned list.
-                    deactivateManualAlarmOutputCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.deactivateManualAlarmOutputCompletedField, deactivateManualAlarmOutputCompleted3, deactivateManualAlarmOutputCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.deactivateManualAlarmOutputCompletedField, updated, previous);
                 }
-                while (((object)deactivateManualAlarmOutputCompleted1 != (object)deactivateManualAlarmOutputCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                deactivateManualAlarmOutputCompletedEventHandler deactivateManualAlarmOutputCompleted1 = this.deactivateManualAlarmOutputCompletedField;
-                deactivateManualAlarmOutputCompletedEventHandler deactivateManualAlarmOutputCompleted2;
+                deactivateManualAlarmOutputCompletedEventHandler current = this.deactivateManualAlarmOutputCompletedField;
+                deactivateManualAlarmOutputCompletedEventHandler previous;
                 do {
-                    deactivateManualAlarmOutputCompleted2 = deactivateManualAlarmOutputCompleted1;
-                    deactivateManualAlarmOutputCompletedEventHandler deactivateManualAlarmOutputCompleted3 = 
-                            ((deactivateManualAlarmOutputCompletedEventHandler)(System.Delegate.Remove(deactivateManualAlarmOutputCompleted2, value)));
+                    previous = current;
+                    deactivateManualAlarmOutputCompletedEventHandler updated = 
+                            ((deactivateManualAlarmOutputCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Each retry removes from the current list, so concurrent additions remain.
-                    deactivateManualAlarmOutputCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.deactivateManualAlarmOutputCompletedField, deactivateManualAlarmOutputCompleted3, deactivateManualAlarmOutputCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.deactivateManualAlarmOutputCompletedField, updated, previous);
                 }
-                while (((object)deactivateManualAlarmOutputCompleted1 != (object)deactivateManualAlarmOutputCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -751,30 +751,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event startAudioTestToneCompletedEventHandler startAudioTestToneCompleted {
             add {
-                startAudioTestToneCompletedEventHandler startAudioTestToneCompleted1 = this.startAudioTestToneCompletedField;
-                startAudioTestToneCompletedEventHandler startAudioTestToneCompleted2;
+                startAudioTestToneCompletedEventHandler current = this.startAudioTestToneCompletedField;
+                startAudioTestToneCompletedEventHandler previous;
                 do {
-                    startAudioTestToneCompleted2 = startAudioTestToneCompleted1;
-                    startAudioTestToneCompletedEventHandler startAudioTestToneCompleted3 = 
-                            ((startAudioTestToneCompletedEventHandler)(System.Delegate.Combine(startAudioTestToneCompleted2, value)));
+                    previous = current;
+                    startAudioTestToneCompletedEventHandler updated = 
+                            ((startAudioTestToneCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Retries until the stored list is the one the combination was based on.
-                    startAudioTestToneCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.startAudioTestToneCompletedField, startAudioTestToneCompleted3, startAudioTestToneCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.startAudioTestToneCompletedField, updated, previous);
                 }
-                while (((object)startAudioTestToneCompleted1 != (object)startAudioTestToneCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                startAudioTestToneCompletedEventHandler startAudioTestToneCompleted1 = this.startAudioTestToneCompletedField;
-                startAudioTestToneCompletedEventHandler startAudioTestToneCompleted2;
+                startAudioTestToneCompletedEventHandler current = this.startAudioTestToneCompletedField;
+                startAudioTestToneCompletedEventHandler previous;
                 do {
-                    startAudioTestToneCompleted2 = startAudioTestToneCompleted1;
-                    startAudioTestToneCompletedEventHandler startAudioTestToneCompleted3 = 
-                            ((startAudioTestToneCompletedEventHandler)(System.Delegate.Remove(startAudioTestToneCompleted2, value)));
+                    previous = current;
+                    startAudioTestToneCompletedEventHandler updated = 
+                            ((startAudioTestToneCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // A handler added twice needs two removals before it stops running.
-                    startAudioTestToneCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.startAudioTestToneCompletedField, startAudioTestToneCompleted3, startAudioTestToneCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.startAudioTestToneCompletedField, updated, previous);
                 }
-                while (((object)startAudioTestToneCompleted1 != (object)startAudioTestToneCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -783,30 +783,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event stopAudioTestToneCompletedEventHandler stopAudioTestToneCompleted {
             add {
-                stopAudioTestToneCompletedEventHandler stopAudioTestToneCompleted1 = this.stopAudioTestToneCompletedField;
-                stopAudioTestToneCompletedEventHandler stopAudioTestToneCompleted2;
+                stopAudioTestToneCompletedEventHandler current = this.stopAudioTestToneCompletedField;
+                stopAudioTestToneCompletedEventHandler previous;
                 do {
-                    stopAudioTestToneCompleted2 = stopAudioTestToneCompleted1;
-                    stopAudioTestToneCompletedEventHandler stopAudioTestToneCompleted3 = 
-                            ((stopAudioTestToneCompletedEventHandler)(System.Delegate.Combine(stopAudioTestToneCompleted2, value)));
+                    previous = current;
+                    stopAudioTestToneCompletedEventHandler updated = 
+                            ((stopAudioTestToneCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // A failed swap returns the newer list, which seeds the next attempt.
-                    stopAudioTestToneCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.stopAudioTestToneCompletedField, stopAudioTestToneCompleted3, stopAudioTestToneCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.stopAudioTestToneCompletedField, updated, previous);
                 }
-                while (((object)stopAudioTestToneCompleted1 != (object)stopAudioTestToneCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                stopAudioTestToneCompletedEventHandler stopAudioTestToneCompleted1 = this.stopAudioTestToneCompletedField;
-                stopAudioTestToneCompletedEventHandler stopAudioTestToneCompleted2;
+                stopAudioTestToneCompletedEventHandler current = this.stopAudioTestToneCompletedField;
+                stopAudioTestToneCompletedEventHandler previous;
                 do {
-                    stopAudioTestToneCompleted2 = stopAudioTestToneCompleted1;
-                    stopAudioTestToneCompletedEventHandler stopAudioTestToneCompleted3 = 
-                            ((stopAudioTestToneCompletedEventHandler)(System.Delegate.Remove(stopAudioTestToneCompleted2, value)));
+                    previous = current;
+                    stopAudioTestToneCompletedEventHandler updated = 
+                            ((stopAudioTestToneCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing the sole handler leaves null.
-                    stopAudioTestToneCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.stopAudioTestToneCompletedField, stopAudioTestToneCompleted3, stopAudioTestToneCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.stopAudioTestToneCompletedField, updated, previous);
                 }
-                while (((object)stopAudioTestToneCompleted1 != (object)stopAudioTestToneCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -815,30 +815,30 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event getAnalyticsFilterCompletedEventHandler getAnalyticsFilterCompleted {
             add {
-                getAnalyticsFilterCompletedEventHandler getAnalyticsFilterCompleted1 = this.getAnalyticsFilterCompletedField;
-                getAnalyticsFilterCompletedEventHandler getAnalyticsFilterCompleted2;
+                getAnalyticsFilterCompletedEventHandler current = this.getAnalyticsFilterCompletedField;
+                getAnalyticsFilterCompletedEventHandler previous;
                 do {
-                    getAnalyticsFilterCompleted2 = getAnalyticsFilterCompleted1;
-                    getAnalyticsFilterCompletedEventHandler getAnalyticsFilterCompleted3 = 
-                            ((getAnalyticsFilterCompletedEventHandler)(System.Delegate.Combine(getAnalyticsFilterCompleted2, value)));
+                    previous = current;
+                    getAnalyticsFilterCompletedEventHandler updated = 
+                            ((getAnalyticsFilterCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // Publishes only over the unchanged snapshot.
-                    getAnalyticsFilterCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getAnalyticsFilterCompletedField, getAnalyticsFilterCompleted3, getAnalyticsFilterCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getAnalyticsFilterCompletedField, updated, previous);
                 }
-                while (((object)getAnalyticsFilterCompleted1 != (object)getAnalyticsFilterCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                getAnalyticsFilterCompletedEventHandler getAnalyticsFilterCompleted1 = this.getAnalyticsFilterCompletedField;
-                getAnalyticsFilterCompletedEventHandler getAnalyticsFilterCompleted2;
+                getAnalyticsFilterCompletedEventHandler current = this.getAnalyticsFilterCompletedField;
+                getAnalyticsFilterCompletedEventHandler previous;
                 do {
-                    getAnalyticsFilterCompleted2 = getAnalyticsFilterCompleted1;
-                    getAnalyticsFilterCompletedEventHandler getAnalyticsFilterCompleted3 = 
-                            ((getAnalyticsFilterCompletedEventHandler)(System.Delegate.Remove(getAnalyticsFilterCompleted2, value)));
+                    previous = current;
+                    getAnalyticsFilterCompletedEventHandler updated = 
+                            ((getAnalyticsFilterCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Retry on contention so another thread's change is kept.
-                    getAnalyticsFilterCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.getAnalyticsFilterCompletedField, getAnalyticsFilterCompleted3, getAnalyticsFilterCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.getAnalyticsFilterCompletedField, updated, previous);
                 }
-                while (((object)getAnalyticsFilterCompleted1 != (object)getAnalyticsFilterCompleted2));
+                while (((object)current != (object)previous));
             }
         }
         
@@ -847,32 +847,32 @@ namespace TelviTec.WebServiceProxy {
         /// </summary>
         public event setAnalyticsFilterCompletedEventHandler setAnalyticsFilterCompleted {
             add {
-                setAnalyticsFilterCompletedEventHandler setAnalyticsFilterCompleted1 = this.setAnalyticsFilterCompletedField;
-                setAnalyticsFilterCompletedEventHandler setAnalyticsFilterCompleted2;
+                setAnalyticsFilterCompletedEventHandler current = this.setAnalyticsFilterCompletedField;
+                setAnalyticsFilterCompletedEventHandler previous;
                 do {
-                    setAnalyticsFilterCompleted2 = setAnalyticsFilterCompleted1;
-                    setAnalyticsFilterCompletedEventHandler setAnalyticsFilterCompleted3 = 
-                            ((setAnalyticsFilterCompletedEventHandler)(System.Delegate.Combine(setAnalyticsFilterCompleted2, value)));
+                    previous = current;
+                    setAnalyticsFilterCompletedEventHandler updated = 
+                            ((setAnalyticsFilterCompletedEventHandler)(System.Delegate.Combine(previous, value)));
                     // A concurrent change makes the swap fail, and the list is recombined from the
                     // returned value.
-                    setAnalyticsFilterCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.setAnalyticsFilterCompletedField, setAnalyticsFilterCompleted3, setAnalyticsFilterCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.setAnalyticsFilterCompletedField, updated, previous);
                 }
-                while (((object)setAnalyticsFilterCompleted1 != (object)setAnalyticsFilterCompleted2));
+                while (((object)current != (object)previous));
             }
             remove {
-                setAnalyticsFilterCompletedEventHandler setAnalyticsFilterCompleted1 = this.setAnalyticsFilterCompletedField;
-                setAnalyticsFilterCompletedEventHandler setAnalyticsFilterCompleted2;
+                setAnalyticsFilterCompletedEventHandler current = this.setAnalyticsFilterCompletedField;
+                setAnalyticsFilterCompletedEventHandler previous;
                 do {
-                    setAnalyticsFilterCompleted2 = setAnalyticsFilterCompleted1;
-                    setAnalyticsFilterCompletedEventHandler setAnalyticsFilterCompleted3 = 
-                            ((setAnalyticsFilterCompletedEventHandler)(System.Delegate.Remove(setAnalyticsFilterCompleted2, value)));
+                    previous = current;
+                    setAnalyticsFilterCompletedEventHandler updated = 
+                            ((setAnalyticsFilterCompletedEventHandler)(System.Delegate.Remove(previous, value)));
                     // Removing an absent handler stores the same list back and ends after one
                     // pass.
-                    setAnalyticsFilterCompleted1 = 
-                            System.Threading.Interlocked.CompareExchange(ref this.setAnalyticsFilterCompletedField, setAnalyticsFilterCompleted3, setAnalyticsFilterCompleted2);
+                    current = 
+                            System.Threading.Interlocked.CompareExchange(ref this.setAnalyticsFilterCompletedField, updated, previous);
                 }
-                while (((object)setAnalyticsFilterCompleted1 != (object)setAnalyticsFilterCompleted2));
+                while (((object)current != (object)previous));
             }
         }
     }
