@@ -142,11 +142,11 @@ namespace TelviTec.WebServiceProxy
 			else
 			{
 				this.cameraIds = new ServerViqID[groupSource.cameraIds.Length];
-				int num = 0;
+				int i = 0;
 				ServerViqID[] array = groupSource.cameraIds;
-				foreach (ServerViqID serverViqID in array)
+				foreach (ServerViqID cameraId in array)
 				{
-					this.cameraIds[num++] = serverViqID;
+					this.cameraIds[i++] = cameraId;
 				}
 			}
 			if (groupSource.subgroupIds == null)
@@ -155,11 +155,11 @@ namespace TelviTec.WebServiceProxy
 				return;
 			}
 			this.subgroupIds = new ServerViqID[groupSource.subgroupIds.Length];
-			int num2 = 0;
+			int j = 0;
 			ServerViqID[] array2 = groupSource.subgroupIds;
-			foreach (ServerViqID serverViqID2 in array2)
+			foreach (ServerViqID subgroupId in array2)
 			{
-				this.subgroupIds[num2++] = serverViqID2;
+				this.subgroupIds[j++] = subgroupId;
 			}
 		}
 	}
