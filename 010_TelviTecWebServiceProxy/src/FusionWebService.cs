@@ -143,8 +143,7 @@ namespace TelviTec.WebServiceProxy
 			{
 				this.cameraIds = new ServerViqID[groupSource.cameraIds.Length];
 				int i = 0;
-				ServerViqID[] array = groupSource.cameraIds;
-				foreach (ServerViqID cameraId in array)
+				foreach (ServerViqID cameraId in groupSource.cameraIds)
 				{
 					this.cameraIds[i++] = cameraId;
 				}
@@ -156,8 +155,7 @@ namespace TelviTec.WebServiceProxy
 			}
 			this.subgroupIds = new ServerViqID[groupSource.subgroupIds.Length];
 			int j = 0;
-			ServerViqID[] array2 = groupSource.subgroupIds;
-			foreach (ServerViqID subgroupId in array2)
+			foreach (ServerViqID subgroupId in groupSource.subgroupIds)
 			{
 				this.subgroupIds[j++] = subgroupId;
 			}
