@@ -245,12 +245,11 @@ namespace TelviTec.FusionView.Controls
 
             // The camera must answer with a non-empty time; an empty read aborts the apply with a
             // read error rather than comparing against a parsed blank.
-            bool newTimeInFuture = (timeDelivered < timeNow) || (timeDelivered - timeNow).TotalMinutes > 1;  // 1 minute is to allow for user precision when manually inputting a time, and for transition durations.
+            bool timeIsMoving = (timeDelivered < timeNow) || (timeDelivered - timeNow).TotalMinutes > 1;  // 1 minute is to allow for user precision when manually inputting a time, and for transition durations.
             bool currentSetToManual = _settingsMgr["System.Time.EnableNTP"] != "true";
-            // Despite its name, newTimeInFuture is also true when the new time is earlier than the
-            // camera's, so any backward move or a jump of more than one minute forward triggers
-            // the reboot question in manual mode.
-            if (mustReboot || (currentSetToManual && newTimeInFuture))
+            // Any backward move or a jump of more than one minute forward triggers the reboot
+            // question in manual mode.
+            if (mustReboot || (currentSetToManual && timeIsMoving))
             {
                 // The user is asked only once per apply cycle across all pages; the shared static
                 // flag suppresses a second prompt, and the flag is cleared again when the user

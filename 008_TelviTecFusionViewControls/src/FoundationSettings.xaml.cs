@@ -667,7 +667,7 @@ namespace TelviTec.FusionView.Controls
 			string fn = null;
 			CyvitixError err = null;
 			string foundationName = _foundation.Name;
-			GenericEventHandler evt2 = () =>
+			GenericEventHandler closeWindow = () =>
 			{
 				_closedByItself = true;
 				Close();
@@ -725,7 +725,7 @@ namespace TelviTec.FusionView.Controls
 				{
 					foreach (UICamera blade in _foundation.Blades)
 						rebootCameraSilently(blade);
-					MiscUtils.DoInGuiThread(evt2);
+					MiscUtils.DoInGuiThread(closeWindow);
 				}
 			}
 		}

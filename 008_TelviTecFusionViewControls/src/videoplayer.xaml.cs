@@ -2135,19 +2135,19 @@ namespace TelviTec.FusionView.Controls
 
             // This calculation is messy because _winFormsImage.FrameWidth is a buggy number
             // which doesn't represent the source image width for the purposes of this calculation.
-            double wfHeight = this.Width / srcImageWidth;
-            double clickWidth = magnificationLimit / wfHeight;
+            double widthScale = this.Width / srcImageWidth;
+            double clickZoom = magnificationLimit / widthScale;
 
             // At least 25% zoom-in after clicking.
-            clickWidth = Math.Max(clickWidth, 1.25);
+            clickZoom = Math.Max(clickZoom, 1.25);
 
             // The divisor is at least 1.25, so the minimum crop is never more than 80% of the
             // frame, e.g. 563.2 x 384 for 704 x 480.
-            double clickHeight = srcImageWidth / clickWidth;
-            double clickWidth2 = srcImageHeight / clickWidth;
+            double minCropWidth = srcImageWidth / clickZoom;
+            double minCropHeight = srcImageHeight / clickZoom;
 
-            propped_width = Math.Max(propped_width, clickHeight);
-            propped_height = Math.Max(propped_height, clickWidth2);
+            propped_width = Math.Max(propped_width, minCropWidth);
+            propped_height = Math.Max(propped_height, minCropHeight);
 
             // Grows the smaller side to the frame's aspect ratio, capped by the frame. With 704 x
             // 480 (ratio about 1.467), a 200 x 300 request becomes 440 x 300.
