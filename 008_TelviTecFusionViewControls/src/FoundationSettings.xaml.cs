@@ -459,8 +459,7 @@ namespace TelviTec.FusionView.Controls
 				for (int i = 0; i < changedSettingsManagers.Count; i++)
 				{
 					CameraSettingsManager csm = changedSettingsManagers[i];
-					bool force2 = force;
-					csm.ApplyChanges(null, force2, false);
+					csm.ApplyChanges(null, force, false);
 					// Stops at the first manager that fails. Managers saved before it stay saved.
 					err = changedSettingsManagers[i].Save();
 					if (err != null)

@@ -233,9 +233,8 @@ namespace TelviTec.FusionView.Controls
 		{
 			if (camera == null || string.IsNullOrWhiteSpace(xml))
 				return "";
-			string fullText = xml;
 
-			string descriptionText = GetIdAndDescriptionFromTrainingXml(fullText);
+			string descriptionText = GetIdAndDescriptionFromTrainingXml(xml);
 			if (descriptionText == "")
 				return "";
 
