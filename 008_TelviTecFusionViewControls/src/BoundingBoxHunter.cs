@@ -163,8 +163,8 @@ namespace TelviTec.FusionView.Controls
             {
                 double x_scale = area.ActualWidth / cropInSourceCoordinates.Width;
                 double y_scale = area.ActualHeight / cropInSourceCoordinates.Height;
-                r.X = ((double)box.Box.Left - cropInSourceCoordinates.X) * x_scale;
-                r.Y = ((double)box.Box.Top - cropInSourceCoordinates.Y) * y_scale;
+                r.X = (box.Box.Left - cropInSourceCoordinates.X) * x_scale;
+                r.Y = (box.Box.Top - cropInSourceCoordinates.Y) * y_scale;
                 r.Width = Math.Max(0, box.Box.Width * x_scale);
                 // One row is added to the height before scaling.
                 r.Height = Math.Max(0, (box.Box.Height + 1) * y_scale);

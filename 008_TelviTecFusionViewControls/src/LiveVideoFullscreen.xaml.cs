@@ -128,7 +128,7 @@ namespace TelviTec.FusionView.Controls
 
             // The camera is 30 pixels shorter than the screen because its top margin leaves room
             // for the toolbar. For example, a 1080-high screen gives 1050.
-            xFullScreenCamera.ProcessSizeChanged((int)screen.Bounds.Width, (int)screen.Bounds.Height - xFullScreenCamera.Margin.Top);
+            xFullScreenCamera.ProcessSizeChanged(screen.Bounds.Width, screen.Bounds.Height - xFullScreenCamera.Margin.Top);
         }
 
         private void restoreDown()

@@ -39,7 +39,7 @@ namespace TelviTec.FusionView.Controls
         private void on_xConnectOnDemand_Changed(object sender, RoutedEventArgs e)
         {
             // IsChecked is nullable; null counts as false.
-            _connectOnDemand = (bool)(xConnectOnDemand.IsChecked == true);
+            _connectOnDemand = xConnectOnDemand.IsChecked == true;
         }
     }
 }

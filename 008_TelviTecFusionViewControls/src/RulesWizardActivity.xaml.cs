@@ -750,7 +750,7 @@ namespace TelviTec.FusionView.Controls
                         // plus vehicle. The old rule never had meaningful object types.
                         if ((!oldHasSensLevel) && (oldHasSensLevel != newHasSensLevel))
                         {
-                            _ruleEditManager.ObjectTypes = (int)UIRule.OBJECT_TYPE_PERSON + (int)UIRule.OBJECT_TYPE_VEHICLE;
+                            _ruleEditManager.ObjectTypes = UIRule.OBJECT_TYPE_PERSON + UIRule.OBJECT_TYPE_VEHICLE;
                             _ruleEditManager.Sensitivity = 8;
                         }
                     }

@@ -106,11 +106,11 @@ namespace TelviTec.FusionView.Controls
                 }
                 else if (selected.Tag is UIRoi)
                 {
-                    return ((UIRoi)(selected.Tag as UIRoi)).Camera;
+                    return (selected.Tag as UIRoi).Camera;
                 }
                 else if (xCameraTree.SelectedTreeNode.Tag is UILoi)
                 {
-                    return ((UILoi)(selected.Tag as UILoi)).Camera;
+                    return (selected.Tag as UILoi).Camera;
                 }
                 else
                 {
