@@ -67,19 +67,19 @@ namespace TelviTec.FusionView.Controls
             anyItem.Tag = 0;
             ActivityComboBox.Items.Add(anyItem);
             
-            for (int type = 1; type <= 19;
+            for (int type = 1; type <= ServerIncidentActivityType.MAX_VALUE;
                  type++)
             {
                 // Type 8 is left out of the list because it is not searched by activity.
-                if (type != 8)   // Not searched by activity
+                if (type != typeSOI_SCHEDULE)   // Not searched by activity
                 {
                     addActivity(type);
                 }
             }
             
             // Two extra types outside the 1 to 19 range are appended in this order.
-            addActivity(103);
-            addActivity(101);
+            addActivity(typeSCENE_CHANGE);
+            addActivity(typeVIDEO_LOST);
           
             ActivityComboBox.SelectedIndex = 0;
         }

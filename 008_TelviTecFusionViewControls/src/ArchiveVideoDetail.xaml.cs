@@ -22,8 +22,8 @@ namespace TelviTec.FusionView.Controls
         {
             xRuleText.Text = incident.RuleName;
             // For activity 10 or 11 the object row shows a fixed label, and ObjectType is ignored.
-            if (incident.Activity == 11 ||
-                incident.Activity == 10)
+            if (incident.Activity == ServerIncidentActivityType.MONITORED_OBJECT_MISSING ||
+                incident.Activity == ServerIncidentActivityType.MONITORED_OBJECT_OCCLUDED)
             {
                 xObjectText.Text = TelviTec.FusionView.Resources.UIText.Get("MonitoredObject");
             }

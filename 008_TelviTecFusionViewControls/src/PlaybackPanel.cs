@@ -342,7 +342,7 @@ namespace TelviTec.FusionView.Controls
 
 			_log.WriteInfo("SHOW INCIDENT {0}.  Acknowledged: {1}", incident.ID.ToStringShort(), incident.Acknowledged);
 			//Custom(in the UI, not in the web service) Activity = -100 represents non-existing FOI_ID
-			if (incident.Activity == -100)
+			if (incident.Activity == UIIncident.USER_LOGGED_OFF_ACTIVITY)
 			{
 				CyvitixMessageBox.Show("MayNeedRefreshAlarms");
 				return;

@@ -58,7 +58,7 @@ namespace TelviTec.FusionView.Controls
 
             // For activity type 11 the missing-object description replaces the type and parameter
             // text, and no trailing period is added.
-            if (_ruleEditManager.ActivityTypeCommon && _ruleEditManager.Activity.type == 11)
+            if (_ruleEditManager.ActivityTypeCommon && _ruleEditManager.Activity.type == Activity.typeOBJECT_MISSING)
 			{
                 xActivity.Text = _ruleEditManager.ActivityObjectMissingDescription;
             }

@@ -337,7 +337,7 @@ namespace TelviTec.FusionView.Controls
         void disableActionsIfActivityScheduleStarted()
         {
             // The same condition also forces e-mail off in onRuleActionSelected.
-            if (_ruleEditManager.Activity != null && _ruleEditManager.Activity.type == 8)
+            if (_ruleEditManager.Activity != null && _ruleEditManager.Activity.type == Activity.typeSOI_SCHEDULE)
             {
                 xSendAlarm.IsEnabled = false;
                 xAlarmOutput.IsEnabled = false;
@@ -421,7 +421,7 @@ namespace TelviTec.FusionView.Controls
                 this._ruleEditManager.SetActionTypeEnabled(RuleActionType.XEventActionType_Audio, b == true);
             }
 
-            if (_ruleEditManager.Activity != null && _ruleEditManager.Activity.type == 8)
+            if (_ruleEditManager.Activity != null && _ruleEditManager.Activity.type == Activity.typeSOI_SCHEDULE)
             {
                 _ruleEditManager.SetActionTypeEnabled(RuleActionType.XEventActionType_Email, false);
             }

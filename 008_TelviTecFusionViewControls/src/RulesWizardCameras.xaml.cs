@@ -546,24 +546,24 @@ namespace TelviTec.FusionView.Controls
                     xCameraTree.IsVideoServerDisallowed = false;
                     xCameraTree.OnlyVideoServerAllowed = false;
                     // Pick the right type of SOI to show in the tree for this rule
-                    if (_ruleEditManager.Activity.type == 2 ||
-                        _ruleEditManager.Activity.type == 18)
+                    if (_ruleEditManager.Activity.type == Activity.typeOBJECT_CROSSED ||
+                        _ruleEditManager.Activity.type == Activity.typeOBJECTS_CROSS_AXIS_COUNT_POSITIVE)
                     {
                         xCameraTree.CameraNodeSoiDisplayMode = SoiMode.SoiModeLoi;
                     }
-                    else if (_ruleEditManager.Activity.type == 11 ||
-                        _ruleEditManager.Activity.type == 10)
+                    else if (_ruleEditManager.Activity.type == Activity.typeOBJECT_MISSING ||
+                        _ruleEditManager.Activity.type == ServerIncidentActivityType.MONITORED_OBJECT_OCCLUDED)
                     {
                         xCameraTree.CameraNodeSoiDisplayMode = SoiMode.SoiModeOoi;
                         xCameraTree.IsVideoServerDisallowed = true;
                     }
-                    else if (_ruleEditManager.Activity.type == 8 ||
-                        _ruleEditManager.Activity.type == 9 ||
-                        _ruleEditManager.Activity.type == 103)
+                    else if (_ruleEditManager.Activity.type == Activity.typeSOI_SCHEDULE ||
+                        _ruleEditManager.Activity.type == Activity.typeALARM ||
+                        _ruleEditManager.Activity.type == Activity.typeSCENE_CHANGE)
                     {
                         xCameraTree.CameraNodeSoiDisplayMode = SoiMode.SoiModeFullView;
                     }
-                    else if (_ruleEditManager.Activity.type == 101)
+                    else if (_ruleEditManager.Activity.type == Activity.typeVIDEO_LOST)
                     {
                         xCameraTree.CameraNodeSoiDisplayMode = SoiMode.SoiModeFullView;
 						xCameraTree.OnlyVideoServerAllowed = true;
