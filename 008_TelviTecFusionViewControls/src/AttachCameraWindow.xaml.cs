@@ -1000,16 +1000,16 @@ namespace TelviTec.FusionView.Controls
             {
                 switch (resolutionLevels[i])
                 {
-                    case 4:
+                    case PsiaSettingsProvider.IP_RESOLUTION_LEVEL_HIGHEST:
                         highest++;
                         break;
-                    case 3:
+                    case PsiaSettingsProvider.IP_RESOLUTION_LEVEL_HIGH:
                         high++;
                         break;
-                    case 2:
+                    case PsiaSettingsProvider.IP_RESOLUTION_LEVEL_INTERMEDIATE:
                         intermediate++;
                         break;
-                    case 1:
+                    case PsiaSettingsProvider.IP_RESOLUTION_LEVEL_LOW:
                         low++;
                         break;
                 }

@@ -20,7 +20,7 @@ namespace TelviTec.FusionView.Controls
         /// value that parses as an integer above zero replaces it; anything else is logged and the
         /// last gap stays.
         /// </summary>
-        private int _safeThresholdDistance = 18; // in case Nethra has invalid minSeparation
+        private int _safeThresholdDistance = SAFE_THRESHOLDS_GAIN_DISTANCE; // in case Nethra has invalid minSeparation
 
         private const int SAFE_THRESHOLDS_GAIN_DISTANCE = 18;   // to drive Nethra out of hysteresis zone
 

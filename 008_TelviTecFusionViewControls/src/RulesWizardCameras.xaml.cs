@@ -238,7 +238,7 @@ namespace TelviTec.FusionView.Controls
                 xEditSoi.Visibility = Visibility.Visible;
 
                 UICamera camera = xCameraTree.SelectedTreeNode.Tag as UICamera;
-                Misc.Enable(xNewSoi, camera != null && camera.State == 2);
+                Misc.Enable(xNewSoi, camera != null && camera.State == UICamera.CONNECTED_LOGGED_IN);
 
                 UISoi soi = xCameraTree.SelectedTreeNode.Tag as UISoi;
                 // A camera node in full view mode stands for the camera's full field of view, so
@@ -262,7 +262,7 @@ namespace TelviTec.FusionView.Controls
 
                     // Edit stays enabled only for a SOI whose camera has State 2 and which is not
                     // a full field of view.
-                    if (soi != null && soi.Camera.State == 2)
+                    if (soi != null && soi.Camera.State == UICamera.CONNECTED_LOGGED_IN)
                     {
                         if (soi.IsCameraFullFieldOfView)
                         {
@@ -401,7 +401,7 @@ namespace TelviTec.FusionView.Controls
             {
                 // Full view adds only cameras with State 2, and it uses the full-field region,
                 // which is found or created on demand.
-                if (camera.State == 2)
+                if (camera.State == UICamera.CONNECTED_LOGGED_IN)
                 {
                     UIRoi roi = camera.FindOrCreateFullFieldOfView();
                     if (roi != null)

@@ -99,16 +99,16 @@ namespace TelviTec.FusionView.Controls
 
 			switch( resolutionLevel )
 			{
-				case 1:
+				case PsiaSettingsProvider.IP_RESOLUTION_LEVEL_LOW:
 					s = UIText.Get( "LowDefinition" );
 					break;
-				case 2:
+				case PsiaSettingsProvider.IP_RESOLUTION_LEVEL_INTERMEDIATE:
 					s = UIText.Get( "IntermediateDefinition" );
 					break;
-				case 3:
+				case PsiaSettingsProvider.IP_RESOLUTION_LEVEL_HIGH:
 					s = UIText.Get( "HighDefinition" );
 					break;
-				case 4:
+				case PsiaSettingsProvider.IP_RESOLUTION_LEVEL_HIGHEST:
 					s = UIText.Get( "HighestDefinition" );
 					break;
 			}
