@@ -629,8 +629,8 @@ namespace TelviTec.FusionView.UILogic
             }
         }
 
-        private GenericEventHandler<UICamera> ee;
-        private GenericEventHandler<ServerViqID> eg;
+        private GenericEventHandler<UICamera> _eventSoisChanged;
+        private GenericEventHandler<ServerViqID> _eventCameraWakingUpChanged;
 
         public event GenericEventHandler<UIRule> EventRuleAdded
         {
@@ -666,25 +666,25 @@ namespace TelviTec.FusionView.UILogic
         {
             add
             {
-                GenericEventHandler<UICamera> genericEventHandler = this.ee;
+                GenericEventHandler<UICamera> genericEventHandler = this._eventSoisChanged;
                 GenericEventHandler<UICamera> genericEventHandler2;
                 do
                 {
                     genericEventHandler2 = genericEventHandler;
                     GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>)Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UICamera>>(ref this.ee, value2, genericEventHandler2);
+                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UICamera>>(ref this._eventSoisChanged, value2, genericEventHandler2);
                 }
                 while (genericEventHandler != genericEventHandler2);
             }
             remove
             {
-                GenericEventHandler<UICamera> genericEventHandler = this.ee;
+                GenericEventHandler<UICamera> genericEventHandler = this._eventSoisChanged;
                 GenericEventHandler<UICamera> genericEventHandler2;
                 do
                 {
                     genericEventHandler2 = genericEventHandler;
                     GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>)Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UICamera>>(ref this.ee, value2, genericEventHandler2);
+                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UICamera>>(ref this._eventSoisChanged, value2, genericEventHandler2);
                 }
                 while (genericEventHandler != genericEventHandler2);
             }
@@ -722,25 +722,25 @@ namespace TelviTec.FusionView.UILogic
         {
             add
             {
-                GenericEventHandler<ServerViqID> genericEventHandler = this.eg;
+                GenericEventHandler<ServerViqID> genericEventHandler = this._eventCameraWakingUpChanged;
                 GenericEventHandler<ServerViqID> genericEventHandler2;
                 do
                 {
                     genericEventHandler2 = genericEventHandler;
                     GenericEventHandler<ServerViqID> value2 = (GenericEventHandler<ServerViqID>)Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this.eg, value2, genericEventHandler2);
+                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventCameraWakingUpChanged, value2, genericEventHandler2);
                 }
                 while (genericEventHandler != genericEventHandler2);
             }
             remove
             {
-                GenericEventHandler<ServerViqID> genericEventHandler = this.eg;
+                GenericEventHandler<ServerViqID> genericEventHandler = this._eventCameraWakingUpChanged;
                 GenericEventHandler<ServerViqID> genericEventHandler2;
                 do
                 {
                     genericEventHandler2 = genericEventHandler;
                     GenericEventHandler<ServerViqID> value2 = (GenericEventHandler<ServerViqID>)Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this.eg, value2, genericEventHandler2);
+                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventCameraWakingUpChanged, value2, genericEventHandler2);
                 }
                 while (genericEventHandler != genericEventHandler2);
             }

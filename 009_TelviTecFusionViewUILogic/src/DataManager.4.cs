@@ -222,7 +222,7 @@ namespace TelviTec.FusionView.UILogic
                     // Thread.Abort raises ThreadAbortException in the target thread. The aborted
                     // event fires only for ids that had a thread.
                     _goodMorningThreads[idString].Abort();
-                    EventsHelper.Fire(eg, cameraId);
+                    EventsHelper.Fire(_eventCameraWakingUpChanged, cameraId);
                 }
                 // Removing a missing key is harmless, so this runs unconditionally.
                 _goodMorningThreads.Remove(idString);

@@ -295,7 +295,7 @@ namespace TelviTec.FusionView.UILogic
                         // else. It stays in the table until the completion handler removes it, and
                         // that handler runs on both success and exception.
                         _goodMorningThreads[cameraId.ToStringShort()] = Thread.CurrentThread;
-                        EventsHelper.Fire(eg, cameraId);
+                        EventsHelper.Fire(_eventCameraWakingUpChanged, cameraId);
                     }
                     _log.WriteDebugCamera("GoodMorningCamera {0}: initial camera state = {1}", cameraId.ToStringShort(), knownCamera.StateText);
                     // The login call is made only when the camera is connected but not logged in,
@@ -391,7 +391,7 @@ namespace TelviTec.FusionView.UILogic
                     lock (_goodMorningThreads)
                     {
                         _goodMorningThreads.Remove(cameraId.ToStringShort());
-                        EventsHelper.Fire(eg, cameraId);
+                        EventsHelper.Fire(_eventCameraWakingUpChanged, cameraId);
                     }
                     if (ex != null)
                     {

@@ -192,7 +192,7 @@ namespace TelviTec.FusionView.UILogic
             {
                 _allTreeNodeObjects[soi.ID] = soi;
             }
-            EventsHelper.Fire(ee, camera);
+            EventsHelper.Fire(_eventSoisChanged, camera);
         }
 
         public void ForgetSoi(ServerViqID soiId)
@@ -208,7 +208,7 @@ namespace TelviTec.FusionView.UILogic
             {
                 if (soi is UIRoi) camera.RemoveRoi(soi as UIRoi);
                 if (soi is UILoi) camera.RemoveLoi(soi as UILoi);
-                EventsHelper.Fire(ee, camera);
+                EventsHelper.Fire(_eventSoisChanged, camera);
             }
         }
 

@@ -129,7 +129,7 @@ namespace TelviTec.FusionView.UILogic
                     errors.Add(e.Error);
                 }
             }
-            EventsHelper.Fire(ee, camera);
+            EventsHelper.Fire(_eventSoisChanged, camera);
             return errors.Count == 0 ? null : errors;
         }
 

@@ -58,8 +58,8 @@ namespace TelviTec.FusionView.UILogic
             EVENT_STATE_CHANGED = ServerNotificationType.OBJECT_UPDATED,
         }
 
-        private GenericEventHandler<List<UIIncident>> ia;
-        private GenericEventHandler<List<UIIncidentSearchResult>, List<CyvitixError>, ServerCameraSearchStatus[], int, CyvitixError> ib;
+        private GenericEventHandler<List<UIIncident>> _eventReceivedRecentIncidents;
+        private GenericEventHandler<List<UIIncidentSearchResult>, List<CyvitixError>, ServerCameraSearchStatus[], int, CyvitixError> _eventIncidentSearchResults;
 
         public event GenericEventHandler EventSubscriptionPinged;
 
@@ -240,7 +240,7 @@ namespace TelviTec.FusionView.UILogic
                 }
                 List<CyvitixError> errors;
                 List<UIIncidentSearchResult> results = convertIncidentSearchResults(status, out errors);
-                EventsHelper.Fire(ib, results, errors, status.cameraSearchStatus, status.resultsLeft, error);
+                EventsHelper.Fire(_eventIncidentSearchResults, results, errors, status.cameraSearchStatus, status.resultsLeft, error);
             });
         }
 

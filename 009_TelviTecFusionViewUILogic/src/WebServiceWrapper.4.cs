@@ -809,14 +809,14 @@ namespace TelviTec.FusionView.UILogic
 
         public event GenericEventHandler<List<UIIncident>> EventReceivedRecentIncidents
         {
-            add { ia += value; }
-            remove { ia -= value; }
+            add { _eventReceivedRecentIncidents += value; }
+            remove { _eventReceivedRecentIncidents -= value; }
         }
 
         public event GenericEventHandler<List<UIIncidentSearchResult>, List<CyvitixError>, ServerCameraSearchStatus[], int, CyvitixError> EventIncidentSearchResults
         {
-            add { ib += value; }
-            remove { ib -= value; }
+            add { _eventIncidentSearchResults += value; }
+            remove { _eventIncidentSearchResults -= value; }
         }
 
         #endregion

@@ -116,7 +116,7 @@ namespace TelviTec.FusionView.UILogic {
 			catch ( Exception ex )
 			{
 				CyvitixError err = HandleServerExceptions( ex );
-				EventsHelper.Fire( ib, null, null, null, 0, err );
+				EventsHelper.Fire( _eventIncidentSearchResults, null, null, null, 0, err );
 				return null;
 			}
 		}

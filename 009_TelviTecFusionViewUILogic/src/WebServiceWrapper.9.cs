@@ -269,8 +269,8 @@ namespace TelviTec.FusionView.UILogic
         void notifyNewIncidents()
         {
             List<UIIncident> incidentList = GetLatestIncidents();
-            // New incidents go to the UI through the ia event.
-            EventsHelper.Fire(ia, incidentList);
+            // New incidents go to the UI through EventReceivedRecentIncidents.
+            EventsHelper.Fire(_eventReceivedRecentIncidents, incidentList);
         }
 
         void notifyIncidentSearch()
