@@ -171,9 +171,9 @@ namespace TelviTec.FusionView.UILogic
                         // let through. A burst of modify notices for one camera therefore triggers
                         // at most one essentials read per window.
                         bool includeFirstCall = true;
-                        int wait2 = 10000;
-                        string key2 = "handleModifiedCamera" + notif.objectId.ToStringShort();
-                        MiscUtils.DoRarely(wait2, key2, delegate
+                        int wait = 10000;
+                        string key = "handleModifiedCamera" + notif.objectId.ToStringShort();
+                        MiscUtils.DoRarely(wait, key, delegate
 					{
 						this._log.WriteVerbose("handleModifiedCamera: camera {0} updated. Calling GetCameraEssentialsAsync", new object[]
 						{
@@ -638,27 +638,27 @@ namespace TelviTec.FusionView.UILogic
             // concurrent change to the handler list.
             add
             {
-                GenericEventHandler<UIRule> genericEventHandler = this._eventRuleCreated;
-                GenericEventHandler<UIRule> genericEventHandler2;
+                GenericEventHandler<UIRule> current = this._eventRuleCreated;
+                GenericEventHandler<UIRule> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UIRule> value2 = (GenericEventHandler<UIRule>)Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UIRule>>(ref this._eventRuleCreated, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UIRule> updated = (GenericEventHandler<UIRule>)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange<GenericEventHandler<UIRule>>(ref this._eventRuleCreated, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2);
+                while (current != previous);
             }
             remove
             {
-                GenericEventHandler<UIRule> genericEventHandler = this._eventRuleCreated;
-                GenericEventHandler<UIRule> genericEventHandler2;
+                GenericEventHandler<UIRule> current = this._eventRuleCreated;
+                GenericEventHandler<UIRule> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UIRule> value2 = (GenericEventHandler<UIRule>)Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UIRule>>(ref this._eventRuleCreated, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UIRule> updated = (GenericEventHandler<UIRule>)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange<GenericEventHandler<UIRule>>(ref this._eventRuleCreated, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2);
+                while (current != previous);
             }
         }
 
@@ -666,27 +666,27 @@ namespace TelviTec.FusionView.UILogic
         {
             add
             {
-                GenericEventHandler<UICamera> genericEventHandler = this._eventSoisChanged;
-                GenericEventHandler<UICamera> genericEventHandler2;
+                GenericEventHandler<UICamera> current = this._eventSoisChanged;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>)Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UICamera>>(ref this._eventSoisChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange<GenericEventHandler<UICamera>>(ref this._eventSoisChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2);
+                while (current != previous);
             }
             remove
             {
-                GenericEventHandler<UICamera> genericEventHandler = this._eventSoisChanged;
-                GenericEventHandler<UICamera> genericEventHandler2;
+                GenericEventHandler<UICamera> current = this._eventSoisChanged;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>)Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<UICamera>>(ref this._eventSoisChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange<GenericEventHandler<UICamera>>(ref this._eventSoisChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2);
+                while (current != previous);
             }
         }
 
@@ -694,27 +694,27 @@ namespace TelviTec.FusionView.UILogic
         {
             add
             {
-                GenericEventHandler<ServerViqID> genericEventHandler = this._eventViqIdRemoved;
-                GenericEventHandler<ServerViqID> genericEventHandler2;
+                GenericEventHandler<ServerViqID> current = this._eventViqIdRemoved;
+                GenericEventHandler<ServerViqID> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<ServerViqID> value2 = (GenericEventHandler<ServerViqID>)Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventViqIdRemoved, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<ServerViqID> updated = (GenericEventHandler<ServerViqID>)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventViqIdRemoved, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2);
+                while (current != previous);
             }
             remove
             {
-                GenericEventHandler<ServerViqID> genericEventHandler = this._eventViqIdRemoved;
-                GenericEventHandler<ServerViqID> genericEventHandler2;
+                GenericEventHandler<ServerViqID> current = this._eventViqIdRemoved;
+                GenericEventHandler<ServerViqID> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<ServerViqID> value2 = (GenericEventHandler<ServerViqID>)Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventViqIdRemoved, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<ServerViqID> updated = (GenericEventHandler<ServerViqID>)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventViqIdRemoved, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2);
+                while (current != previous);
             }
         }
 
@@ -722,27 +722,27 @@ namespace TelviTec.FusionView.UILogic
         {
             add
             {
-                GenericEventHandler<ServerViqID> genericEventHandler = this._eventCameraWakingUpChanged;
-                GenericEventHandler<ServerViqID> genericEventHandler2;
+                GenericEventHandler<ServerViqID> current = this._eventCameraWakingUpChanged;
+                GenericEventHandler<ServerViqID> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<ServerViqID> value2 = (GenericEventHandler<ServerViqID>)Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventCameraWakingUpChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<ServerViqID> updated = (GenericEventHandler<ServerViqID>)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventCameraWakingUpChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2);
+                while (current != previous);
             }
             remove
             {
-                GenericEventHandler<ServerViqID> genericEventHandler = this._eventCameraWakingUpChanged;
-                GenericEventHandler<ServerViqID> genericEventHandler2;
+                GenericEventHandler<ServerViqID> current = this._eventCameraWakingUpChanged;
+                GenericEventHandler<ServerViqID> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<ServerViqID> value2 = (GenericEventHandler<ServerViqID>)Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventCameraWakingUpChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<ServerViqID> updated = (GenericEventHandler<ServerViqID>)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange<GenericEventHandler<ServerViqID>>(ref this._eventCameraWakingUpChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2);
+                while (current != previous);
             }
         }
 

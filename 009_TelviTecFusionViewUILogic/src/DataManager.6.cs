@@ -957,25 +957,25 @@ namespace TelviTec.FusionView.UILogic
             if (parentGroup.IsRoot)
                 parentGroup = null;
 
-            UICamera camera2 = null;
+            UICamera existingCamera = null;
             // then update the camera in the tree
             _log.WriteDebugCamera("calling updateCameraInTree for {0}", camera.ID);
 
             camera.Initialized = true;
-            camera2 = FindCamera(cameraId);
-            if (camera2 == null)
+            existingCamera = FindCamera(cameraId);
+            if (existingCamera == null)
             {
                 // With LimitVisibleCameras set, cameras that are not yet known are not added to
                 // the tree.
                 if (!DebugIni.LimitVisibleCameras)
                 {
                     UICameraGroup cameraParentGroup = parentGroup;
-                    camera2 = attachCameraToTree(camera, cameraParentGroup, false, true);
+                    existingCamera = attachCameraToTree(camera, cameraParentGroup, false, true);
                 }
             }
             else
             {
-                camera2 = updateCameraInTree(camera, parentGroup);
+                existingCamera = updateCameraInTree(camera, parentGroup);
             }
 
             _log.WriteDebugCamera("--> getCameraFor_GetCameraGroupContentCompleted for {0}; id {1}, state = {2}",

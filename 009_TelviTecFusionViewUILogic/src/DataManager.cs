@@ -74,307 +74,307 @@ namespace TelviTec.FusionView.UILogic
             // stored only if the field still holds that snapshot, otherwise it retries. A
             // subscriber racing on another thread therefore cannot overwrite or lose this one. The
             // same pattern is repeated for every event below.
-            add { GenericEventHandler<UICamera> genericEventHandler = _eventCameraDeleted;
-                GenericEventHandler<UICamera> genericEventHandler2;
+            add { GenericEventHandler<UICamera> current = _eventCameraDeleted;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraDeleted, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraDeleted, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
             // Same retry loop for unsubscribe. Delegate.Remove takes out the last matching handler
             // only, so a handler added twice must be removed twice. Removing one that was never
             // added leaves the list unchanged.
-            remove { GenericEventHandler<UICamera> genericEventHandler = _eventCameraDeleted;
-                GenericEventHandler<UICamera> genericEventHandler2;
+            remove { GenericEventHandler<UICamera> current = _eventCameraDeleted;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraDeleted, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraDeleted, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
 
         public event GenericEventHandler<UICamera> EventCameraModified
         {
-            add { GenericEventHandler<UICamera> genericEventHandler = _eventCameraModified;
-                GenericEventHandler<UICamera> genericEventHandler2;
+            add { GenericEventHandler<UICamera> current = _eventCameraModified;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraModified, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraModified, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<UICamera> genericEventHandler = _eventCameraModified;
-                GenericEventHandler<UICamera> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<UICamera> current = _eventCameraModified;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraModified, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraModified, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
 
         }
 
         public event GenericEventHandler<UICamera> EventCameraSettingsModified {
-            add { GenericEventHandler<UICamera> genericEventHandler = _eventCameraSettingsModified;
-                GenericEventHandler<UICamera> genericEventHandler2;
+            add { GenericEventHandler<UICamera> current = _eventCameraSettingsModified;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraSettingsModified, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraSettingsModified, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<UICamera> genericEventHandler = _eventCameraSettingsModified;
-                GenericEventHandler<UICamera> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<UICamera> current = _eventCameraSettingsModified;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraSettingsModified, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraSettingsModified, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
 
         public event GenericEventHandler<UICamera> EventCameraCreated
         {
-            add { GenericEventHandler<UICamera> genericEventHandler = _eventCameraCreated;
-                GenericEventHandler<UICamera> genericEventHandler2;
+            add { GenericEventHandler<UICamera> current = _eventCameraCreated;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraCreated, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraCreated, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<UICamera> genericEventHandler = _eventCameraCreated;
-                GenericEventHandler<UICamera> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<UICamera> current = _eventCameraCreated;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraCreated, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraCreated, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
 
         public event GenericEventHandler<string, UICamera, CyvitixError> EventCameraNameChanged {
-            add { GenericEventHandler<string, UICamera, CyvitixError> genericEventHandler = _eventCameraNameChanged;
-                GenericEventHandler<string, UICamera, CyvitixError> genericEventHandler2;
+            add { GenericEventHandler<string, UICamera, CyvitixError> current = _eventCameraNameChanged;
+                GenericEventHandler<string, UICamera, CyvitixError> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<string, UICamera, CyvitixError> value2 = (GenericEventHandler<string, UICamera, CyvitixError>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraNameChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<string, UICamera, CyvitixError> updated = (GenericEventHandler<string, UICamera, CyvitixError>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraNameChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<string, UICamera, CyvitixError> genericEventHandler = _eventCameraNameChanged;
-                GenericEventHandler<string, UICamera, CyvitixError> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<string, UICamera, CyvitixError> current = _eventCameraNameChanged;
+                GenericEventHandler<string, UICamera, CyvitixError> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<string, UICamera, CyvitixError> value2 = (GenericEventHandler<string, UICamera, CyvitixError>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraNameChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<string, UICamera, CyvitixError> updated = (GenericEventHandler<string, UICamera, CyvitixError>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraNameChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
 
         public event GenericEventHandler<UICamera> EventCameraStateChanged
         {
-            add { GenericEventHandler<UICamera> genericEventHandler = _eventCameraStateChanged;
-                GenericEventHandler<UICamera> genericEventHandler2;
+            add { GenericEventHandler<UICamera> current = _eventCameraStateChanged;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraStateChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraStateChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<UICamera> genericEventHandler = _eventCameraStateChanged;
-                GenericEventHandler<UICamera> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<UICamera> current = _eventCameraStateChanged;
+                GenericEventHandler<UICamera> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICamera> value2 = (GenericEventHandler<UICamera>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraStateChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICamera> updated = (GenericEventHandler<UICamera>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraStateChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
 
         public event GenericEventHandler<UICameraGroup> EventCameraGroupDeleted {
-            add { GenericEventHandler<UICameraGroup> genericEventHandler = _eventCameraGroupDeleted;
-                GenericEventHandler<UICameraGroup> genericEventHandler2;
+            add { GenericEventHandler<UICameraGroup> current = _eventCameraGroupDeleted;
+                GenericEventHandler<UICameraGroup> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICameraGroup> value2 = (GenericEventHandler<UICameraGroup>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraGroupDeleted, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICameraGroup> updated = (GenericEventHandler<UICameraGroup>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraGroupDeleted, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<UICameraGroup> genericEventHandler = _eventCameraGroupDeleted;
-                GenericEventHandler<UICameraGroup> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<UICameraGroup> current = _eventCameraGroupDeleted;
+                GenericEventHandler<UICameraGroup> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UICameraGroup> value2 = (GenericEventHandler<UICameraGroup>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventCameraGroupDeleted, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UICameraGroup> updated = (GenericEventHandler<UICameraGroup>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventCameraGroupDeleted, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
 
         public event GenericEventHandler<UIRule> EventRuleDeleted {
-            add { GenericEventHandler<UIRule> genericEventHandler = _eventRuleDeleted;
-                GenericEventHandler<UIRule> genericEventHandler2;
+            add { GenericEventHandler<UIRule> current = _eventRuleDeleted;
+                GenericEventHandler<UIRule> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UIRule> value2 = (GenericEventHandler<UIRule>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventRuleDeleted, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UIRule> updated = (GenericEventHandler<UIRule>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventRuleDeleted, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<UIRule> genericEventHandler = _eventRuleDeleted;
-                GenericEventHandler<UIRule> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<UIRule> current = _eventRuleDeleted;
+                GenericEventHandler<UIRule> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UIRule> value2 = (GenericEventHandler<UIRule>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventRuleDeleted, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UIRule> updated = (GenericEventHandler<UIRule>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventRuleDeleted, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
 
         public event GenericEventHandler<UIRule> EventRuleModified {
-            add { GenericEventHandler<UIRule> genericEventHandler = _eventRuleModified;
-                GenericEventHandler<UIRule> genericEventHandler2;
+            add { GenericEventHandler<UIRule> current = _eventRuleModified;
+                GenericEventHandler<UIRule> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UIRule> value2 = (GenericEventHandler<UIRule>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventRuleModified, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UIRule> updated = (GenericEventHandler<UIRule>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventRuleModified, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<UIRule> genericEventHandler = _eventRuleModified;
-                GenericEventHandler<UIRule> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<UIRule> current = _eventRuleModified;
+                GenericEventHandler<UIRule> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UIRule> value2 = (GenericEventHandler<UIRule>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventRuleModified, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UIRule> updated = (GenericEventHandler<UIRule>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventRuleModified, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
 
         }
 
         public event GenericEventHandler<string, UIRule> EventRuleNameChanged
         {
-            add { GenericEventHandler<string, UIRule> genericEventHandler = _eventRuleNameChanged;
-                GenericEventHandler<string, UIRule> genericEventHandler2;
+            add { GenericEventHandler<string, UIRule> current = _eventRuleNameChanged;
+                GenericEventHandler<string, UIRule> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<string, UIRule> value2 = (GenericEventHandler<string, UIRule>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventRuleNameChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<string, UIRule> updated = (GenericEventHandler<string, UIRule>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventRuleNameChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<string, UIRule> genericEventHandler = _eventRuleNameChanged;
-                GenericEventHandler<string, UIRule> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<string, UIRule> current = _eventRuleNameChanged;
+                GenericEventHandler<string, UIRule> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<string, UIRule> value2 = (GenericEventHandler<string, UIRule>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventRuleNameChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<string, UIRule> updated = (GenericEventHandler<string, UIRule>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventRuleNameChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
         
         public event GenericEventHandler<UISoi> EventSoiModified {
-            add { GenericEventHandler<UISoi> genericEventHandler = _eventSoiModified;
-                GenericEventHandler<UISoi> genericEventHandler2;
+            add { GenericEventHandler<UISoi> current = _eventSoiModified;
+                GenericEventHandler<UISoi> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UISoi> value2 = (GenericEventHandler<UISoi>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventSoiModified, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UISoi> updated = (GenericEventHandler<UISoi>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventSoiModified, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<UISoi> genericEventHandler = _eventSoiModified;
-                GenericEventHandler<UISoi> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<UISoi> current = _eventSoiModified;
+                GenericEventHandler<UISoi> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UISoi> value2 = (GenericEventHandler<UISoi>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventSoiModified, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UISoi> updated = (GenericEventHandler<UISoi>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventSoiModified, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
 
         public event GenericEventHandler<UISoi> EventSoiDeleted
         {
-            add { GenericEventHandler<UISoi> genericEventHandler = _eventSoiDeleted;
-                GenericEventHandler<UISoi> genericEventHandler2;
+            add { GenericEventHandler<UISoi> current = _eventSoiDeleted;
+                GenericEventHandler<UISoi> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UISoi> value2 = (GenericEventHandler<UISoi>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventSoiDeleted, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UISoi> updated = (GenericEventHandler<UISoi>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventSoiDeleted, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<UISoi> genericEventHandler = _eventSoiDeleted;
-                GenericEventHandler<UISoi> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<UISoi> current = _eventSoiDeleted;
+                GenericEventHandler<UISoi> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<UISoi> value2 = (GenericEventHandler<UISoi>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventSoiDeleted, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<UISoi> updated = (GenericEventHandler<UISoi>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventSoiDeleted, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
 
         public event GenericEventHandler<ServerViqID, ServerViqID, int> EventNotificationRuleChanged {
-            add { GenericEventHandler<ServerViqID, ServerViqID, int> genericEventHandler = _eventNotificationRuleChanged;
-                GenericEventHandler<ServerViqID, ServerViqID, int> genericEventHandler2;
+            add { GenericEventHandler<ServerViqID, ServerViqID, int> current = _eventNotificationRuleChanged;
+                GenericEventHandler<ServerViqID, ServerViqID, int> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<ServerViqID, ServerViqID, int> value2 = (GenericEventHandler<ServerViqID, ServerViqID, int>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventNotificationRuleChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<ServerViqID, ServerViqID, int> updated = (GenericEventHandler<ServerViqID, ServerViqID, int>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventNotificationRuleChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<ServerViqID, ServerViqID, int> genericEventHandler = _eventNotificationRuleChanged;
-                GenericEventHandler<ServerViqID, ServerViqID, int> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<ServerViqID, ServerViqID, int> current = _eventNotificationRuleChanged;
+                GenericEventHandler<ServerViqID, ServerViqID, int> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<ServerViqID, ServerViqID, int> value2 = (GenericEventHandler<ServerViqID, ServerViqID, int>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventNotificationRuleChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<ServerViqID, ServerViqID, int> updated = (GenericEventHandler<ServerViqID, ServerViqID, int>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventNotificationRuleChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
 
         public event GenericEventHandler<ServerViqID> EventPtzPresetsChanged {
-            add { GenericEventHandler<ServerViqID> genericEventHandler = _eventPtzPresetsChanged;
-                GenericEventHandler<ServerViqID> genericEventHandler2;
+            add { GenericEventHandler<ServerViqID> current = _eventPtzPresetsChanged;
+                GenericEventHandler<ServerViqID> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<ServerViqID> value2 = (GenericEventHandler<ServerViqID>) Delegate.Combine(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventPtzPresetsChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<ServerViqID> updated = (GenericEventHandler<ServerViqID>) Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventPtzPresetsChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
-            remove { GenericEventHandler<ServerViqID> genericEventHandler = _eventPtzPresetsChanged;
-                GenericEventHandler<ServerViqID> genericEventHandler2;
+                while (current != previous); }
+            remove { GenericEventHandler<ServerViqID> current = _eventPtzPresetsChanged;
+                GenericEventHandler<ServerViqID> previous;
                 do
                 {
-                    genericEventHandler2 = genericEventHandler;
-                    GenericEventHandler<ServerViqID> value2 = (GenericEventHandler<ServerViqID>) Delegate.Remove(genericEventHandler2, value);
-                    genericEventHandler = Interlocked.CompareExchange(ref _eventPtzPresetsChanged, value2, genericEventHandler2);
+                    previous = current;
+                    GenericEventHandler<ServerViqID> updated = (GenericEventHandler<ServerViqID>) Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _eventPtzPresetsChanged, updated, previous);
                 }
-                while (genericEventHandler != genericEventHandler2); }
+                while (current != previous); }
         }
 
         /// <summary>
