@@ -1354,14 +1354,13 @@ namespace TelviTec.FusionView.UILogic
         /// </summary>
         private int getDaysOfStorage(TelviTec.PSIA.StreamingChannel[] streamChannels, double storageInGigabytes)
         {
-            double totalBits = totalBitRate(streamChannels);
+            double bitsPerSecond = totalBitRate(streamChannels);
             // A zero rate would divide by zero, so zero days is returned instead.
-            if (totalBits > 0.0)
+            if (bitsPerSecond > 0.0)
             {
-                // Gigabytes are taken as 1024^3 bytes, times 8 bits. The result is bits, despite
-                // the variable name.
-                double totalBytes = storageInGigabytes * 1024.0 * 1024.0 * 1024.0 * 8.0;
-                double totalSeconds = totalBytes / totalBits;
+                // Gigabytes are taken as 1024^3 bytes, times 8 bits.
+                double storageBits = storageInGigabytes * 1024.0 * 1024.0 * 1024.0 * 8.0;
+                double totalSeconds = storageBits / bitsPerSecond;
                 return (int)(totalSeconds / (24 * 60 * 60)); // Truncate
             }
             return 0;
