@@ -969,8 +969,7 @@ namespace TelviTec.FusionView.UILogic
                 // the tree.
                 if (!DebugIni.LimitVisibleCameras)
                 {
-                    UICameraGroup cameraParentGroup = parentGroup;
-                    existingCamera = attachCameraToTree(camera, cameraParentGroup, false, true);
+                    existingCamera = attachCameraToTree(camera, parentGroup, false, true);
                 }
             }
             else
@@ -1014,8 +1013,7 @@ namespace TelviTec.FusionView.UILogic
                     fireCameraUpdatedEvent = true;
                 }
 
-                UICameraGroup cameraParentGroup = parentGroup;
-                existingCamera = attachCameraToTree(camera, cameraParentGroup, false, true);
+                existingCamera = attachCameraToTree(camera, parentGroup, false, true);
 
                 if (fireCameraUpdatedEvent)
                 {

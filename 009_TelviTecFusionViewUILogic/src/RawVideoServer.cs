@@ -172,8 +172,7 @@ namespace TelviTec.FusionView.UILogic
 
         public static RawVideoServer CreateFrom( ServerCamera other )
         {
-            ServerCamera camera = other;
-            if( camera != null )
+            if( other != null )
             {
                 RawVideoServer imViq = new RawVideoServer();
                 imViq.UpdateFrom( other );

@@ -228,8 +228,7 @@ public class UIHttp
         string result = "";
         try
         {
-            String accepts = accept;
-            HttpWebRequest request = MakeWebRequestForDownload(url, timeoutInSeconds, useCredentials, preAutenticate, accepts);
+            HttpWebRequest request = MakeWebRequestForDownload(url, timeoutInSeconds, useCredentials, preAutenticate, accept);
 
             WebResponse response = request.GetResponse();
 
