@@ -581,7 +581,7 @@ namespace TelviTec.FusionView.UILogic
                 // Ageing starts when the disk is below the alarm level, or when more than 300
                 // seconds have passed since the last ageing run. The first run happens at once,
                 // because the last-run time starts at DateTime.MinValue.
-                if (thisFull || (((TimeSpan)(DateTime.Now - _lastTimeWeAgedClips)).TotalSeconds) > AGE_CLIPS_ONLY_AFTER_SECONDS)
+                if (thisFull || ((DateTime.Now - _lastTimeWeAgedClips).TotalSeconds) > AGE_CLIPS_ONLY_AFTER_SECONDS)
                 {
                     _lastTimeWeAgedClips = DateTime.Now;
                     if (MiscUtils.IsMasterProcess)
@@ -759,7 +759,7 @@ namespace TelviTec.FusionView.UILogic
                 {
                     _diskIsFull = true;
                     if (_diskIsFullModelessBox == null &&
-                        ((TimeSpan)(DateTime.Now - _lastTimeWeSaidDiskFull)).TotalMinutes > ANNOYING_MINUTES_FOR_DISK_FULL)
+                        (DateTime.Now - _lastTimeWeSaidDiskFull).TotalMinutes > ANNOYING_MINUTES_FOR_DISK_FULL)
                     {
                         _diskIsFullModelessBox = CyvitixMessageBox.ShowModelessText(UIText.Get("ErrDiskAlmostFull"));
                         _lastTimeWeSaidDiskFull = DateTime.Now;
@@ -1217,7 +1217,7 @@ namespace TelviTec.FusionView.UILogic
                     else
                     {
                         if (_downloadingDemandedQueue.Count <= 0 &&
-                            ((TimeSpan)(DateTime.Now - _lastDemandTime)).TotalSeconds > STAY_AWAY_N_SECONDS_FROM_DEMAND_QUEUE)
+                            (DateTime.Now - _lastDemandTime).TotalSeconds > STAY_AWAY_N_SECONDS_FROM_DEMAND_QUEUE)
                         {
                             if (_downloadingArchivedQueue.Count > 0)
                             {

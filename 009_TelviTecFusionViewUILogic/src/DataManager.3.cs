@@ -1085,7 +1085,7 @@ namespace TelviTec.FusionView.UILogic
                 {
                     try
                     {
-                        TreeNodeObject tno = tn.Tag as TreeNodeObject;
+                        TreeNodeObject tno = tn.Tag;
                         // Only major tree objects are matched by name. Root groups are left out of
                         // the results.
                         if (tno is MajorCameraTreeObject)
@@ -1100,7 +1100,7 @@ namespace TelviTec.FusionView.UILogic
                                         continue;
                                     }
                                 }
-                                returnObjs.Add(tno as TreeNodeObject);
+                                returnObjs.Add(tno);
                             }
                         }
                     }

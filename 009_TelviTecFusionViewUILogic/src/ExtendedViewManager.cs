@@ -619,7 +619,7 @@ namespace TelviTec.FusionView.UILogic
                 Logger.Fail("Null PTP_MESSAGE received");
                 return;
             }
-            int messageType = (int)notif.objectType;
+            int messageType = notif.objectType;
             String data = notif.parameter;
 
             if (MiscUtils.IsMasterProcess)

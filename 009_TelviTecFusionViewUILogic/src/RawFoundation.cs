@@ -66,8 +66,7 @@ namespace TelviTec.FusionView.UILogic
         {
             // Returns null only when other is null; any ServerCamera is copied into a new
             // RawFoundation.
-            ServerCamera otherCamera = other as ServerCamera;
-            if( otherCamera != null )
+            if( other != null )
             {
                 RawFoundation rawFoundation = new RawFoundation();
                 rawFoundation.UpdateFrom( other );

@@ -877,7 +877,7 @@ namespace TelviTec.FusionView.UILogic
       // Alarm outputs are only synced for channel cameras with a relay action. true adds the
       // output, false removes it, and null (mixed) leaves it unchanged. rule.Camera must be
       // non-null on this path.
-      if ((rule.Actions.ActionTypes & (int)ServerRuleActionType.Relay) != 0 && rule.Camera.IsChannel)
+      if ((rule.Actions.ActionTypes & ServerRuleActionType.Relay) != 0 && rule.Camera.IsChannel)
       {
         for (int i = 0; i < _commonInRules.CommonAlarmOutputs.Length; ++i)
         {

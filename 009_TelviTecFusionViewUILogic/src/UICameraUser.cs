@@ -122,7 +122,7 @@ namespace TelviTec.FusionView.UILogic
 
         public bool IsAdministrator
         {
-            get { return ((Rights & (long)UserGroupRights.Administration) != 0); }
+            get { return ((Rights & UserGroupRights.Administration) != 0); }
         }
 
         public bool IsSelectable

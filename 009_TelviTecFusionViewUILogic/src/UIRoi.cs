@@ -360,7 +360,7 @@ namespace TelviTec.FusionView.UILogic {
 
 			if (ID != null) {
 				// The ID is cloned so edits to the copy's ID do not reach the original.
-				newroi._rawRoi.id = (ServerViqID) ID.Clone();
+				newroi._rawRoi.id = ID.Clone();
 			}
 
 			return newroi;

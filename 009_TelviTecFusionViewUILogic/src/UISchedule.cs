@@ -487,7 +487,7 @@ namespace TelviTec.FusionView.UILogic
 		{
 			// The intervals are rebuilt from the cloned wrapped object, so edits to the list not
 			// yet passed through ConvertToRaw are not copied.
-			ServerRuleSchedule s = _rawSchedule.Clone() as ServerRuleSchedule;
+			ServerRuleSchedule s = _rawSchedule.Clone();
 			UISchedule schedule = new UISchedule(s);
 			return schedule;
 		}

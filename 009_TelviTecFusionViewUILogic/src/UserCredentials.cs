@@ -90,7 +90,7 @@ namespace TelviTec.FusionView.UILogic
         {
             // Follows the same rule as the == operator: the name is compared ignoring case, the
             // password exactly.
-            if ((object)obj == null || !(obj is UserCredentials))
+            if (obj == null || !(obj is UserCredentials))
                 return false;
 
             UserCredentials credentialsObj = (obj as UserCredentials);

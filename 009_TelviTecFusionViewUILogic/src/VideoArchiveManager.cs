@@ -764,7 +764,7 @@ namespace TelviTec.FusionView.UILogic
                     // With no earlier report, lastReported is MinValue, so the first result for a
                     // camera always meets the percent threshold.
                     double secondsSinceLastReport = (resultEndTime - lastReported).TotalSeconds;
-                    int totalFiles = (int)(_cameraToStatus[sCameraId].totalFiles);
+                    int totalFiles = _cameraToStatus[sCameraId].totalFiles;
                     double secondsProgress = secondsSinceLastReport / 1000;
 
                     // Fires at 100 results, or when the time covered since the last report reaches
