@@ -208,7 +208,7 @@ namespace TelviTec.FusionView.UILogic
 			{
 				// For object type 25 the PTZ capability of the whole video server is re-read. The
 				// lookup uses the container id without the channel.
-				if (notif.objectType == 25)
+				if (notif.objectType == ServerNotificationObjectType.PTZ)
 				{
 					ServerViqID videoServerId = ServerViqID.CreateFromShortCameraIdString(containerId);
 					handleModifiedPTZness(videoServerId);
@@ -220,7 +220,7 @@ namespace TelviTec.FusionView.UILogic
 						// On a video server only object type 26 is acted on. It refreshes the
 						// audio capability of the sub cameras at most once per 20 second window
 						// for each server. Other settings types on a video server are ignored.
-						if (notif.objectType == 26)
+						if (notif.objectType == ServerNotificationObjectType.AUDIO)
 						{
 							bool includeFirstCall = true;
 							int wait = 20000;

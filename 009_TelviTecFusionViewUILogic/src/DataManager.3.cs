@@ -1210,7 +1210,7 @@ namespace TelviTec.FusionView.UILogic
                         continue;
                     }
                 }
-                if (rule.Activity.type == 8)
+                if (rule.Activity.type == ServerIncidentActivityType.SCHEDULE_STARTED)
                 {
                     continue;
                 }

@@ -414,7 +414,7 @@ namespace TelviTec.FusionView.UILogic
             UICamera camera = FindCamera(cameraId);
             // The lighter essentials call is used only for a cached video server with type 2.
             // Anything else, including uncached ids, falls back to a full camera fetch.
-            if (camera != null && camera.IsVideoServer && type == 2) {
+            if (camera != null && camera.IsVideoServer && type == ServerNotification.OBJECT_MODIFIED) {
                 transaction = new AsynchTransactionData(caller, type,
                     AsyncTransactionType.GetVideoServerEssentialsAsync, false);
                 _wsw.GetVideoServerEssentialsAsync(cameraId, transaction);

@@ -1611,10 +1611,10 @@ namespace TelviTec.FusionView.UILogic
                 sb.Append(UIText.Get("ActivityStringSeparator"));
             }
             break;
-          case 1:
+          case (int)ServerRuleActivityType.GeneralMotion:
           case (int)ServerRuleActivityType.Loitering:
-          case 13:
-          case 19:
+          case (int)ServerRuleActivityType.StoppedObject:
+          case (int)ServerRuleActivityType.NoMovement:
             if (_commonInRules.ActivityTime1SecCommon)
             {
               string strDisplay = _ruleClone.ActivityTime1String;
@@ -1625,9 +1625,9 @@ namespace TelviTec.FusionView.UILogic
             break;
           case (int)ServerRuleActivityType.Presence:
           case (int)ServerRuleActivityType.Persistence:
-          case 16:
-          case 17:
-          case 18:
+          case ServerIncidentActivityType.ENTER_COUNTING:
+          case ServerIncidentActivityType.LEAVE_COUNTING:
+          case ServerIncidentActivityType.CROSSED_COUNTING:
             if (_commonInRules.ActivityTime1SecCommon)
             {
               string strDisplay = _ruleClone.ActivityTime1String;
@@ -1686,10 +1686,10 @@ namespace TelviTec.FusionView.UILogic
         if (_ruleClone == null) return "";
         if (Activity != null)
         {
-          if (Activity.type == 8 ||
-            Activity.type == 9 ||
-            Activity.type == 103 ||
-              Activity.type == 101)
+          if (Activity.type == ServerIncidentActivityType.SCHEDULE_STARTED ||
+            Activity.type == ServerIncidentActivityType.ALARM_INPUT ||
+            Activity.type == ServerIncidentActivityType.SCENE_CHANGE ||
+              Activity.type == ServerIncidentActivityType.VIDEO_LOSS)
             return "";
         }
         if (_commonInRules.ObjectTypeCommon)

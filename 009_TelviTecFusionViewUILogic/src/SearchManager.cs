@@ -1420,14 +1420,14 @@ namespace TelviTec.FusionView.UILogic
                 {
                     // A truncated camera ends the whole calculation at once. Cameras after it in
                     // the array get no EventCameraSearchCompleted for this callback.
-                    case 4: // search truncated
+                    case ServerCameraSearchState.MAX_RESULTS_STOPPED: // search truncated
                         LastSearchTruncated = true;
                         isSearchCompleted = true;
                         return 100;
-                    case 0: //waiting
+                    case ServerCameraSearchState.WAITING:
                         waiting++;
                         break;
-                    case 1: // fail
+                    case ServerCameraSearchState.FAILED:
                         // A failed camera leaves the count used for the estimate. When every
                         // camera has failed, the search is reported complete at 100.
                         cameras--;
@@ -1440,8 +1440,8 @@ namespace TelviTec.FusionView.UILogic
                             return 100;
                         }
                         break;
-                    case 2: // work
-                    case 3: // success
+                    case ServerCameraSearchState.WORKING:
+                    case ServerCameraSearchState.SUCCEEDED:
                         totalExpFiles += camera.totalFiles;
                         totalProcFiles += camera.processedFiles;
                         // This check runs on every callback, so listeners can get this event more
@@ -1698,19 +1698,19 @@ namespace TelviTec.FusionView.UILogic
 
                 switch (status.cameraSearchState)
                 {
-                    case 0:
+                    case ServerCameraSearchState.WAITING:
                         cameraSearchState = "Wait";
                         break;
-                    case 1:
+                    case ServerCameraSearchState.FAILED:
                         cameraSearchState = "Fail";
                         break;
-                    case 2:
+                    case ServerCameraSearchState.WORKING:
                         cameraSearchState = "Work";
                         break;
-                    case 3:
+                    case ServerCameraSearchState.SUCCEEDED:
                         cameraSearchState = "Succ";
                         break;
-                    case 4:
+                    case ServerCameraSearchState.MAX_RESULTS_STOPPED:
                         cameraSearchState = "Stop";
                         break;
                 }

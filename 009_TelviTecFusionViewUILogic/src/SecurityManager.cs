@@ -1050,7 +1050,7 @@ namespace TelviTec.FusionView.UILogic {
 
                     // only copy the rights, no additions or deletions
                     
-                    string operatorGroupName = ("Operators").ToLower();
+                    string operatorGroupName = Constants.UserGroupOperators.ToLower();
                     UIUserGroup localUserGroup = _userGroupCollection.FindUserGroup(operatorGroupName);
                     // CYVITIX-1520 - can only copy operator
                     ServerUserGroup fromRawGroup = localUserGroup.GetRawGroup(fromCameraId);

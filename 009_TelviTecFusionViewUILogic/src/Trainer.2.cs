@@ -113,14 +113,14 @@ namespace TelviTec.FusionView.UILogic
                 {
                     // Type 1 is written as a human and type 2 as a car. Any other type is only
                     // logged and is not counted in the totals.
-                    if (to.ObjectType == 1)
+                    if (to.ObjectType == HUMAN_CLASS_ID)
                     {
                         buff = string.Format("    AddHuman(boxes, \"{0}\", {1}, {2}, {3}, {4}, {5}, {6});\r\n", frameId, to.ObjectID, to.Left, to.Top, to.Width, to.Height, to.Confidence);
                         text += buff;
                         nPed++;
                         nObjects++;
                     }
-                    else if (to.ObjectType == 2)
+                    else if (to.ObjectType == VEHICLE_CLASS_ID)
                     {
                         buff = string.Format("    AddCar(boxes, \"{0}\", {1}, {2}, {3}, {4}, {5}, {6});\r\n", frameId, to.ObjectID, to.Left, to.Top, to.Width, to.Height, to.Confidence);
                         text += buff;
@@ -534,7 +534,7 @@ namespace TelviTec.FusionView.UILogic
                 }
                 double max_n = ((max_tp > max_fp) ? max_tp : max_fp);
                 double min_n = ((min_tp < min_fp) ? min_tp : min_fp);
-                double interval = (max_n - min_n) / 100;
+                double interval = (max_n - min_n) / ORIG_NUM_INTERVALS_FOR_THRESHOLD_SEARCH;
                 double t1 = min_n + interval;
                 for (int j = 0; j < 99; j++)
                 {

@@ -297,7 +297,7 @@ namespace TelviTec.FusionView.UILogic
                             if (alarm.IsTP.Value)
                             {
                                 _tpMdataDay.Add(metadataObj);
-                                if (metadataObj.ClassID == 1)
+                                if (metadataObj.ClassID == HUMAN_CLASS_ID)
                                 {
                                     humanObjCounter++;
                                 }
@@ -306,11 +306,11 @@ namespace TelviTec.FusionView.UILogic
                             {
                                 _fpMdataDay.Add(metadataObj);
                             }
-                            if (metadataObj.ClassID == 1)
+                            if (metadataObj.ClassID == HUMAN_CLASS_ID)
                             {
                                 _numDayHumans++;
                             }
-                            else if (metadataObj.ClassID == 2)
+                            else if (metadataObj.ClassID == VEHICLE_CLASS_ID)
                             {
                                 _numDayVehicles++;
                             }
@@ -319,7 +319,7 @@ namespace TelviTec.FusionView.UILogic
                         {
                             if (alarm.IsTP.Value)
                             {
-                                if (metadataObj.ClassID == 1)
+                                if (metadataObj.ClassID == HUMAN_CLASS_ID)
                                 {
                                     humanObjCounter++;
                                 }
@@ -329,11 +329,11 @@ namespace TelviTec.FusionView.UILogic
                             {
                                 _fpMdataNight.Add(metadataObj);
                             }
-                            if (metadataObj.ClassID == 1)
+                            if (metadataObj.ClassID == HUMAN_CLASS_ID)
                             {
                                 _numNightHumans++;
                             }
-                            else if (metadataObj.ClassID == 2)
+                            else if (metadataObj.ClassID == VEHICLE_CLASS_ID)
                             {
                                 _numNightVehicles++;
                             }
@@ -371,7 +371,7 @@ namespace TelviTec.FusionView.UILogic
                 int k_x = 0;
                 foreach (var mp in _tpMdataDay)
                 {
-                    if (mp.ClassID == 1)
+                    if (mp.ClassID == HUMAN_CLASS_ID)
                     {
                         x[k_x] = mp.Height;
                         y[k_x] = mp.PositionY;
@@ -381,7 +381,7 @@ namespace TelviTec.FusionView.UILogic
                 }
                 foreach (var mn in _tpMdataNight)
                 {
-                    if (mn.ClassID == 1)
+                    if (mn.ClassID == HUMAN_CLASS_ID)
                     {
                         x[k_x] = mn.Height;
                         y[k_x] = mn.PositionY;
@@ -470,7 +470,7 @@ namespace TelviTec.FusionView.UILogic
             tpMdataDay = new List<Metadata>(_tpMdataDay);
             foreach (var tpNight in _tpMdataNight)
             {
-                if (tpNight.ClassID != 1)
+                if (tpNight.ClassID != HUMAN_CLASS_ID)
                 {
                     continue;
                 }
@@ -482,7 +482,7 @@ namespace TelviTec.FusionView.UILogic
             tpMdataNight = new List<Metadata>(_tpMdataNight);
             foreach (var tpDay in _tpMdataDay)
             {
-                if(tpDay.ClassID != 1)
+                if(tpDay.ClassID != HUMAN_CLASS_ID)
                 {
                     continue;
                 }
@@ -492,7 +492,7 @@ namespace TelviTec.FusionView.UILogic
             fpMdataNight = new List<Metadata>(_fpMdataNight);
             foreach (var fpDay in _fpMdataDay)
             {
-                if (fpDay.ClassID != 1)
+                if (fpDay.ClassID != HUMAN_CLASS_ID)
                 {
                     continue;
                 }

@@ -406,7 +406,7 @@ namespace TelviTec.FusionView.UILogic
 				{
 					return UIText.Get("TerminateAlarmNever");
 				}
-				else if (MaxAlarmDurationSec >= 0 && MaxAlarmDurationSec <= 43200)
+				else if (MaxAlarmDurationSec >= 0 && MaxAlarmDurationSec <= RawRule.TERMINATE_ALARM_AUTO_MAX_TIME_SEC)
 				{
 					// Rounds to the nearest whole minute before formatting: 89 s gives (89 + 30) /
 					// 60 = 1 minute, 90 s gives 2 minutes. Only values from 0 to 43200 seconds get

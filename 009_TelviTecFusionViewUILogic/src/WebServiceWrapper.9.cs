@@ -711,19 +711,19 @@ namespace TelviTec.FusionView.UILogic
 
             switch (type)
             {
-                case 3:
+                case ServerNotificationObjectType.CAMERA_GROUP:
                     return UIText.Get("CameraGroups");
-                case 4:
+                case ServerNotificationObjectType.CAMERA:
                     return UIText.Get("Cameras");
-                case 7:
+                case ServerNotificationObjectType.RULE:
                     return UIText.Get("Rules");
-                case 8:
+                case ServerNotificationObjectType.USER:
                     return UIText.Get("Users");
-                case 9:
+                case ServerNotificationObjectType.ROI:
                     return UIText.Get("Rois");
-                case 10:
+                case ServerNotificationObjectType.LOI:
                     return UIText.Get("Lois");
-                case 11:
+                case ServerNotificationObjectType.USER_GROUP:
                     return UIText.Get("UserGroups");
                 default:
                     return UIText.Get("Objects");
