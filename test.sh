@@ -6,7 +6,7 @@ dotnet build FusionView.sln -nologo -clp:NoSummary -v:q
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 export MONO_IOMAP=all
 # The Discovery Tool's tests talk to a stand-in camera in network namespaces of their own (needs root).
-bash 002_ConfigureICVRs/netns.sh
+bash ConfigureICVRs/netns.sh
 ip netns exec fv-tool xvfb-run -a mono "$runner" tests/FusionView.Tests/bin/Debug/net48/FusionView.Tests.dll -noappdomain -xml /tmp/fusionview-tests.xml
 python3 - <<'PY'
 import xml.etree.ElementTree as ET

@@ -2,7 +2,7 @@
 """Stand-in for a camera on the network, for ConfigureICVRs (the Discovery Tool).
 
 Written from the tool's own packet code (DiscoverCyvitix in Program.cs, DiscoverPsia.cs). It runs
-in the camera's network namespace (see 002_ConfigureICVRs/netns.sh) and
+in the camera's network namespace (see ConfigureICVRs/netns.sh) and
  - answers a discovery packet (signature 9476, version 1, sent to 224.6.7.8:6895) with the same
    kind of packet, sent to the asker's port 6895: service, interface name, URL with its IP, MAC;
  - answers a multicast DNS query for "_psia._tcp.local" with PTR, TXT "mac=..." and A records;

@@ -17,7 +17,7 @@ namespace FusionView.Tests.Discovery
 
     /// <summary>
     /// The Discovery Tool's jobs against the camera stand-in. Run inside the tool's namespace of
-    /// 002_ConfigureICVRs/netns.sh, with a display (xvfb-run); alone, as they read the shared log.
+    /// ConfigureICVRs/netns.sh, with a display (xvfb-run); alone, as they read the shared log.
     /// </summary>
     [Collection("Discovery jobs")]
     public class DiscoveryJobTests
