@@ -358,8 +358,8 @@ namespace TelviTec.FusionView
             {
                 if (_sm.AutoLogin)
                 {
-                    logonName = "supervisor";
-                    password = "supervisor";
+                    logonName = Properties.Settings.Default.AutoLoginName;
+                    password = Properties.Settings.Default.AutoLoginPassword;
                 }
             }
 

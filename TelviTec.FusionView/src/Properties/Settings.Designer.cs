@@ -49,6 +49,26 @@ namespace TelviTec.FusionView.Properties {
             }
         }
         [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string AutoLoginName {
+            get {
+                return ((string)(this["AutoLoginName"]));
+            }
+            set {
+                this["AutoLoginName"] = value;
+            }
+        }
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string AutoLoginPassword {
+            get {
+                return ((string)(this["AutoLoginPassword"]));
+            }
+            set {
+                this["AutoLoginPassword"] = value;
+            }
+        }
+        [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("False")]
         public bool LoadServer {
             get {
