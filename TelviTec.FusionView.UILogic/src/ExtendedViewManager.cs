@@ -135,18 +135,22 @@ namespace TelviTec.FusionView.UILogic
             _wsw.EventPeerToPeerMessage += new GenericEventHandler<ServerNotification>(on_EventPeerToPeerMessage);
             ProcessStartInfo psi = new ProcessStartInfo();
             psi.FileName = executableFilePath;
+            // The password goes to the child through its standard input, not its command line.
+            psi.UseShellExecute = false;
+            psi.RedirectStandardInput = true;
             SecurityManager sm = SecurityManager.GetInstance();
-            psi.Arguments = string.Format("{0} {1} {2} {3} {4}",
+            psi.Arguments = string.Format("{0} {1} {2} {3}",
 				"EXTENDEDVIEW",
                 childId,
                 sm.CurrentLoginUsername,
-                sm.CurrentLoginPassword,
                 _wsw.SessionID
                 );
             _log.WriteInfo("Starting Extended Live View #{0}", childId);
             Process newProcess = Process.Start(psi);
             if (newProcess != null)
             {
+                newProcess.StandardInput.WriteLine(sm.CurrentLoginPassword);
+                newProcess.StandardInput.Close();
                 newProcess.EnableRaisingEvents = true;
                 newProcess.Exited += new EventHandler(on_ExtendedViewExited);
 

@@ -249,20 +249,20 @@ namespace TelviTec.FusionView
 
             DebugIni.LoadDebugIni();
 
-            // Expected form: EXTENDEDVIEW, instance id, user name, password, master session id.
-            // Fewer than five arguments leave this a master process.
+            // Expected form: EXTENDEDVIEW, instance id, user name, master session id; the password
+            // comes on standard input. Fewer than four arguments leave this a master process.
             if (e.Args.Length > 0)
             {
                 if (e.Args[0] == "RESTARTINGVIEW")
                 {
                     Config.ThisViewWasForcefullyRestarted = true;
                 }
-                else if (e.Args[0] == "EXTENDEDVIEW" && e.Args.Length >= 5)
+                else if (e.Args[0] == "EXTENDEDVIEW" && e.Args.Length >= 4)
                 {
                     int instId = 0;
                     MiscUtils.ConvertTextToInt32(e.Args[1], out instId);
                     MiscUtils.InstanceID = instId;
-                    MiscUtils.MasterSessionID = e.Args[4];
+                    MiscUtils.MasterSessionID = e.Args[3];
                     _loadServer = _appSettings.LoadServer && MiscUtils.IsMasterProcess;
                 }
             }
@@ -299,12 +299,13 @@ namespace TelviTec.FusionView
             MiscUtils.SubscribeToStopEvent(_stopDelegate);
             MiscUtils.SubscribeToRestartViewEvent(new GenericEventHandler(RestartView));
 
-            // User name and password come from the EXTENDEDVIEW command line at positions 2 and 3.
+            // The user name comes from the EXTENDEDVIEW command line at position 2, the password
+            // from the first line of standard input, where ExtendedViewManager writes it.
             if (MiscUtils.IsMasterProcess == false)
             {
                 SecurityManager security = SecurityManager.GetInstance();
                 security.CurrentLoginUsername = e.Args[2];
-                security.CurrentLoginPassword = e.Args[3];
+                security.CurrentLoginPassword = Console.In.ReadLine();
             }
 
             // Raises the priority of the UI thread, which runs OnStartup.
