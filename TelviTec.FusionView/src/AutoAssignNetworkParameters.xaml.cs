@@ -697,6 +697,8 @@ namespace TelviTec.FusionView
             if (controlPortEndTextBlock == null) return;
 
             setError(controlPortEndTextBlock, "");
+            // The list is rebuilt on every edit. An empty or unparsable entry leaves it empty.
+            _portTypesToValuesMap[portType].Values.Clear();
             int texboxValue;
             if (MiscUtils.ConvertTextToInt32(controlPortTextBox.Text, out texboxValue))
             {
@@ -722,9 +724,6 @@ namespace TelviTec.FusionView
                     step = 2;
                 }
 
-                // The list is rebuilt on every edit. An unparsable entry leaves the previous list
-                // in place.
-                _portTypesToValuesMap[portType].Values.Clear();
                 //get a list of port values
                 for (int i = 0; i < _settingsList.Count; i++)
                 {
