@@ -227,7 +227,7 @@ namespace TelviTec.FusionView.Controls
             // server's value, not the edited one written just above.
             mustReboot = mustReboot || isEnabledNowString != _settingsMgr["System.Time.EnableNTP"];
 
-            // see if time is moving forward more than one minute
+            // see if time is moving more than one minute either way
             string newDateTimeStr = Util.Good(_settingsMgr["System.Time.DateTime"]);
 
             string sUtcOnCamera = _settingsMgr.ReadOneSettingFromCamera("System.Time.DateTime", false);
@@ -245,10 +245,10 @@ namespace TelviTec.FusionView.Controls
 
             // The camera must answer with a non-empty time; an empty read aborts the apply with a
             // read error rather than comparing against a parsed blank.
-            bool timeIsMoving = (timeDelivered < timeNow) || (timeDelivered - timeNow).TotalMinutes > 1;  // 1 minute is to allow for user precision when manually inputting a time, and for transition durations.
+            bool timeIsMoving = Math.Abs((timeDelivered - timeNow).TotalMinutes) > 1;  // 1 minute is to allow for user precision when manually inputting a time, and for transition durations.
             bool currentSetToManual = _settingsMgr["System.Time.EnableNTP"] != "true";
-            // Any backward move or a jump of more than one minute forward triggers the reboot
-            // question in manual mode.
+            // A move of more than one minute, backward or forward, triggers the reboot question
+            // in manual mode.
             if (mustReboot || (currentSetToManual && timeIsMoving))
             {
                 // The user is asked only once per apply cycle across all pages; the shared static
