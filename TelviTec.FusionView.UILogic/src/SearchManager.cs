@@ -1080,9 +1080,11 @@ namespace TelviTec.FusionView.UILogic
                 {
                     if (_videoSearchResultsBuffer.Count > 0)
                     {
+                        // Keyed as videoSearchHandler keys a result that arrives unpaused.
                         foreach (ServerVideoSearchResult result in _videoSearchResultsBuffer)
                         {
-                            _videoSearchResults.Add(result.ToString(), result);
+                            _videoSearchResults.Add(string.Format("{0:D3}_{1}_{2:D6}", result.confidence,
+                                result.start.utcDate.Value.Ticks, _resultCounter++), result);
                         }
                         // The buffer is sent before it is cleared, and the same list object is
                         // passed. Listeners must use it during the event, because afterwards it is

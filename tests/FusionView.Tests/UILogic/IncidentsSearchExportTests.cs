@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -53,6 +55,23 @@ namespace FusionView.Tests.UILogic
             Assert.Null(c.CameraIds);
             c.AddCamera(ServerViqID.CreateFromString("7"));
             Assert.Single(c.CameraIds);
+        }
+
+        [Fact]
+        public void VideoResultsHeldDuringAPauseJoinTheListInConfidenceOrder()
+        {
+            SearchManager sm = SearchManager.GetInstance();
+            // what a started video search sets; the server isn't here
+            typeof(SearchManager).GetField("_searchResultType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sm, SearchType.Video);
+            var results = new List<ServerVideoSearchResult>();
+            foreach (int confidence in new[] { 40, 90 })
+                results.Add(new ServerVideoSearchResult { confidence = confidence, start = new ServerDate { utcDate = new DateTime(2020, 7, 1, 12, 0, 0) } });
+            sm.Pause();
+            // the web service's and the archive's results event
+            typeof(SearchManager).GetMethod("videoSearchHandler", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(sm, new object[] { results, null, new ServerCameraSearchStatus[0], 0, null });
+            sm.Pause();
+            Assert.Equal(new[] { 90, 40 }, sm.GetVideoSearchResults(0, 2).Select(r => r.confidence));
         }
 
         [Fact]
