@@ -691,16 +691,29 @@ namespace TelviTec.FusionView.Controls
             if (!_cameras.Contains(camera))
                 return;
 
-            _messageList.SuccessCount++;
+            if (error != null)
+            {
+                _messageList.FailureCount++;
+                _messageList.AddMessage(camera.Name, camera.ID.ToStringShort(), camera.IPAddress, error.FullErrorDescription);
+            }
+            else
+                _messageList.SuccessCount++;
 
             _messageList.HeaderText = String.Format(UIText.Get("OperationCompletedReport"),
                 _messageList.ProcessedCount, _messageList.TotalCount);
 
-            // When we're all done, wait 200 milliseconds before closing the message list.
+            // When we're all done, wait 200 milliseconds before closing the message list. A
+            // failure keeps it open, with its OK button, so the errors can be read.
             if (_messageList.ProcessedCount == _messageList.TotalCount)
                 MiscUtils.DoAfterMilliseconds(200, () =>
                 {
-                    _messageList.Close = true;
+                    if (_messageList.FailureCount > 0)
+                    {
+                        _messageList.ShowProgressBar = false;
+                        _messageList.HideOKButton = false;
+                    }
+                    else
+                        _messageList.Close = true;
                     _messageList = null;
                 });
         }
