@@ -1235,7 +1235,7 @@ namespace TelviTec.FusionView.Controls
 					ex =>
 					{
 						_acknowledgingIncidents.Remove(_incident.ID);
-						if (!ok)
+						if (!ok || ex != null)
 						{
 							//error is written in AcknowledgeIncident
 							string m = UIText.Format(errorKey, _incident.ID.ToString()); 
@@ -1287,7 +1287,7 @@ namespace TelviTec.FusionView.Controls
 						ok = _incidentManager.AcknowledgeIncident(_trainIncident, isFalseAlarm);
 					}, 
 					ex=>{
-						if (!ok)
+						if (!ok || ex != null)
 						{
 							//error is written in AcknowledgeIncident
 							string m = UIText.Format(errorKey, incidentId.ToString()); 

@@ -65,14 +65,14 @@ namespace TelviTec.FusionView.Controls
 				string comment = xComment.Text;
 
 				// ok is written on the worker thread and read in the completion callback, after
-				// the work is done. An exception leaves ok true.
+				// the work is done. An exception counts as a failure.
 				MiscUtils.DoThread( "AcknowledgeIncident_" + _incident.ID, 100000, delegate()
 				{
 					ok = _incidentManager.AcknowledgeIncident( _incident, comment, isFalseAlarm );
 				}
 				, delegate( Exception ex )
 				{
-					if( !ok )
+					if( !ok || ex != null )
 					{
 						_log.WriteError( UIText.Format( errorKey, _incident.ID.ToString() ) );
 						CyvitixMessageBox.ShowError( errorKey, _incident.ID.ToString() );
