@@ -52,7 +52,7 @@ namespace TelviTec.FusionView.Controls
         /// Masks as fetched from the server when the window loaded. Stays null until the background
         /// fetch succeeds. onOK deletes every one of these before re-adding the drawn ones.
         /// </summary>
-        List<UIRoi> _masks;
+        List<UIRoi> _masks = new List<UIRoi>();
 
         Size _cameraResolution;
 
@@ -126,7 +126,7 @@ namespace TelviTec.FusionView.Controls
                     InfoMessageWindow.CloseMessage();
 
                     // On failure the error is only logged. No masks are shown and _masks stays
-                    // null.
+                    // empty.
                     if (ex != null)
                     {
                         _log.WriteError("RefreshEditPrivacyMasks: Exception: " + ex.Message);
