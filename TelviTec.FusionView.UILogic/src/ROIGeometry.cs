@@ -602,10 +602,10 @@ namespace TelviTec.FusionView.UILogic
 
                     if (segment != null)
                     {
-                        // The figure's StartPoint is not added; only the polyline segment's own
-                        // points are returned. Any geometry not matching the single-polyline shape
-                        // gives null.
+                        // The figure's StartPoint comes first, then the polyline segment's own
+                        // points. Any geometry not matching the single-polyline shape gives null.
                         points = new List<Point>(segment.Points);
+                        points.Insert(0, f.StartPoint);
                     }
                 }
             }
