@@ -49,7 +49,7 @@ namespace TelviTec.FusionView.Controls
         public UICamera Camera { get { return _camera; } set { _camera = value; } }
 
         /// <summary>
-        /// Masks as fetched from the server when the window loaded. Stays null until the background
+        /// Masks as fetched from the server when the window loaded. Stays empty until the background
         /// fetch succeeds. onOK deletes every one of these before re-adding the drawn ones.
         /// </summary>
         List<UIRoi> _masks = new List<UIRoi>();
