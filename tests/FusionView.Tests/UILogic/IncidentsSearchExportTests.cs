@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using TelviTec.FusionView.UILogic;
 using TelviTec.FusionView.Utilities;
@@ -60,6 +61,8 @@ namespace FusionView.Tests.UILogic
         [Fact]
         public void VideoResultsHeldDuringAPauseJoinTheListInConfidenceOrder()
         {
+            // SearchManager reaches DataManager, whose constructor Mono can't run: take the tree tests' one
+            RuntimeHelpers.RunClassConstructor(typeof(DeviceTreeTests).TypeHandle);
             SearchManager sm = SearchManager.GetInstance();
             // what a started video search sets; the server isn't here
             typeof(SearchManager).GetField("_searchResultType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sm, SearchType.Video);
